@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using CheckIn;
+using DataModel;
+using DataModel.Models;
+using General;
+
+namespace CheckIn.ServiceProvider
+{
+  internal partial class HttpApiServiceProvider : IServiceProvider
+  {
+    /// <summary>
+    /// Every read goes through this client, and the client keeps no state that the class uses
+    /// beyond the base URL read once at construction.
+    /// </summary>
+    private readonly ScrutinusApiClient apiClient;
+
+    public HttpApiServiceProvider()
+    {
+      apiClient = new ScrutinusApiClient(CheckInSettings.Default.ApiUrl);
+    }
+
+    public IEnumerable<Class> GetClasses()
+    {
+      return apiClient.GetClasses();
+    }
+
+    public IEnumerable<AgeGroup> GetAgeGroups()
+    {
+      return apiClient.GetAgeGroups();
+    }
+
+    public IEnumerable<Couple> GetCouples()
+    {
+      return apiClient.GetCouples();
+    }
+
+    public IEnumerable<Competition> GetCompetitions()
+    {
+      return apiClient.GetCompetitions();
+    }
+
+    public IEnumerable<Participant> GetParticipants()
+    {
+      return apiClient.GetParticipants();
+    }
+
+    public IEnumerable<Section> GetSections()
+    {
+      return apiClient.GetSections();
+    }
+
+    /// <summary>
+    /// Entities loaded over the API are never refreshed, so callers keep whatever values they
+    /// already hold.
+    /// </summary>
+    public void UpdateEntity(object entity)
+    {
+      // do nothing
+    }
+  }
+}

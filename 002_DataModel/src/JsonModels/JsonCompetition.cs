@@ -1,0 +1,44 @@
+namespace DataModel.JsonModels
+{
+    #region Usings
+
+    using System;
+    using System.Collections.Generic;
+    using DataModel.Models;
+
+    #endregion
+
+    /// <summary>
+    /// Flat transfer shape of a competition; age group and class are carried only as ids.
+    /// </summary>
+    public class JsonCompetition
+    {
+        public JsonCompetition()
+        { }
+
+        public JsonCompetition(Competition c)
+        {
+            Id = c.Id;
+            Title = c.Title;
+            StartTime = c.StartTime;
+
+            // Requires the competition's AgeGroup and Class to be loaded, otherwise this
+            // dereferences null.
+            AgeGroupId = c.AgeGroup.Id;
+            ClassId = c.Class.Id;
+        }
+
+        public int Id { get; set; }
+
+        public string Title { get; set; }
+
+        public DateTime? StartTime { get; set; }
+        public int AgeGroupId { get; set; }
+        public int ClassId { get; set; }
+
+        public Competition GetCompetition(IEnumerable<Class> classes, IEnumerable<AgeGroup> ageGroups)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace DataModel.Models
+{
+    /// <summary>
+    /// Escalating levels, from a syllabus warning up to a full disqualification.
+    /// </summary>
+    public enum CyrofenDisqualificationFlag
+    {
+        None,
+        WarningSylabus,
+        DisqualificationSylabus,
+        Disqualification
+    }
+}

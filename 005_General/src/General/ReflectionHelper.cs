@@ -1,0 +1,10 @@
+namespace General
+{
+    public class ReflectionHelper
+    {
+        public static string GetPathValue(object obj, string path)
+        {
+            return "Hello World";
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using DataModel.Models;
+using DataModel.Wrapper;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Helpers.Calculation
+{
+    public static class PlaceCalculation
+    {
+        /// <summary>
+        /// Calculates the place count for the qualified participants. This method expects that the qualifieds are
+        /// sorted by points in descending order.
+        /// </summary>
+        /// <param name="qualifieds">Qualified participants which should be sorted descending by points</param>
+        /// <param name="placeOffset">The place offset, i.e. for a second round with 10 qualified participant need an offset of 9.</param>
+        /// <returns>List of qualified participants with place counts</returns>
+        public static IEnumerable<Qualified> CalculatePlaces(IEnumerable<Qualified> qualifieds, int placeOffset, bool isLatvianMode = false)
+        {
+            foreach (Qualified qualified in qualifieds)
+            {
+                qualified.PlaceFrom = 0;
+                qualified.PlaceTo = 0;
+            }
+
+            return isLatvianMode
+                 ? CalculatePlacesLatviaInternal(qualifieds)
+                 : CalculatePlacesInternal(qualifieds, placeOffset);
+        }
+
+        /// <summary>
+        /// Calculates the places for the participants.
+        /// </summary>
+        /// <param name="qualifieds">List of qualified particiants</param>
+        /// <param name="placeOffset">Place offset. F.e the first round have 10 qualified particitants, this value is then 9 because the place should begin from 10 in the second round and not after the next participant who is not qualified</param>
+        /// <returns>List of qualifieds with place numbers</returns>
+        private static IEnumerable<Qualified> CalculatePlacesInternal(
+            IEnumerable<Qualified> qualifieds,
+            int placeOffset)
+        {
+            // The list is re-sorted here, so callers' ordering is not actually relied on.
+            var qualifiedList = qualifieds.OrderByDescending(q => q.Points).ToList();
+
+            var counter = 1;
+
+            // Stops one short of the end because each step compares with the next entry; a last
+            // entry not covered by a tie is placed after the loop.
+            for (int i = 0; i < qualifiedList.Count -1; i++)
+            {
+                qualifiedList[i].PlaceFrom = counter + placeOffset;
+                qualifiedList[i].PlaceTo = counter + placeOffset;
+
+                // Tied couples share a place range. For example, at counter 2 with offset 0 and
+                // three equal scores, all three get places 2 to 4, and the next couple gets place
+                // 5.
+                if (qualifiedList[i + 1].Points == qualifiedList[i].Points)
+                {
+                    var j = i + 1;
+                    var innerCounter = 1;
+
+                    while (j < qualifiedList.Count && qualifiedList[i].Points == qualifiedList[j].Points)
+                    {
+                        j++;
+                        innerCounter++;
+                    }
+
+                    for (int y = i; y < j; y++)
+                    {
+                        qualifiedList[y].PlaceFrom = counter + placeOffset;
+                        qualifiedList[y].PlaceTo = counter + innerCounter + placeOffset - 1;
+                    }
+
+                    // Skips past the tied block; the loop's i++ then moves to the first entry
+                    // after it.
+                    i = j - 1;
+                    counter += innerCounter - 1;
+                }
+
+                counter++;
+            }
+
+            // Also covers a single couple: the loop body never runs and that couple gets place 1 +
+            // offset.
+            if (qualifiedList.Count > 0 && qualifiedList[qualifiedList.Count - 1].PlaceFrom == 0)
+            {
+                qualifiedList[qualifiedList.Count - 1].PlaceFrom = counter + placeOffset;
+                qualifiedList[qualifiedList.Count - 1].PlaceTo = counter + placeOffset;
+            }
+
+            return qualifiedList;
+        }
+
+        /// <summary>
+        /// Assigns fixed places 1, 2 or 3 by point bands that depend on the dance count, ignoring
+        /// any offset. Expects at least one qualified entry.
+        /// </summary>
+        private static IEnumerable<Qualified> CalculatePlacesLatviaInternal(IEnumerable<Qualified> qualifieds)
+        {
+            var numberOfDancesInRound = qualifieds.First().Round.DancesInRound.Count;
+            var tmpQualifieds = qualifieds
+                .ToList();
+
+            IEnumerable<Qualified> firsts = null;
+            IEnumerable<Qualified> seconds = null;
+            IEnumerable<Qualified> thirds = null;
+
+            // Only 2, 4 or 6 dances have bands; any other count leaves the sets null and the loops
+            // below fail.
+            if (numberOfDancesInRound == 2)
+            {
+                firsts = tmpQualifieds.Where(q => q.Points >= 77);
+                // With fractional points, a value between two bands, such as 70.5, falls into no
+                // band and keeps place 0.
+                seconds = tmpQualifieds.Where(q => q.Points >= 71d && q.Points <= 76);
+                thirds = tmpQualifieds.Where(q => q.Points <= 70);
+            }
+
+            if (numberOfDancesInRound == 4)
+            {
+                firsts = tmpQualifieds.Where(q => q.Points >= 154);
+                seconds = tmpQualifieds.Where(q => q.Points >= 142 && q.Points <= 153);
+                thirds = tmpQualifieds.Where(q => q.Points <= 141);
+            }
+
+            if (numberOfDancesInRound == 6)
+            {
+                firsts = tmpQualifieds.Where(q => q.Points >= 231);
+                seconds = tmpQualifieds.Where(q => q.Points >= 213 && q.Points <= 230);
+                thirds = tmpQualifieds.Where(q => q.Points <= 212);
+            }
+
+            foreach (var place in firsts)
+            {
+                place.PlaceFrom = 1;
+                place.PlaceTo = 1;
+            }
+
+            foreach (var place in seconds)
+            {
+                place.PlaceFrom = 2;
+                place.PlaceTo = 2;
+            }
+
+            foreach (var place in thirds)
+            {
+                place.PlaceFrom = 3;
+                place.PlaceTo = 3;
+            }
+
+            // Sorted by place and then by couple number, so couples sharing a band are listed in
+            // number order.
+            return tmpQualifieds.OrderBy(q => q.PlaceFrom)
+                .ThenBy(q => q.Participant.Number);
+        }
+    }
+}

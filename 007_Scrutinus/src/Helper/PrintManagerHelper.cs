@@ -1,0 +1,266 @@
+using DataModel;
+using DataModel.Models;
+using NLog;
+using Scrutinus.Dialogs;
+using Scrutinus.Dialogs.DialogViewModels;
+using Scrutinus.Pages;
+using Scrutinus.Reports;
+using Scrutinus.Reports.BasicPrinting;
+using Scrutinus.Reports.BasicPrinting.CompetitionPrinting;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+namespace Scrutinus.Helper
+{
+    class PrintReportDestinctComparer : IEqualityComparer<PrintReportViewModel>
+    {
+        public bool Equals(PrintReportViewModel x, PrintReportViewModel y)
+        {
+            if (x.PrintDefinition == null || y.PrintDefinition == null)
+                return false;
+
+            if (x.PrintDefinition.Printer == null || y.PrintDefinition.Printer == null)
+                return false;
+
+            return x.PrintDefinition.PrintReportType.Equals(y.PrintDefinition.PrintReportType) &&
+                   x.PrintDefinition.Printer.Name.Equals(y.PrintDefinition.Printer.Name);
+        }
+
+        public int GetHashCode(PrintReportViewModel obj)
+        {
+            return (obj.PrintDefinition.PrintReportType + obj.PrintDefinition.Printer?.Name).GetHashCode();
+        }
+    }
+
+    public static class PrintManagerHelper
+    {
+        public static void Print(ScrutinusContext context, Competition competition, Round round, IEnumerable<PrintReportViewModel> printJobs)
+        {
+            var prevRound = context.Rounds.FirstOrDefault(r =>
+                r.Competition.Id == round.Competition.Id && r.Number == round.Number - 1);
+
+            var printPage = new PrintReportPage();
+
+
+            foreach (var printJob in printJobs.Where(p => p.Print))
+            {
+                AbstractPrinter printer;
+                var roundToPrint = round;
+
+                if (printJob.PrintDefinition.PrintCollectionType == PrintCollectionType.PageAgainstQueued)
+                {
+                    if (prevRound != null)
+                    {
+                        roundToPrint = prevRound;
+                    }
+
+                    if (round.RoundType.Id == (int) RoundTypeEnum.Final && round.Markings.Any())
+                    {
+                        roundToPrint = round;
+                    }
+                }
+
+                if (printJob.PrintDefinition.PrintReportType.Contains("FinalSkatingTablePrinter") &&
+                    round.RoundType.Id == (int)RoundTypeEnum.Final)
+                {
+                    if(roundToPrint.Qualifieds.GroupBy(q => q.Participant.Points).All(
+                        g => g.Count() == 1))
+                        continue;
+                }
+
+                
+
+                if (printJob.PrintDefinition.PrintReportType.Contains("WinnerCertificatePrinter"))
+                {
+                    var dlg = new CertificateDialog(round.Qualifieds.Select(q => q.Participant), roundToPrint,
+                        printJob.PrintDefinition.Printer.PrintQueueName);
+
+                    MainWindow.MainWindowHandle.ShowDialog(dlg, CertificateDialogClosed, 300, 300);
+                }
+                else
+                {
+                #region Construct Printer
+
+                try
+                {
+                    printer = ConstructPrinter(printJob.PrintDefinition.PrintReportType, context, competition, roundToPrint);
+                }
+                catch (Exception ex)
+                {
+
+                    ScrutinusContext.WriteLogEntry(ex);
+                    continue;
+                }
+
+                #endregion
+
+                printPage.Print(printer, false, false, printJob.PrintDefinition.Printer.PrintQueueName,
+                    printJob.Copies, printJob.PrintDefinition.ReportName, printJob.PrintDefinition.Printer.InputBin);
+                }
+            }
+        }
+
+
+        public static IEnumerable<PrintReportViewModel> GetPrintJobs(ScrutinusContext context, Competition competition,
+            Round round, Round previousRound)
+        {
+            var jobList = new List<PrintReportViewModel>();
+
+            if (round != null)
+            {
+                jobList.AddRange(GetRoundPrintJobs(context, round, previousRound));
+            }
+
+            return jobList;
+        }
+
+        private static void CertificateDialogClosed(object obj)
+        {
+            if ((obj as CertificateDialog)?.DataContext is PrintCertificateDialogViewModel viewModel)
+            {
+                if (viewModel.Result == System.Windows.Forms.DialogResult.OK)
+                    PrintCertificate(viewModel);
+            }
+        }
+
+        private static void PrintCertificate(PrintCertificateDialogViewModel viewModel)
+        {
+            var certPrinter = new WinnerCertificatePrinter(viewModel.Round, viewModel.SelectedDefinition,
+                viewModel.Participants);
+            var printPage = new PrintReportPage();
+            printPage.Print(certPrinter, false, false, viewModel.Printer, viewModel.Copies, "Certificates");
+        }
+
+        private static IEnumerable<PrintReportViewModel> GetRoundPrintJobs(ScrutinusContext context, Round round,
+            Round previousRound)
+        {
+            var list = new List<PrintReportViewModel>();
+
+            if (round.RoundType.Id == (int)RoundTypeEnum.Final)
+            {
+                if (round.Markings.Any(m => m.Mark > 0))
+                {
+                    list.AddRange(context.PrintReportDefinitions
+                        .Where(
+                            r => r.PrintCollectionType == PrintCollectionType.PrintCerts)
+                        .Select(p => new PrintReportViewModel()
+                        {
+                            Print = true,
+                            Copies = p.Copies,
+                            PrintDefinition = p
+                        }));
+                    return list;
+                }
+                else
+                {
+                    list.AddRange(context.PrintReportDefinitions
+                        .Where(r => r.PrintCollectionType == PrintCollectionType.BeforeRound)
+                        .Select(p => new PrintReportViewModel()
+                        {
+                            Print = true,
+                            Copies = p.Copies,
+                            PrintDefinition = p
+                        }));
+
+                }
+            }
+
+            if (round.Number == 1 && !round.Markings.Any())
+            {
+                list.AddRange(context.PrintReportDefinitions
+                    .Where(
+                        r => r.PrintCollectionType == PrintCollectionType.PrintJury)
+                    .Select(p => new PrintReportViewModel()
+                    {
+                        Print = true,
+                        Copies = p.Copies,
+                        PrintDefinition = p
+                    }));
+            }
+
+            if (previousRound != null)
+            {
+                list.AddRange(context.PrintReportDefinitions
+                    .Where(
+                        r => r.PrintCollectionType == PrintCollectionType.PageAgainstQueued)
+                    .Select(p => new PrintReportViewModel()
+                    {
+                        Print = true,
+                        Copies = p.Copies,
+                        PrintDefinition = p
+                    }));
+            }
+
+
+            if(round.RoundType.Id == (int) RoundTypeEnum.InputRound)
+            {
+                list.AddRange(context.PrintReportDefinitions
+                    .Where(
+                        r => r.PrintCollectionType == PrintCollectionType.Pairing)
+                    .Select(p => new PrintReportViewModel()
+                    {
+                        Print = true,
+                        Copies = p.Copies,
+                        PrintDefinition = p
+                    }));
+            }
+            
+
+            return list.Distinct(new PrintReportDestinctComparer());
+        }
+
+        private static AbstractPrinter ConstructPrinter(string reportType, ScrutinusContext context, Competition competition,
+            Round round)
+        {
+            var prnType = Type.GetType(reportType);
+            if (prnType == null)
+            {
+                return null;
+            }
+
+            var ctor = prnType.GetConstructors().FirstOrDefault();
+            if (ctor == null)
+            {
+                return (AbstractPrinter)Activator.CreateInstance(prnType);
+            }
+
+            var p = ctor.GetParameters();
+            var ps = new List<object>();
+            foreach (var param in p)
+            {
+                if (param.ParameterType == typeof(ScrutinusContext))
+                {
+                    ps.Add(context);
+                }
+                else if (param.ParameterType == typeof(Competition))
+                {
+                    ps.Add(competition);
+                }
+                else if (param.ParameterType == typeof(Round))
+                {
+                    ps.Add(round);
+                }
+                else if (param.ParameterType == typeof(IEnumerable<Competition>))
+                {
+                    ps.Add(new List<Competition>() { competition });
+                }
+                else if (param.ParameterType == typeof(DataModel.ReportModels.MarkingV2Model))
+                {
+                    ps.Add(new DataModel.ReportModels.MarkingV2Model());
+                }
+                else if (param.ParameterType == typeof(bool))
+                {
+                    ps.Add(true);
+                }
+                else
+                {
+                    throw new Exception("Unknown Type " + param.ParameterType + " in PrintManagerHelper");
+                }
+            }
+
+            return (AbstractPrinter)ctor.Invoke(ps.ToArray());
+        }
+    }
+}

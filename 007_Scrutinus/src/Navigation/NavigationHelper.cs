@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using DataModel;
+using DataModel.Models;
+using Scrutinus.Localization;
+using Scrutinus.Pages;
+using Scrutinus.ViewModels;
+
+namespace Scrutinus.Navigation
+{
+    public static class NavigationHelper
+    {
+        /// <summary>
+        /// Handles competitions with two first rounds: every active couple moves into round 2,
+        /// which is created if missing.
+        /// </summary>
+        private static Round HandleSecondFirstRound(ScrutinusContext context,
+            CompetitionElement competition)
+        {
+            var secondRound = context.Rounds.SingleOrDefault(r => r.Competition.Id == competition.Competition.Id && r.Number == 2);
+
+            if (secondRound == null)
+            {
+                // Round type 1 with no place offset and no participants; couples are attached
+                // below.
+                secondRound = CreateRound(context, 1, 2, 0, competition.Competition.Id, new List<Participant>());
+                context.SaveChanges();
+            }
+
+            foreach (var qualified in secondRound.Qualifieds)
+            {
+                // Marks every existing entry as stale; entries still found for an active couple
+                // are reset to 0 below, the rest are deleted.
+                qualified.PlaceFrom = -1;
+            }
+
+            foreach (var p in competition.Competition.Participants.Where(p => p.State == CoupleState.Active))
+            {
+                p.QualifiedRound = secondRound;
+
+                var existing = secondRound.Qualifieds.SingleOrDefault(q => q.Participant.Id == p.Id);
+
+                if (existing == null)
+                {
+                    secondRound.Qualifieds.Add(new Qualified() { Participant = p, Round = secondRound});
+                }
+                else
+                {
+                    existing.PlaceFrom = 0;
+                }
+            }
+
+            // ToList copies the stale entries because the collection is changed inside the loop.
+            foreach (var qualified in secondRound.Qualifieds.Where(q => q.PlaceFrom == -1).ToList())
+            {
+                context.DeleteQualified(qualified);
+                secondRound.Qualifieds.Remove(qualified);
+            }
+
+            secondRound.State = CompetitionState.Marking;
+            competition.CurrentRound = secondRound;
+            competition.Competition.CurrentRound = secondRound;
+
+            context.SaveChanges();
+
+            competition.CurrentPage = new DefineHeat(competition.Competition.Id, secondRound.Id);
+
+            // Tells the user that a second first round follows.
+            MainWindow.MainWindowHandle.ShowMessage(LocalizationService.Resolve(() => Text.WarningTwoFirstRounds));
+
+            return secondRound;
+        }
+
+        /// <summary>
+        /// Creates a round and saves it before adding Qualified rows and dances, so it has an Id
+        /// first. Qualified rows and dances are not saved here; the caller must save.
+        /// </summary>
+        public static Round CreateRound(ScrutinusContext context, int roundTypeId, int number, int placeOffset, int competitionId, IEnumerable<Participant> participants)
+        {
+            var rt = context.RoundTypes.Single(r => r.Id == roundTypeId);
+            var f = context.Competitions.Single(c => c.Id == competitionId);
+
+            var round = new Round
+            {
+                Competition = f,
+                Number = number,
+                RoundType = rt,
+                PlaceOffset = placeOffset,
+                IsPublished = Properties.Settings.Default.MyHeatsUploadAutomatically,
+                MarksInputType = rt.IsFinal ? f.FinalType : f.MarkingType,
+            };
+            context.Rounds.Add(round);
+            context.SaveChanges();
+
+            if (participants != null)
+            {
+                foreach (var participant in participants)
+                {
+                    participant.QualifiedRound = round;
+                    // Links the context's own copy of the participant so an entity from another
+                    // context is not attached.
+                    var dbParticipant = context.Participants.Single(p => p.Id == participant.Id);
+                    round.Qualifieds.Add(new Qualified() { Participant = dbParticipant, Round = round});
+                }
+            }
+
+            var actualOrder = 0;
+            // Dances are numbered 1, 2, 3 in the competition's dance order.
+            foreach (var dc in f.Dances.OrderBy(o => o.DanceOrder))
+            {
+                actualOrder++;
+                var dcr = new DanceInRound {Dance = dc.Dance, IsSolo = false, Round = round, SortOrder = actualOrder};
+                round.DancesInRound.Add(dcr);
+            }
+
+            return round;
+        }
+
+
+        /// <summary>
+        /// Picks the round and page after marks are entered: second first round, round type 5 (next
+        /// round already exists), round type 4 (finish and print), else qualification.
+        /// </summary>
+        public static void GetNextAfterEnterMarking(ScrutinusContext context, CompetitionElement competition)
+        {
+            if (competition.CurrentRound.Number == 1 &&
+                competition.Competition.FirstRoundType == 3)
+            {
+                HandleSecondFirstRound(context, competition);
+            }
+            else if (competition.CurrentRound.RoundType.Id == 5)
+            {
+                // Type 5 expects round Number+1 to exist already; Single throws otherwise.
+                var nextRound = context.Rounds.Single(r =>
+                    r.Competition.Id == competition.Competition.Id && r.Number == competition.CurrentRound.Number + 1);
+
+                competition.CurrentRound = nextRound;
+                var c = context.Competitions.Single(c2 => c2.Id == competition.Competition.Id);
+
+                c.CurrentRound = nextRound;
+                context.SaveChanges();
+                // Set after SaveChanges, so this state is stored only by a later save.
+                competition.CurrentRound.State = CompetitionState.Marking;
+
+                competition.CurrentPage = new DefineHeat(competition.Competition.Id, competition.CurrentRound.Id);
+            }
+            else if (competition.CurrentRound.RoundType.Id == 4)
+            {
+                competition.CurrentRound.Competition.State =
+                    competition.CurrentRound.State = CompetitionState.Finished;
+                    context.SaveChanges();
+
+                // The print manager is used only when report definitions exist.
+                if (context.PrintReportDefinitions.Any())
+                {
+                     competition.CurrentPage = new PrintingPrintManager(competition.Competition.Id,
+                                competition.Competition.CurrentRound.Id);
+                }
+                else
+                {
+                    competition.CurrentPage = new Printing(competition.Competition.Id,
+                        competition.Competition.CurrentRound.Id);
+                }
+
+            }
+            else //alle anderen
+            {
+                competition.CurrentRound.State = CompetitionState.Qualification;
+                competition.CurrentPage = new SelectQualified(competition.Competition.Id,
+                    competition.CurrentRound.Id);
+            }
+        }
+    }
+}

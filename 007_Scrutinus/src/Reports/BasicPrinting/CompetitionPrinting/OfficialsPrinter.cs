@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Documents;
+using DataModel.Models;
+using GalaSoft.MvvmLight.Ioc;
+using Scrutinus.Localization;
+using Scrutinus.Reports.Attributes;
+using Scrutinus.Reports.BasicPrinting;
+
+namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
+{
+    /// <summary>
+    /// Class for prining the officials (judges) in a competition
+    /// </summary>
+    [CanPrintBeforeFirstRound(true)]
+    [CanPrintBeforeQualificationRound(true)]
+    [CanPrintBeforeFinalRound(true)]
+    public class OfficialsPrinter : GenericTablePrinter<OfficialInCompetition>
+    {
+        private FixedPage page;
+
+        /// <summary>
+        ///Creates an Officials Printer
+        /// </summary>
+        /// <param name="competition"></param>
+        public OfficialsPrinter( Competition competition)
+        {
+            ShowComplexHeader = true;
+            ShowSimpleHeader = false;
+            PrintFloor = true;
+            
+            Competition = competition;
+            CompetitionTitle = competition.Title;
+            RoundTitle = "";
+            DocumentTitle = LocalizationService.Resolve(() => Printing.Officials) + " " + competition.Title;
+            
+            CreateContent();
+        }
+
+        protected override void CreateCustomContent()
+        {
+           
+            // The stopwatches measure time but their results are never read.
+            System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
+            sw.Start();
+
+            PrintJudges();
+            
+            PrintOtherOfficials();
+            sw.Stop();
+        }
+
+        /// <summary>
+        /// Print the Judges in a In-Table
+        /// </summary>
+        private void PrintJudges()
+        {
+            System.Diagnostics.Stopwatch sw2 = new System.Diagnostics.Stopwatch();
+            sw2.Start();
+            page = CreatePage();
+            // Judges are rows with role id 1, sorted by sign so that A, B, C… appear in sequence.
+            dataList = Competition.Officials.Where(o => o.Role.Id == 1).OrderBy(j => j.Official.Sign).ToList();
+            columns = new List<ColumnDescriptor<OfficialInCompetition>>()
+            {
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.Sign,
+                    Width = new GridLength(1.0,GridUnitType.Star)
+                },
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.NiceName,
+                    Width = new GridLength(3.0,GridUnitType.Star)
+                },
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.Club,
+                    Width = new GridLength(3.0,GridUnitType.Star)
+                },
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.Nationality?.LongName ?? "",
+                    Width = new GridLength(2.0,GridUnitType.Star)
+                },
+            };
+            // The columns have empty headers, so the section title drawn by AddText acts as the
+            // only heading.
+            DoCreateHeader = false;
+            // The first 0.5 cm gives a gap above the title and the second 0.5 cm places the table
+            // below it; changing the order changes the layout.
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            AddText(page, LocalizationService.Resolve(() => Printing.Adjudicator), AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            page = PrintTable(page, false);
+            sw2.Stop();
+        }
+
+
+        /// <summary>
+        /// Prnt the other officials in a In-Table
+        /// </summary>
+        private void PrintOtherOfficials()
+        {
+            // This continues on the page and at the height left by PrintJudges, so PrintJudges
+            // must run first.
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            AddText(page, LocalizationService.Resolve(() => Printing.OtherOfficials), AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            columns = new List<ColumnDescriptor<OfficialInCompetition>>()
+            {
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.Sign,
+                    Width = new GridLength(1.0,GridUnitType.Star)
+                },
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.NiceName,
+                    Width = new GridLength(3.0,GridUnitType.Star)
+                },
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Official.Club == null ? o.Official.Nationality?.LongName : o.Official.Club + " (" + o.Official.Nationality?.LongName + ")",
+                    Width = new GridLength(3.0,GridUnitType.Star)
+                },
+                new ColumnDescriptor<OfficialInCompetition>()
+                {
+                    Header = "",
+                    ValueFunc = (o) => o.Role.RoleLong,
+                    Width = new GridLength(2.0,GridUnitType.Star)
+                },
+            };
+            // Every role except judges, in unsorted database order.
+            dataList = Competition.Officials.Where(o => o.Role.Id != 1).ToList();
+            page = PrintTable(page, false);
+        }
+
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Documents;
+using DataModel;
+using DataModel.Models;
+using GalaSoft.MvvmLight.Ioc;
+using Scrutinus.Localization;
+using Scrutinus.Reports.Attributes;
+using Scrutinus.Reports.BasicPrinting;
+
+namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
+{
+    /// <summary>
+    /// Print the registered couples
+    /// </summary>
+    [CanPrintBeforeFirstRound(true)]
+    [CanPrintBeforeQualificationRound(true)]
+    [CanPrintBeforeFinalRound(true)]
+    public class RegisteredCouplesPrinter : GenericTablePrinter<Participant>
+    {
+        private FixedPage page;
+
+        /// <summary>
+        /// Create a printer
+        /// </summary>
+        public RegisteredCouplesPrinter(IEnumerable<Competition> competitions)
+        {
+
+            ShowComplexHeader = false;
+            ShowSimpleHeader = true;
+            // One document collects all competitions; each competition is added by
+            // CreateCustomContent and the document is closed only once at the end.
+            CreateDocument();
+
+            foreach (var competition in competitions)
+            {
+                Competition = competition;
+                CompetitionTitle = competition.Title;
+                RoundTitle = "";
+                if (competition.Section != null && competition.Section.IsTeam)
+                {
+                    DocumentTitle = LocalizationService.Resolve(() => Printing.RegisteredTeams);
+                }
+                else
+                {
+                    DocumentTitle = LocalizationService.Resolve(() => Printing.RegisteredCouples); 
+                } 
+                // Calls CreateCustomContent directly rather than CreateContent, so there is no new
+                // document per competition.
+                CreateCustomContent();
+            }
+
+            FinalizeDocument();
+
+        }
+    
+
+    protected override void CreateCustomContent()
+        {
+            dataList = Competition.Participants.OrderBy(p => p.Number).ToList();
+            columns = new List<ColumnDescriptor<Participant>>()
+            {
+                new ColumnDescriptor<Participant>()
+                {
+                    Header ="",
+                    ValueFunc = (Participant p) => p.StarString,
+                    Width = new GridLength(1,GridUnitType.Auto)
+                },
+                new ColumnDescriptor<Participant>()
+                {
+                    Header ="",
+                    ValueFunc = (Participant p) => p.Number,
+                    Width = new GridLength(1,GridUnitType.Star)
+                },
+                new ColumnDescriptor<Participant>()
+                {
+                    Header ="",
+                    ValueFunc = (Participant p) => p.Couple.NiceName,
+                    Width = new GridLength(5,GridUnitType.Star)
+                },
+                new ColumnDescriptor<Participant>()
+                {
+                    Header ="",
+                    ValueFunc = (Participant p) => p.Couple.Country,
+                    Width = new GridLength(2,GridUnitType.Star)
+                },
+                new ColumnDescriptor<Participant>()
+                {
+                    Header ="",
+                    ValueFunc = (Participant p) => p.Couple.Region,
+                    Width = new GridLength(1,GridUnitType.Star)
+                },
+                new ColumnDescriptor<Participant>()
+                {
+                    Header ="",
+                    ValueFunc = (Participant p) => p.StateString,
+                    Width = new GridLength(2,GridUnitType.Star)
+                }
+            };
+            DoCreateHeader = false;
+            // The extra 30 dots leave space for the count line written at 2.0 cm after the table.
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5) + 30;
+            // Each competition starts on a new page.
+            page = CreatePage();
+            // The first page is kept because PrintTable may return a later page, while the count
+            // must go on the first one.
+            var twopage = page;
+            page = PrintTable(page, false);
+            if (Doc.Pages.Any())
+            {
+                // The first number is all participants; the second counts only those in
+                // CoupleState.Normal.
+                AddText(twopage, 
+                    string.Format(LocalizationService.Resolve(() => Text.NumberCouples),
+                        Competition.Participants.Count,
+                        Competition.Participants.Count(p => p.State == CoupleState.Normal)), 2.0,LeftPageMargin, 12);
+            }
+        }
+
+    }
+}

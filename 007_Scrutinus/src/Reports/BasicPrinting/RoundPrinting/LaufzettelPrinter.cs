@@ -1,0 +1,73 @@
+using DataModel.Models;
+using Scrutinus.Reports.Attributes;
+using Scrutinus.Reports.BasicPrinting.Controls;
+using System.Windows.Documents;
+ using DataModel;
+
+namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
+{
+    [CanPrintAfterQualificationRound(true)]
+    [CanPrintAfterFinalRound(true)]
+    public class LaufzettelPrinter : AbstractPrinter
+    {
+        private readonly Participant participant;
+        private FixedPage page;
+        public LaufzettelPrinter(Competition competition, Participant participant) : base(competition)
+        {
+            this.participant = participant;
+            this.ShowComplexHeader = false;
+            this.ShowSimpleHeader = false;
+            CreateContent();
+        }
+
+        protected override void AddCommenContent(FixedPage page)
+        {
+            // no standard content
+        }
+
+        protected override void CreateCustomContent()
+        {
+            page = CreatePage();
+
+            // Climb-up couples of class TALDENO get their own slip and receipt layouts; all others get
+            // the standard ones.
+            if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO") {
+                var control1 = new LaufzettelControlTALDENO(this.participant);
+                control1.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
+                page = AddControlToPage(page, control1);
+            }
+            else
+            {
+                var control2 = new LaufzettelControl(this.participant);
+                control2.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
+                page = AddControlToPage(page, control2);
+            }
+
+            // add delimiter line
+            AddHorizontalLine(page, TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2), LeftPageMargin, PageWidth - LeftPageMargin - RightPageMargin);
+            // The receipt starts 20 dots below the middle line, whatever height the upper slip
+            // took.
+            HeaderHeigthInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2)) + 20;
+
+
+            if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO")
+            {
+                var control4 = new AusrichterBelegControlTALDENO(this.participant) {
+                            Width = this.DotsFromCm(
+                                this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
+                           };
+
+                AddControlToPage(page, control4);
+            }
+            else
+            {
+                var control3 = new AusrichterBelegControl(this.participant) {
+                            Width = this.DotsFromCm(
+                                this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
+                           };
+
+                AddControlToPage(page, control3);
+            }
+        }
+    }
+}
