@@ -368,8 +368,8 @@ namespace TPSModel
                         else
                         {
                             // Blank or whitespace fields are written as a pair of quote
-                            // characters.
-                            string data = string.IsNullOrWhiteSpace(couple.RawData[i]) ? "\"\";" : couple.RawData[i] + ";";
+                            // characters, and fields holding ";" are quoted.
+                            string data = string.IsNullOrWhiteSpace(couple.RawData[i]) ? "\"\";" : couple.RawData[i].Contains(";") ? "\"" + couple.RawData[i] + "\";" : couple.RawData[i] + ";";
                             s.Write(data);
                         }
                     }
@@ -407,7 +407,7 @@ namespace TPSModel
                     if (data[6] == "-")
                     {
                         int id = int.Parse(data[0]);
-                        r.Qualified.Add(Couples.SingleOrDefault(c => c.Couple.Id == id));
+                        r.Qualified.AddRange(Couples.Where(c => c.Couple.Id == id));
                     }
                 }
             }
@@ -635,7 +635,7 @@ namespace TPSModel
 
         /// <summary>
         /// Round keys match the round names from LoadData: "1", "R", "2" and up, and "F" for the
-        /// final. Z files stop at Z19 or at the first gap.
+        /// final. Z files stop at Z199 or at the first gap.
         /// </summary>
         private void LoadMarkings()
         {
@@ -647,7 +647,7 @@ namespace TPSModel
             if (File.Exists(file))
                 LoadMarkings(file, "R");
 
-            for (int i = 1; i < 20; i++)
+            for (int i = 1; i < 200; i++)
             {
                 file = string.Format(dataPath + @"\{0:0000}WtZ{1}.dat", Id, i);
                 if (!File.Exists(file))
