@@ -19,6 +19,10 @@ namespace DataModel.Export
     {
         public static void ExportWDSGFile(ScrutinusContext context, int roundId, string baseFolder)
         {
+            // Every file is written with the en-US number format; the caller's culture comes back
+            // at the end.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             Round r = context.Rounds.Single(p => p.Id == roundId);
 
             string roundPath = "";
@@ -87,6 +91,8 @@ namespace DataModel.Export
                 ExportCurrent(roundPath, r, context);
                 ExportOverall(string.Format("{0}", baseFolder), r, context);
             }
+
+            Thread.CurrentThread.CurrentCulture = culture;
         }
 
         /// <summary>
@@ -178,8 +184,7 @@ namespace DataModel.Export
         }
 
         /// <summary>
-        /// The header gets one column per configured component, yet the rows always write four
-        /// component values.
+        /// The header and each row get one column per configured component, at most four.
         /// </summary>
         private static void ExportJudgingSystem1(string dancePath, Round round, int danceId, ScrutinusContext context)
         {
@@ -190,7 +195,7 @@ namespace DataModel.Export
 
             List<JudgingComponent> components = round.Competition.CompetitionType.JudgingComponents.OrderBy(o => o.Order).ToList();
 
-            foreach (var required in components)
+            foreach (var required in components.Take(4))
             {
                 sw.Write(",{0}", required.Code);
             }
@@ -228,7 +233,8 @@ namespace DataModel.Export
 
                 var isocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
 
-                sw.WriteLine("{0},{1},{2},{3},{4:0.000},{5:0.000},{6:0.000},{7:0.000},{8:0.000}", qualified.Participant.Number, qualified.Participant.PlaceFrom ?? 0, getName(qualified.Participant), isocCode != null ? isocCode.IocCode : qualified.Participant.Couple.Country, result, raw_marksA, raw_marksB, raw_marksC, raw_marksD);
+                var componentValues = new[] { raw_marksA, raw_marksB, raw_marksC, raw_marksD }.Take(components.Count).Select(v => string.Format(",{0:0.000}", v));
+                sw.WriteLine("{0},{1},{2},{3},{4:0.000}{5}", qualified.Participant.Number, qualified.Participant.PlaceFrom ?? 0, getName(qualified.Participant), isocCode != null ? isocCode.IocCode : qualified.Participant.Couple.Country, result, string.Concat(componentValues));
             }
             sw.Close();
         }
@@ -239,7 +245,7 @@ namespace DataModel.Export
         /// </summary>
         public static void ExportOverall(string path, Round round, ScrutinusContext context)
         {
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            var culture = Thread.CurrentThread.CurrentCulture;
 
             string fileName = string.Format("{0}\\{1}\\{2}", path, round.Competition.WGFolderCode, "Overall");
             // The Overall folder is never created here; if it is missing the user is told and
@@ -249,6 +255,7 @@ namespace DataModel.Export
                 MessageBox.Show("Please configure WDSG Export Directory");
                 return;
             }
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             fileName += "\\data.csv";
 
             StreamWriter sw = new StreamWriter(fileName, false, Encoding.UTF8);
@@ -265,6 +272,7 @@ namespace DataModel.Export
                 sw.WriteLine("{0},{1},{2},{3},{4:0.000}", participant.Number, participant.PlaceFrom.HasValue ? participant.PlaceFrom.Value : 0, getName(participant), isocCode != null ? isocCode.IocCode : participant.Couple.Country, participant.Points);
             }
             sw.Close();
+            Thread.CurrentThread.CurrentCulture = culture;
         }
 
         private static void ExportCurrent(string path, Round round, ScrutinusContext context)

@@ -4,6 +4,7 @@ namespace DataModel.JsonModels
 
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using DataModel.Models;
 
     #endregion
@@ -36,9 +37,19 @@ namespace DataModel.JsonModels
         public int AgeGroupId { get; set; }
         public int ClassId { get; set; }
 
+        /// <summary>
+        /// Age group and class are taken from the given lists by id.
+        /// </summary>
         public Competition GetCompetition(IEnumerable<Class> classes, IEnumerable<AgeGroup> ageGroups)
         {
-            return null;
+            return new Competition()
+            {
+                Id = Id,
+                Title = Title,
+                StartTime = StartTime,
+                AgeGroup = ageGroups.Single(a => a.Id == AgeGroupId),
+                Class = classes.Single(c => c.Id == ClassId)
+            };
         }
     }
 }

@@ -34,14 +34,15 @@ namespace DataModel.JsonModels
         public string Country { get; set; }
         public string ExternalId { get; set; }
 
-        /// <summary>
-        /// Restores only the four name fields; Id, Country, MINs and ExternalId are not copied
-        /// back.
-        /// </summary>
         public Couple GetCouple()
         {
             return new Couple()
             {
+                Id = this.Id,
+                Country = this.Country,
+                MINMan = this.MINMan,
+                MINWoman = this.MINWoman,
+                ExternalId = this.ExternalId,
                 FirstMan = this.FirstNameMan,
                 LastMan = this.LastNameMan,
                 FirstWoman = this.FirstNameWoman,

@@ -13,6 +13,10 @@ namespace DataModel.JsonModels
     {
         #region Constructors and Destructors
 
+        public JsonParticipant()
+        {
+        }
+
         /// <summary>
         /// Couple, Competition, Class and AgeGroup must be loaded; TargetClass may be null and then
         /// maps to a null id.
@@ -70,6 +74,11 @@ namespace DataModel.JsonModels
                 return new Participant()
                        {
                            Class = classes.Single(c => c.Id == ClassId),
+                           AgeGroup = ageGroups.Single(a => a.Id == AgeGroupId),
+                           Number = this.Number,
+                           State = this.State,
+                           OriginalPoints = this.OriginalPoints,
+                           OriginalPlacings = this.OriginalPlacings,
                            TargetClass = this.TargetClassId.HasValue ? classes.Single(c => c.Id == this.TargetClassId) : null,
                            Couple = couples.Single(c => c.Id == CoupleId),
                            Competition =

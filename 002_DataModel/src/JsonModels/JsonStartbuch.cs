@@ -17,11 +17,24 @@ namespace DataModel.JsonModels
         }
 
         /// <summary>
-        /// Only the five reference ids are filled here; Id, points, placings and flags keep their
-        /// defaults.
+        /// The references are carried as ids, points, placings and flags as they are.
         /// </summary>
         public JsonStartbuch(Startbuch startbuch)
         {
+            this.Id = startbuch.Id;
+            this.OriginalPoints = startbuch.OriginalPoints;
+            this.Points = startbuch.Points;
+            this.TargetPoints = startbuch.TargetPoints;
+            this.OriginalPlacings = startbuch.OriginalPlacings;
+            this.Placings = startbuch.Placings;
+            this.TargetPlacings = startbuch.TargetPlacings;
+            this.MinimumPoints = startbuch.MinimumPoints;
+            this.PlacingsUpto = startbuch.PlacingsUpto;
+            this.Sylabus = startbuch.Sylabus;
+            this.PrintLaufzettel = startbuch.PrintLaufzettel;
+            this.Blocked = startbuch.Blocked;
+            this.IsSelfGenerated = startbuch.IsSelfGenerated;
+            this.BlockedDate = startbuch.BlockedDate;
             this.AgeGroupId = startbuch.AgeGroup.Id;
             this.SectionId = startbuch.Section.Id;
             this.CoupleId = startbuch.Couple.Id;
@@ -80,8 +93,7 @@ namespace DataModel.JsonModels
         #region Public Methods and Operators
 
         /// <summary>
-        /// Rebuilds only the references; each Single throws if its id is missing from or repeated
-        /// in the given list, and points, placings and flags are not carried over.
+        /// Each Single throws if its id is missing from or repeated in the given list.
         /// </summary>
         public Startbuch GetStartbuch(
             IEnumerable<Section> sections,
@@ -91,6 +103,20 @@ namespace DataModel.JsonModels
         {
             return new Startbuch
                        {
+                           Id = this.Id,
+                           OriginalPoints = this.OriginalPoints,
+                           Points = this.Points,
+                           TargetPoints = this.TargetPoints,
+                           OriginalPlacings = this.OriginalPlacings,
+                           Placings = this.Placings,
+                           TargetPlacings = this.TargetPlacings,
+                           MinimumPoints = this.MinimumPoints,
+                           PlacingsUpto = this.PlacingsUpto,
+                           Sylabus = this.Sylabus,
+                           PrintLaufzettel = this.PrintLaufzettel,
+                           Blocked = this.Blocked,
+                           IsSelfGenerated = this.IsSelfGenerated,
+                           BlockedDate = this.BlockedDate,
                            AgeGroup =
                                ageGroups.Single(a => a.Id ==
                                                      this.AgeGroupId),

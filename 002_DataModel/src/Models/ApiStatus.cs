@@ -13,6 +13,14 @@ namespace DataModel.Models
         WrongDevision,
         WrongAgeGroup,
         OK,
-        Registered
+        Registered,
+        Unset,
+        IsLocal,
+        SearchAll,
+        SearchCompetition,
+        Inconsistency,
+        Create,
+        CoupleInvitation,
+        Error
     }
 }

@@ -18,6 +18,10 @@ namespace DataModel.Models
         /// If the "normal" class can not be filled with enough couples,
         /// these couple can be moved to the lower class on a case by case base
         /// </summary>
-        Decision
+        Decision,
+        /// <summary>
+        /// The climb up was entered by hand
+        /// </summary>
+        Manual
     }
 }

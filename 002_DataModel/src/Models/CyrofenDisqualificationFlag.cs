@@ -8,6 +8,8 @@ namespace DataModel.Models
         None,
         WarningSylabus,
         DisqualificationSylabus,
-        Disqualification
+        Disqualification,
+        Withdrawn,
+        SyllabiRuleViolation
     }
 }

@@ -1,11 +1,14 @@
 namespace DataModel.Models
 {
     /// <summary>
-    /// Only two values; the default value of a field is Male.
+    /// Only two values; the default value of a field is Male. M and W are the same values under
+    /// their short names.
     /// </summary>
     public enum Gender
     {
         Male,
-        Female
+        Female,
+        M = Male,
+        W = Female
     }
 }

@@ -25,6 +25,18 @@ namespace DataModel.Models
         /// <summary>
         /// A couple that is 'allowed' to move up to the next class
         /// </summary>
-        ClimbUp
+        ClimbUp,
+        /// <summary>
+        /// An entry as registered at the portal
+        /// </summary>
+        Registration,
+        /// <summary>
+        /// A winner the portal reports
+        /// </summary>
+        CyrofenWinner,
+        /// <summary>
+        /// A new winner the portal reports
+        /// </summary>
+        CyrofenNewWinner
     }
 }

@@ -18,6 +18,8 @@ namespace mobileControl.Model
         LanguageSelection,
         Message,
         Signature,
-        CompleteMarking
+        CompleteMarking,
+        Signed = Signature,
+        MarkingComplete = CompleteMarking
     }
 }
