@@ -17,10 +17,12 @@ namespace com.obvevo.XD_Server
         private readonly int _firstDevice = 130;
         private int _currentDevice;
         private readonly string devicesFile;
+        private readonly IPAddress address;
 
-        public AutoConfigThread(int autoConfigPort, string accessPoints, string devicesFile)
+        public AutoConfigThread(IPAddress address, int autoConfigPort, string accessPoints, string devicesFile)
         {
             this.devicesFile = devicesFile;
+            this.address = address;
             _localPort = autoConfigPort;
             foreach (var ap in accessPoints.Split(','))
             {
@@ -100,7 +102,7 @@ namespace com.obvevo.XD_Server
             UdpClient listener;
             try
             {
-                listener = new UdpClient(_localPort, AddressFamily.InterNetwork) { EnableBroadcast = true };
+                listener = new UdpClient(new IPEndPoint(address, _localPort)) { EnableBroadcast = true };
             } 
             catch(Exception) 
             {

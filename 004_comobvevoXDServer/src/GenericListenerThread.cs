@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace com.obvevo.XD_Server
@@ -65,7 +66,44 @@ namespace com.obvevo.XD_Server
             }
         }
 
-        public abstract int SendMessage(com.obvevo.Common.COMMessage msg, string user);
+        public int SendMessage(com.obvevo.Common.COMMessage msg, string user)
+        {
+            var tcpClient = new TcpClient();
+            var address = UserManager.GetAddress(user);
+            if (address == null)
+            {
+                ServerCore.WriteLine("Could not find address for device " + user + " please restart ejudge on this device");
+                return 10;
+            }
+            try
+            {
+                tcpClient.Connect(new IPEndPoint(address, _localPort));
+                using (var networkStream = tcpClient.GetStream())
+                {
+                    var messageBuffer = Encoding.UTF8.GetBytes(msg.ToJson());
+                    var lengthbuf = BitConverter.GetBytes(messageBuffer.Length);
+                    networkStream.Write(lengthbuf, 0, lengthbuf.Length); //  message length
+                    networkStream.Write(messageBuffer, 0, messageBuffer.Length);
+                    networkStream.Flush();
+
+                    if (networkStream.ReadByte() == -1)
+                    {
+                        return 1;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                ServerCore.WriteLine(e.Message);
+                return 1;
+            }
+            finally
+            {
+                tcpClient.Close();
+            }
+
+            return 0;
+        }
 
         public abstract int SendPing(string user);
 

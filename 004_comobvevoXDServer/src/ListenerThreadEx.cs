@@ -23,13 +23,11 @@ namespace com.obvevo.XD_Server
 
         private readonly TcpListener tcpListener;
 
-        public ListenerThreadEx(int port)
+        public ListenerThreadEx(IPAddress address, int port)
         {
             this.port = port;
 
-            var someIpAddress = (from networkInterface in NetworkInterface.GetAllNetworkInterfaces() from ua in networkInterface.GetIPProperties().UnicastAddresses where ua.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ua.Address) select ua.Address).First();
-
-            this.tcpListener = new TcpListener(IPAddress.Any, this.port);
+            this.tcpListener = new TcpListener(address, this.port);
         }
 
         public void Start()
@@ -201,7 +199,6 @@ namespace com.obvevo.XD_Server
                         tps.DoCmd = "";
                         tps.MsgData = stringMsg.Message;
                         tps.TimeStamp = DateTime.Now;
-                        tps.Sender = stringMsg.Message;
                         break;
 
 

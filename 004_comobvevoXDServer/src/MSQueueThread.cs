@@ -29,10 +29,10 @@ namespace com.obvevo.XD_Server
 
                 queue = new MessageQueue(qpath);
 
-                queue.ReceiveCompleted += QueueReceiveCompleted;
                 queue.Formatter = new XmlMessageFormatter(new Type[] {typeof (TMQeJSMsg)});
                 ServerCore.WriteLine("MS Queue Thread started");
-                queue.BeginReceive();
+                // Mono's System.Messaging raises no ReceiveCompleted event; the callback works on both
+                queue.BeginReceive(MessageQueue.InfiniteTimeout, null, QueueReceiveCompleted);
             }
             catch (Exception e)
             {
@@ -82,11 +82,11 @@ namespace com.obvevo.XD_Server
             Task.Factory.StartNew(() => ServerCore.Instance.SendMessageToMobile(msg));
         }
 
-        private void QueueReceiveCompleted(object sender, ReceiveCompletedEventArgs e)
+        private void QueueReceiveCompleted(IAsyncResult asyncResult)
         {
             try
             {
-                var msg = queue.EndReceive(e.AsyncResult);
+                var msg = queue.EndReceive(asyncResult);
 
                 if (msg.Body is TMQeJSMsg)
                 {
@@ -115,7 +115,7 @@ namespace com.obvevo.XD_Server
                 }
             }
 
-            queue.BeginReceive();
+            queue.BeginReceive(MessageQueue.InfiniteTimeout, null, QueueReceiveCompleted);
         }
 
         public void SendMessage(TMQeJSMsg msg)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using com.obvevo.Common;
@@ -22,7 +23,7 @@ namespace com.obvevo.XD_Server
 
         private PingThread pingThread;
 
-        public ServerCore(int port, int autoConfigPort, string accessPoints, string devicesFile, string inQueue, string outQueue)
+        public ServerCore(int port, int autoConfigPort, string accessPoints, string devicesFile, string inQueue, string outQueue, IPAddress address)
         {
             Instance = this;
 
@@ -33,9 +34,9 @@ namespace com.obvevo.XD_Server
 
             messages = new Dictionary<string, Queue<TPSMessage>>();
 
-            listenerThread = new ListenerThreadEx(port);
+            listenerThread = new ListenerThreadEx(address, port);
             Task.Factory.StartNew(() => listenerThread.Start());
-            autoConfigThread = new AutoConfigThread(autoConfigPort, accessPoints, devicesFile);
+            autoConfigThread = new AutoConfigThread(address, autoConfigPort, accessPoints, devicesFile);
 
             queueThread = new MSQueueThread(inQueue, outQueue);
             queueThread.Run();
