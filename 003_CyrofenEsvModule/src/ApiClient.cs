@@ -369,7 +369,7 @@ namespace CyrofenEsvModule
 
                 try
                 {
-                    var result = client.UploadData(url, memstream.GetBuffer());
+                    var result = client.UploadData(url, memstream.ToArray());
                     var resultString  = Encoding.ASCII.GetString(result);
                     if (resultString.Contains("Das Ergebnis wurde gespeichert"))
                     {

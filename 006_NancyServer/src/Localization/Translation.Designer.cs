@@ -48,7 +48,7 @@ namespace NancyServer.Localization {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Competitors.
+        ///   Looks up a localized string similar to Adjudicators.
         /// </summary>
         public static string Adjudicators {
             get {

@@ -106,16 +106,14 @@ namespace NancyServer.Modules
 
                     if (vm.NextRoundId == 0)
                     {
-                        // The floor here becomes a path segment, not the ?floor= query used
-                        // elsewhere.
-                        return Response.AsRedirect(floor == null ? "/Carousel" : "/Carousel/" + floor);
+                        return Response.AsRedirect($"/Carousel{(string.IsNullOrWhiteSpace(floor) ? "" : "?floor=" + floor)}");
                     }
 
                     if (vm.DroppedOut == null)
                     {
                         // A round with no dropped-out list goes straight to page 1 of the next
                         // round's qualified list.
-                        return Response.AsRedirect($"/QualifiedCarousel/{vm.NextRoundId}/1");
+                        return Response.AsRedirect($"/QualifiedCarousel/{vm.NextRoundId}/1{(string.IsNullOrWhiteSpace(floor) ? "" : "?floor=" + floor)}");
                     }
                     vm.NextPageName = (vm.NextRoundId != roundId || vm.NextPage == page) ?
                         "QualifiedCarousel" :

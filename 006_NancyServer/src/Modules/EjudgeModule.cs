@@ -35,7 +35,7 @@ namespace NancyServer.Modules
 
                     // Just one match:
                     Round round = matches.First().Round;
-                    Official judge = db.Officials.FirstOrDefault(j => j.PinCode == pin);
+                    Official judge = matches.First().Judge;
                     if (round == null || judge == null)
                     {
                         return HttpStatusCode.NotFound;

@@ -13,8 +13,7 @@ namespace NancyServer.Modules
 	{
 		public ScoreBoardModule()
 		{
-			// Route spelled "ScroreBoard"; links must use that spelling.
-			Get["/ScroreBoard"] = _ => View["Index"]; // To be used if any further information is needed on the front page
+			Get["/ScoreBoard"] = _ => View["Index"]; // To be used if any further information is needed on the front page
 			Get["/ScoreBoard/PricePresentation/"] = request =>
 				{
 					var parameters = this.Bind<PricePresentationModel>();
@@ -25,7 +24,7 @@ namespace NancyServer.Modules
 						// Only couples whose PlaceFrom is below UpToPlace are shown, ordered by
 						// final place.
 						res.Participants =
-							r.Qualifieds.Where(q => (q.PlaceFrom < parameters.UpToPlace)).OrderBy(q => q.Place)
+							r.Qualifieds.Where(q => (q.PlaceFrom < parameters.UpToPlace)).OrderBy(q => q.PlaceFrom)
 								.Select(q => q.Participant);
 					}
 					else
@@ -61,12 +60,11 @@ namespace NancyServer.Modules
 
 
 					// Stays on this dance if a next heat exists, otherwise tries heat 0 of the
-					// dance with the next id.
+					// next dance by sort order.
 					if(!ctx.Drawings.Any(d => (d.Heat == viewModel.NextHeat) && (d.DanceRound.Id == viewModel.NextDanceId) && (d.Round.Id == viewModel.NextRoundId)))
 					{ // We did not find the next, then next dance or round
 						viewModel.NextHeat = 0;
-						// Assumes the next dance in the round has the next consecutive id.
-						viewModel.NextDanceId++;
+						viewModel.NextDanceId = ctx.DancesInRounds.Where(d => d.Round.Id == parameters.RoundId && d.SortOrder > dance.SortOrder).OrderBy(d => d.SortOrder).Select(d => d.Id).FirstOrDefault();
 						if(!ctx.Drawings.Any(d => (d.Heat == viewModel.NextHeat) && (d.DanceRound.Id == viewModel.NextDanceId) && (d.Round.Id == viewModel.NextRoundId)))
 						{
 							// NextRoundId -1 signals the end of the drawing for this round.

@@ -39,11 +39,11 @@ namespace NancyServer.ViewModels
                                              // redirecting.
                                              var compet = d.Competitions.Single(c => c.Id == id);
                                              // A competition with no running round has nothing to
-                                             // show here, so the visitor is sent to the
-                                             // competition page instead.
+                                             // show here, so the visitor is sent to the list of
+                                             // its rounds instead.
                                              if (compet.CurrentRound == null)
                                              {
-                                                 return this.Response.AsRedirect("/Competition/" + compet.Id.ToString());
+                                                 return this.Response.AsRedirect("/Rounds/" + compet.Id.ToString());
                                              }
                                              var vModel = new RoundViewModel
                                                               {

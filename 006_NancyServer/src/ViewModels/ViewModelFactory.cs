@@ -321,9 +321,7 @@ namespace NancyServer.ViewModels
 
             var currentOrScheduled = new List<Competition>();
             currentOrScheduled.AddRange(context.Competitions.Where(c => c.CurrentRound != null && c.State != CompetitionState.Finished));
-            // A competition with a current round that is scheduled matches both queries and is
-            // listed twice.
-            currentOrScheduled.AddRange(context.Competitions.Where(c => (c.CurrentRound == null && c.State == CompetitionState.NotStarted) || c.State == CompetitionState.Scheduled).OrderBy(c => c.StartTime));
+            currentOrScheduled.AddRange(context.Competitions.Where(c => c.CurrentRound == null && (c.State == CompetitionState.NotStarted || c.State == CompetitionState.Scheduled)).OrderBy(c => c.StartTime));
 
             currentOrScheduled.AddRange(context.Competitions.Where(c => c.State == CompetitionState.Finished));
             return currentOrScheduled;

@@ -64,7 +64,7 @@ namespace General.Drawing
 					list.AddRange(randomCouples.Take(participantsPerHeat));
 					randomCouples.RemoveRange(0,participantsPerHeat);
 				}
-				list = list.OrderBy(c => c.Id).ToList();
+				list.Sort((a, b) => a.Number.CompareTo(b.Number));
 			}
 			return result;
 		}

@@ -53,7 +53,7 @@ namespace General.WdsfApi
             // use the officials' ExternalIds parsed as numbers.
             this.CheckOfficialsRegistered(round);
             this.CheckParticipantsRegistered(round, wdsfParticipants);
-            this.UpdateResults(round, wdsfParticipants);
+            this.UpdateResults(round, this._apiClient.GetCoupleParticipants(_wdsfId));
 
             return _log.ToString();
         }
@@ -78,7 +78,7 @@ namespace General.WdsfApi
                 progress++;
 
                 // Single throws if no couple, or more than one couple, has this start number in
-                // the list fetched at the start of SendResult.
+                // the list fetched after the couples were registered.
                 var wdsfCouple = participants.Single(p => p.StartNumber == qualified.Participant.Number.ToString());
 
                 var wdsfParticipant = _apiClient.GetCoupleParticipant(wdsfCouple.Id);
@@ -126,6 +126,10 @@ namespace General.WdsfApi
                             break;
                     }
                 }
+
+                wdsfParticipant.Rounds.Add(wdsfRound);
+                if (!_apiClient.UpdateCoupleParticipant(wdsfParticipant))
+                    this.Log(string.Format("Could not send results of couple {0}: {1}", qualified.Participant.Number, _apiClient.LastApiMessage));
             }
         }
 
@@ -138,10 +142,7 @@ namespace General.WdsfApi
             // Role 1 is the adjudicator role, as RegisterOfficial maps it.
             foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
             {
-                // SingleOrDefault throws if one judge has more than one marking for this round and
-                // couple.
-                var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
-                if (marking != null)
+                foreach (var marking in _context.Markings.Where(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id))
                 {
                     // Throws if the judge's ExternalId was never set or is not numeric.
                     int wdsfJudgeId = int.Parse(judge.ExternalId);
@@ -155,11 +156,11 @@ namespace General.WdsfApi
                         case 2: //MM
                             wdsfScore.MM = (decimal)marking.Mark20;
                             break;
-                        case 3: //CP
-                            wdsfScore.CP = (decimal)marking.Mark20;
-                            break;
-                        case 4: //PS
+                        case 3: //PS
                             wdsfScore.PS = (decimal)marking.Mark20;
+                            break;
+                        case 4: //CP
+                            wdsfScore.CP = (decimal)marking.Mark20;
                             break;
                     }
 
@@ -169,13 +170,16 @@ namespace General.WdsfApi
         }
 
         /// <summary>
-        /// Expects one marking per judge, with all four components in MarkA to MarkD.
+        /// Expects one marking per judge and dance, with all four components in MarkA to MarkD.
+        /// Judges with no marking are skipped.
         /// </summary>
         private void UpdateScoreV1(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
             foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
             {
-                var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
+                var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id);
+                if (marking == null)
+                    continue;
 
                 int wdsfJudgeId = int.Parse(judge.ExternalId);
 
@@ -201,7 +205,7 @@ namespace General.WdsfApi
         {
             foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
             {
-                var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id);
+                var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id);
 
                 int wdsfJudgeId = int.Parse(judge.ExternalId);
 

@@ -217,7 +217,7 @@ namespace Helpers.Skating
         /// <summary>
         /// Applies Rule11 to one tie group. A result of 0 means Rule11 placed nobody, so the whole
         /// group shares the range of places. For example, 3 couples at place 5 each get 5–7, and
-        /// placeToGive is left at 5.
+        /// the next place to give is 8.
         /// </summary>
         private int HandleRule11(List<CoupleResult> candidates, IList<CoupleResult> rule11Candidates )
         {
@@ -231,7 +231,7 @@ namespace Helpers.Skating
                     coupleResult.Place = placeToGive;
                     coupleResult.IsResolved = true;
                 }
-                return placeToGive;
+                return placeToGive + candidates.Count;
             }
             return nextPlace;
         }

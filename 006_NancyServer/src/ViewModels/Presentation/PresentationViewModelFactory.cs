@@ -89,7 +89,7 @@ namespace NancyServer.ViewModels.Presentation
             var model = new PricePresentationViewModel
             {
                 FinalRound = finalRound,
-                Participants = finalRound.Qualifieds.Where(q => q.PlaceFrom > place).OrderBy(q => { return q.Place; }).Select(q => q.Participant)
+                Participants = finalRound.Qualifieds.Where(q => q.PlaceFrom > place).OrderBy(q => { return q.PlaceFrom; }).Select(q => q.Participant)
             };
 
             return model;

@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using DataModel.Models;
+using Xunit;
+
+namespace CyrofenEsvModule.Tests
+{
+    public class CyrofenApiImporterTests : IClassFixture<PortalFixture>
+    {
+        private readonly PortalFixture portal;
+
+        public CyrofenApiImporterTests(PortalFixture portal)
+        {
+            this.portal = portal;
+        }
+
+        private Competition Competition(string externalId)
+        {
+            return this.portal.Context.Competitions.Single(c => c.ExternalId == externalId);
+        }
+
+        [Fact]
+        public void GetEvents_ListsThePortalsEvents()
+        {
+            var ev = this.portal.Client.GetEvents().Single();
+
+            Assert.Equal(1001, ev.id);
+            Assert.Equal("Frühjahrspokal Musterstadt", ev.titel);
+        }
+
+        [Fact]
+        public void ImportAsync_StoresCompetitionsCouplesWithStartBooksAndOfficials()
+        {
+            var context = this.portal.Context;
+            var standard = this.Competition("5001");
+
+            Assert.Equal(new[] { "5001", "5002" }, context.Competitions.Select(c => c.ExternalId).OrderBy(i => i).ToArray());
+            Assert.Equal(new DateTime(2026, 4, 18, 10, 0, 0), standard.StartTime);
+            Assert.Equal("Hgr C Std", standard.AgeGroup.ShortName + " " + standard.Class.ClassShortName + " " + standard.Section.ShortName);
+            Assert.Equal(new[] { "224401", "224402" }, standard.Participants.Select(p => p.Couple.ExternalId).OrderBy(i => i).ToArray());
+            var books = context.Couples.Single(c => c.ExternalId == "224402").Startbooks.OrderBy(s => s.Section.ShortName).ToList();
+            Assert.Equal(new[] { "B>A 150", "C>B 80" }, books.Select(b => $"{b.Class.ClassShortName}>{b.NextClass.ClassShortName} {b.OriginalPoints}").ToArray());
+            Assert.Equal(new[] { "DE100001", "DE100002", "DE100003" }, standard.Officials.Where(o => o.Role.Id == 1).Select(o => o.Official.ExternalId).OrderBy(i => i).ToArray());
+            Assert.Equal("Thiel", standard.Officials.Single(o => o.Role.Id == 2).Official.Lastname);
+        }
+
+        [Fact]
+        public void SaveResult_SendsTheResultWithItsChecksumHeader()
+        {
+            var competition = this.Competition("5001");
+            var place = 1;
+            foreach (var participant in competition.Participants.OrderBy(p => p.Number))
+            {
+                participant.PlaceFrom = participant.PlaceTo = place++;
+            }
+
+            var messages = this.portal.Importer.SaveResult(competition);
+
+            Assert.Equal("Das Ergebnis wurde gespeichert", messages.Single());
+            Assert.Equal(competition.CyrofenJson, File.ReadAllText(this.portal.Received("ergebnis/5001.json")));
+            Assert.Contains("\"platzGesamtVon\":2", competition.CyrofenJson);
+        }
+
+        [Fact]
+        public void SendJudgingSheets_UploadsThePdfsAsMultipart()
+        {
+            var competition = this.Competition("5001");
+            var pdf = Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj\n<< >>\nendobj\n%%EOF\n");
+            var second = pdf.Concat(new byte[] { 0xE4 }).ToArray();
+            File.WriteAllBytes(Path.Combine(this.portal.Folder, "A.pdf"), pdf);
+            File.WriteAllBytes(Path.Combine(this.portal.Folder, "B.pdf"), second);
+            competition.JudgingSheets.Add(new JudgingSheetData { Competition = competition, FileName = Path.Combine(this.portal.Folder, "A.pdf") });
+            competition.JudgingSheets.Add(new JudgingSheetData { Competition = competition, FileName = Path.Combine(this.portal.Folder, "B.pdf") });
+
+            this.portal.Importer.SendJudgingSheets(competition);
+
+            Assert.Equal(pdf, File.ReadAllBytes(this.portal.Received("wrzettelpdf/5001/WRZettel1.pdf")));
+            Assert.Equal(second, File.ReadAllBytes(this.portal.Received("wrzettelpdf/5001/WRZettel2.pdf")));
+        }
+
+        [Fact]
+        public void SaveResult_ReportsACancelledCompetition()
+        {
+            var competition = this.Competition("5002");
+            competition.Canceled = true;
+            competition.Report = "Zu wenige Paare";
+
+            this.portal.Importer.SaveResult(competition);
+
+            var sent = File.ReadAllText(this.portal.Received("ausgefallen/5002.json"));
+            Assert.Equal("{\"kombiniertMit\":null,\"grund\":\"Zu wenige Paare\",\"anzahlStarter\":2}", sent);
+            Assert.False(File.Exists(this.portal.Received("ergebnis/5002.json")));
+        }
+
+        [Fact]
+        public void Checksum_IsTheSha1HexOfTheResultJson()
+        {
+            var competition = new Competition { ExternalId = "7" };
+
+            this.portal.Importer.CalculateChecksum(competition);
+
+            Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", this.portal.Client.CalculateHash("abc"));
+            using (var sha1 = SHA1.Create())
+            {
+                var expected = string.Concat(sha1.ComputeHash(Encoding.UTF8.GetBytes(competition.CyrofenJson)).Select(b => b.ToString("x2")));
+                Assert.Equal(expected, competition.CyrofenChecksum);
+            }
+        }
+
+        [Fact]
+        public void GetFunktionaer_IsNullForAnUnknownOfficial()
+        {
+            Assert.Null(this.portal.Client.GetFunktionaer("DE999999"));
+            Assert.Equal("Thiel", this.portal.Client.GetFunktionaer("DE100010").nachname);
+        }
+
+        [Fact]
+        public void ErrorReplies_ReachTheCallerAsMessages()
+        {
+            var unknown = new Competition { ExternalId = "9999" };
+
+            Assert.Equal(new[] { "Turnier 9999 nicht gefunden" }, this.portal.Importer.SaveResult(unknown));
+            var ex = Assert.Throws<Exception>(() => new ApiClient(this.portal.Url, "scrutinus", "wrong").GetEvents());
+            Assert.Equal("CYROFEN Server hat einen Fehler gemeldet: [\"Nicht autorisiert\"]", ex.Message);
+        }
+    }
+}
