@@ -58,7 +58,7 @@ namespace Helpers.Skating
                 var withMajority = open.Where(r => r.NumberPlaces[column - 1] >= majority).ToList();
                 if (withMajority.Count > 0)
                 {
-                    int nextPlace = PlaceGroup(withMajority, column, coupleCount, placeToGive, markUsedColumns, keepUnbrokenTies, onlyFirstPlace);
+                    int nextPlace = PlaceGroup(withMajority.ToList(), column, coupleCount, placeToGive, markUsedColumns, keepUnbrokenTies, onlyFirstPlace);
                     if (onlyFirstPlace)
                     {
                         return nextPlace == placeToGive ? 0 : nextPlace;
@@ -105,7 +105,7 @@ namespace Helpers.Skating
                 }
                 else if (!onlyFirstPlace)
                 {
-                    placeToGive = PlaceGroup(best, column + 1, coupleCount, placeToGive, markUsedColumns, keepUnbrokenTies, false);
+                    placeToGive = PlaceGroup(best.ToList(), column + 1, coupleCount, placeToGive, markUsedColumns, keepUnbrokenTies, false);
                 }
 
                 if (onlyFirstPlace)
