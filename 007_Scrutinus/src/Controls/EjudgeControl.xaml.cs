@@ -19,6 +19,7 @@ using NLog;
 using Scrutinus.Dialogs;
 using Scrutinus.Dialogs.EjudgeDialogs;
 using mobileControl.Helper;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Controls
 {
@@ -153,7 +154,7 @@ namespace Scrutinus.Controls
                     if (!filePath.StartsWith(logDirectory, StringComparison.OrdinalIgnoreCase))
                     {
                         LogManager.GetCurrentClassLogger()
-                            .Log(LogLevel.Error, "Marking log file name is not within the log folder: " + filePath);
+                            .Log(NLog.LogLevel.Error, "Marking log file name is not within the log folder: " + filePath);
                         return;
                     }
 
@@ -162,7 +163,7 @@ namespace Scrutinus.Controls
             }
             catch (Exception exception)
             {
-                LogManager.GetCurrentClassLogger().Log(LogLevel.Error, exception, exception.Message);
+                LogManager.GetCurrentClassLogger().Log(NLog.LogLevel.Error, exception, exception.Message);
             }
         }
 

@@ -22,6 +22,7 @@ namespace Scrutinus.Dialogs
     using System.Linq;
     using System.Linq.Expressions;
     using System.Printing;
+    using Scrutinus.Properties;
 
     namespace DialogViewModels
     {

@@ -17,6 +17,7 @@ using Participant = DataModel.Models.Participant;
 using Round = DataModel.Models.Round;
 using Team = DataModel.Models.Team;
 using Dance = Wdsf.Api.Client.Models.Dance;
+using Scrutinus.Properties;
 
 namespace Scrutinus.ExternalApi
 {

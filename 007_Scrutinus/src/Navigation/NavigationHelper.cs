@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using System.Windows.Controls;
 using DataModel;
 using DataModel.Models;
 using Scrutinus.Localization;
@@ -77,7 +78,7 @@ namespace Scrutinus.Navigation
         /// Creates a round and saves it before adding Qualified rows and dances, so it has an Id
         /// first. Qualified rows and dances are not saved here; the caller must save.
         /// </summary>
-        public static Round CreateRound(ScrutinusContext context, int roundTypeId, int number, int placeOffset, int competitionId, IEnumerable<Participant> participants)
+        public static Round CreateRound(ScrutinusContext context, int roundTypeId, int number, int placeOffset, int competitionId, IEnumerable<Participant> participants = null)
         {
             var rt = context.RoundTypes.Single(r => r.Id == roundTypeId);
             var f = context.Competitions.Single(c => c.Id == competitionId);
@@ -160,7 +161,7 @@ namespace Scrutinus.Navigation
                 }
                 else
                 {
-                    competition.CurrentPage = new Printing(competition.Competition.Id,
+                    competition.CurrentPage = new Pages.Printing(competition.Competition.Id,
                         competition.Competition.CurrentRound.Id);
                 }
 
@@ -170,6 +171,115 @@ namespace Scrutinus.Navigation
                 competition.CurrentRound.State = CompetitionState.Qualification;
                 competition.CurrentPage = new SelectQualified(competition.Competition.Id,
                     competition.CurrentRound.Id);
+            }
+        }
+
+        /// <summary>
+        /// Picks the page after the one just left: start list and qualification lead to the heats
+        /// of the (new) current round, heats to the drawing, the drawing to printing, printing to
+        /// the marks and the marks to GetNextAfterEnterMarking. A finished competition (e.g. after
+        /// a split) goes back to its start list.
+        /// </summary>
+        public static void SetNextPage(ScrutinusContext context, CompetitionElement competition, Page leftPage)
+        {
+            competition.Competition = context.Competitions.Single(c => c.Id == competition.Competition.Id);
+            competition.CurrentRound = competition.Competition.CurrentRound;
+            var competitionId = competition.Competition.Id;
+            var round = competition.CurrentRound;
+
+            if (round == null || leftPage == null)
+            {
+                SetPageForState(context, competition);
+            }
+            else if ((leftPage is StartList || leftPage is SelectQualified) && competition.Competition.State != CompetitionState.Finished)
+            {
+                competition.CurrentPage = new DefineHeat(competitionId, round.Id);
+            }
+            else if (leftPage is DefineHeat)
+            {
+                competition.CurrentPage = new RoundDrawingResult(competitionId, round.Id);
+            }
+            else if (leftPage is RoundDrawingResult)
+            {
+                competition.CurrentPage = GetPrintingPage(context, competitionId, round.Id);
+            }
+            else if (leftPage is Pages.Printing || leftPage is PrintingPrintManager)
+            {
+                competition.CurrentPage = competition.Competition.State == CompetitionState.Finished
+                    ? new StartList(competitionId, round.Id)
+                    : GetMarkingPage(competitionId, round);
+            }
+            else if (leftPage is EnterMarking || leftPage is EnterMarkingSumOnly || leftPage is NewJudgingMarking || leftPage is JudgingSystem1_0)
+            {
+                GetNextAfterEnterMarking(context, competition);
+                context.SaveChanges();
+            }
+            else
+            {
+                SetPageForState(context, competition);
+            }
+        }
+
+        /// <summary>
+        /// The page a competition opens with: the start list before the first round and after the
+        /// end, the qualification of a round waiting for it, else the heats of a round without
+        /// drawing and the marks of a drawn round.
+        /// </summary>
+        public static void SetPageForState(ScrutinusContext context, CompetitionElement competition)
+        {
+            var dbCompetition = context.Competitions.Single(c => c.Id == competition.Competition.Id);
+            var round = dbCompetition.CurrentRound;
+            competition.CurrentRound = round;
+
+            if (round == null || dbCompetition.State == CompetitionState.Finished)
+            {
+                competition.CurrentPage = new StartList(dbCompetition.Id, round?.Id ?? 0);
+            }
+            else if (round.State == CompetitionState.Qualification)
+            {
+                competition.CurrentPage = new SelectQualified(dbCompetition.Id, round.Id);
+            }
+            else if (!context.Drawings.Any(d => d.Round.Id == round.Id))
+            {
+                competition.CurrentPage = new DefineHeat(dbCompetition.Id, round.Id);
+            }
+            else
+            {
+                competition.CurrentPage = GetMarkingPage(dbCompetition.Id, round);
+            }
+        }
+
+        private static Page GetPrintingPage(ScrutinusContext context, int competitionId, int roundId)
+        {
+            // The print manager is used only when report definitions exist.
+            if (context.PrintReportDefinitions.Any())
+            {
+                return new PrintingPrintManager(competitionId, roundId);
+            }
+
+            return new Pages.Printing(competitionId, roundId);
+        }
+
+        /// <summary>
+        /// The page that takes the marks of the round's marking type.
+        /// </summary>
+        private static Page GetMarkingPage(int competitionId, Round round)
+        {
+            switch (round.MarksInputType)
+            {
+                case MarkingTypes.MarkSumOnly:
+                case MarkingTypes.MarksSumOnly:
+                    return new EnterMarkingSumOnly(competitionId, round.Id);
+                case MarkingTypes.JudgesSystem2:
+                case MarkingTypes.JudgesSystem3:
+                case MarkingTypes.Js2:
+                case MarkingTypes.Js3:
+                    return new NewJudgingMarking(competitionId, round.Id);
+                case MarkingTypes.Js1:
+                case MarkingTypes.PointsJudgingSystem:
+                    return new JudgingSystem1_0(competitionId, round.Id);
+                default:
+                    return new EnterMarking(competitionId, round.Id);
             }
         }
     }

@@ -807,7 +807,7 @@ namespace Scrutinus.Pages
 			}
 			catch (Exception exception)
 			{
-				LogManager.GetCurrentClassLogger().Log(LogLevel.Error, exception, exception.Message);
+				LogManager.GetCurrentClassLogger().Log(NLog.LogLevel.Error, exception, exception.Message);
 			}
 		}
 

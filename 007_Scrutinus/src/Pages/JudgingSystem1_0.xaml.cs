@@ -16,6 +16,7 @@ using Scrutinus.Localization;
 using Scrutinus.Localization.Annotations;
 using Scrutinus.ViewModels;
 using Text = Scrutinus.Localization.Text;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Pages
 {
@@ -160,7 +161,7 @@ namespace Scrutinus.Pages
             writer.WriteLine(";");
             writer.Close();
             #region heats
-            var heats = ModelHelper.HeatsHelper.GetHeats(context, currentRoundId);
+            var heats = DataModel.ModelHelper.HeatsHelper.GetHeats(context, currentRoundId);
             // heats.txt is written only when the round has heats. Each line holds the dance short
             // name, the heat count, and for each heat its size followed by its couple numbers.
             if (heats.Count > 0)

@@ -15,6 +15,7 @@ using General.Extensions;
 using General.NewJudgingSystem;
 using Scrutinus.ExternalApi;
 using Scrutinus.Localization;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Pages
 {

@@ -4,7 +4,6 @@ using System.Security.Policy;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Common.Models.DTO;
 using DataModel.Models;
 using Helpers;
 using Scrutinus.ViewModels;

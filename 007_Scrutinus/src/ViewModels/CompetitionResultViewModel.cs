@@ -21,6 +21,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using MahApps.Metro.Controls.Dialogs;
 using Scrutinus.Dialogs.DialogViewModels;
+using Scrutinus.Properties;
 
 namespace Scrutinus.ViewModels
 {

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Text = Scrutinus.Localization.Text;
+using Scrutinus.Properties;
 
 
 namespace Scrutinus.ViewModels

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Exceptionless;
 using GalaSoft.MvvmLight.Command;
 using mobileControl.Helper;
 

@@ -21,6 +21,7 @@ using Scrutinus.ExternalApi;
 using Scrutinus.Helper;
 using Scrutinus.Localization;
 using Scrutinus.Pages;
+using Scrutinus.Properties;
 
 namespace Scrutinus.ViewModels
 {
@@ -1056,7 +1057,7 @@ namespace Scrutinus.ViewModels
             return true;
         }
 
-        private bool CheckOfficialAvailable<T>(int requiredRoleId, Expression<Func<T>> messageKeyNotAvailable, bool onlyOne, Expression<Func<T>> messageKeyMoreThenOne)
+        private bool CheckOfficialAvailable(int requiredRoleId, Expression<Func<string>> messageKeyNotAvailable, bool onlyOne, Expression<Func<string>> messageKeyMoreThenOne)
         {
             var c = tl.OfficialCompetition.Where(o => o.Competition.Id == competitionId && o.Role.Id == requiredRoleId);
             // Only the conflicts found here are reported, one message per call. More than one

@@ -10,6 +10,7 @@ using GalaSoft.MvvmLight.Command;
 using Scrutinus.Localization;
 using MahApps.Metro.Controls.Dialogs;
 using System.Windows.Forms;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Dialogs.DialogViewModels
 {

@@ -7,6 +7,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Scrutinus.MessageDialogs;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Dialogs.DialogViewModels
 {

@@ -5,6 +5,7 @@ using DataModel.Models;
 using GalaSoft.MvvmLight.Command;
 using Scrutinus.ViewModels;
 using Wdsf.Api.Client;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Dialogs.DialogViewModels
 {

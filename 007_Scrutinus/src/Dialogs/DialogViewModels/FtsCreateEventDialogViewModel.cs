@@ -9,6 +9,7 @@ using MahApps.Metro.Controls.Dialogs;
 using FtsRestAPI;
 using FtsRestAPI.DTO;
 using GalaSoft.MvvmLight.Command;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Dialogs.DialogViewModels
 {

@@ -11,6 +11,7 @@ using CyrofenEsvModule.Model;
 using Scrutinus.Localization;
 using Scrutinus.ViewModels;
 using GalaSoft.MvvmLight.Command;
+using Scrutinus.Properties;
 
 namespace Scrutinus.Dialogs.DialogViewModels
 {
@@ -33,7 +34,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                 var events = apiClient.GetEvents();
                 if (events != null)
                 {
-                    this.Events = new ObservableCollection<EventListElement>(events.ToList());
+                    this.Events = new ObservableCollection<CyrofenEsvModule.Model.EventListElement>(events.ToList());
                 }
 
                 // Only set when the event list loads; on the error path it stays null.
@@ -42,7 +43,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             catch (Exception ex)
             {
                 MainWindow.MainWindowHandle.ShowMessage(LocalizationService.Resolve(() => Text.ErrorLoadingEvents) + " : " + ex.Message);
-                this.Events = new ObservableCollection<EventListElement>();
+                this.Events = new ObservableCollection<CyrofenEsvModule.Model.EventListElement>();
             }
 
             ImportCommand = new RelayCommand(Import);
@@ -59,11 +60,11 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         public ICommand CloseCommand { get; set; }
 
-        public ObservableCollection<EventListElement> Events { get; set; }
+        public ObservableCollection<CyrofenEsvModule.Model.EventListElement> Events { get; set; }
 
         public ICommand ImportCommand { get; set; }
 
-        public EventListElement SelectedElement { get; set; }
+        public CyrofenEsvModule.Model.EventListElement SelectedElement { get; set; }
 
         private void Close()
         {

@@ -16,6 +16,7 @@ using NancyServer;
 
 using DataModel.Models;
 using Scrutinus.Localization;
+using Scrutinus.Properties;
 
 
 namespace Scrutinus.Dialogs.DialogViewModels

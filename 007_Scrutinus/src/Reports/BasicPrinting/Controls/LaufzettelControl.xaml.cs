@@ -1,5 +1,3 @@
-using CSDTV;
-using CSDTV.Extensions;
 using Scrutinus.Infrastructure.Extensions;
 using Scrutinus.Reports.BasicPrinting.PrintModels;
 using System;

@@ -1,4 +1,3 @@
-using Common.Extensions;
 using DataModel;
 using DataModel.Models;
 using Scrutinus.Localization;

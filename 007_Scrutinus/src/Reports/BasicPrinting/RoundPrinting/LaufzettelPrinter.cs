@@ -53,7 +53,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO")
             {
                 var control4 = new AusrichterBelegControlTALDENO(this.participant) {
-                            Width = this.DotsFromCm(
+                            Width = DotsFromCm(
                                 this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
                            };
 
@@ -62,7 +62,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             else
             {
                 var control3 = new AusrichterBelegControl(this.participant) {
-                            Width = this.DotsFromCm(
+                            Width = DotsFromCm(
                                 this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
                            };
 
