@@ -14,14 +14,6 @@ public static class Program
         ScrutinusContext.CurrentDataSource = "Data Source=" + args[3];
         using (var context = new ScrutinusContext())
         {
-            // A new database holds no base data: the roles 1 to 5 (adjudicator, chairperson,
-            // scrutineer, associate, supervisor) that imported officials get.
-            foreach (var role in new[] { "WR", "TL", "PR", "BS", "CH" })
-            {
-                context.Roles.Add(new Role { RoleShort = role, RoleLong = role });
-            }
-
-            context.SaveChanges();
             var client = new ApiClient(args[0], args[1], args[2]);
             var ev = client.GetEvents().First();
             var importer = new CyrofenApiImporter(args[0], args[1], args[2], context);

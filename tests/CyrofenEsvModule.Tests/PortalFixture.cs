@@ -33,13 +33,6 @@ namespace CyrofenEsvModule.Tests
 
             ScrutinusContext.CurrentDataSource = "Data Source=" + Path.Combine(this.Folder, "event.db");
             this.Context = new ScrutinusContext();
-            // The program's base roles (Ids 1 to 5) that imported officials get.
-            foreach (var role in new[] { "WR", "TL", "PR", "BS", "CH" })
-            {
-                this.Context.Roles.Add(new Role { RoleShort = role, RoleLong = role });
-            }
-
-            this.Context.SaveChanges();
             this.Importer = new CyrofenApiImporter(this.Url, User, Password, this.Context);
             this.Importer.ImportAsync(null, this.Client.GetVeranstaltung(1001), MarkingTypes.Binary).Wait();
         }
