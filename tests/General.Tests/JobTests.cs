@@ -203,6 +203,30 @@ namespace General.Tests
             }
         }
 
+        /// <summary>
+        /// Four couples, the last two sharing 3-4: the winner beats three, the 3-4 couples none. The
+        /// winner's place counts as a placing and, with its earlier points and placings, reaches its
+        /// target: it climbs up into its target class.
+        /// </summary>
+        [Fact]
+        public void RankingPointsCountTheCouplesBeatenAndLeadToClimbUp()
+        {
+            var competition = new Competition { HasRankingPoints = true };
+            var targetClass = new Class { ClassShortName = "A" };
+            var winner = new Participant { Competition = competition, PlaceFrom = 1, PlacingsUpto = 2, OriginalPoints = 8, OriginalPlacings = 1, TargetPoints = 10, TargetPlacings = 2, TargetClass = targetClass };
+            var second = new Participant { Competition = competition, PlaceFrom = 2, PlacingsUpto = 2, MinimumPoints = 3 };
+            var shared = new[] { 3, 3 }.Select(p => new Participant { Competition = competition, PlaceFrom = p, PlaceTo = 4 }).ToList();
+
+            Rules.PointCalculation.PointCalculatorFactory.GetCalculator(competition).CalculateRankingPoints(new[] { winner, second }.Concat(shared), null);
+
+            Assert.Equal(new int?[] { 3, 2, 0, 0 }, new[] { winner, second }.Concat(shared).Select(p => p.RankingPoints));
+            Assert.Equal(new int?[] { 11, 2 }, new[] { winner.NewPoints, winner.NewPlacings });
+            Assert.Equal(0, second.NewPlacings);
+            Assert.True(winner.ClimbUp);
+            Assert.Same(targetClass, winner.NewClass);
+            Assert.False(second.ClimbUp);
+        }
+
         private class NoStatus : IStatusReporter
         {
             public void ReportStatus(string message, int progress, int max)

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Reflection;
+using DataModel.Models;
+using Newtonsoft.Json;
+using Scrutinus.ViewModels;
+
+namespace Scrutinus.PrintModels
+{
+    /// <summary>
+    /// The reports a printing page offers. Which are ticked, with printer and copies, is kept per page
+    /// (the configuration name) as a parameter of the database.
+    /// </summary>
+    public class PrintingViewModel : BaseViewModel
+    {
+        public PrintDefinition CYROFENAnnex { get; } = new PrintDefinition();
+        public PrintDefinition CYROFENPart1 { get; } = new PrintDefinition();
+        public PrintDefinition CorrectedStartList { get; } = new PrintDefinition();
+        public PrintDefinition CoupleState { get; } = new PrintDefinition();
+        public PrintDefinition CouplesDroppedOut { get; } = new PrintDefinition();
+        public PrintDefinition CouplesResult { get; } = new PrintDefinition();
+        public PrintDefinition CouplesResultSorted { get; } = new PrintDefinition();
+        public PrintDefinition CoverPage { get; } = new PrintDefinition();
+        public PrintDefinition Drawing { get; } = new PrintDefinition();
+        public PrintDefinition DrawingCouples { get; } = new PrintDefinition();
+        public PrintDefinition EmptyJudgingSheets { get; } = new PrintDefinition();
+        public PrintDefinition EventCorrectedStartList { get; } = new PrintDefinition();
+        public PrintDefinition FinalResult { get; } = new PrintDefinition();
+        public PrintDefinition FinalSkatingTable { get; } = new PrintDefinition();
+        public PrintDefinition FinalTable { get; } = new PrintDefinition();
+        public PrintDefinition Laufzettel { get; } = new PrintDefinition();
+        public PrintDefinition MarkingLastRound { get; } = new PrintDefinition();
+        public PrintDefinition MarkingRound { get; } = new PrintDefinition();
+        public PrintDefinition MarkingTableTotal { get; } = new PrintDefinition();
+        public PrintDefinition Officals { get; } = new PrintDefinition();
+        public PrintDefinition Qualified { get; } = new PrintDefinition();
+        public PrintDefinition RegisteredCouples { get; } = new PrintDefinition();
+        public PrintDefinition ResultService { get; } = new PrintDefinition();
+        public PrintDefinition ResultSortedByRegions { get; } = new PrintDefinition();
+        public PrintDefinition RoundWithNames { get; } = new PrintDefinition();
+        public PrintDefinition SeededCouples { get; } = new PrintDefinition();
+        public PrintDefinition WdsfChecksums { get; } = new PrintDefinition();
+        public PrintDefinition WinnerCertificate { get; } = new PrintDefinition();
+
+        /// <summary>
+        /// The printers installed on this computer.
+        /// </summary>
+        public IEnumerable<string> Printer => PrinterSettings.InstalledPrinters.Cast<string>().ToList();
+
+        public List<Round> RoundSelectionList { get; set; }
+
+        public Round SelectedRound { get; set; }
+
+        public void WithAllPrintDefinitions(Action<PrintDefinition> action)
+        {
+            foreach (var definition in GetDefinitions().Values)
+            {
+                action(definition);
+            }
+        }
+
+        public void LoadSettings(string configName)
+        {
+            var parameter = tl.Parameters.FirstOrDefault(p => p.Name == configName);
+            if (parameter == null || string.IsNullOrEmpty(parameter.Value))
+            {
+                return;
+            }
+
+            var saved = JsonConvert.DeserializeObject<Dictionary<string, PrintDefinition>>(parameter.Value);
+            foreach (var definition in GetDefinitions().Where(d => saved.ContainsKey(d.Key)))
+            {
+                definition.Value.Print = saved[definition.Key].Print;
+                definition.Value.Printer = saved[definition.Key].Printer;
+                definition.Value.Copies = saved[definition.Key].Copies;
+            }
+        }
+
+        public void SaveConfiguration(string configName)
+        {
+            tl.SetParameter(configName, JsonConvert.SerializeObject(GetDefinitions()));
+        }
+
+        /// <summary>
+        /// Every ticked report has a printer and at least one copy.
+        /// </summary>
+        public override bool Validate()
+        {
+            return GetDefinitions().Values.All(d => !d.Print || !d.Enabled || (!string.IsNullOrEmpty(d.Printer) && d.Copies > 0));
+        }
+
+        private Dictionary<string, PrintDefinition> GetDefinitions()
+        {
+            return GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.PropertyType == typeof(PrintDefinition))
+                .ToDictionary(p => p.Name, p => (PrintDefinition)p.GetValue(this));
+        }
+    }
+}
