@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -23,7 +24,7 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void GetEvents_ListsThePortalsEvents()
+        public void PortalListsItsEvents()
         {
             var ev = this.portal.Client.GetEvents().Single();
 
@@ -32,7 +33,7 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void ImportAsync_StoresCompetitionsCouplesWithStartBooksAndOfficials()
+        public void ImportStoresCompetitionsCouplesWithStartBooksAndOfficials()
         {
             var context = this.portal.Context;
             var standard = this.Competition("5001");
@@ -48,7 +49,7 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void SaveResult_SendsTheResultWithItsChecksumHeader()
+        public void ResultIsSentWithItsChecksumHeader()
         {
             var competition = this.Competition("5001");
             var place = 1;
@@ -65,7 +66,7 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void SendJudgingSheets_UploadsThePdfsAsMultipart()
+        public void JudgingSheetPdfsAreUploadedAsMultipart()
         {
             var competition = this.Competition("5001");
             var pdf = Encoding.ASCII.GetBytes("%PDF-1.4\n1 0 obj\n<< >>\nendobj\n%%EOF\n");
@@ -82,7 +83,7 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void SaveResult_ReportsACancelledCompetition()
+        public void CancelledCompetitionIsReportedInsteadOfAResult()
         {
             var competition = this.Competition("5002");
             competition.Canceled = true;
@@ -96,7 +97,7 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void Checksum_IsTheSha1HexOfTheResultJson()
+        public void ChecksumIsTheSha1HexOfTheResultJson()
         {
             var competition = new Competition { ExternalId = "7" };
 
@@ -111,20 +112,66 @@ namespace CyrofenEsvModule.Tests
         }
 
         [Fact]
-        public void GetFunktionaer_IsNullForAnUnknownOfficial()
+        public void UnknownOfficialIsNull()
         {
             Assert.Null(this.portal.Client.GetFunktionaer("DE999999"));
             Assert.Equal("Thiel", this.portal.Client.GetFunktionaer("DE100010").nachname);
         }
 
         [Fact]
-        public void ErrorReplies_ReachTheCallerAsMessages()
+        public void ErrorRepliesReachTheCallerAsMessages()
         {
             var unknown = new Competition { ExternalId = "9999" };
 
             Assert.Equal(new[] { "Turnier 9999 nicht gefunden" }, this.portal.Importer.SaveResult(unknown));
             var ex = Assert.Throws<Exception>(() => new ApiClient(this.portal.Url, "scrutinus", "wrong").GetEvents());
             Assert.Equal("CYROFEN Server hat einen Fehler gemeldet: [\"Nicht autorisiert\"]", ex.Message);
+        }
+
+        [Fact]
+        public void DigitalJudgingSheetsAreSentPerRound()
+        {
+            var competition = this.Competition("5001");
+            var judge = competition.Officials.First(o => o.Role.Id == 1).Official;
+            var participant = competition.Participants.OrderBy(p => p.Number).First();
+            var round = new Round { Number = 2, Competition = competition };
+            round.EjudgeData = new List<EjudgeData> { new EjudgeData { Round = round, Judge = judge, SignatureCoordinates = { new Coordinate { X1 = 1, Y1 = 2, X2 = 3, Y2 = 4 } } } };
+            round.Markings.Add(new Marking { Round = round, Judge = judge, Participant = participant, Dance = new Dance { ShortName = "LW" }, Mark = 1 });
+            competition.Rounds.Add(round);
+
+            this.portal.Importer.SendDigitalJudgingSheets(competition);
+            competition.Rounds.Remove(round);
+
+            var expected = $"[{{\"wr\":\"{judge.ExternalId}\",\"kuerzel\":\"{judge.Sign}\",\"wertungen\":[{{\"startNr\":{participant.Number},\"tanz\":\"LW\",\"wertung\":1}}],"
+                           + "\"unterschrift\":[{\"x1\":1.0,\"y1\":2.0,\"x2\":3.0,\"y2\":4.0}]}]";
+            Assert.Equal(expected, File.ReadAllText(this.portal.Received("wrzetteldigi/5001-2.json")));
+        }
+
+        [Fact]
+        public void MobileControlMarksAreSentAsDigitalJudgingSheets()
+        {
+            var competition = this.Competition("5001");
+            var judge = competition.Officials.First(o => o.Role.Id == 1).Official;
+            var round = new Round { Number = 3, Competition = competition, EjudgeData = new List<EjudgeData>() };
+            round.DancesInRound.Add(new DanceInRound { Round = round, Dance = new Dance { Id = 1, ShortName = "SW" } });
+            competition.Rounds.Add(round);
+            File.WriteAllLines(Path.Combine(this.portal.Folder, $"{competition.Id:0000}_3_S_Wt.dat"), new[] { "Nr;WR;Kürzel;Kreuze", $"7;1;{judge.Sign};X" });
+
+            this.portal.Importer.SendDigitalJudgingSheetsFromMobileControl(this.portal.Folder, competition);
+            competition.Rounds.Remove(round);
+
+            var expected = $"[{{\"wr\":\"{judge.ExternalId}\",\"kuerzel\":\"{judge.Sign}\",\"wertungen\":[{{\"startNr\":7,\"tanz\":\"SW\",\"wertung\":1}}],\"unterschrift\":[]}}]";
+            Assert.Equal(expected, File.ReadAllText(this.portal.Received("wrzetteldigi/5001-3.json")));
+        }
+
+        [Fact]
+        public void PromotionTableRowIsFetchedForAParticipant()
+        {
+            var participant = this.Competition("5001").Participants.Single(p => p.Couple.ExternalId == "224401");
+
+            var row = CyrofenApiImporter.GetAufstiegstabelleifNotFound(this.portal.Context, participant);
+
+            Assert.Equal("C>B HTV 200/7 bis 3, min 2", $"{row.Class.ClassShortName}>{row.TargetClass.ClassShortName} {row.LTV} {row.Points}/{row.Placings} bis {row.MinimumPlace}, min {row.MinPoints}");
         }
     }
 }

@@ -196,6 +196,24 @@ namespace DataModel.Tests
                     context.SaveChanges();
                     context.DeleteQualified(round.Qualifieds.Single());
                     context.SaveChanges();
+
+                    System.Action<string> change = title =>
+                    {
+                        using (var other = new ScrutinusContext())
+                        {
+                            other.Competitions.Single().Title = title;
+                            other.SaveChanges();
+                        }
+                    };
+                    change("A");
+                    context.Refresh((object)competition);
+                    Assert.Equal("A", competition.Title);
+                    change("B");
+                    context.Refresh(competition);
+                    Assert.Equal("B", competition.Title);
+                    change("C");
+                    context.RefreshAll();
+                    Assert.Equal("C", competition.Title);
                 }
 
                 using (var context = new ScrutinusContext())

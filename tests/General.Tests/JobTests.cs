@@ -7,8 +7,10 @@ using System.Security.Cryptography;
 using System.Text;
 using DataModel;
 using DataModel.Models;
+using General.ApiClient;
 using General.Drawing;
 using General.NewJudgingSystem;
+using General.Rules.PointCalculation;
 using General.WdsfApi;
 using Helpers;
 using Helpers.Calculation;
@@ -203,6 +205,22 @@ namespace General.Tests
             }
         }
 
+        [Fact]
+        public void JsonIsPostedAndTheReplyRead()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            using (new WdsfService.Service(url))
+            {
+                var reply = ApiClientBase.PostDataAsync<Dictionary<string, string>>(url + "couples", new { Name = "Ann" }, null, "user", "secret", true).Result;
+                Assert.Equal("Ann 1", reply["Name"] + " " + reply["Id"]);
+
+                Assert.Null(ApiClientBase.PostDataAsync<Dictionary<string, string>>(url + "couples/99", new { Name = "Bo" }, null, null, null, false).Result);
+            }
+        }
+
         /// <summary>
         /// Four couples, the last two sharing 3-4: the winner beats three, the 3-4 couples none. The
         /// winner's place counts as a placing and, with its earlier points and placings, reaches its
@@ -225,6 +243,42 @@ namespace General.Tests
             Assert.True(winner.ClimbUp);
             Assert.Same(targetClass, winner.NewClass);
             Assert.False(second.ClimbUp);
+        }
+
+        /// <summary>
+        /// New points, placings and class reach all entries of the couple in that section and
+        /// their start book; its entry in another section keeps its own.
+        /// </summary>
+        [Fact]
+        public void StartBookDataReachesTheCouplesEntriesOfTheSection()
+        {
+            var data = new TestData(1, 1, new[] { "Slow Waltz" }, false, MarkingTypes.Marking);
+            var standard = new Section { SectionName = "Standard", ShortName = "Std" };
+            var latin = new Section { SectionName = "Latin", ShortName = "Lat" };
+            var classD = new Class { ClassShortName = "D" };
+            var first = data.Participants[0];
+            var standardBook = new Startbuch { Couple = first.Couple, Section = standard, Class = classD, OriginalPoints = 10, OriginalPlacings = 1 };
+            var latinBook = new Startbuch { Couple = first.Couple, Section = latin, Class = classD, OriginalPoints = 10, OriginalPlacings = 1 };
+            data.Competition.Section = standard;
+            first.Startbuch = standardBook;
+            first.Class = classD;
+            Participant Enter(Section section, Startbuch book)
+            {
+                var competition = new Competition { Section = section };
+                competition.Participants.Add(new Participant { Couple = first.Couple, Competition = competition, Startbuch = book, Class = classD, OriginalPoints = 10, OriginalPlacings = 1 });
+                return data.Context.Competitions.Add(competition).Participants.Single();
+            }
+
+            var second = Enter(standard, standardBook);
+            var other = Enter(latin, latinBook);
+            data.Context.SaveChanges();
+
+            CYROFENPointCalculator.UpdateAllParticipants(data.Context, first.Id, 120, 4, new Class { ClassShortName = "C" }, false, true);
+
+            var entries = new[] { first, second, other }.Select(p => $"{p.Class.ClassShortName} {p.OriginalPoints}/{p.OriginalPlacings}");
+            Assert.Equal(new[] { "C 120/4", "C 120/4", "D 10/1" }, entries);
+            Assert.Equal("C 120/4 D 10/1", $"{standardBook.Class.ClassShortName} {standardBook.OriginalPoints}/{standardBook.OriginalPlacings} {latinBook.Class.ClassShortName} {latinBook.OriginalPoints}/{latinBook.OriginalPlacings}");
+            Assert.False(data.Context.ChangeTracker.HasChanges());
         }
 
         private class NoStatus : IStatusReporter

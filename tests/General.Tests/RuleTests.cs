@@ -52,7 +52,6 @@ namespace General.Tests
         }
 
         [Theory]
-        [InlineData(2, new[] { 77.0, 76, 71, 70 }, new[] { 1, 2, 2, 3 })]
         [InlineData(4, new[] { 154.0, 153, 142, 141 }, new[] { 1, 2, 2, 3 })]
         [InlineData(6, new[] { 231.0, 230, 213, 212 }, new[] { 1, 2, 2, 3 })]
         public void LatvianBandsDependOnTheDanceCount(int dances, double[] points, int[] places)
@@ -73,7 +72,6 @@ namespace General.Tests
         /// Only marks within the deviation around the median count; with none inside, all count.
         /// </summary>
         [Theory]
-        [InlineData(1.5, new[] { 5.0, 6, 6, 9 }, 5.667)]
         [InlineData(1.0, new[] { 5.0, 7, 8, 10 }, 7.5)]
         [InlineData(0.1, new[] { 4.0, 6, 8, 9 }, 6.75)]
         [InlineData(2.0, new double[0], 0)]

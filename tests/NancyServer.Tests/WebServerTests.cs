@@ -113,6 +113,7 @@ namespace NancyServer.Tests
             Assert.Contains("<td>26</td><td>Man26 Miller / Woman26 Miller</td><td>GER</td><td>2</td><td>2</td>", lastPage);
             Assert.Contains($"url=/QualifiedCarousel/{final}/1?floor=A", lastPage);
             Assert.Equal($"/QualifiedCarousel/{final}/1?floor=A", this.server.Send($"/DroppedOutCarousel/{youth}/1?floor=A").Item3);
+            Assert.Equal("/Carousel?floor=B", this.server.Send($"/QualifiedCarousel/{youth}/2?floor=B").Item3);
         }
 
         [Fact]
@@ -148,6 +149,7 @@ namespace NancyServer.Tests
             var nextDance = this.server.Get($"/ScoreBoard/Drawing?RoundId={youth}&DanceId={dances[0]}&Heat=1");
             var last = this.server.Get($"/ScoreBoard/Drawing?RoundId={youth}&DanceId={dances[1]}&Heat=1");
 
+            Assert.Equal(HttpStatusCode.OK, this.server.Send("/ScoreBoard").Item1);
             Assert.True(prices.IndexOf("<td>1.</td>") < prices.IndexOf("<td>2.</td>") && !prices.Contains("<td>3.</td>"));
             Assert.Contains("Cha Cha - Heat 1", first);
             Assert.Contains($"DanceId={dances[0]}&amp;Heat=1", first);
