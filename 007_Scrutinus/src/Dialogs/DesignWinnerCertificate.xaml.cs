@@ -329,6 +329,16 @@ namespace Scrutinus.Dialogs
             winnerCertificateElement.TopInPixel = (double)changedItem.GetValue(Canvas.TopProperty);
         }
 
+        private void DesignerItem_OnDragDelta(object sender, DragDeltaEventArgs e)
+        {
+            // Dragging an element's thumb (DesignerItemStyle) moves it; the position goes back
+            // through PositionChangedHandler.
+            var item = (ContentControl)sender;
+            Canvas.SetLeft(item, Canvas.GetLeft(item) + e.HorizontalChange);
+            Canvas.SetTop(item, Canvas.GetTop(item) + e.VerticalChange);
+            PositionChangedHandler(item, e);
+        }
+
         private void ViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
             if (propertyChangedEventArgs.PropertyName == "SelectedWinnerCertificateDefinition")

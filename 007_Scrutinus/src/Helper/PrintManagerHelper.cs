@@ -49,7 +49,8 @@ namespace Scrutinus.Helper
                 AbstractPrinter printer;
                 var roundToPrint = round;
 
-                if (printJob.PrintDefinition.PrintCollectionType == PrintCollectionType.PageAgainstQueued)
+                if (printJob.PrintDefinition.PrintCollectionType == PrintCollectionType.PageAgainstQueued ||
+                    printJob.PrintDefinition.PrintCollectionType == PrintCollectionType.AfterQualificationRound)
                 {
                     if (prevRound != null)
                     {
@@ -137,6 +138,33 @@ namespace Scrutinus.Helper
             Round previousRound)
         {
             var list = new List<PrintReportViewModel>();
+
+            // The stages the print manager dialog defines: before the first, a later or the final
+            // round (no marks yet, with the reports after the previous round), after the final.
+            var isFinal = round.RoundType.Id == (int)RoundTypeEnum.Final;
+            var stages = new List<PrintCollectionType>();
+            if (!round.Markings.Any())
+            {
+                stages.Add(round.Number == 1 ? PrintCollectionType.BeforeFirstRound
+                    : isFinal ? PrintCollectionType.BeforeFinalRound : PrintCollectionType.BeforeQualificationRound);
+                if (previousRound != null)
+                {
+                    stages.Add(PrintCollectionType.AfterQualificationRound);
+                }
+            }
+            else if (isFinal)
+            {
+                stages.Add(PrintCollectionType.AfterFinalRound);
+            }
+
+            list.AddRange(context.PrintReportDefinitions
+                .Where(r => stages.Contains(r.PrintCollectionType))
+                .Select(p => new PrintReportViewModel()
+                {
+                    Print = true,
+                    Copies = p.Copies,
+                    PrintDefinition = p
+                }));
 
             if (round.RoundType.Id == (int)RoundTypeEnum.Final)
             {

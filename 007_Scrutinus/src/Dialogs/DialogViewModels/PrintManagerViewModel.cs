@@ -275,7 +275,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
 			Type type = typeof(Reports.BasicPrinting.AbstractPrinter);
 			// GetTypesSafely keeps the types that did load from assemblies that fail to load
 			// fully, so one broken assembly does not abort the scan.
-			IEnumerable<Type> classes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(GetTypesSafely).Where(p => type.IsAssignableFrom(type) && !p.IsAbstract);
+			IEnumerable<Type> classes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(GetTypesSafely).Where(p => type.IsAssignableFrom(p) && !p.IsAbstract);
 			foreach (Type c in classes)
 			{
 				if (c.GetCustomAttributes(typeof(CanPrintBeforeFirstRoundAttribute), false).Any())

@@ -103,7 +103,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
 
                     // Pixel sizes set the image box, while Left and Top are in centimetres and
                     // converted to device dots.
-                    AddControlToPage(currentPage, imageControl);
+                    AddControlToPage(currentPage, imageControl, element.Left, element.Top);
                     FixedPage.SetLeft(imageControl, DotsFromCm(element.Left));
                     FixedPage.SetTop(imageControl, DotsFromCm(element.Top));
                 }
@@ -267,7 +267,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                     break;
             }
 
-            AddControlToPage(currentPage, textBlock);
+            AddControlToPage(currentPage, textBlock, element.Left, element.Top);
             // Only positive angles rotate; zero or negative rotation leaves the text unrotated.
             if (element.Rotation > 0)
             {

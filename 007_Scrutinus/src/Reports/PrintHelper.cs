@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Printing;
+using System.Windows.Controls;
+using DataModel.Models;
+using Scrutinus.Dialogs;
+using Scrutinus.Dialogs.DialogViewModels;
+using Scrutinus.Localization;
+using Scrutinus.PrintModels;
+using Scrutinus.Reports.BasicPrinting;
+using Scrutinus.Reports.BasicPrinting.CompetitionPrinting;
+using Scrutinus.Reports.BasicPrinting.RoundPrinting;
+
+namespace Scrutinus.Reports
+{
+    /// <summary>
+    /// Prints the reports ticked on the printing pages, each with its own printer and copies.
+    /// </summary>
+    public static class PrintHelper
+    {
+        /// <summary>
+        /// The page that started printing; a preview window belongs to its window.
+        /// </summary>
+        public static Page SourcePage { get; set; }
+
+        /// <summary>
+        /// Maps each ticked and enabled report to its printer. Reports of the round before need that
+        /// round; reports of the program without a printer class are named to the user.
+        /// </summary>
+        public static void DoPrintJob(ScrutinusContext context, Competition competition, Round round, PrintingViewModel model, bool preview)
+        {
+            var previousRound = round == null ? null : context.Rounds.FirstOrDefault(r => r.Competition.Id == round.Competition.Id && r.Number == round.Number - 1);
+
+            Print(model.CoverPage, () => new CoverPagePrinter(competition.Event ?? context.Events.First(), context), Printing.CoverPage, preview);
+            Print(model.Officals, () => new OfficialsPrinter(competition), Printing.Officials, preview);
+            Print(model.RegisteredCouples, () => new RegisteredCouplesPrinter(new[] { competition }), Printing.RegisteredCouples, preview);
+            Print(model.CorrectedStartList, () => new RegisteredCouplesPrinter(new[] { competition }), Printing.CorrectedStartList, preview);
+            Print(model.EventCorrectedStartList, () => new RegisteredCouplesPrinter(context.Competitions.OrderBy(c => c.StartTime).ToList()), Printing.EventCorrectedStartList, preview);
+            Print(model.ResultSortedByRegions, () => new ResultOrderedByRegions(competition), Printing.ResultOrderedByRegions, preview);
+            Print(model.CouplesResult, () => new CouplesResultPrinter(competition), Printing.CouplesResults, preview);
+            Print(model.FinalResult, () => new CouplesResultPrinter(competition), Printing.FinalResult, preview);
+
+            if (round != null)
+            {
+                Print(model.Drawing, () => new RoundDrawingPrinter(round, context), Printing.RoundDrawing, preview);
+                Print(model.DrawingCouples, () => new DrawingCouples(round, context), Printing.DrawingCouples, preview);
+                Print(model.RoundWithNames, () => new CouplesByHeatPrinter(round, context), Printing.HeatsWithNames, preview);
+                Print(model.EmptyJudgingSheets, () => new JudgingSheetsPrinter(competition, round), Printing.EmptyJudgingSheets, preview);
+                Print(model.MarkingRound, () => new MarkingRoundPrinter(round, context), Printing.MarkingRound, preview);
+                Print(model.MarkingTableTotal, () => new MarkingSumsPrinter(round, context), Printing.MarkingTableTotal, preview);
+                Print(model.Qualified, () => new QualifiedCouplesPrinter(round, context), Printing.QualifiedCouples, preview);
+                Print(model.CouplesDroppedOut, () => new CouplesDroppedOutPrinter(round, context), Printing.CouplesDroppedOut, preview);
+                Print(model.FinalTable, () => new FinalTablePrinter(context, round), Printing.FinalTable, preview);
+                Print(model.FinalSkatingTable, () => new FinalSkatingTablePrinter(context, round), Printing.FinalSkatingTable, preview);
+                Print(model.WdsfChecksums, () => new WdsfChecksumPrinter(round), Printing.WdsfChecksums, preview);
+                if (IsTicked(model.WinnerCertificate))
+                {
+                    PrintCertificates(round, model.WinnerCertificate.Printer);
+                }
+            }
+
+            if (previousRound != null)
+            {
+                Print(model.MarkingLastRound, () => new MarkingSumsPrinter(previousRound, context), Printing.MarkingLastRound, preview);
+            }
+
+            var withoutReport = new Dictionary<string, PrintDefinition>
+            {
+                { Printing.CYROFENAnnex, model.CYROFENAnnex },
+                { Printing.CYROFENCompetitionReportPart1, model.CYROFENPart1 },
+                { Printing.ResultService, model.ResultService },
+                { Printing.ResultSortedByPlace, model.CouplesResultSorted },
+                { Printing.StatusOfCouples, model.CoupleState },
+                { Printing.SeededCouples, model.SeededCouples }
+            }.Where(d => IsTicked(d.Value)).Select(d => d.Key).ToList();
+            if (withoutReport.Any())
+            {
+                MainWindow.MainWindowHandle.ShowMessage("No report to print: " + string.Join(", ", withoutReport));
+            }
+        }
+
+        public static void PrintDropedOut(ScrutinusContext context, Round round, string printer, int copies, bool preview)
+        {
+            Print(new CouplesDroppedOutPrinter(round, context), printer, copies, Printing.CouplesDroppedOut, preview);
+        }
+
+        /// <summary>
+        /// Run sheets of the couples leaving the competition in this round whose book asks for one
+        /// (books generated by the program get none).
+        /// </summary>
+        public static void PrintLaufzettel(Round round, string printer, int copies, bool preview)
+        {
+            var participants = round.Qualifieds.Where(q => !q.QualifiedNextRound
+                                                           && q.Participant.Startbuch != null && q.Participant.Startbuch.PrintLaufzettel
+                                                           && !q.Participant.Startbuch.IsSelfGenerated)
+                                              .Select(q => q.Participant).OrderBy(p => p.Number).ToList();
+            foreach (var participant in participants)
+            {
+                PrintLaufzettel(round.Competition, participant, printer, copies, preview);
+            }
+        }
+
+        public static void PrintLaufzettel(Competition competition, Participant participant, string printer, int copies, bool preview)
+        {
+            Print(new LaufzettelPrinter(competition, participant), printer, copies, Printing.Laufzettel + " " + participant.Number, preview);
+        }
+
+        public static void PrintPlacingsOfQualifiedCouples(Round round, string printer, int copies, bool preview)
+        {
+            Print(new QualifiedResultPrinter(round), printer, copies, Printing.ResultOfRound, preview);
+        }
+
+        /// <summary>
+        /// Prints (or previews) a report built elsewhere, e.g. the check-in's start numbers; an
+        /// empty printer name means the default printer.
+        /// </summary>
+        public static void PrintReport(string printer, int copies, bool preview, AbstractPrinter report, string jobName, bool landscape)
+        {
+            report.PrintDocument(preview, printer, landscape ? PageOrientation.Landscape : PageOrientation.Portrait, copies, jobName, null);
+        }
+
+        private static bool IsTicked(PrintDefinition definition)
+        {
+            return definition.Print && definition.Enabled;
+        }
+
+        private static void Print(PrintDefinition definition, Func<AbstractPrinter> createPrinter, string jobName, bool preview)
+        {
+            if (IsTicked(definition))
+            {
+                Print(createPrinter(), definition.Printer, definition.Copies, jobName, preview);
+            }
+        }
+
+        private static void Print(AbstractPrinter printer, string printerName, int copies, string jobName, bool preview)
+        {
+            new PrintReportPage().Print(printer, preview, false, printerName, copies, jobName);
+        }
+
+        /// <summary>
+        /// Certificates need a layout and copies: the certificate dialog asks for them and prints
+        /// when closed with OK.
+        /// </summary>
+        private static void PrintCertificates(Round round, string printer)
+        {
+            var dialog = new CertificateDialog(round.Qualifieds.Select(q => q.Participant), round, printer);
+            MainWindow.MainWindowHandle.ShowDialog(dialog, closed =>
+            {
+                var viewModel = (closed as CertificateDialog)?.DataContext as PrintCertificateDialogViewModel;
+                if (viewModel?.Result == System.Windows.Forms.DialogResult.OK)
+                {
+                    Print(new WinnerCertificatePrinter(viewModel.Round, viewModel.SelectedDefinition, viewModel.Participants), viewModel.Printer, viewModel.Copies, Printing.WinnerCertificates, false);
+                }
+            }, 300, 300);
+        }
+    }
+}
