@@ -13,9 +13,6 @@ namespace MahApps.Metro.SimpleChildWindow
         public static readonly DependencyProperty TitleProperty =
             DependencyProperty.Register("Title", typeof(string), typeof(ChildWindow), new PropertyMetadata(default(string)));
 
-        public static readonly DependencyProperty ShowCloseButtonProperty =
-            DependencyProperty.Register("ShowCloseButton", typeof(bool), typeof(ChildWindow), new PropertyMetadata(true));
-
         public static readonly DependencyProperty CloseButtonCommandProperty =
             DependencyProperty.Register("CloseButtonCommand", typeof(ICommand), typeof(ChildWindow), new PropertyMetadata(null));
 
@@ -33,12 +30,6 @@ namespace MahApps.Metro.SimpleChildWindow
         {
             get { return (string)this.GetValue(TitleProperty); }
             set { this.SetValue(TitleProperty, value); }
-        }
-
-        public bool ShowCloseButton
-        {
-            get { return (bool)this.GetValue(ShowCloseButtonProperty); }
-            set { this.SetValue(ShowCloseButtonProperty, value); }
         }
 
         public ICommand CloseButtonCommand
@@ -121,12 +112,6 @@ namespace MahApps.Metro.SimpleChildWindow
         public static Task ShowChildWindowAsync(this Window window, ChildWindow dialog)
         {
             return dialog.ShowIn(window);
-        }
-
-        public static async Task<TResult> ShowChildWindowAsync<TResult>(this Window window, ChildWindow dialog)
-        {
-            await dialog.ShowIn(window);
-            return dialog.ChildWindowResult is TResult result ? result : default(TResult);
         }
     }
 }

@@ -58,20 +58,8 @@ namespace MahApps.Metro.Controls.Dialogs
             this.text = text;
         }
 
-        public bool IsOpen { get; private set; } = true;
-
-        public void SetMessage(string message)
-        {
-            this.host.Dispatcher.Invoke(() => this.text.Text = message);
-        }
-
-        public void SetProgress(double value)
-        {
-        }
-
         public Task CloseAsync()
         {
-            this.IsOpen = false;
             this.host.Dispatcher.Invoke(() => this.host.Close());
             return Task.FromResult(0);
         }
@@ -115,52 +103,6 @@ namespace MahApps.Metro.Controls.Dialogs
             }
 
             return Task.FromResult(0);
-        }
-    }
-
-    public interface IDialogCoordinator
-    {
-        Task<MessageDialogResult> ShowMessageAsync(object context, string title, string message, MessageDialogStyle style = MessageDialogStyle.Affirmative, MetroDialogSettings settings = null);
-
-        Task<ProgressDialogController> ShowProgressAsync(object context, string title, string message, bool isCancelable = false, MetroDialogSettings settings = null);
-
-        Task ShowMetroDialogAsync(object context, BaseMetroDialog dialog, MetroDialogSettings settings = null);
-
-        Task HideMetroDialogAsync(object context, BaseMetroDialog dialog, MetroDialogSettings settings = null);
-    }
-
-    public class DialogCoordinator : IDialogCoordinator
-    {
-        public static readonly IDialogCoordinator Instance = new DialogCoordinator();
-
-        public Task<MessageDialogResult> ShowMessageAsync(object context, string title, string message, MessageDialogStyle style = MessageDialogStyle.Affirmative, MetroDialogSettings settings = null)
-        {
-            return GetWindow(context).ShowMessageAsync(title, message, style, settings);
-        }
-
-        public Task<ProgressDialogController> ShowProgressAsync(object context, string title, string message, bool isCancelable = false, MetroDialogSettings settings = null)
-        {
-            return GetWindow(context).ShowProgressAsync(title, message, isCancelable, settings);
-        }
-
-        public Task ShowMetroDialogAsync(object context, BaseMetroDialog dialog, MetroDialogSettings settings = null)
-        {
-            return GetWindow(context).ShowMetroDialogAsync(dialog, settings);
-        }
-
-        public Task HideMetroDialogAsync(object context, BaseMetroDialog dialog, MetroDialogSettings settings = null)
-        {
-            return GetWindow(context).HideMetroDialogAsync(dialog, settings);
-        }
-
-        // The window whose data context is the view model; else the application's main window.
-        private static MetroWindow GetWindow(object context)
-        {
-            var windows = Application.Current.Windows.OfType<MetroWindow>().ToList();
-            return windows.FirstOrDefault(w => ReferenceEquals(w.DataContext, context))
-                ?? Application.Current.MainWindow as MetroWindow
-                ?? windows.FirstOrDefault()
-                ?? throw new InvalidOperationException("No MetroWindow is open for this context.");
         }
     }
 }
