@@ -9,7 +9,6 @@ using MahApps.Metro.Controls.Dialogs;
 using FtsRestAPI;
 using FtsRestAPI.DTO;
 using GalaSoft.MvvmLight.Command;
-using Scrutinus.Properties;
 
 namespace Scrutinus.Dialogs.DialogViewModels
 {
