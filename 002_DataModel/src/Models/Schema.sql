@@ -511,8 +511,8 @@ CREATE TABLE [RoleOfficials] (
     FOREIGN KEY ([Role_Id]) REFERENCES [Roles] ([Id]) ON DELETE CASCADE,
     FOREIGN KEY ([Official_Id]) REFERENCES [Official] ([Id]) ON DELETE CASCADE
 );
--- Built-in rows the program refers to by Id (RoundTypes: DataModel.RoundTypes; Roles: BuiltInRoleType
--- and the TPS import). AllowedMarkingTypes lists DataModel.MarkingTypes values.
+-- Built-in rows the program refers to by Id (RoundTypes: DataModel.RoundTypes; DrawingType: the drawer that
+-- DefineHeatViewModel picks; Roles: BuiltInRoleType and the TPS import). AllowedMarkingTypes lists DataModel.MarkingTypes values.
 INSERT INTO [RoundTypes] ([Id], [Name], [IsFinal], [HasDrawing], [AllowedMarkingTypes]) VALUES
     (1, 'Round', 0, 1, '1,3,4'),
     (2, 'Redance', 0, 1, '1,3,4'),
@@ -521,6 +521,11 @@ INSERT INTO [RoundTypes] ([Id], [Name], [IsFinal], [HasDrawing], [AllowedMarking
     (5, 'A/B Final', 1, 1, '2,3,4'),
     (6, 'A/B/C Final', 1, 1, '2,3,4'),
     (7, 'Stichrunde', 0, 1, '1,3,4');
+
+INSERT INTO [DrawingType] ([Id], [DrawingName]) VALUES
+    (1, 'Random'),
+    (2, 'By number'),
+    (3, 'Grand Slam');
 
 INSERT INTO [Roles] ([Id], [RoleLong], [RoleShort]) VALUES
     (1, 'Adjudicator', 'ADJ'),

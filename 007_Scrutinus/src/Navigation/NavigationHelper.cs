@@ -206,7 +206,7 @@ namespace Scrutinus.Navigation
             else if (leftPage is Pages.Printing || leftPage is PrintingPrintManager)
             {
                 competition.CurrentPage = competition.Competition.State == CompetitionState.Finished
-                    ? new StartList(competitionId, round.Id)
+                    ? new CompetitionResult(competitionId, round.Id)
                     : GetMarkingPage(competitionId, round);
             }
             else if (leftPage is EnterMarking || leftPage is EnterMarkingSumOnly || leftPage is NewJudgingMarking || leftPage is JudgingSystem1_0)
@@ -221,8 +221,8 @@ namespace Scrutinus.Navigation
         }
 
         /// <summary>
-        /// The page a competition opens with: the start list before the first round and after the
-        /// end, the qualification of a round waiting for it, else the heats of a round without
+        /// The page a competition opens with: the start list before the first round, the result
+        /// after the end, the qualification of a round waiting for it, else the heats of a round without
         /// drawing and the marks of a drawn round.
         /// </summary>
         public static void SetPageForState(ScrutinusContext context, CompetitionElement competition)
@@ -231,9 +231,13 @@ namespace Scrutinus.Navigation
             var round = dbCompetition.CurrentRound;
             competition.CurrentRound = round;
 
-            if (round == null || dbCompetition.State == CompetitionState.Finished)
+            if (round == null)
             {
-                competition.CurrentPage = new StartList(dbCompetition.Id, round?.Id ?? 0);
+                competition.CurrentPage = new StartList(dbCompetition.Id, 0);
+            }
+            else if (dbCompetition.State == CompetitionState.Finished)
+            {
+                competition.CurrentPage = new CompetitionResult(dbCompetition.Id, round.Id);
             }
             else if (round.State == CompetitionState.Qualification)
             {

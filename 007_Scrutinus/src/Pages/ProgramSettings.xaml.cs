@@ -38,6 +38,7 @@ namespace Scrutinus.Pages
 			ShowNancyControlCommand = new RelayCommand(ShowNancyControl, () => MainWindow.License.TabletServer);
 			SqlServerWizardCommand = new RelayCommand(SqlServerWizard, () => MainWindow.License.SQLServer);
 			ShowPrintManagerCommand = new RelayCommand(ShowPrintManager);
+			DataContext = this;
 		}
 
 		#endregion

@@ -1,6 +1,7 @@
 using DataModel;
 using DataModel.Models;
 using GalaSoft.MvvmLight.Command;
+using General.Drawing;
 using MobileControlLib.Helper;
 using Scrutinus.Dialogs;
 using Scrutinus.Localization;
@@ -304,6 +305,27 @@ namespace Scrutinus.ViewModels
             SetMarks();
             Round.CouplesPerHeat = NumberOfHeats;
             tl.SaveChanges();
+
+            // Without a valid drawing the heats are drawn now: drawing type 1 is random, 3 the
+            // grand slam drawing, any other (or none) the couples in ascending number order.
+            if (!CheckDrawingExists())
+            {
+                DeleteRoundDrawing();
+                var dances = Round.DancesInRound.OrderBy(d => d.SortOrder).ToList();
+                var drawer = Round.DrawingType == 1 ? new RandomDrawer() : Round.DrawingType == 3 ? (IRoundDrawer)new GrandSlamDrawing() : new OrderedDrawer(true);
+                var heatsByDance = drawer.CreateDrawing(Round.Qualifieds.Select(q => q.Participant).ToList(), dances, Math.Max(NumberOfHeats, 1));
+                foreach (var dance in dances)
+                {
+                    var heats = heatsByDance.ContainsKey(dance.Dance.ShortName) ? heatsByDance[dance.Dance.ShortName] : heatsByDance["All Dances"];
+                    for (var heat = 0; heat < heats.Count; heat++)
+                    {
+                        foreach (var participant in heats[heat])
+                        {
+                            tl.Drawings.Add(new Drawing { Round = Round, DanceRound = dance, Participant = participant, Heat = heat });
+                        }
+                    }
+                }
+            }
 
             // Check ejudge
             if (MainWindow.License.Ejudge && Settings.Default.UseInternalMobileControl)
