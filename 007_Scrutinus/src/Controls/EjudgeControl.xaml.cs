@@ -420,16 +420,7 @@ namespace Scrutinus.Controls
         /// </summary>
         private int GetFlags()
         {
-            int flags = 0;
-            flags += Settings.Default.eJudgeHelpmarks1 ? 1 : 0;
-            flags += Settings.Default.eJudgeHelpmarks2 ? 32 : 0;
-            flags += Settings.Default.eJudgetshowHelpmarkOverview ? 2 : 0;
-            flags += Settings.Default.eJudgeallowMultiLastPlaces ? 4 : 0;
-            flags += Settings.Default.eJudgeshowFinalResults ? 8 : 0;
-            flags += Settings.Default.eJudgeshowLift ? 16 : 0;
-            flags += Settings.Default.eJudgeshowLanguageSelection ? 64 : 0;
-            flags += Settings.Default.eJudgeshowLastPlaceButtons ? 128 : 0;
-            return flags;
+            return Dialogs.SettingsDialogs.eJudgeSettings.GetEjudgeFlags();
         }
     }
 }
