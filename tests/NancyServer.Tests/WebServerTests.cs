@@ -80,6 +80,8 @@ namespace NancyServer.Tests
             Assert.Contains("Man25 Miller / Woman25 Miller", this.server.Get("/Round/DrawingWithNames/" + round));
             var rounds = this.server.Get("/Rounds/" + this.server.CompetitionId("Adults Standard"));
             Assert.True(rounds.IndexOf("1. Round") < rounds.IndexOf("Final"));
+            Assert.Contains("/Round/FinalResult/" + this.server.CompetitionId("Adults Standard"), rounds);
+            Assert.DoesNotContain("/Round/FinalResult/", this.server.Get("/Rounds/" + youth));
             Assert.Equal("/Rounds/" + this.server.CompetitionId("Seniors Standard"), this.server.Send("/Round/" + this.server.CompetitionId("Seniors Standard")).Item3);
         }
 
