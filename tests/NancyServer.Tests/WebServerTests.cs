@@ -119,6 +119,28 @@ namespace NancyServer.Tests
         }
 
         [Fact]
+        public void CarouselShowsTheDroppedOutPagesAfterTheLastPageOfTheOnlyRoundOfAFloor()
+        {
+            var final = this.server.RoundId("Adults Standard", "Final");
+            SetFloor("Adults Standard", "B");
+            HttpServer.ShowCarouselDroppedOut = true;
+            HttpServer.MaxCouplesPerPageInCarousel = 1;
+            try
+            {
+                Assert.Contains($"url=/DroppedOutCarousel/{final}/1?floor=B", this.server.Get($"/QualifiedCarousel/{final}/4?floor=B"));
+                var lastDroppedOut = this.server.Get($"/DroppedOutCarousel/{final}/2?floor=B");
+                Assert.Contains("Man16 Miller", lastDroppedOut);
+                Assert.Contains($"url=/QualifiedCarousel/{final}/1?floor=B", lastDroppedOut);
+            }
+            finally
+            {
+                SetFloor("Adults Standard", "A");
+                HttpServer.ShowCarouselDroppedOut = false;
+                HttpServer.MaxCouplesPerPageInCarousel = 4;
+            }
+        }
+
+        [Fact]
         public void ProjectorPagesShowEventRoundHeatQualifiedPricesAndText()
         {
             var youth = this.server.RoundId("Youth Latin", "1. Round");
@@ -199,6 +221,15 @@ namespace NancyServer.Tests
         private static string Page(HtmlGenerator generator, string url, string key = "", string value = "")
         {
             return Encoding.UTF8.GetString(generator.GeneratePage(url, key, value));
+        }
+
+        private static void SetFloor(string competition, string floor)
+        {
+            using (var context = new ScrutinusContext())
+            {
+                context.Competitions.Single(c => c.Title == competition).Floor = floor;
+                context.SaveChanges();
+            }
         }
 
         private static int[] Dances(int roundId)

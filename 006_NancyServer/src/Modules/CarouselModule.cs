@@ -68,9 +68,9 @@ namespace NancyServer.Modules
                         return Response.AsRedirect($"/Carousel{(string.IsNullOrWhiteSpace(floor) ? "" : "?floor=" + floor)}");
                     }
 
-                    // When the next step leaves this round or stays on the same page, the
-                    // dropped-out page is shown next if enabled.
-                    vm.NextPageName = (vm.NextRoundId != roundId || vm.NextPage == page) ?
+                    // When the next step leaves this round or goes back to one of its pages
+                    // (after its last page), the dropped-out page is shown next if enabled.
+                    vm.NextPageName = (vm.NextRoundId != roundId || vm.NextPage <= page) ?
                         (HttpServer.ShowCarouselDroppedOut ? "DroppedOutCarousel" : "QualifiedCarousel") :
                         "QualifiedCarousel";
 
@@ -115,7 +115,7 @@ namespace NancyServer.Modules
                         // round's qualified list.
                         return Response.AsRedirect($"/QualifiedCarousel/{vm.NextRoundId}/1{(string.IsNullOrWhiteSpace(floor) ? "" : "?floor=" + floor)}");
                     }
-                    vm.NextPageName = (vm.NextRoundId != roundId || vm.NextPage == page) ?
+                    vm.NextPageName = (vm.NextRoundId != roundId || vm.NextPage <= page) ?
                         "QualifiedCarousel" :
                         (HttpServer.ShowCarouselDroppedOut ? "DroppedOutCarousel" : "QualifiedCarousel");
                     return View["DroppedOutCarousel", vm];
