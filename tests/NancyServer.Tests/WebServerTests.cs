@@ -187,8 +187,13 @@ namespace NancyServer.Tests
         {
             var adults = this.server.CompetitionId("Adults Standard");
             var generator = new HtmlGenerator();
-            Assert.Contains($"href=\"{adults} Adults_Standard/index.html\"", Page(generator, "/Export", "ids", adults.ToString()));
-            Assert.Contains("1. Round", Page(generator, "/Export/Overview/" + adults));
+            var index = Page(generator, "/Export", "ids", adults.ToString());
+            var overview = Page(generator, "/Export/Overview/" + adults);
+            Assert.Contains($"href=\"{adults} Adults_Standard/index.html\"", index);
+            Assert.Contains("href=\"content/site.css\"", index);
+            Assert.Contains("1. Round", overview);
+            Assert.Contains("href=\"../content/site.css\"", overview);
+            Assert.Contains("href=\"/Content/site.css\"", overview);
             Assert.Contains("Man16 Miller", Page(generator, "/Export/RegisteredCouples/" + adults));
             Assert.Contains("5-6.", Page(generator, "/Export/Result/" + adults));
             Assert.Contains("<td title=\"A SW\">X</td>", Page(generator, "/Export/MarkingTable/" + adults));
