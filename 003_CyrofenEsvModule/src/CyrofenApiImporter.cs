@@ -76,9 +76,9 @@ namespace CyrofenEsvModule
                 competition.Floor = turnier.flaechenId;
                 competition.LastCyrofenDownload = DateTime.Now;
                 this.AddOfficials(competition, turnier.wertungsrichter ?? new List<string>(), 1);
-                this.AddOfficials(competition, new[] { turnier.turnierleiter }, 2);
+                this.AddOfficials(competition, new[] { turnier.turnierleiter }, 5);
                 this.AddOfficials(competition, new[] { turnier.beisitzer }, 4);
-                this.AddOfficials(competition, new[] { turnier.chairman }, 5);
+                this.AddOfficials(competition, new[] { turnier.chairman }, 2);
                 competitions[turnier.id] = competition;
             }
 
@@ -159,9 +159,9 @@ namespace CyrofenEsvModule
             {
                 taenze = competition.Dances.OrderBy(d => d.DanceOrder).Select(d => d.Dance.ShortName).ToList(),
                 wr = GetOfficials(competition, 1),
-                tl = GetOfficials(competition, 2),
+                tl = GetOfficials(competition, 5),
                 bs = GetOfficials(competition, 4),
-                ch = GetOfficials(competition, 5),
+                ch = GetOfficials(competition, 2),
                 vorkommnisse = competition.Report,
                 beginn = competition.ActualStartTime ?? competition.StartTime,
                 ende = competition.EndTime,

@@ -45,7 +45,7 @@ namespace CyrofenEsvModule.Tests
             var books = context.Couples.Single(c => c.ExternalId == "224402").Startbooks.OrderBy(s => s.Section.ShortName).ToList();
             Assert.Equal(new[] { "B>A 150", "C>B 80" }, books.Select(b => $"{b.Class.ClassShortName}>{b.NextClass.ClassShortName} {b.OriginalPoints}").ToArray());
             Assert.Equal(new[] { "DE100001", "DE100002", "DE100003" }, standard.Officials.Where(o => o.Role.Id == 1).Select(o => o.Official.ExternalId).OrderBy(i => i).ToArray());
-            Assert.Equal("Thiel", standard.Officials.Single(o => o.Role.Id == 2).Official.Lastname);
+            Assert.Equal("Thiel", standard.Officials.Single(o => o.Role.Id == 5).Official.Lastname);
         }
 
         [Fact]
@@ -63,6 +63,7 @@ namespace CyrofenEsvModule.Tests
             Assert.Equal("Das Ergebnis wurde gespeichert", messages.Single());
             Assert.Equal(competition.CyrofenJson, File.ReadAllText(this.portal.Received("ergebnis/5001.json")));
             Assert.Contains("\"platzGesamtVon\":2", competition.CyrofenJson);
+            Assert.Contains("\"tl\":[{\"id\":\"DE100010\"", competition.CyrofenJson);
         }
 
         [Fact]
