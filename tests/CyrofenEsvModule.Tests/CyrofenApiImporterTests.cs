@@ -30,6 +30,7 @@ namespace CyrofenEsvModule.Tests
 
             Assert.Equal(1001, ev.id);
             Assert.Equal("Frühjahrspokal Musterstadt", ev.titel);
+            Assert.Equal(new DateTime(2026, 4, 18), ev.datumVon.Date);
         }
 
         [Fact]

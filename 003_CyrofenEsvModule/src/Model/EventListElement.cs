@@ -9,9 +9,9 @@ namespace CyrofenEsvModule.Model
     {
         public int id { get; set; }
 
-        public DateTime datumVon { get; set; }
+        public DateTimeOffset datumVon { get; set; }
 
-        public DateTime datumBis { get; set; }
+        public DateTimeOffset datumBis { get; set; }
 
         public string ort { get; set; }
 
