@@ -51,6 +51,24 @@ namespace General.Tests
             Assert.Equal(new[] { "11:2:3", "12:1:3", "13:3:6" }, data.Participants.Select(p => $"{p.Number}:{p.PlaceFrom}:{p.Points}"));
         }
 
+        /// <summary>
+        /// Samba 11:1 12:4 13:2 14:5 15:3 16:6, Rumba 11:3 12:1 13:5 14:2 15:4 16:6: 13, 14 and 15
+        /// tie on 7 for place 3 with one 3rd or better each, sums 2, 2 and 3. Rule 10 leaves only
+        /// 13 and 14 for rule 11, where 14 has 6 of 10 marks 4th or better: 14 3rd; then rule 10
+        /// again: 15 4th, 13 5th.
+        /// </summary>
+        [Fact]
+        public void Rule11TakesOnlyTheCouplesRule10LeftTied()
+        {
+            var data = new TestData(6, 5, new[] { "Samba", "Rumba" }, true, MarkingTypes.Skating);
+            data.Places(0, "142536", "143526", "152436", "241536", "142635");
+            data.Places(1, "315246", "415236", "415236", "315246", "325146");
+
+            SkatingHelper.CreateViewModel(data.Context, data.Round);
+
+            Assert.Equal(new[] { "13:5", "14:3", "15:4" }, data.Participants.Skip(2).Take(3).Select(p => $"{p.Number}:{p.PlaceFrom}"));
+        }
+
         [Theory]
         [InlineData(4, new[] { 154.0, 153, 142, 141 }, new[] { 1, 2, 2, 3 })]
         [InlineData(6, new[] { 231.0, 230, 213, 212 }, new[] { 1, 2, 2, 3 })]

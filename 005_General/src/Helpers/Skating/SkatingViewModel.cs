@@ -180,9 +180,9 @@ namespace Helpers.Skating
                     var rule11Candidates = new List<CoupleResult>();
 
                     // Still-tied couples are ordered by their count of places at or better than
-                    // the current place. Only the group with the highest count goes on to Rule11
-                    // in this pass.
-                    var candidatess = candidates.Where(c => c.IsResolved == false).OrderByDescending(o => o.NumberPlaces[placeToGive - 1]).GroupBy(r => r.NumberPlaces[placeToGive -1]);
+                    // the current place, then by the sum of those places. Only the group with the
+                    // highest count and lowest sum goes on to Rule11 in this pass.
+                    var candidatess = candidates.Where(c => c.IsResolved == false).OrderByDescending(o => o.NumberPlaces[placeToGive - 1]).ThenBy(o => o.Sums[placeToGive - 1]).GroupBy(r => new { Count = r.NumberPlaces[placeToGive - 1], Sum = r.Sums[placeToGive - 1] });
                     placeToGive = HandleRule11(candidatess.First().ToList(), rule11Candidates);
                     rule11Candidates.Where(c => c.IsResolved).ToList().ForEach(c =>
                     {
@@ -286,28 +286,9 @@ namespace Helpers.Skating
                 }
             }
 
-            var nextPlace = SkatingHelper.CalculateSkating(maxPlace, placeToGive, numberOfCouples, rule11Candidates.Cast<SkatingModelBase>().ToList(), false, false, true);
-
-            // If only two left then give them the last place
-            if (rule11Candidates.Count() == 2)
-            {
-                // If the calculation resolved just one of a pair, the other must take the place
-                // that follows.
-                if (rule11Candidates.Count(c => c.IsResolved == false) == 1)
-                {
-                    CoupleResult couple = rule11Candidates.First(c => c.IsResolved == false);
-                    couple.IsResolved = true;
-                    couple.Place = nextPlace;
-                    couple.PlaceFrom = nextPlace;
-                    couple.PlaceTo = nextPlace;
-
-                    couple.Sums[placeToGive - 1] = 0;
-                    SkatingHelper.ResetSkatingSumsAndPlaces(nextPlace + 1, Participants.Count, couple);
-                    nextPlace++;
-                }
-            }
-
-            return nextPlace;
+            // A couple left over goes back to Rule10 with the rest of its tie group (when it is
+            // the last one there, it takes the next place).
+            return SkatingHelper.CalculateSkating(maxPlace, placeToGive, numberOfCouples, rule11Candidates.Cast<SkatingModelBase>().ToList(), false, false, true);
         }
     }
 }
