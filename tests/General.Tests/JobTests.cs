@@ -129,8 +129,8 @@ namespace General.Tests
 
         /// <summary>
         /// Per dance (by name) the judge's couples are joined (by number for crosses, by mark in
-        /// a final) and hashed with SHA-1; the hash of those hashes gives (byte 18 * 256 + byte 19)
-        /// mod 10000.
+        /// a final, by number with their four marks in JS 2.0) and hashed with SHA-1; the hash of
+        /// those hashes gives (byte 18 * 256 + byte 19) mod 10000.
         /// </summary>
         [Fact]
         public void JudgesChecksumCoversTheirMarks()
@@ -144,6 +144,19 @@ namespace General.Tests
             final.Places(0, "231", "123");
             final.Places(1, "312", "213");
             Assert.Equal(Checksum("121311", "131112"), ChecksumHelper.CalculateChecksum(final.Round, final.Judges[0]));
+
+            var js2 = new TestData(2, 2, new[] { "Tango", "Slow Waltz" }, true, MarkingTypes.Js2);
+            for (int c = 0; c < 2; c++)
+            {
+                for (int d = 0; d < 2; d++)
+                {
+                    js2.Add(1, d, c, m => { m.MarkA = 9; });
+                    js2.Add(0, d, c, m => { m.MarkA = 7.5 + c; m.MarkB = 8; m.MarkC = 6.25 + d; m.MarkD = 9; });
+                }
+            }
+
+            js2.Context.SaveChanges();
+            Assert.Equal(Checksum("11:7.5,8,7.25,9;12:8.5,8,7.25,9", "11:7.5,8,6.25,9;12:8.5,8,6.25,9"), ChecksumHelper.CalculateChecksum(js2.Round, js2.Judges[0]));
         }
 
         private static string Checksum(params string[] perDance)

@@ -2,6 +2,7 @@ using DataModel.Models;
 using DataModel.Wrapper;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -31,7 +32,32 @@ namespace Helpers.Checksum
 
         private static string CalculateChecksumJs2(Round round, Official official)
         {
-            return "";
+            // The judge's four component marks (MarkA to MarkD) of each couple, per dance.
+            var dances = round.Markings.Where(m => m.Judge.Id == official.Id)
+                .GroupBy(g => new { g.Dance.Id }).ToList();
+
+            var danceInRound = round.Markings.GroupBy(m => m.Dance)
+                .Select(d => d.Key)
+                .OrderBy(d => d.DanceName)
+                .ToList();
+
+            List<byte> buffer = new List<byte>();
+
+            foreach (var dance in danceInRound)
+            {
+                var danceMarkings = dances.FirstOrDefault(m => m.Key.Id == dance.Id);
+
+                if (danceMarkings != null)
+                {
+                    // Couples in number order, each as "number:A,B,C,D" with a dot as decimal
+                    // separator, so the hash does not depend on the machine's culture.
+                    var markings = string.Join(";", danceMarkings.OrderBy(m => m.Participant.Number)
+                        .Select(m => string.Format(CultureInfo.InvariantCulture, "{0}:{1},{2},{3},{4}", m.Participant.Number, m.MarkA, m.MarkB, m.MarkC, m.MarkD)));
+                    buffer.AddRange(Hash(markings));
+                }
+            }
+
+            return CalculateChecksumHash(buffer).ToString();
         }
 
         private static string CalculatChecksumSkating(Round round, Official judge)
