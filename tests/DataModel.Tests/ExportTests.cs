@@ -28,9 +28,9 @@ namespace DataModel.Tests
             var couples = new[] { new Couple { FirstMan = "Max", LastMan = "Berg", FirstWoman = "Eva", LastWoman = "Dahl", Country = "Germany" }, new Couple { FirstMan = "Team", IsTeam = true, Country = "Chile" } };
             for (var i = 0; i < couples.Length; i++)
             {
-                var participant = new Participant { Number = 10 + i, Couple = couples[i], Competition = competition, PlaceFrom = 2 - i, Points = 2.5 * i };
+                var participant = new Participant { Number = 10 + i, Couple = couples[i], Competition = competition, PlaceFrom = 2 - i, Points = 2.5 * (1 - i) };
                 competition.Participants.Add(participant);
-                round.Qualifieds.Add(new Qualified { Round = round, Participant = participant, PlaceFrom = 2 - i, Points = 2.5 * i });
+                round.Qualifieds.Add(new Qualified { Round = round, Participant = participant, PlaceFrom = 2 - i, Points = 2.5 * (1 - i) });
             }
 
             context.Rounds.Add(round);
@@ -57,9 +57,12 @@ namespace DataModel.Tests
                 ExportWDSG.ExportWDSGFile(context, round.Id, database.Folder);
 
                 var samba = Lines(database.Folder, "WG1", "Final", "Samba", "data.csv");
-                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score", "10,2,Max_Berg/Eva_Dahl,GER,0", "11,1,Team,Chile,2.5" }, samba);
+                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score", "10,2,Max_Berg/Eva_Dahl,GER,2.5", "11,1,Team,Chile,0" }, samba);
                 Assert.Equal(samba, Lines(database.Folder, "WG1", "Final", "Jive", "data.csv"));
-                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score", "11,1,Team,Chile,2.500", "10,2,Max_Berg/Eva_Dahl,GER,0.000" }, Lines(database.Folder, "WG1", "Overall", "data.csv"));
+                // The round's and the competition's standings in rank order (skating sums: lower is better).
+                var standing = new[] { "Start number,Rank,Name,Country,Score", "11,1,Team,Chile,0.000", "10,2,Max_Berg/Eva_Dahl,GER,2.500" };
+                Assert.Equal(standing, Lines(database.Folder, "WG1", "Final", "Current", "data.csv"));
+                Assert.Equal(standing, Lines(database.Folder, "WG1", "Overall", "data.csv"));
                 // The numbers are written in en-US format and the caller keeps its culture.
                 Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
             }

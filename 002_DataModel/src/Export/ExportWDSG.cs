@@ -240,8 +240,8 @@ namespace DataModel.Export
         }
 
         /// <summary>
-        /// Writes the overall standings for the whole competition, highest points first, ties by
-        /// start number.
+        /// Writes the overall standings for the whole competition in rank order, ties by start
+        /// number.
         /// </summary>
         public static void ExportOverall(string path, Round round, ScrutinusContext context)
         {
@@ -262,7 +262,7 @@ namespace DataModel.Export
 
             sw.WriteLine("Start number,Rank,Name,Country,Score");
 
-            var participants = context.Participants.Where(p => p.Competition.Id == round.Competition.Id).OrderByDescending(o => o.Points).ThenBy(o => o.Number);
+            var participants = context.Participants.Where(p => p.Competition.Id == round.Competition.Id).OrderBy(o => o.PlaceFrom).ThenBy(o => o.Number);
 
             foreach (Participant participant in participants)
             {
@@ -275,8 +275,28 @@ namespace DataModel.Export
             Thread.CurrentThread.CurrentCulture = culture;
         }
 
+        /// <summary>
+        /// Writes the round's standings over all its dances to Current\data.csv in the round
+        /// folder, in rank order as the overall standings.
+        /// </summary>
         private static void ExportCurrent(string path, Round round, ScrutinusContext context)
         {
+            var currentPath = path + "\\Current";
+            if (!Directory.Exists(currentPath))
+            {
+                Directory.CreateDirectory(currentPath);
+            }
+
+            StreamWriter sw = new StreamWriter(currentPath + "\\data.csv", false, Encoding.UTF8);
+            sw.WriteLine("Start number,Rank,Name,Country,Score");
+
+            foreach (var qualified in round.Qualifieds.OrderBy(q => q.PlaceFrom).ThenBy(q => q.Participant.Number))
+            {
+                var isocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
+
+                sw.WriteLine("{0},{1},{2},{3},{4:0.000}", qualified.Participant.Number, qualified.PlaceFrom ?? 0, getName(qualified.Participant), isocCode != null ? isocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
+            }
+            sw.Close();
         }
 
         /// <summary>
