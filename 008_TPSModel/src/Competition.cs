@@ -199,6 +199,7 @@ namespace TPSModel
         private readonly string startClass;
         private bool transmitToWdsf;
         private readonly string type;
+        private List<Competitor> unknownCouples;
         #endregion
 
         #region Loaders
@@ -264,11 +265,12 @@ namespace TPSModel
 
         /// <summary>
         /// Rows whose couple id is not in Model.Instance.Couples are skipped, so Couples holds only
-        /// known couples.
+        /// known couples; SaveStartList writes them back as they were read.
         /// </summary>
         private void LoadStartlist()
         {
             Couples = new List<Competitor>();
+            unknownCouples = new List<Competitor>();
             string file = string.Format(dataPath + @"\{0:0000}Sl.dat", Id);
             if (!File.Exists(file))
                 return;
@@ -281,8 +283,11 @@ namespace TPSModel
                     int id = int.Parse(data[0]);
                     Couple couple = Model.Instance.Couples.SingleOrDefault(c => c.Id == id);
                     if (couple == null)
+                    {
+                        unknownCouples.Add(new Competitor { Number = int.Parse(data[1]), RawData = data });
                         continue;
-                        
+                    }
+
                     // A trailing ";" is stripped from fields 13 and 14, so "5;" parses as 5 and an
                     // empty field gives 0. The stripped values stay in RawData and are what
                     // SaveStartList writes back.
@@ -316,7 +321,7 @@ namespace TPSModel
                     }
 
                     // Any other code leaves State at its default. SaveStartList writes these same
-                    // three codes back.
+                    // three codes back, and any other code as it was read.
                     switch (data[6])
                     {
                         case "-":
@@ -338,15 +343,16 @@ namespace TPSModel
         }
 
         /// <summary>
-        /// Rewrites the start list ordered by Number, one RawData row per couple with ";" after
-        /// each field. Field 6 is replaced by the current State code. ASCII encoding turns
-        /// non-ASCII characters into "?".
+        /// Rewrites the start list ordered by Number, one RawData row per couple (rows of unknown
+        /// couples included) with ";" after each field. Field 6 is replaced by the current State
+        /// code, or kept as read for another state. ASCII encoding turns non-ASCII characters into
+        /// "?".
         /// </summary>
         public void SaveStartList()
         {
             using (var s = new StreamWriter(string.Format(dataPath + @"\{0:0000}Sl.dat", Id), false, Encoding.ASCII))
             {
-                foreach (Competitor couple in Couples.OrderBy(c => c.Number))
+                foreach (Competitor couple in Couples.Concat(unknownCouples).OrderBy(c => c.Number))
                 {
                     for (int i = 0; i < couple.RawData.Count(); i++)
                     {
@@ -362,6 +368,9 @@ namespace TPSModel
                                     break;
                                 case CoupleState.Missing:
                                     s.Write("F;");
+                                    break;
+                                default:
+                                    s.Write(couple.RawData[6] + ";");
                                     break;
                             }
                         }
@@ -543,6 +552,10 @@ namespace TPSModel
                         {
                             int id = int.Parse(c);
                             Competitor couple = Couples.SingleOrDefault(c1 => c1.Couple.Id == id);
+                            // Couples not in the start list are skipped, as LoadStartlist skips
+                            // unknown couples.
+                            if (couple == null)
+                                continue;
                             cs.Add(couple);
                             // A couple dancing several dances appears only once in Qualified, in
                             // order of first appearance.

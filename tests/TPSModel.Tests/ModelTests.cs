@@ -46,8 +46,8 @@ namespace TPSModel.Tests
             this.Write("0001Ckp.dat", "1;V", "1;Z;1", "1;E");
             this.Write("0001TdCtrl.dat", ";;;;;;;;.T.;;.F.");
             this.Write("0001Sl.dat", "1;11;;;;;-;2;;\"E;\";\"\";;;\"1;\";\"1;\"", "2;12;;;;;E;0;;\"Z;\";1;;;\"\";\"\"",
-                "3;13;;;;;F;0;;\" ;\";\"\";;;;", "9;19;;;;;-;0;;\"E;\";\"\";;;;");
-            this.Write("0001RlV1.dat", "1;\"1;2;3\"", "2;\"1;2\";\"3\"");
+                "3;13;;;;;F;0;;\" ;\";\"\";;;;", "9;19;;;;;X;0;;\"E;\";\"\";;;;");
+            this.Write("0001RlV1.dat", "1;\"1;2;3\"", "2;\"1;2;9\";\"3\"");
             this.Write("0001RlZ1.dat", "1;\"1;2\"", "1;\"1;2\"");
             this.Write("0001WtV1.dat", "1;x;2;A;\"X;X\";x;B;\"X;\";x", "2;x;2;A;\"\";x;B;\"0\";x", "9;x;1;A;\"X;X\";x");
             for (int i = 1; i <= 20; i++)
@@ -100,7 +100,7 @@ namespace TPSModel.Tests
             comp.Couples[2].State = CoupleState.Dancing;
             comp.SaveStartList();
 
-            Assert.Equal(new[] { "F", "E", "-" },
+            Assert.Equal(new[] { "F", "E", "-", "X" },
                 File.ReadAllLines(Path.Combine(this.path, "0001Sl.dat")).Select(l => Model.TPSSplitter(l)[6]));
             Assert.True(File.Exists(Path.Combine(this.path, "Touch.TuStl.0001." + Environment.MachineName + ".dat")));
 
