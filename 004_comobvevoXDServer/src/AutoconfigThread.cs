@@ -154,8 +154,8 @@ namespace com.obvevo.XD_Server
                 }
                 catch (Exception e)
                 {
-                    ServerCore.WriteLine(e.Message);
-                    ServerCore.WriteLine("Error sending config" + e.Message);
+                    ServerCore.WriteLine("{0}", e.Message);
+                    ServerCore.WriteLine("Error sending config{0}", e.Message);
                 }
             }
         }

@@ -71,7 +71,7 @@ namespace com.obvevo.XD_Server
             }
             catch (Exception e1)
             {
-                ServerCore.WriteLine("Could not Ping User " + user + ": " + e1.Message);
+                ServerCore.WriteLine("Could not Ping User {0}: {1}", user, e1.Message);
                 return 1;
             }
             finally
@@ -88,7 +88,7 @@ namespace com.obvevo.XD_Server
             var address = UserManager.GetAddress(user);
             if(address == null)
             {
-                ServerCore.WriteLine("Could not find address for device " + user + " please restart ejudge on this device");
+                ServerCore.WriteLine("Could not find address for device {0} please restart ejudge on this device", user);
                 return 10;
             }
             try
@@ -214,7 +214,9 @@ namespace com.obvevo.XD_Server
                         tps.Receiver = tpsMsg.FReceiver;
 
                         var endPoint1 = (IPEndPoint) tcpClient.Client.RemoteEndPoint;
-                        UserManager.Logon(tps.Sender, endPoint1.Address);
+                        // A frame without a sender is given one from the device's address below.
+                        if (tps.Sender != null)
+                            UserManager.Logon(tps.Sender, endPoint1.Address);
                         break;
 
                     default:

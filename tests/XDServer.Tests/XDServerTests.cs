@@ -35,6 +35,10 @@ namespace XDServer.Tests
                 device.Send(new TPSMessage { FSender = "dev2", FTargetId = 7, FDoCmd = "cmd", FMsgData = "data", FReceiver = "tps", FResponseId = 5 });
                 var tps = this.server.Next(m => m.TargetId == 7);
                 Assert.Equal(new object[] { "dev2", "cmd", "data", "tps", 5 }, new object[] { tps.Sender, tps.DoCmd, tps.MsgData, tps.Receiver, tps.ResponseId });
+
+                // without a sender the frame is the device's that logged on from its address
+                Assert.Equal(1, device.Send(new TPSMessage { FTargetId = 8 }));
+                Assert.Equal("dev2", this.server.Next(m => m.TargetId == 8).Sender);
             }
         }
 
@@ -43,12 +47,11 @@ namespace XDServer.Tests
         {
             using (var device = new Device("127.0.0.3", this.server.Port))
             {
-                device.Send(new LogonMessage { User = "dev3" });
-                this.server.OutQueue.Send(new TMQeJSMsg { TargetId = 9, Receiver = "dev3", MsgData = "for dev3", TimeStamp = DateTime.Now });
-                Thread.Sleep(2000); // the device does not listen yet: the server holds the message
+                this.server.OutQueue.Send(new TMQeJSMsg { TargetId = 9, Receiver = "dev{3}", MsgData = "for dev3", TimeStamp = DateTime.Now });
+                Thread.Sleep(2000); // the device has not logged on yet: the server holds the message
 
                 device.Listen();
-                device.Send(new LogonMessage { User = "dev3" });
+                device.Send(new LogonMessage { User = "dev{3}" });
                 Assert.True(device.Received.TryTake(out var json, 25000));
                 var msg = COMMessage.FromJson<TPSMessage>(Encoding.UTF8.GetBytes(json));
                 Assert.Equal(new object[] { "for dev3", 9 }, new object[] { msg.FMsgData, msg.FTargetId });
@@ -68,10 +71,10 @@ namespace XDServer.Tests
         {
             using (var device = new Device("127.0.0.4", this.server.Port))
             {
-                device.Send(new LogonMessage { User = "dev4" });
+                device.Send(new LogonMessage { User = "dev{4}" });
             }
 
-            Assert.NotNull(this.server.Next(m => m.TargetId == 3 && m.Sender == "dev4", 25));
+            Assert.NotNull(this.server.Next(m => m.TargetId == 3 && m.Sender == "dev{4}", 25));
         }
 
         [Fact]
@@ -96,10 +99,12 @@ namespace XDServer.Tests
         }
 
         [Fact]
-        public void UnknownAccessPointIsRefused()
+        public void UnknownAccessPointAndMalformedRequestAreRefused()
         {
             Assert.Null(this.server.AutoConfigure("127.0.0.7", "other;other-key"));
             Assert.DoesNotContain("other-key", File.ReadAllText(this.server.DevicesFile));
+            Assert.Null(this.server.AutoConfigure("127.0.0.7", "{garbage}"));
+            Assert.Equal("eJS130", this.server.AutoConfigure("127.0.0.7", "ap1;seeded-key"));
         }
 
         [Fact]
