@@ -9,6 +9,7 @@ using General;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using MahApps.Metro.SimpleChildWindow;
+using Scrutinus.Dialogs;
 using Scrutinus.Dialogs.DialogViewModels;
 using Scrutinus.Navigation;
 using Scrutinus.Pages;
@@ -272,6 +273,24 @@ namespace Scrutinus
             }
 
             NextState();
+        }
+
+        private void ImportLegacyTps_OnClick(object sender, RoutedEventArgs e)
+        {
+            ShowDialog(new ImportLegacyTps(), null, 500, 250);
+        }
+
+        private void ImportCyrofenCompetition_OnClick(object sender, RoutedEventArgs e)
+        {
+            ShowDialog(new ImportCyrofenCompetition(), null, 500, 400);
+        }
+
+        /// <summary>
+        /// A child window, so that the control's Close closes it and not the main window.
+        /// </summary>
+        private void CompetitionStates_OnClick(object sender, RoutedEventArgs e)
+        {
+            ShowChildWindow(new CompetitionStatesControl(), "Competition states");
         }
 
         private void EditParticipants_OnClick(object sender, RoutedEventArgs e)

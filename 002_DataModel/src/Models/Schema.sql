@@ -533,3 +533,30 @@ INSERT INTO [Roles] ([Id], [RoleLong], [RoleShort]) VALUES
     (3, 'Scrutineer', 'SC'),
     (4, 'Associate', 'AS'),
     (5, 'Speaker', 'SP');
+
+-- Rows the TPS import refers to by Id: its dance codes (1-5 standard, 6-10 latin, as the CYROFEN judging
+-- sheets split them), competition type 1, and the age group and class it falls back to.
+INSERT INTO [Sections] ([Id], [SectionName], [ShortName], [IsTeam]) VALUES
+    (1, 'Standard', 'Std', 0),
+    (2, 'Latin', 'Lat', 0);
+
+INSERT INTO [Dances] ([Id], [DanceName], [ShortName], [DefaultOrder], [Section_Id]) VALUES
+    (1, 'Slow Waltz', 'LW', 1, 1),
+    (2, 'Tango', 'T', 2, 1),
+    (3, 'Viennese Waltz', 'WW', 3, 1),
+    (4, 'Slow Foxtrot', 'SL', 4, 1),
+    (5, 'Quickstep', 'Q', 5, 1),
+    (6, 'Samba', 'S', 6, 2),
+    (7, 'Cha Cha Cha', 'CC', 7, 2),
+    (8, 'Rumba', 'R', 8, 2),
+    (9, 'Paso Doble', 'PD', 9, 2),
+    (10, 'Jive', 'J', 10, 2);
+
+INSERT INTO [CompetitionTypes] ([Id], [TypeString], [IsFormation], [IsJMD]) VALUES
+    (1, 'Competition', 0, 0);
+
+INSERT INTO [AgeGroups] ([Id], [AgeGroupName], [ShortName]) VALUES
+    (7, 'Adult', 'Adult');
+
+INSERT INTO [Classes] ([Id], [ClassLongName], [ClassShortName], [OrderWhenCombined]) VALUES
+    (8, 'Other', 'Other', 0);

@@ -13,6 +13,7 @@ namespace Scrutinus.Dialogs
         public ImportCyrofenCompetition()
         {
             InitializeComponent();
+            DataContext = new ImportCyrofenCompetitionViewModel();
         }
     }
 }
