@@ -47,6 +47,7 @@ namespace Scrutinus.Controls
 			Sections = new ObservableCollection<Section>();
 			CompetitionTypes = new ObservableCollection<CompetitionType>();
 			AgeGroups = new ObservableCollection<AgeGroup>();
+			Classes = new ObservableCollection<Class>();
 			Stars = ComboBoxItemSources.GetStarTypeList();
 			FirstRoundTypes = ComboBoxItemSources.GetFirstRoundType();
 			FinalTypes = ComboBoxItemSources.GetMarkingTypeList();
@@ -102,6 +103,8 @@ namespace Scrutinus.Controls
 		public ICommand AddDanceCommand { get; set; }
 
 		public ObservableCollection<AgeGroup> AgeGroups { get; set; }
+
+		public ObservableCollection<Class> Classes { get; set; }
 
 		public ObservableCollection<Dance> AllDances { get; set; }
 
@@ -492,6 +495,7 @@ namespace Scrutinus.Controls
 			AllDances.AddRange(c.Dances);
 			Sections.AddRange(c.Sections);
 			AgeGroups.AddRange(c.AgeGroups);
+			Classes.AddRange(c.Classes);
 			CompetitionTypes.AddRange(c.CompetitionTypes);
 
 			OnCompetitionChanged();

@@ -617,7 +617,7 @@ namespace Scrutinus.ViewModels
             }
 
             // Only a warning: a missing TL licence for role 5 or role 4 does not stop the start.
-            if(Competition.CompetitionType.CompetitionRule.AssosiateRequired)
+            if(Competition.CompetitionType.CompetitionRule?.AssosiateRequired == true)
             {
                 //check for tl
                 var missingLicences = Competition.Officials
@@ -632,7 +632,7 @@ namespace Scrutinus.ViewModels
                 }
             }
 
-            if(Competition.CompetitionType.CompetitionRule.AssosiateRequired)
+            if(Competition.CompetitionType.CompetitionRule?.AssosiateRequired == true)
             {
                 //check for tl
                 var missingLicences = Competition.Officials
@@ -1302,10 +1302,10 @@ namespace Scrutinus.ViewModels
 
                                   // required to get the infos about new available classes
                                   AvailableClasses.Clear();
-                                  // Unlike the constructor, this requires a mapping and lists only
-                                  // the mapped classes, without the extra classes added there.
-                                  var mapping = Competition.Section.AgeGroupClassesMappings.Single(m => m.AgeGroup.Id == Competition.AgeGroup.Id);
-                                  foreach(var c in mapping.Classes)
+                                  // Lists only the mapped classes, without the extra classes the
+                                  // constructor adds; as there, every class without a mapping.
+                                  var mapping = Competition.Section.AgeGroupClassesMappings.SingleOrDefault(m => m.AgeGroup.Id == Competition.AgeGroup.Id);
+                                  foreach(var c in mapping != null ? mapping.Classes : tl.Classes.ToList())
                                   {
                                       AvailableClasses.Add(c);
                                   }
