@@ -126,8 +126,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         private void DisqualifyRecalculatePlaces()
         {
-            originalPlace = participant.PlaceFrom.Value;
-
+            // The place comes from the couple's qualified entry of this round; a couple still
+            // dancing has no place of its own yet.
             RemoveParticipantAsDisqualifed();
 
             var participants = context.Participants.Where(p => p.Competition.Id == Round.Competition.Id && p.PlaceFrom >= originalPlace);

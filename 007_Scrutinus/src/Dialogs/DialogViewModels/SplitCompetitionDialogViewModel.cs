@@ -168,10 +168,10 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         private void AddParticipantsToCompetition(Competition newCompetition, int fromPlace, int toPlace)
         {
-            // Only qualified records whose whole place span lies inside [fromPlace, toPlace] are
-            // taken, so a shared place crossing a range boundary, such as 6-7 against ranges 1-6
-            // and 7-13, puts the couple in neither competition.
-            var qualifieds = DatabaseContext.Qualifieds.Where(q => q.Round.Competition.Id == Competition.Id && q.PlaceFrom >= fromPlace && q.PlaceTo <= toPlace).Select(q => q.Participant);
+            // Only qualified records of the current round whose whole place span lies inside
+            // [fromPlace, toPlace] are taken, so a shared place crossing a range boundary, such as
+            // 6-7 against ranges 1-6 and 7-13, puts the couple in neither competition.
+            var qualifieds = DatabaseContext.Qualifieds.Where(q => q.Round.Id == Competition.CurrentRound.Id && q.PlaceFrom >= fromPlace && q.PlaceTo <= toPlace).Select(q => q.Participant);
             foreach (var participant in qualifieds)
             {
                 var newParticipant = new Participant
