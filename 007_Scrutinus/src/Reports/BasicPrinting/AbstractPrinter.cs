@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using System.Xml.Linq;
 using DataModel.Models;
 using Scrutinus.Localization;
 using Scrutinus.Reports.BasicPrinting.Controls;
@@ -282,7 +283,8 @@ namespace Scrutinus.Reports.BasicPrinting
 
         /// <summary>
         /// Shows the document in a viewer, or sends it to the named print queue (the default
-        /// queue when empty) with the given orientation, copies and input bin.
+        /// queue when empty or "Standard", as the print manager names it) with the given
+        /// orientation, copies and input bin (the bin's display text that the print manager stores).
         /// </summary>
         public void PrintDocument(bool preview, string printer, PageOrientation orientation, int copies, string jobName, string inputBin)
         {
@@ -299,14 +301,17 @@ namespace Scrutinus.Reports.BasicPrinting
                 return;
             }
 
-            var queue = string.IsNullOrEmpty(printer)
+            var queue = string.IsNullOrEmpty(printer) || printer == "Standard"
                 ? LocalPrintServer.GetDefaultPrintQueue()
                 : new LocalPrintServer().GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections })
                     .First(q => q.FullName == printer || q.Name == printer);
             var ticket = queue.DefaultPrintTicket.Clone();
             ticket.CopyCount = Math.Max(1, copies);
             ticket.PageOrientation = orientation;
-            if (Enum.TryParse(inputBin, out InputBin bin))
+            var binName = XElement.Load(queue.GetPrintCapabilitiesAsXml()).Elements()
+                .Where(f => f.Name.LocalName == "Feature" && (string)f.Attribute("name") == "psk:JobInputBin").Elements()
+                .FirstOrDefault(o => o.Name.LocalName == "Option" && o.Value == inputBin)?.Attribute("name")?.Value;
+            if (Enum.TryParse(binName?.Substring(binName.IndexOf(':') + 1), out InputBin bin))
             {
                 ticket.InputBin = bin;
             }
