@@ -173,7 +173,8 @@ namespace Scrutinus.Dialogs
 
             private void CloseWindow()
             {
-                MainWindow.MainWindowHandle.CloseDialog();
+                // The designer is a page of the settings: closing returns there.
+                MainWindow.MainWindowHandle.SetActivePage(new Pages.ProgramSettings());
             }
 
             private void CopyWinnerCertificate()

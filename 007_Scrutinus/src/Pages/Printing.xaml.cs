@@ -20,6 +20,7 @@ namespace Scrutinus.Pages
 
 		private PrintingViewModel model;
 		private string printConfiguration;
+		private Round laufzettelRound;
 
 		#endregion
 
@@ -51,7 +52,7 @@ namespace Scrutinus.Pages
 			model.SaveConfiguration(printConfiguration);
 			if (model.Laufzettel.Print)
 			{
-				PrintLaufzettel(false, CurrentRound, model);
+				PrintLaufzettel(false, laufzettelRound, model);
 			}
 		}
 
@@ -110,6 +111,7 @@ namespace Scrutinus.Pages
 			// Run-sheet printing starts ticked whenever it is possible, so it is not forgotten
 			// before moving on.
 			model.Laufzettel.Print = model.Laufzettel.Enabled;
+			laufzettelRound = round;
 
 			// Round type ids 1 to 3 have no final result yet, so final reports are switched off
 			// and drawing reports on.
