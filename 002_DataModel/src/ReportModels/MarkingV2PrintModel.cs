@@ -1,10 +1,13 @@
 namespace DataModel.ReportModels
 {
     /// <summary>
-    /// One printed marking sheet of the judging system 2, listed per key in MarkingV2Model. Nothing
-    /// reads a member of it yet.
+    /// One couple of a dance in MarkingV2Model: its start number and the mark of each judge, in the
+    /// order of the model's judges.
     /// </summary>
     public class MarkingV2PrintModel
     {
+        public int Number { get; set; }
+
+        public string[] Marks { get; set; }
     }
 }

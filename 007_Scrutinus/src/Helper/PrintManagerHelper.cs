@@ -76,29 +76,42 @@ namespace Scrutinus.Helper
                 if (printJob.PrintDefinition.PrintReportType.Contains("WinnerCertificatePrinter"))
                 {
                     var dlg = new CertificateDialog(round.Qualifieds.Select(q => q.Participant), roundToPrint,
-                        printJob.PrintDefinition.Printer.PrintQueueName);
+                        printJob.PrintDefinition.Printer?.PrintQueueName);
 
                     MainWindow.MainWindowHandle.ShowDialog(dlg, CertificateDialogClosed, 300, 300);
                 }
                 else
                 {
-                #region Construct Printer
+                    // Run sheets are one document per couple of the round that needs one, the other
+                    // reports one document each.
+                    var participants = printJob.PrintDefinition.PrintReportType.Contains("LaufzettelPrinter")
+                        ? PrintHelper.GetLaufzettelParticipants(roundToPrint)
+                        : new List<Participant> { null };
+                    foreach (var participant in participants)
+                    {
+                        #region Construct Printer
 
-                try
-                {
-                    printer = ConstructPrinter(printJob.PrintDefinition.PrintReportType, context, competition, roundToPrint);
-                }
-                catch (Exception ex)
-                {
+                        try
+                        {
+                            printer = ConstructPrinter(printJob.PrintDefinition.PrintReportType, context, competition, roundToPrint, participant);
+                        }
+                        catch (Exception ex)
+                        {
 
-                    ScrutinusContext.WriteLogEntry(ex);
-                    continue;
-                }
+                            ScrutinusContext.WriteLogEntry(ex);
+                            continue;
+                        }
 
-                #endregion
+                        #endregion
 
-                printPage.Print(printer, false, false, printJob.PrintDefinition.Printer.PrintQueueName,
-                    printJob.Copies, printJob.PrintDefinition.ReportName, printJob.PrintDefinition.Printer.InputBin);
+                        if (printer == null)
+                        {
+                            continue;
+                        }
+
+                        printPage.Print(printer, false, false, printJob.PrintDefinition.Printer?.PrintQueueName,
+                            printJob.Copies, printJob.PrintDefinition.ReportName, printJob.PrintDefinition.Printer?.InputBin);
+                    }
                 }
             }
         }
@@ -240,7 +253,7 @@ namespace Scrutinus.Helper
         }
 
         private static AbstractPrinter ConstructPrinter(string reportType, ScrutinusContext context, Competition competition,
-            Round round)
+            Round round, Participant participant)
         {
             var prnType = Type.GetType(reportType);
             if (prnType == null)
@@ -254,6 +267,15 @@ namespace Scrutinus.Helper
                 return (AbstractPrinter)Activator.CreateInstance(prnType);
             }
 
+            return (AbstractPrinter)ctor.Invoke(GetConstructorArguments(ctor, context, competition, round, participant));
+        }
+
+        /// <summary>
+        /// The arguments of a report's constructor by their types; a type not known here throws.
+        /// </summary>
+        public static object[] GetConstructorArguments(System.Reflection.ConstructorInfo ctor, ScrutinusContext context,
+            Competition competition, Round round, Participant participant)
+        {
             var p = ctor.GetParameters();
             var ps = new List<object>();
             foreach (var param in p)
@@ -274,9 +296,17 @@ namespace Scrutinus.Helper
                 {
                     ps.Add(new List<Competition>() { competition });
                 }
+                else if (param.ParameterType == typeof(IEnumerable<Official>))
+                {
+                    ps.Add(competition.GetJudges());
+                }
+                else if (param.ParameterType == typeof(Participant))
+                {
+                    ps.Add(participant);
+                }
                 else if (param.ParameterType == typeof(DataModel.ReportModels.MarkingV2Model))
                 {
-                    ps.Add(new DataModel.ReportModels.MarkingV2Model());
+                    ps.Add(new DataModel.ReportModels.MarkingV2Model(context, round));
                 }
                 else if (param.ParameterType == typeof(bool))
                 {
@@ -288,7 +318,7 @@ namespace Scrutinus.Helper
                 }
             }
 
-            return (AbstractPrinter)ctor.Invoke(ps.ToArray());
+            return ps.ToArray();
         }
     }
 }
