@@ -3,13 +3,14 @@ using GalaSoft.MvvmLight;
 namespace Scrutinus.PrintModels
 {
     /// <summary>
-    /// One report on a printing page: whether it can be printed now (Enabled), is ticked (Print), and
-    /// on which printer in how many copies.
+    /// One report on a printing page: whether it can be printed now (Enabled; a page switches off
+    /// what does not fit the situation), is ticked (Print), and on which printer (none: the default
+    /// printer) in how many copies.
     /// </summary>
     public class PrintDefinition : ObservableObject
     {
         private bool print;
-        private bool enabled;
+        private bool enabled = true;
         private string printer;
         private int copies = 1;
 

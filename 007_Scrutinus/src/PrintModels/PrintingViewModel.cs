@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using DataModel.Models;
 using Newtonsoft.Json;
+using Scrutinus.Dialogs.DialogViewModels;
 using Scrutinus.ViewModels;
 
 namespace Scrutinus.PrintModels
@@ -84,11 +85,39 @@ namespace Scrutinus.PrintModels
         }
 
         /// <summary>
-        /// Every ticked report has a printer and at least one copy.
+        /// Every ticked report has at least one copy (without a printer it goes to the default
+        /// printer).
         /// </summary>
         public override bool Validate()
         {
-            return GetDefinitions().Values.All(d => !d.Print || !d.Enabled || (!string.IsNullOrEmpty(d.Printer) && d.Copies > 0));
+            return GetDefinitions().Values.All(d => !d.Print || !d.Enabled || d.Copies > 0);
+        }
+
+        /// <summary>
+        /// The result service: the collected reports defined under Settings, each ticked with its
+        /// stored number of copies on the printer of the result service.
+        /// </summary>
+        public PrintingViewModel GetResultService(NumberOfCopiesCollectedReports collectedReports)
+        {
+            var resultService = new PrintingViewModel();
+            var copies = new Dictionary<PrintDefinition, int>
+            {
+                { resultService.CoverPage, collectedReports.NumberFirstPage },
+                { resultService.CouplesResult, collectedReports.NumberStartListWithResult },
+                { resultService.CouplesResultSorted, collectedReports.NumberSortedByResult },
+                { resultService.FinalTable, collectedReports.NumberResultTotal },
+                { resultService.FinalSkatingTable, collectedReports.NumberSkatingTable },
+                { resultService.CYROFENPart1, collectedReports.NumberCyrofenPart1 },
+                { resultService.CYROFENAnnex, collectedReports.NumberCyrofenAppendix }
+            };
+            foreach (var definition in copies)
+            {
+                definition.Key.Print = definition.Value > 0;
+                definition.Key.Copies = definition.Value;
+                definition.Key.Printer = ResultService.Printer;
+            }
+
+            return resultService;
         }
 
         private Dictionary<string, PrintDefinition> GetDefinitions()

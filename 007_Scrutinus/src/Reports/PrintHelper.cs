@@ -26,7 +26,8 @@ namespace Scrutinus.Reports
 
         /// <summary>
         /// Maps each ticked and enabled report to its printer. Reports of the round before need that
-        /// round; reports of the program without a printer class are named to the user.
+        /// round; the result service prints the collected reports defined under Settings; reports
+        /// of the program without a printer class are named to the user.
         /// </summary>
         public static void DoPrintJob(ScrutinusContext context, Competition competition, Round round, PrintingViewModel model, bool preview)
         {
@@ -58,6 +59,11 @@ namespace Scrutinus.Reports
                 {
                     PrintCertificates(round, model.WinnerCertificate.Printer);
                 }
+
+                if (IsTicked(model.ResultService))
+                {
+                    DoPrintJob(context, competition, round, model.GetResultService(new DefineResultServiceViewModel().CollectedReportDefinition), preview);
+                }
             }
 
             if (previousRound != null)
@@ -69,7 +75,6 @@ namespace Scrutinus.Reports
             {
                 { Printing.CYROFENAnnex, model.CYROFENAnnex },
                 { Printing.CYROFENCompetitionReportPart1, model.CYROFENPart1 },
-                { Printing.ResultService, model.ResultService },
                 { Printing.ResultSortedByPlace, model.CouplesResultSorted },
                 { Printing.StatusOfCouples, model.CoupleState },
                 { Printing.SeededCouples, model.SeededCouples }
