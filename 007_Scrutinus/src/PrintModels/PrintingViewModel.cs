@@ -44,6 +44,14 @@ namespace Scrutinus.PrintModels
         public PrintDefinition SeededCouples { get; } = new PrintDefinition();
         public PrintDefinition WdsfChecksums { get; } = new PrintDefinition();
         public PrintDefinition WinnerCertificate { get; } = new PrintDefinition();
+        public PrintDefinition OverviewOfCompetitions { get; } = new PrintDefinition();
+        public PrintDefinition CompetitionOfJudge { get; } = new PrintDefinition();
+        public PrintDefinition ProgramBook { get; } = new PrintDefinition();
+        public PrintDefinition StartnumberOverview { get; } = new PrintDefinition();
+        public PrintDefinition EventStatistics { get; } = new PrintDefinition();
+        public PrintDefinition JudgesWorkPlan { get; } = new PrintDefinition();
+        public PrintDefinition WdsfChecksumOfEvent { get; } = new PrintDefinition();
+        public PrintDefinition PinCodeJudges { get; } = new PrintDefinition();
 
         /// <summary>
         /// The printers installed on this computer.

@@ -10,6 +10,7 @@ using Scrutinus.Localization;
 using Scrutinus.PrintModels;
 using Scrutinus.Reports.BasicPrinting;
 using Scrutinus.Reports.BasicPrinting.CompetitionPrinting;
+using Scrutinus.Reports.BasicPrinting.EventPrinting;
 using Scrutinus.Reports.BasicPrinting.RoundPrinting;
 
 namespace Scrutinus.Reports
@@ -41,6 +42,14 @@ namespace Scrutinus.Reports
             Print(model.ResultSortedByRegions, () => new ResultOrderedByRegions(competition), Printing.ResultOrderedByRegions, preview);
             Print(model.CouplesResult, () => new CouplesResultPrinter(competition), Printing.CouplesResults, preview);
             Print(model.FinalResult, () => new CouplesResultPrinter(competition), Printing.FinalResult, preview);
+            Print(model.OverviewOfCompetitions, () => new CompetitionOverviewPrinter(context.Events.First(), context), Printing.OverviewOfCompetitions, preview);
+            Print(model.CompetitionOfJudge, () => new CompetitionsByJudgePrinter(context), Printing.CompetitionOfJudge, preview);
+            Print(model.ProgramBook, () => new EventProgramBookPrinter(), Printing.ProgramBook, preview);
+            Print(model.StartnumberOverview, () => new EventStartNumberOverviewPrinter(context.Competitions.OrderBy(c => c.StartTime).ToList()), Printing.StartnumberOverview, preview);
+            Print(model.EventStatistics, () => new EventStatisticsPrinter(context.Events.First(), context), Printing.EventStatistics, preview);
+            Print(model.JudgesWorkPlan, () => new JudgesWorkPlanPrinter(competition, true), Printing.JudgesWorkPlan, preview);
+            Print(model.WdsfChecksumOfEvent, () => new WdsfChecksumsEventPrinter(context.Competitions.ToList(), context.Officials.Where(o => o.Roles.Any(r => r.Id == 1)).ToList()), Printing.WdsfChecksumOfEvent, preview);
+            Print(model.PinCodeJudges, () => new PinCodePrinter(context), Printing.PinCodeJudges, preview);
 
             if (round != null)
             {

@@ -52,7 +52,7 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
                  new ColumnDescriptor<CompetitionStatistic>
                 {
                    Header = LocalizationService.Resolve(() =>Text.EventFloor),
-                   ValueFunc = d=> d.Competition?.Title ?? d.Text,
+                   ValueFunc = d=> d.Competition?.Floor,
                    Width = new GridLength(5, GridUnitType.Star)
                 },
                 new ColumnDescriptor<CompetitionStatistic>
