@@ -160,9 +160,9 @@ namespace DataModel.Tests
                 using (var context = new ScrutinusContext())
                 {
                     var running = context.Competitions.Where(c => c.State != CompetitionState.Finalized && c.CurrentRound != null).ToList();
-                    Assert.Equal("Marking", running.Single().Title);
+                    Assert.Equal(CompetitionState.Marking.ToString(), running.Single().Title);
                     var open = context.Competitions.Include(c => c.Rounds).Where(c => c.Rounds.Any() && c.CurrentRound == null).Select(c => c.Title).ToList();
-                    Assert.Equal(new List<string> { "Open" }, open);
+                    Assert.Equal(new List<string> { CompetitionState.Open.ToString() }, open);
                     // The TPS import looks up age groups by short name in any case and couples by id text.
                     context.AgeGroups.Add(new AgeGroup { ShortName = "Sen I" });
                     context.Couples.Add(new Couple { ExternalId = "42" });

@@ -183,7 +183,7 @@ namespace NancyServer.Tests
             var unknown = this.server.Send("/GetData/9999?device=tab9");
             var chosen = this.server.Get($"/SetDevice/1111?device=tab1&roundid={youth}");
 
-            Assert.StartsWith($"{this.server.CompetitionId("Youth Latin")}_##_{youth}|ROUND;{youth};Youth Latin;1. Round;Checkbox;;\nJUDGE;C;Judge C\nDANCE;", one);
+            Assert.StartsWith($"{this.server.CompetitionId("Youth Latin")}_##_{youth}|ROUND;{youth};Youth Latin;1. Round;1;;\nJUDGE;C;Judge C\nDANCE;", one);
             Assert.Contains("HEAT;1;21,23,25\nHEAT;2;22,24,26\n", one);
             Assert.Equal(2, Newtonsoft.Json.Linq.JObject.Parse(several)["roundIds"].Count());
             Assert.Equal(HttpStatusCode.NotFound, unknown.Item1);

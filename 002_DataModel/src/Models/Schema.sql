@@ -514,13 +514,13 @@ CREATE TABLE [RoleOfficials] (
 -- Built-in rows the program refers to by Id (RoundTypes: DataModel.RoundTypes; DrawingType: the drawer that
 -- DefineHeatViewModel picks; Roles: BuiltInRoleType and the TPS import). AllowedMarkingTypes lists DataModel.MarkingTypes values.
 INSERT INTO [RoundTypes] ([Id], [Name], [IsFinal], [HasDrawing], [AllowedMarkingTypes]) VALUES
-    (1, 'Round', 0, 1, '1,3,4'),
-    (2, 'Redance', 0, 1, '1,3,4'),
-    (3, 'Second first round', 0, 1, '1,3,4'),
+    (1, 'Round', 0, 1, '1,24,3,4'),
+    (2, 'Redance', 0, 1, '1,24,3,4'),
+    (3, 'Second first round', 0, 1, '1,24,3,4'),
     (4, 'Final', 1, 1, '2,3,4'),
     (5, 'A/B Final', 1, 1, '2,3,4'),
     (6, 'A/B/C Final', 1, 1, '2,3,4'),
-    (7, 'Stichrunde', 0, 1, '1,3,4');
+    (7, 'Stichrunde', 0, 1, '1,24,3,4');
 
 INSERT INTO [DrawingType] ([Id], [DrawingName]) VALUES
     (1, 'Random'),

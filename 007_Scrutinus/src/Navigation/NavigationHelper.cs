@@ -272,15 +272,11 @@ namespace Scrutinus.Navigation
             switch (round.MarksInputType)
             {
                 case MarkingTypes.MarkSumOnly:
-                case MarkingTypes.MarksSumOnly:
                     return new EnterMarkingSumOnly(competitionId, round.Id);
                 case MarkingTypes.JudgesSystem2:
                 case MarkingTypes.JudgesSystem3:
-                case MarkingTypes.Js2:
-                case MarkingTypes.Js3:
                     return new NewJudgingMarking(competitionId, round.Id);
                 case MarkingTypes.Js1:
-                case MarkingTypes.PointsJudgingSystem:
                     return new JudgingSystem1_0(competitionId, round.Id);
                 default:
                     return new EnterMarking(competitionId, round.Id);

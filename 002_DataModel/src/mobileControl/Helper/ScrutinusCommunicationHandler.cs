@@ -9,7 +9,7 @@ namespace mobileControl.Helper
     /// <summary>
     /// What an eJudge tablet gets when its judge logs on. Both texts are lines ("\n") of fields separated
     /// by ';', the first field naming the line:
-    ///   ROUND;round id;competition title;round name;marking type;marks from;marks to
+    ///   ROUND;round id;competition title;round name;marking type (its DataModel.MarkingTypes number);marks from;marks to
     ///   JUDGE;sign;name
     ///   DANCE;dance id;short name;dance name          (the dances in their order)
     ///   HEAT;heat number from 1;couple numbers separated by ','   (after each DANCE line)
@@ -20,7 +20,7 @@ namespace mobileControl.Helper
         public static string GetDataForJudge(Round round, EjudgeData data)
         {
             var text = new StringBuilder();
-            AppendLine(text, "ROUND", round.Id, round.Competition.Title, round.Name, round.MarksInputType, round.MarksFrom, round.MarksTo);
+            AppendLine(text, "ROUND", round.Id, round.Competition.Title, round.Name, (int)round.MarksInputType, round.MarksFrom, round.MarksTo);
             AppendLine(text, "JUDGE", data.Judge.Sign, data.Judge.NiceName);
             foreach (var danceInRound in round.DancesInRound.OrderBy(d => d.SortOrder))
             {
