@@ -512,7 +512,7 @@ namespace Scrutinus.ViewModels
             }
 
             // When the current marking type is no longer allowed, it falls back to the
-            // competition's final or first-round type. That assignment fires MarksInputType
+            // competition's final or marking type. That assignment fires MarksInputType
             // through PropertyChanged.
             if (MarkingTypes.All(i => i.Value != Round.MarksInputType))
             {
@@ -525,7 +525,7 @@ namespace Scrutinus.ViewModels
                     }
                     else
                     {
-                        Round.MarksInputType = (DataModel.MarkingTypes)Round.Competition.FirstRoundType;
+                        Round.MarksInputType = Round.Competition.MarkingType;
                     }
                 }
             }
