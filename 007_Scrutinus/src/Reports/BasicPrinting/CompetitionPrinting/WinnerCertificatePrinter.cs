@@ -172,7 +172,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                     break;
                 case WinnerCertificateElementTypes.Place:
                     // Couples who did not dance get an empty place instead of a rank.
-                    elementText = participant.State == CoupleState.Danced ? participant.Place : "";
+                    elementText = participant.PlaceFrom.HasValue ? participant.Place : "";
                     break;
                 case WinnerCertificateElementTypes.StaticText:
                     elementText = element.Text;

@@ -18,9 +18,9 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
             // Code made of competition id, round number and judge id, joined by " # ".
             RoundCode = string.Format("{0} # {1} # {2}", Round.Competition.ExternalId, Round.Number, Judge.ExternalId);
 
-            // The allowed mark range is printed only for the 1 to 6 marking types; with equal
+            // The allowed mark range is printed only for the marking types with crosses; with equal
             // bounds a single number is shown, otherwise "from - to".
-            if (round.MarksInputType == MarkingTypes.Marks1To6 || round.MarksInputType == MarkingTypes.Marks1To6AndRankingList) {
+            if (round.MarksInputType == MarkingTypes.Marking || round.MarksInputType == MarkingTypes.MarkSumOnly) {
                 var marksString = round.MarksFrom == round.MarksTo ? round.MarksFrom.ToString () : round.MarksFrom + " - " + round.MarksTo;
                 MarkString = string.Format(LocalizationService.Resolve (() => Scrutinus.Localization.Printing.MarkingString), marksString);
             }

@@ -57,7 +57,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 position++;
                 // Sheets covering all dances may share a page between judges only with at most 15
                 // couples and the single-page setting off.
-                if (this.round.MarksInputType == MarkingTypes.Output || round.MarksInputType == MarkingTypes.Marks1To6AndRankingList)
+                if (this.round.MarksInputType == MarkingTypes.Skating || round.MarksInputType == MarkingTypes.MarkSumOnly)
                 {
                     if (page == null || round.Qualifieds.Count > 15 || Settings.Default.PrintJudgingSheetsOnSinglePage)
                     {
@@ -73,12 +73,12 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                     if (Competition.Section.IsTeam) {
                         CreateJudgingSheetFormation ();
                     } else {
-                        CreateJudgingSheet(dances, round.MarksInputType == MarkingTypes.Marks1To6AndRankingList);
+                        CreateJudgingSheet(dances, round.MarksInputType == MarkingTypes.MarkSumOnly);
                     }
                 }
-                // With 1 to 6 marks each dance gets its own sheet, so a judge receives one sheet
+                // With crosses each dance gets its own sheet, so a judge receives one sheet
                 // per dance.
-                if (round.MarksInputType == MarkingTypes.Marks1To6)
+                if (round.MarksInputType == MarkingTypes.Marking)
                 {
                     foreach (var f in round.DancesInRound)
                     {
