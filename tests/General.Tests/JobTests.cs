@@ -164,7 +164,7 @@ namespace General.Tests
             probe.Stop();
             using (new WdsfService.Service(url))
             {
-                var data = new TestData(2, 3, new[] { "Samba", "Rumba" }, false, MarkingTypes.ScoreV2Combined);
+                var data = new TestData(2, 3, new[] { "Samba", "Rumba" }, false, MarkingTypes.PointsJudgingSystem2);
                 for (int c = 0; c < 2; c++)
                 {
                     for (int j = 0; j < 3; j++)
