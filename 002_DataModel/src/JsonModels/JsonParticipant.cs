@@ -23,6 +23,7 @@ namespace DataModel.JsonModels
         /// </summary>
         public JsonParticipant(Participant p)
         {
+            this.Id = p.Id;
             this.CoupleId = p.Couple.Id;
             this.CompetitionId = p.Competition.Id;
             this.ClassId = p.Class.Id;
@@ -33,6 +34,10 @@ namespace DataModel.JsonModels
 
             this.OriginalPoints = p.OriginalPoints;
             this.OriginalPlacings = p.OriginalPlacings;
+            this.TargetPoints = p.TargetPoints;
+            this.TargetPlacings = p.TargetPlacings;
+            this.MinimumPoints = p.MinimumPoints;
+            this.PlacingsUpto = p.PlacingsUpto;
 
             this.TargetClassId = p.TargetClass != null ? p.TargetClass.Id : (int?)null;
         }
@@ -40,6 +45,8 @@ namespace DataModel.JsonModels
         #endregion
 
         #region Public Properties
+
+        public int Id { get; set; }
 
         public int CoupleId { get; set; }
 
@@ -57,6 +64,14 @@ namespace DataModel.JsonModels
 
         public int? OriginalPlacings { get; set; }
 
+        public int? TargetPoints { get; set; }
+
+        public int? TargetPlacings { get; set; }
+
+        public int? MinimumPoints { get; set; }
+
+        public int? PlacingsUpto { get; set; }
+
         public int? TargetClassId { get; set; }
 
         #endregion
@@ -73,12 +88,17 @@ namespace DataModel.JsonModels
         {
                 return new Participant()
                        {
+                           Id = this.Id,
                            Class = classes.Single(c => c.Id == ClassId),
                            AgeGroup = ageGroups.Single(a => a.Id == AgeGroupId),
                            Number = this.Number,
                            State = this.State,
                            OriginalPoints = this.OriginalPoints,
                            OriginalPlacings = this.OriginalPlacings,
+                           TargetPoints = this.TargetPoints,
+                           TargetPlacings = this.TargetPlacings,
+                           MinimumPoints = this.MinimumPoints,
+                           PlacingsUpto = this.PlacingsUpto,
                            TargetClass = this.TargetClassId.HasValue ? classes.Single(c => c.Id == this.TargetClassId) : null,
                            Couple = couples.Single(c => c.Id == CoupleId),
                            Competition =

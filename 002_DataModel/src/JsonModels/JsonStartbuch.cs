@@ -39,8 +39,7 @@ namespace DataModel.JsonModels
             this.SectionId = startbuch.Section.Id;
             this.CoupleId = startbuch.Couple.Id;
             this.ClassId = startbuch.Class.Id;
-            // NextClass must be set, otherwise this throws a null reference.
-            this.NextClassId = startbuch.NextClass.Id;
+            this.NextClassId = startbuch.NextClass?.Id;
         }
 
         #endregion
@@ -57,7 +56,7 @@ namespace DataModel.JsonModels
 
         public int ClassId { get; set; }
 
-        public int NextClassId { get; set; }
+        public int? NextClassId { get; set; }
 
         public int OriginalPoints { get; set; }
 
@@ -125,9 +124,9 @@ namespace DataModel.JsonModels
                                                     this.SectionId),
                            Class =
                                classes.Single(c => c.Id == this.ClassId),
-                           NextClass =
-                               classes.Single(c => c.Id ==
-                                                   this.NextClassId),
+                           NextClass = this.NextClassId.HasValue
+                               ? classes.Single(c => c.Id == this.NextClassId)
+                               : null,
                            Couple =
                                couples.Single(c => c.Id == this.CoupleId)
                        };

@@ -38,6 +38,55 @@ namespace NancyServer.Modules
                 return m_db.Startbuecher.Where(s => s.Couple.Id == coupleId).ToList().Select(s => new DataModel.JsonModels.JsonStartbuch(s)).ToArray();
             };
 
+            // Sets a start book's points, placings and class as the check-in does on its database: a new
+            // class takes its targets from the climb-up table, and the couple's participants of the
+            // section follow.
+            Post["/Startbuch"] = request =>
+            {
+                var model = this.Bind<DataModel.JsonModels.JsonStartbuch>();
+
+                ScrutinusContext m_db = new ScrutinusContext();
+                Startbuch startbuch = m_db.Startbuecher.SingleOrDefault(s => s.Id == model.Id);
+                if (startbuch == null)
+                    return new Response() { StatusCode = HttpStatusCode.NotFound };
+
+                int sectionId = startbuch.Section.Id;
+                if (startbuch.Class.Id != model.ClassId)
+                {
+                    ClimbUpTable climbUp = m_db.ClimbUpTables.FirstOrDefault(c => c.Section.Id == sectionId && c.AgeGroup.Id == startbuch.AgeGroup.Id && c.LTV == startbuch.Couple.Region && c.Class.Id == model.ClassId);
+                    if (climbUp == null)
+                        return new Response() { StatusCode = HttpStatusCode.NotFound };
+
+                    startbuch.Class = climbUp.Class;
+                    startbuch.TargetPlacings = climbUp.Placings;
+                    startbuch.TargetPoints = climbUp.Points;
+                    startbuch.NextClass = climbUp.TargetClass;
+                    startbuch.PlacingsUpto = climbUp.MinimumPlace;
+                    startbuch.MinimumPoints = climbUp.MinPoints;
+                    startbuch.PrintLaufzettel = true;
+                }
+                startbuch.OriginalPoints = model.OriginalPoints;
+                startbuch.OriginalPlacings = model.OriginalPlacings;
+
+                int coupleId = startbuch.Couple.Id;
+                foreach (Participant participant in m_db.Participants.Where(p => p.Couple.Id == coupleId && p.Competition.Section.Id == sectionId && (p.State == CoupleState.Registered || p.State == CoupleState.Called || p.State == CoupleState.OnTheFloor)))
+                {
+                    participant.OriginalPoints = model.OriginalPoints;
+                    participant.OriginalPlacings = model.OriginalPlacings;
+                    if (participant.Class.Id != model.ClassId)
+                    {
+                        participant.Class = startbuch.Class;
+                        participant.TargetClass = startbuch.NextClass;
+                        participant.TargetPlacings = startbuch.TargetPlacings;
+                        participant.TargetPoints = startbuch.TargetPoints;
+                        participant.PlacingsUpto = startbuch.PlacingsUpto;
+                        participant.MinimumPoints = startbuch.MinimumPoints;
+                    }
+                }
+                m_db.SaveChanges();
+                return new Response() { StatusCode = HttpStatusCode.OK };
+            };
+
             Get["/Classes"] = _ =>
             {
                 ScrutinusContext m_db = new ScrutinusContext();
@@ -48,6 +97,14 @@ namespace NancyServer.Modules
             {
                 ScrutinusContext m_db = new ScrutinusContext();
                 return GetJsonReponse(m_db.Couples.ToList().Select(h => new DataModel.JsonModels.JsonCouple(h)).ToArray());
+            };
+
+            Post["/Couples"] = _ =>
+            {
+                ScrutinusContext m_db = new ScrutinusContext();
+                Couple couple = m_db.Couples.Add(new Couple());
+                m_db.SaveChanges();
+                return GetJsonReponse(new DataModel.JsonModels.JsonCouple(couple));
             };
 
             Get["/Competitions"] = request =>
@@ -64,6 +121,16 @@ namespace NancyServer.Modules
 
                 int competitionId = request.id;
                 return GetJsonReponse(m_db.Participants.Where(p => p.Competition.Id == competitionId).ToList().Select(p => new DataModel.JsonModels.JsonParticipant(p)));
+            };
+
+            Post["/Participants"] = request =>
+            {
+                var model = this.Bind<DataModel.JsonModels.JsonParticipant>();
+
+                ScrutinusContext m_db = new ScrutinusContext();
+                Participant p = m_db.Participants.Add(model.GetParticipants(m_db.Classes, m_db.AgeGroups, m_db.Competitions, m_db.Couples));
+                m_db.SaveChanges();
+                return GetJsonReponse(new DataModel.JsonModels.JsonParticipant(p));
             };
 
             Post["/ParticipantState/"] = request =>
