@@ -22,9 +22,9 @@ namespace CheckIn
     Couple CreateNewCouple();
     void UpdateParticipantState(int id, CoupleState state);
     /// <summary>
-    /// Points and placings are copied as given, and the class targets change only when the class id
-    /// differs.
+    /// Points and placings of the start book with this id are copied as given, and the class targets
+    /// change only when the class id differs.
     /// </summary>
-    void UpdateStartbuchData(int coupleId, int sectionId, int newPoints, int newPlacings, int nwClassId);
+    void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId);
   }
 }

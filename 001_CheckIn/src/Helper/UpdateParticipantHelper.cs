@@ -14,9 +14,8 @@ namespace CheckIn.Helper
     /// <param name="startbuch"></param>
     public static void UpdateAllParticipants(IServiceProvider serviceProvider, StartbuchViewModel startbuch)
     {
-      // The couple, the section and the class must be set, because their ids are read without any
-      // null check.
-      serviceProvider.UpdateStartbuchData(startbuch.Couple.Id, startbuch.Section.Id, startbuch.OriginalPoints,
+      // The class must be set, because its id is read without any null check.
+      serviceProvider.UpdateStartbuchData(startbuch.Id, startbuch.OriginalPoints,
         startbuch.OriginalPlacings, startbuch.Class.Id);
     }
   }

@@ -44,9 +44,34 @@ namespace CheckIn.ServiceProvider
       return apiClient.GetParticipants();
     }
 
+    public IEnumerable<Startbuch> GetStartbuchsForCouple(int coupleId)
+    {
+      return apiClient.GetStartbuchsForCouple(coupleId);
+    }
+
     public IEnumerable<Section> GetSections()
     {
       return apiClient.GetSections();
+    }
+
+    public void CreateNewParticipant(Participant participant)
+    {
+      apiClient.CreateNewParticipant(participant);
+    }
+
+    public Couple CreateNewCouple()
+    {
+      return apiClient.CreateNewCouple();
+    }
+
+    public void UpdateParticipantState(int id, CoupleState state)
+    {
+      apiClient.UpdateParticipantState(id, state);
+    }
+
+    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+    {
+      apiClient.UpdateStartbuchData(startbuchId, newPoints, newPlacings, nwClassId);
     }
 
     /// <summary>

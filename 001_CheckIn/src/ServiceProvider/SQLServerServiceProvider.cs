@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using System.Data.SQLite;
 using System.Linq;
 using CheckIn;
 using DataModel;
@@ -13,14 +13,11 @@ namespace CheckIn.ServiceProvider
 
     public SQLServerServiceProvider(string serverName, string databaseName, string userName, string password)
     {
-      var builder = new SqlConnectionStringBuilder
+      // SQLite stands in for the SQL server: the database names the database file, and server, user
+      // and password have no part in it.
+      var builder = new SQLiteConnectionStringBuilder
       {
-        DataSource = serverName ?? string.Empty,
-        InitialCatalog = databaseName ?? string.Empty,
-        PersistSecurityInfo = true,
-        UserID = userName ?? string.Empty,
-        Password = password ?? string.Empty,
-        MultipleActiveResultSets = true
+        DataSource = databaseName ?? string.Empty
       };
       // The connection string is kept in a static, so it applies to every context created after
       // this point, not only the one below.
@@ -65,6 +62,14 @@ namespace CheckIn.ServiceProvider
       return context.Sections;
     }
 
+    public Couple CreateNewCouple()
+    {
+      var couple = new Couple();
+      context.Couples.Add(couple);
+      context.SaveChanges();
+      return couple;
+    }
+
     public void CreateNewParticipant(Participant participant)
     {
       context.Participants.Add(participant);
@@ -82,18 +87,18 @@ namespace CheckIn.ServiceProvider
     /// <summary>
     ///   updates all participants in the database for a given startbook
     /// </summary>
-    public void UpdateStartbuchData(int coupleId, int sectionId, int newPoints, int newPlacings, int nwClassId)
+    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
     {
-      // First throws when the couple has no startbook in the section, and nothing is saved in that
-      // case.
-      var startbuch = context.Startbuecher.First(s => s.Couple.Id == coupleId && s.Section.Id == sectionId);
-      startbuch.OriginalPoints = newPoints;
-      startbuch.OriginalPlacings = newPlacings;
+      // Single throws when there is no startbook of this id; nothing is changed in that case.
+      var startbuch = context.Startbuecher.Single(s => s.Id == startbuchId);
+      var coupleId = startbuch.Couple.Id;
+      var sectionId = startbuch.Section.Id;
 
       if (startbuch.Class.Id != nwClassId)
       {
         // Throws when no climb-up row matches the section, the age group, the couple's region and
-        // the new class.
+        // the new class; it is looked up before anything changes, so the shared context keeps no
+        // half-made edit.
         var newclimbup =
           context.ClimbUpTables.First(
             c =>
@@ -108,6 +113,8 @@ namespace CheckIn.ServiceProvider
         startbuch.MinimumPoints = newclimbup.MinPoints;
         startbuch.PrintLaufzettel = true; // so that you can print a new laufzettel! 
       }
+      startbuch.OriginalPoints = newPoints;
+      startbuch.OriginalPlacings = newPlacings;
 
       // update participants per the new startbook data
       foreach (var participant in

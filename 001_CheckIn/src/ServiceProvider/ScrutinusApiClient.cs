@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Windows;
+using DataModel;
 using DataModel.JsonModels;
 using DataModel.Models;
 using Application = System.Windows.Application;
@@ -75,7 +76,7 @@ namespace CheckIn.ServiceProvider
     {
       CheckBaseLists();
 
-       var jsonModels = GetResource<JsonStartbuch[]>("/Startbuches/" + coupleId);
+       var jsonModels = GetResource<JsonStartbuch[]>("/Startbuch/" + coupleId);
 
       return jsonModels.Select( s=> s.GetStartbuch(sections, ageGroups, classes, couples));
     }
@@ -85,10 +86,36 @@ namespace CheckIn.ServiceProvider
       CheckBaseLists();
 
       // Each participant is resolved against the cached lists, so the lists stay as they were when
-      // first loaded until a new client is created.
-      var jsonModels = GetResource<IEnumerable<JsonParticipant>>("/Participants");
+      // first loaded until a new client is created. The API lists the participants by competition.
+      var jsonModels = competitions.SelectMany(c => GetResource<IEnumerable<JsonParticipant>>("/Participants/" + c.Id));
 
       return jsonModels.Select(j => j.GetParticipants(classes, ageGroups, competitions, couples));
+    }
+
+    /// <summary>
+    /// A new, empty couple stored by the API.
+    /// </summary>
+    public Couple CreateNewCouple()
+    {
+      return General.JsonHelper.DeserializeData<JsonCouple>(SaveResource(null, "/Couples")).GetCouple();
+    }
+
+    /// <summary>
+    /// Stores the participant through the API; it takes the id given to it there.
+    /// </summary>
+    public void CreateNewParticipant(Participant participant)
+    {
+      participant.Id = General.JsonHelper.DeserializeData<JsonParticipant>(SaveResource(new JsonParticipant(participant), "/Participants")).Id;
+    }
+
+    public void UpdateParticipantState(int id, CoupleState state)
+    {
+      SaveResource(new ParticipantStateUpdate() { ParticipantId = id, State = state }, "/ParticipantState/");
+    }
+
+    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+    {
+      SaveResource(new JsonStartbuch() { Id = startbuchId, OriginalPoints = newPoints, OriginalPlacings = newPlacings, ClassId = nwClassId }, "/Startbuch");
     }
 
     /// <summary>
@@ -135,12 +162,17 @@ namespace CheckIn.ServiceProvider
       }
     }
 
-    private void SaveResource(object objectToSave, string path)
+    /// <summary>
+    /// Posts the object as JSON and returns the answer; an error status throws a WebException.
+    /// </summary>
+    private string SaveResource(object objectToSave, string path)
     {
       using (WebClient httpClient = new WebClient())
       {
         string uri = baseUrl + path;
         string s = General.JsonHelper.SerializeObject(objectToSave, null);
+        httpClient.Headers[HttpRequestHeader.ContentType] = "application/json";
+        return httpClient.UploadString(uri, s);
       }
     }
   }

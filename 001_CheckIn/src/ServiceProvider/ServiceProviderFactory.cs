@@ -4,7 +4,8 @@ using CheckIn.ServiceProvider;
 namespace CheckIn.ServiceProvider
 {
   /// <summary>
-  /// Only the SQL Server provider is returned, whatever the settings hold.
+  /// With an API URL in the settings the check-in works through the web server's API, otherwise on
+  /// the database directly.
   /// </summary>
   public static class ServiceProviderFactory
   {
@@ -13,6 +14,10 @@ namespace CheckIn.ServiceProvider
     /// </summary>
     public static IServiceProvider GetServiceProvider()
     {
+      if (!string.IsNullOrEmpty(CheckInSettings.Default.ApiUrl))
+      {
+        return new HttpApiServiceProvider();
+      }
       return new SQLServerServiceProvider(CheckInSettings.Default.SQLServer, CheckInSettings.Default.DatabaseName,
         CheckInSettings.Default.DatabaseUser, CheckInSettings.Default.DatabasePassword);
     }

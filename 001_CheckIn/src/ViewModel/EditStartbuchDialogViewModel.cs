@@ -62,16 +62,15 @@ namespace CheckIn.ViewModel
 
     private void Save()
     {
-      // Each edited copy is written back through the service provider by couple, section and class
-      // id; the couple's own booklet objects are not modified here.
+      // Each edited copy is written back through the service provider by its id and class id; the
+      // couple's own booklet objects are not modified here.
       foreach (var startbuch in Startbucher)
       {
         // Single throws if the couple no longer has exactly one booklet with this id, which aborts
         // the save before the dialog is hidden.
         var target = Couple.Startbooks.Single(b => b.Id == startbuch.Id);
 
-        serviceProvider.UpdateStartbuchData(startbuch.Couple.Id
-          , startbuch.Section.Id
+        serviceProvider.UpdateStartbuchData(startbuch.Id
           , startbuch.OriginalPoints
           , startbuch.OriginalPlacings
           , startbuch.Class.Id);

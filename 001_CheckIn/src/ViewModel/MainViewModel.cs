@@ -12,6 +12,7 @@ using CheckIn.Printing;
 using CheckIn.ServiceProvider;
 using CheckIn.View;
 
+using DataModel;
 using DataModel.Models;
 
 using GalaSoft.MvvmLight;
@@ -23,6 +24,8 @@ using MahApps.Metro.Controls.Dialogs;
 using Scrutinus.Localization;
 using Scrutinus.Reports;
 using Scrutinus.Reports.BasicPrinting;
+
+using Text = CheckIn.Localization.Text;
 
 namespace CheckIn.ViewModel
 {
@@ -154,12 +157,7 @@ namespace CheckIn.ViewModel
       set {
         selectedCompetition = value;
         RaisePropertyChanged(() => SelectedCompetition);
-        // Setting the filter to null does not refilter here; ClearSearch refilters through the
-        // SearchText setter.
-        if (value == null)
-        {
-          return;
-        }
+        // The null entry stands for all competitions.
         Couples = GetFilteredList();
       }
     }
@@ -182,6 +180,10 @@ namespace CheckIn.ViewModel
 
     private void AddNewCouple()
     {
+      if (null == serviceProvider)
+      {
+        return;
+      }
       var couple = serviceProvider.CreateNewCouple();
       Couples = GetFilteredList();
       SelectedCouple = couple;
@@ -189,10 +191,10 @@ namespace CheckIn.ViewModel
 
     private void CheckIn()
     {
-      SetStateForSelectedCouples(CoupleState.CheckedIn, CompetitionState.Scanned);
+      var checkedIn = SetStateForSelectedCouples(CoupleState.CheckedIn, CompetitionState.Scanned);
       if (CheckInSettings.Default.PrintNumbers)
       {
-        PrintNumbers();
+        PrintNumbers(checkedIn);
       }
     }
 
@@ -204,8 +206,12 @@ namespace CheckIn.ViewModel
       ClearSearch();
     }
 
-    private void SetStateForSelectedCouples(CoupleState state, CompetitionState? allowedState)
+    /// <summary>
+    /// Returns the participants whose state was set.
+    /// </summary>
+    private List<Participant> SetStateForSelectedCouples(CoupleState state, CompetitionState? allowedState)
     {
+      var changed = new List<Participant>();
       if (null != SelectedParticipants && SelectedParticipants.Count > 0)
       {
         bool printLaufzettel = false;
@@ -224,6 +230,7 @@ namespace CheckIn.ViewModel
           {
             participant.State = state;
             serviceProvider.UpdateParticipantState(participant.Id, state);
+            changed.Add(participant);
             // A single warning is shown after the loop, however many participants of this kind
             // were found.
             if (null != participant.Startbuch && participant.Startbuch.PrintLaufzettel)
@@ -237,14 +244,20 @@ namespace CheckIn.ViewModel
           MainWindow.Instance.ShowErrorMessage("Laufzettel", "Achtung: Laufzettelpaar!");
         }
       }
+      return changed;
     }
 
     private void PrintNumbers()
     {
+      PrintNumbers(SelectedParticipants.Cast<Participant>());
+    }
+
+    private void PrintNumbers(IEnumerable<Participant> participants)
+    {
       try
       {
         // remove duplicates (with the same number), can be, if couple dances more than one dance in the same age group
-        foreach (Participant p in SelectedParticipants.Cast<Participant>().GroupBy(p => p.Number).Select(g => g.First()))
+        foreach (Participant p in participants.GroupBy(p => p.Number).Select(g => g.First()))
         {
           NumberPrinter printer = new NumberPrinter(p);
           PrintHelper.PrintReport(null, 1, false, printer, "Number", printer.IsLandScape);
@@ -282,12 +295,13 @@ namespace CheckIn.ViewModel
       {
         var competition = Competitions.Single((c) => c != null && c.Id == externalCompetition.Id);
 
-        // The next start number is one above the highest in the competition. Max throws when the
-        // competition has no participants yet.
-        int number = competition.Participants.Max(p => p.Number) + 1;
+        // The couple's number in the event when it has one, otherwise one above the highest in the
+        // competition (1 in an empty one).
+        int number = SelectedCouple.NumberInEvent ?? competition.Participants.Select(p => p.Number).DefaultIfEmpty().Max() + 1;
 
-        // Class, target class and targets come from the couple's booklet for this section when one
-        // exists; otherwise the class comes from the competition and the targets default to 0.
+        // Class, target class, targets and the points and placings reached come from the couple's
+        // booklet for this section when one exists; otherwise the class comes from the competition
+        // and the targets default to 0.
         var startbuch = GetStartBuch(competition.Section);
 
         var participant = new Participant()
@@ -299,6 +313,9 @@ namespace CheckIn.ViewModel
             TargetPlacings = startbuch?.TargetPlacings ?? 0,
             TargetPoints = startbuch?.TargetPoints ?? 0,
             MinimumPoints = startbuch?.MinimumPoints ?? 0,
+            OriginalPoints = startbuch?.OriginalPoints,
+            OriginalPlacings = startbuch?.OriginalPlacings,
+            PlacingsUpto = startbuch?.PlacingsUpto,
             Couple = SelectedCouple,
             State = CoupleState.Absent,
             Star = 0,
@@ -330,6 +347,11 @@ namespace CheckIn.ViewModel
 
     private List<Couple> GetFilteredList()
     {
+      // Without a working service provider (see CreateNewDataContext) there are no couples.
+      if (null == serviceProvider)
+      {
+        return new List<Couple>();
+      }
       var couples = serviceProvider.GetCouples().AsQueryable();
 
       // The text filter applies only from three characters on, which keeps very short input from
@@ -367,8 +389,11 @@ namespace CheckIn.ViewModel
       }
       catch (Exception e)
       {
-        // Errors are appended to the log without a line break. The competition list stays cleared
-        // after a failure, but the null entry is still added.
+        // Without a working service provider the lists stay empty until another database is
+        // chosen. Errors are appended to the log without a line break, and the null entry is still
+        // added.
+        serviceProvider = null;
+        Competitions.Clear();
         File.AppendAllText("errorlog.log", e.Message);
         MessageBox.Show(e.Message);
         if (e.InnerException != null)
@@ -411,10 +436,17 @@ namespace CheckIn.ViewModel
         CheckInSettings.Default.SQLServer = dialog.Server;
         CheckInSettings.Default.DatabaseUser = dialog.User;
         CheckInSettings.Default.DatabasePassword = dialog.Password;
-        CheckInSettings.Default.Save();
-        // ClearSearch also recreates the context, so it is built twice here.
-        CreateNewDataContext();
+        // ClearSearch opens the chosen database; the choice is stored only when it opened, otherwise
+        // the stored settings come back.
         ClearSearch();
+        if (null != serviceProvider)
+        {
+          CheckInSettings.Default.Save();
+        }
+        else
+        {
+          CheckInSettings.Default.Reload();
+        }
       }
     }
   }

@@ -24,6 +24,7 @@ namespace CheckIn.ViewModel
   {
     private string barcode;
     private string message;
+    private object dialog;
     private readonly IServiceProvider serviceProvider;
     private StartbuchViewModel startbuch;
 
@@ -42,7 +43,15 @@ namespace CheckIn.ViewModel
       CancelCommand = new RelayCommand(Cancel);
     }
 
-    public CustomDialog Dialog { get; set; }
+    /// <summary>
+    /// Kept in a field of type object, so that the view model loads where WPF does not (the tests
+    /// under Mono).
+    /// </summary>
+    public CustomDialog Dialog
+    {
+      get { return (CustomDialog)dialog; }
+      set { dialog = value; }
+    }
 
     public string Barcode
     {
@@ -110,9 +119,15 @@ namespace CheckIn.ViewModel
           // Next Class: character 9: 1=H, 2=S, 3=A, 4=B, 5=B+, 7=Sieger, 0=-
           NextClass = GetClass(barcode.Substring(8, 1))
         };
+        // An unknown class code gives no class, which the booklet cannot take.
+        if (null == Startbuch.Class)
+        {
+          throw new FormatException("Klasse " + barcode.Substring(1, 1));
+        }
         // First throws if the couple has no booklet for the decoded section; an unknown section
         // code gives a null Section and also fails here, so both are reported through Message.
         var existingBook = Couple.Startbooks.First(b => b.Section.Id == Startbuch.Section.Id);  // take age group from the one in the database
+        Startbuch.Id = existingBook.Id;  // the booklet that saving updates
         Startbuch.AgeGroup = existingBook.AgeGroup;  // ignore age group on laufzettel, because that has been given on printing
         Message = "";
       }
@@ -171,8 +186,9 @@ namespace CheckIn.ViewModel
 
     private void Save()
     {
-      // Nothing is updated while the barcode has not been decoded yet; the dialog still closes.
-      if (null != Startbuch)
+      // Nothing is updated while the barcode has not been decoded (Message tells why); the dialog
+      // still closes.
+      if (null != Startbuch && string.IsNullOrEmpty(Message))
       {
         UpdateParticipantHelper.UpdateAllParticipants(serviceProvider, Startbuch);
       }
