@@ -56,6 +56,33 @@ namespace NancyServer.Tests
         }
 
         [Fact]
+        public void CheckInThroughTheApiListsAndStoresStatesBooksCouplesAndParticipants()
+        {
+            CheckIn.CheckInSettings.Default.ApiUrl = this.server.BaseUri + "/api";
+            var provider = CheckIn.ServiceProvider.ServiceProviderFactory.GetServiceProvider();
+            CheckIn.CheckInSettings.Default.ApiUrl = "";
+
+            var participant = provider.GetParticipants().Single(p => p.Number == 23);
+            Assert.Equal(12, provider.GetCouples().Count());
+            Assert.Equal("Youth Latin", participant.Competition.Title);
+            Assert.Equal(new[] { 230 }, provider.GetStartbuchsForCouple(participant.Couple.Id).Select(b => b.OriginalPoints));
+
+            provider.UpdateParticipantState(participant.Id, CoupleState.CheckedOut);
+            provider.UpdateStartbuchData(provider.GetStartbuchsForCouple(participant.Couple.Id).Single().Id, 250, 3, participant.Class.Id);
+            var couple = provider.CreateNewCouple();
+            var seniors = provider.GetCompetitions().Single(c => c.Title == "Seniors Standard");
+            var entry = new Participant { Couple = couple, Competition = seniors, Class = seniors.Class, AgeGroup = seniors.AgeGroup, Number = 31, TargetPoints = 400 };
+            provider.CreateNewParticipant(entry);
+            using (var context = new ScrutinusContext())
+            {
+                Assert.Equal(CoupleState.CheckedOut, context.Participants.Single(p => p.Number == 23).State);
+                Assert.Equal(250, context.Startbuecher.Single(b => b.Couple.Id == participant.Couple.Id).OriginalPoints);
+                var stored = context.Participants.Find(entry.Id);
+                Assert.Equal(new object[] { couple.Id, "Seniors Standard", 400 }, new object[] { stored.Couple.Id, stored.Competition.Title, stored.TargetPoints });
+            }
+        }
+
+        [Fact]
         public void HomeListsRunningAndAllCompetitions()
         {
             var running = this.server.Get("/");
