@@ -12,7 +12,7 @@ namespace Scrutinus.Tests
     public class CheckInTests
     {
         /// <summary>
-        /// A check-in database: sections 1-2 and classes 1-7 (as the barcode numbers them), a couple of
+        /// A check-in database: the seeded sections 1-2 and classes 1-7 (as the barcode numbers them), a couple of
         /// region North with a Standard book in class 4 and a registered participant, and the climb-up
         /// row from class 3 to 2.
         /// </summary>
@@ -21,9 +21,8 @@ namespace Scrutinus.Tests
             var provider = new SQLServerServiceProvider(null, Path.Combine(Path.GetTempPath(), "checkin-tests-" + Guid.NewGuid() + ".db"), null, null);
             using (var context = new ScrutinusContext())
             {
-                // Saved one by one, so that the ids follow the order.
-                var sections = new[] { "Standard", "Latin" }.Select(n => Saved(context, context.Sections.Add(new Section { SectionName = n }))).ToList();
-                var classes = Enumerable.Range(1, 7).Select(i => Saved(context, context.Classes.Add(new Class { ClassShortName = "K" + i }))).ToList();
+                var sections = context.Sections.OrderBy(s => s.Id).ToList();
+                var classes = context.Classes.OrderBy(c => c.Id).ToList();
                 var ageGroup = context.AgeGroups.Add(new AgeGroup { ShortName = "ADU" });
                 var couple = context.Couples.Add(new Couple { FirstMan = "Max", Region = "North" });
                 context.Startbuecher.Add(new Startbuch { Couple = couple, Section = sections[0], AgeGroup = ageGroup, Class = classes[3], NextClass = classes[2] });
@@ -35,12 +34,6 @@ namespace Scrutinus.Tests
             }
 
             return provider;
-        }
-
-        private static T Saved<T>(ScrutinusContext context, T entity)
-        {
-            context.SaveChanges();
-            return entity;
         }
 
         [Fact]

@@ -558,5 +558,13 @@ INSERT INTO [CompetitionTypes] ([Id], [TypeString], [IsFormation], [IsJMD]) VALU
 INSERT INTO [AgeGroups] ([Id], [AgeGroupName], [ShortName]) VALUES
     (7, 'Adult', 'Adult');
 
+-- Classes 1-7 as the check-in barcode numbers them (0 on a booklet is class 7, none), 8 the TPS import's fallback.
 INSERT INTO [Classes] ([Id], [ClassLongName], [ClassShortName], [OrderWhenCombined]) VALUES
+    (1, 'H', 'H', 1),
+    (2, 'S', 'S', 2),
+    (3, 'A', 'A', 3),
+    (4, 'B', 'B', 4),
+    (5, 'B+', 'B+', 5),
+    (6, 'C', 'C', 6),
+    (7, '-', '-', 7),
     (8, 'Other', 'Other', 0);
