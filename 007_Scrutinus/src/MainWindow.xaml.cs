@@ -291,6 +291,11 @@ namespace Scrutinus
             SetActivePage(new PrintingGeneral(element?.Competition.Id ?? 0, element?.CurrentRound?.Id ?? 0));
         }
 
+        private void Export_OnClick(object sender, RoutedEventArgs e)
+        {
+            ShowDialog(new Dialogs.ExportDialog());
+        }
+
         private void ProgramSettings_OnClick(object sender, RoutedEventArgs e)
         {
             SetActivePage(new ProgramSettings());

@@ -17,7 +17,6 @@ namespace Wdsf.Api.Client
     {
         Live,
         Staging,
-        Sandbox,
         Production
     }
 

@@ -10,8 +10,8 @@ using System.Text;
 namespace Scrutinus.Export
 {
     /// <summary>
-    /// Writes every registered couple as semicolon-separated lines into ExportRegisteredCouples.csv
-    /// in the output folder.
+    /// Writes the registered couples of the competitions as semicolon-separated lines into
+    /// ExportRegisteredCouples.csv in the output folder.
     /// </summary>
     public class CsvRegisteredCouplesExporter : IDataExporter
     {
@@ -21,31 +21,26 @@ namespace Scrutinus.Export
         {
             try
             {
-                using (var context = new ScrutinusContext())
+                StreamWriter w = new StreamWriter(new FileStream(outputPath + "\\ExportRegisteredCouples.csv", FileMode.Create), System.Text.Encoding.UTF8);
+
+                foreach (Competition competition in competitions)
                 {
-                    StreamWriter w = new StreamWriter(new FileStream(outputPath + "\\ExportRegisteredCouples.csv", FileMode.Create), System.Text.Encoding.UTF8);
+                    // Each competition starts with a header line of start time and title,
+                    // followed by one line per participant sorted by number.
+                    w.WriteLine("{0};{1}", competition.StartTime, competition.Title);
 
-                    // Iterates all competitions in a fresh context, not the competitions argument,
-                    // so every competition in the database is written.
-                    foreach (Competition competition in context.Competitions)
+                    foreach (var participant in competition.Participants.OrderBy(p => p.Number))
                     {
-                        // Each competition starts with a header line of start time and title,
-                        // followed by one line per participant sorted by number.
-                        w.WriteLine("{0};{1}", competition.StartTime, competition.Title);
-
-                        foreach (var participant in competition.Participants.OrderBy(p => p.Number))
-                        {
-                            w.WriteLine("{0};{1};{2};{3};{4};{5};{6}",
-                            participant.Number,
-                            participant.Couple.FirstMan, participant.Couple.LastMan,
-                            participant.Couple.FirstWoman, participant.Couple.LastWoman,
-                            participant.Couple.Country,
-                            participant.Couple.Region);
-                        }
+                        w.WriteLine("{0};{1};{2};{3};{4};{5};{6}",
+                        participant.Number,
+                        participant.Couple.FirstMan, participant.Couple.LastMan,
+                        participant.Couple.FirstWoman, participant.Couple.LastWoman,
+                        participant.Couple.Country,
+                        participant.Couple.Region);
                     }
-
-                    w.Close();
                 }
+
+                w.Close();
             }
             catch (Exception ex)
             {
@@ -55,9 +50,12 @@ namespace Scrutinus.Export
             }
         }
 
+        /// <summary>
+        /// The couples registered for a round are those of its competition.
+        /// </summary>
         public void ExportRound(Competition competition, Round round, string outputPath)
         {
-            
+            ExportCompetitions(new[] { competition }, outputPath, null);
         }
     }
 }

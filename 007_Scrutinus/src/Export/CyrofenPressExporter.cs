@@ -32,6 +32,7 @@ namespace Scrutinus.Export
             }
 
             outStream.Close();
+            outStream = null;
         }
 
         /// <summary>
@@ -80,7 +81,11 @@ namespace Scrutinus.Export
             // Separator line between competitions in the combined file.
             outStream.WriteLine("--------------------------------------------------------------\r\n");
 
-            if (closeAfterWrite) outStream.Close();
+            if (closeAfterWrite)
+            {
+                outStream.Close();
+                outStream = null;
+            }
         }
 
 

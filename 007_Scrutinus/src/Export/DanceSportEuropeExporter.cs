@@ -25,21 +25,7 @@ namespace Scrutinus.Export
 
                     progressCallback(0, "Exporting " + current.Title);
 
-                    StreamWriter w;
-                    // One file per competition named after its title, overwritten on each run.
-                    w = new StreamWriter(new FileStream(outputPath + "\\" + current.Title + ".csv"
-                        , FileMode.Create), System.Text.Encoding.UTF8);
-
-                    // Sorted by PlaceFrom, so couples sharing a place stay together in placing
-                    // order.
-                    foreach (var qua in round.Qualifieds.OrderBy(q => q.Participant.PlaceFrom))
-                    {
-                        var c = qua.Participant.Couple;
-                        // MIN-Man;Firstname-Man,Lastname-Man,MIN-Woman,Firstname-Woman,Lastname-Woman,Place,Competition,;;Noc - 3-Letter code,Num.Final
-                        w.WriteLine(string.Format("{0};{1} {2};{3};{4} {5};{6};{7};;;{8}", c.MINMan, c.FirstMan, c.LastMan, c.MINWoman, c.FirstWoman, c.LastWoman
-                            , qua.Participant.PlaceFrom, current.Title, c.Country));
-                    }
-                    w.Close();
+                    ExportRound(current, round, outputPath);
                 } catch (Exception e)
                 {
                     // A failure is logged and the loop moves on, so one bad competition does not
@@ -54,7 +40,21 @@ namespace Scrutinus.Export
 
         public void ExportRound(Competition competition, Round round, string outputPath)
         {
-            throw new NotImplementedException();
+            StreamWriter w;
+            // One file per competition named after its title, overwritten on each run.
+            w = new StreamWriter(new FileStream(outputPath + "\\" + competition.Title + ".csv"
+                , FileMode.Create), System.Text.Encoding.UTF8);
+
+            // Sorted by PlaceFrom, so couples sharing a place stay together in placing
+            // order.
+            foreach (var qua in round.Qualifieds.OrderBy(q => q.Participant.PlaceFrom))
+            {
+                var c = qua.Participant.Couple;
+                // MIN-Man;Firstname-Man,Lastname-Man,MIN-Woman,Firstname-Woman,Lastname-Woman,Place,Competition,;;Noc - 3-Letter code,Num.Final
+                w.WriteLine(string.Format("{0};{1} {2};{3};{4} {5};{6};{7};;;{8}", c.MINMan, c.FirstMan, c.LastMan, c.MINWoman, c.FirstWoman, c.LastWoman
+                    , qua.Participant.PlaceFrom, competition.Title, c.Country));
+            }
+            w.Close();
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Scrutinus.Export
     /// Builds a static site by rendering the Nancy export pages to files, one folder per
     /// competition plus a shared index.
     /// </summary>
-    class HtmlExporter : IDataExporter
+    public class HtmlExporter : IDataExporter
     {
         private HtmlGenerator htmlGenerator;
 

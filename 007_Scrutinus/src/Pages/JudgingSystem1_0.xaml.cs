@@ -211,7 +211,7 @@ namespace Scrutinus.Pages
 
 		private void BtnWdsfApi_OnClick(object sender, RoutedEventArgs e)
 		{
-			var client = new Wdsf.Api.Client.Client(Settings.Default.WDSFApiUser, Settings.Default.WDSFApiPassword, Wdsf.Api.Client.WdsfEndpoint.Sandbox);
+			var client = new Wdsf.Api.Client.Client(Settings.Default.WDSFApiUser, Settings.Default.WDSFApiPassword, Wdsf.Api.Client.WdsfEndpoint.Live);
 			var helper = new General.WdsfApi.WdsfResultSender(client, context, MainWindow.MainWindowHandle);
 			var task = new Task(() =>
 			{
