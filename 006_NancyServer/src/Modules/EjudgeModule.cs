@@ -91,6 +91,9 @@ namespace NancyServer.Modules
                     return round.EjudgeName + "|" + s + "|" + s2;
                 }
             };
+
+            // The commands the program sent to this device since it last asked, one per line.
+            Get["/GetCommands"] = _ => string.Join("\n", ScrutinusCommunicationHandler.TakeCommands((string)Request.Query["device"]));
     
         }
     }

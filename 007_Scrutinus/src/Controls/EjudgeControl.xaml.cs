@@ -52,7 +52,9 @@ namespace Scrutinus.Controls
             // Created before InitializeComponent, because RoundChanged and ContextChanged add to
             // this collection and can run as soon as either property gets a value.
             Devices = new ObservableCollection<EjudgeData>();
-            InitializeComponent();
+            // The commands raise no change notice, so they are assigned before the buttons bind
+            // to them.
+            SendDataCommand = new RelayCommand(SendData);
             OpenJudgeDetailsCommand = new RelayCommand(ShowJudgeDetails);
             RequestDataFromDevicesCommand = new RelayCommand(RequestResults);
             ClearDevicesCommand = new RelayCommand(SendClear);
@@ -60,6 +62,7 @@ namespace Scrutinus.Controls
             SetHeatCommand = new RelayCommand(SetHeat);
             ChangeNumberOfMarksCommand = new RelayCommand(SetMarks);
             RecoverMarkingCommand = new RelayCommand(RecoverMarkingFromLog);
+            InitializeComponent();
             // OnNewDevice only updates entries already in Devices; a message for a device id not
             // listed is ignored.
             Messenger.Default.Register<NewDeviceMessage>(this, OnNewDevice);

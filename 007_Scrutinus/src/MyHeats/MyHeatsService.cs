@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using DataModel.Models;
+using General;
 using General.ApiClient;
 using Newtonsoft.Json;
 
@@ -11,15 +12,22 @@ namespace Scrutinus.MyHeats
 {
     /// <summary>
     /// Sends competition, couple and placing data to the heats service and shows progress in the
-    /// main window's status bar.
+    /// main window's status bar. A failed upload is logged.
     /// </summary>
     public class MyHeatsService
     {
         private readonly ScrutinusContext context;
 
-        public MyHeatsService()
+        private readonly IStatusReporter statusReporter;
+
+        public MyHeatsService() : this(MainWindow.MainWindowHandle)
+        {
+        }
+
+        public MyHeatsService(IStatusReporter statusReporter)
         {
             context = new ScrutinusContext();
+            this.statusReporter = statusReporter;
         }
 
         public static void UploadData()
@@ -47,17 +55,17 @@ namespace Scrutinus.MyHeats
         {
             var sw = new Stopwatch();
             sw.Start();
-            MainWindow.MainWindowHandle.ReportStatus("Creating Couple Data", 0, 2);
+            statusReporter.ReportStatus("Creating Couple Data", 0, 2);
 
             // ToList loads the couples first so the model constructor runs in memory instead of
             // inside the Entity Framework query.
             var couples = context.Couples.ToList().Select(c => new TPS.Heats.Model.Couple(c));
 
-            MainWindow.MainWindowHandle.ReportStatus("Sending Data", 1, 2);
+            statusReporter.ReportStatus("Sending Data", 1, 2);
             try
             {
                 // Every endpoint is the configured base URL plus a fixed path such as "/couples".
-                var uploadData = ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/couples", couples, WebRequest.DefaultWebProxy, null, null, true);
+                var uploadData = ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/couples", couples, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
 
             }
             catch (WebException ex)
@@ -65,17 +73,17 @@ namespace Scrutinus.MyHeats
                 ScrutinusContext.WriteLogEntry(ex);
                 // The status bar is reset to an empty text at step 0 of 2, after both failure and
                 // success.
-                MainWindow.MainWindowHandle.ReportStatus("", 0, 2);
+                statusReporter.ReportStatus("", 0, 2);
                 return;
             }
-            MainWindow.MainWindowHandle.ReportStatus("", 0, 2);
+            statusReporter.ReportStatus("", 0, 2);
         }
 
         public bool UploadCompetitions(IEnumerable<int> competitionIds)
         {
             var sw = new Stopwatch();
             sw.Start();
-            MainWindow.MainWindowHandle.ReportStatus("Creating Competition Data", 0, 2);
+            statusReporter.ReportStatus("Creating Competition Data", 0, 2);
             var competitions = new List<TPS.Heats.Model.Competition>();
             foreach (int id in competitionIds)
             {
@@ -88,17 +96,17 @@ namespace Scrutinus.MyHeats
 
             try
             {
-                MainWindow.MainWindowHandle.ReportStatus("Sending Competition Data", 1, 2);
-                var uploadData =  ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/competitions", competitions, WebRequest.DefaultWebProxy, null, null, true);
+                statusReporter.ReportStatus("Sending Competition Data", 1, 2);
+                var uploadData =  ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/competitions", competitions, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
             }
             
             catch (WebException ex)
             {
                 ScrutinusContext.WriteLogEntry(ex);
-                MainWindow.MainWindowHandle.ReportStatus("", 0, 2);
+                statusReporter.ReportStatus("", 0, 2);
                 return false;
             }
-            MainWindow.MainWindowHandle.ReportStatus("", 0, 2);
+            statusReporter.ReportStatus("", 0, 2);
             return true;
         }
 
@@ -106,23 +114,23 @@ namespace Scrutinus.MyHeats
         {
             var sw = new Stopwatch();
             sw.Start();
-            MainWindow.MainWindowHandle.ReportStatus("Creating Placing Data", 0, 2);
+            statusReporter.ReportStatus("Creating Placing Data", 0, 2);
             // Only participants with a PlaceFrom are sent. ToList is needed here for the same
             // reason as for couples.
             var placings = context.Participants.Where(p => p.PlaceFrom != null).ToList().Select(p => new PlacingDto(p));
 
             try
             {
-                MainWindow.MainWindowHandle.ReportStatus("Sending Placing Data", 1, 2);
-                var uploadData = ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/placings", placings, WebRequest.DefaultWebProxy, null, null, true);
+                statusReporter.ReportStatus("Sending Placing Data", 1, 2);
+                var uploadData = ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/placings", placings, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
             }
             catch (WebException ex)
             {
                 ScrutinusContext.WriteLogEntry(ex);
-                MainWindow.MainWindowHandle.ReportStatus("", 0, 2);
+                statusReporter.ReportStatus("", 0, 2);
                 return false;
             }
-            MainWindow.MainWindowHandle.ReportStatus("", 0, 2);
+            statusReporter.ReportStatus("", 0, 2);
             return true;
         }
     }

@@ -105,7 +105,8 @@ namespace Scrutinus.Pages
 
 		private void EjudgeSignaturesDone(object sender, FileSystemEventArgs e)
 		{
-			BtnReadData_OnClick(ButtonReadData, null);
+			// The watcher raises its events on a worker thread, the reading starts from the page.
+			Dispatcher.Invoke(() => BtnReadData_OnClick(ButtonReadData, null));
 		}
 
 		#endregion
@@ -273,7 +274,7 @@ namespace Scrutinus.Pages
 
 		#region properties
 
-		private readonly FileSystemWatcher fileSystemWatcher;
+		private readonly FileSystemWatcher fileSystemWatcher = new FileSystemWatcher();
 		private readonly List<JudgementViewModel> judgements;
 		private readonly List<Grid> markingGrids = new List<Grid>();
 		private bool doNotSaveJudgements;

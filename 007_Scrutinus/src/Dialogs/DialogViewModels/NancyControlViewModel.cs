@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Input;
 
@@ -25,8 +26,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
     {
         public ICommand CloseCommand { get; set; }
         /// <summary>
-        /// Holds the host name, each resolved address and "localhost" as choices for the server to
-        /// listen on.
+        /// Holds the host name, each resolved IPv4 address, 127.0.0.1 and "localhost" as choices for
+        /// the server to listen on.
         /// </summary>
         public ObservableCollection<string> NetworkAddresses { get; set; }
         public IList SelectedInterfaces { get; set; }
@@ -69,13 +70,10 @@ namespace Scrutinus.Dialogs.DialogViewModels
             IPHostEntry ipEntry = Dns.GetHostEntry(localHostName);
             IPAddress[] addr = ipEntry.AddressList;
 
-            foreach (IPAddress ipAddress in addr)
+            // The server binds IPv4 addresses, 127.0.0.1 among them.
+            foreach (IPAddress ipAddress in addr.Where(a => a.AddressFamily == AddressFamily.InterNetwork).Append(IPAddress.Loopback).Distinct())
             {
-                byte[] bytes = ipAddress.GetAddressBytes();
-                // Only the first four bytes are formatted, so IPv6 addresses appear as a truncated
-                // dotted string.
-                string ips = $"{bytes[0]}.{bytes[1]}.{bytes[2]}.{bytes[3]}";
-                NetworkAddresses.Add(ips);
+                NetworkAddresses.Add(ipAddress.ToString());
             }
 
             NetworkAddresses.Add("localhost");
