@@ -3,6 +3,7 @@ using System.Net;
 using System.Text;
 using DataModel;
 using DataModel.Models;
+using mobileControl.Helper;
 using Xunit;
 
 namespace NancyServer.Tests
@@ -221,6 +222,22 @@ namespace NancyServer.Tests
             {
                 Assert.Equal("tab1", context.EjudgeDatas.Single(e => e.Round.Id == youth && e.Judge.Sign == "A").DeviceId);
             }
+        }
+
+        [Fact]
+        public void TabletTakesTheCommandsSentToItsRound()
+        {
+            var final = this.server.RoundId("Adults Standard", "Final");
+            this.server.Get("/GetData/2222?device=tab2");
+            using (var context = new ScrutinusContext())
+            {
+                var round = context.Rounds.Single(r => r.Id == final);
+                ScrutinusCommunicationHandler.SendStart(round);
+                ScrutinusCommunicationHandler.MoveJudges(round, 2, 1);
+            }
+
+            Assert.Equal($"START;{final}\nMOVE;2;1", this.server.Get("/GetCommands?device=tab2"));
+            Assert.Equal("", this.server.Get("/GetCommands?device=tab2"));
         }
 
         private static string Page(HtmlGenerator generator, string url, string key = "", string value = "")
