@@ -15,17 +15,17 @@ namespace Scrutinus.Tests
         public void ParticipantsAsTheImportsAndTheCheckInWriteThemAreTheStarters()
         {
             var competition = new Competition { Title = "Cup", AgeGroup = new AgeGroup { AgeGroupName = "Adult" }, Class = new Class { ClassShortName = "A" }, Section = new Section { SectionName = "Latin" } };
-            // TPS import, CYROFEN import, check-in desk, and a couple the CYROFEN import excuses.
-            foreach (var state in new[] { CoupleState.Permitted, CoupleState.Dancing, CoupleState.CheckedIn, CoupleState.Excused })
+            // TPS import, CYROFEN import, check-in desk, a couple out in a round, and a couple the CYROFEN import excuses.
+            foreach (var state in new[] { CoupleState.Permitted, CoupleState.Dancing, CoupleState.CheckedIn, CoupleState.Eliminated, CoupleState.Excused })
             {
                 competition.Participants.Add(new Participant { Couple = new Couple(), Competition = competition, State = state });
             }
 
-            // The press export counts the starters as the start list and NavigationHelper do (Active).
+            // The press export counts the starters as the start list and NavigationHelper do (Active), and those out with a place.
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scrutinus-tests-" + Guid.NewGuid())).FullName;
             new CyrofenPressExporter().ExportRound(competition, null, folder);
 
-            Assert.Contains("3 Paare am Start", File.ReadAllText(Path.Combine(folder, "presseinfo.txt")));
+            Assert.Contains("4 Paare am Start", File.ReadAllText(Path.Combine(folder, "presseinfo.txt")));
         }
 
         [Fact]

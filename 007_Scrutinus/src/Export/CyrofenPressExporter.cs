@@ -54,8 +54,9 @@ namespace Scrutinus.Export
                 competition.Class.ClassShortName,
                 competition.Section.SectionName,
                 competition.Title);
-            // Counts Active and Unknown couples as starters; other states are left out.
-            outStream.WriteLine("{0} Paare am Start", competition.Participants.Count(p => p.State == CoupleState.Active || p.State == CoupleState.Unknown));
+            // Counts the couples that started, still dancing or out with a place, and Unknown
+            // couples; excused and missing couples are left out.
+            outStream.WriteLine("{0} Paare am Start", competition.Participants.Count(p => p.State == CoupleState.Active || p.State == CoupleState.Eliminated || p.State == CoupleState.Unknown));
             outStream.WriteLine();
 
             var round1 = competition.Rounds.FirstOrDefault(r => r.RoundType.IsFinal);
