@@ -89,58 +89,7 @@ namespace CheckIn.ServiceProvider
     /// </summary>
     public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
     {
-      // Single throws when there is no startbook of this id; nothing is changed in that case.
-      var startbuch = context.Startbuecher.Single(s => s.Id == startbuchId);
-      var coupleId = startbuch.Couple.Id;
-      var sectionId = startbuch.Section.Id;
-
-      if (startbuch.Class.Id != nwClassId)
-      {
-        // Throws when no climb-up row matches the section, the age group, the couple's region and
-        // the new class; it is looked up before anything changes, so the shared context keeps no
-        // half-made edit.
-        var newclimbup =
-          context.ClimbUpTables.First(
-            c =>
-              c.Section.Id == sectionId && c.AgeGroup.Id == startbuch.AgeGroup.Id &&
-              c.LTV == startbuch.Couple.Region && c.Class.Id == nwClassId);
-
-        startbuch.Class = newclimbup.Class;
-        startbuch.TargetPlacings = newclimbup.Placings;
-        startbuch.TargetPoints = newclimbup.Points;
-        startbuch.NextClass = newclimbup.TargetClass;
-        startbuch.PlacingsUpto = newclimbup.MinimumPlace;
-        startbuch.MinimumPoints = newclimbup.MinPoints;
-        startbuch.PrintLaufzettel = true; // so that you can print a new laufzettel! 
-      }
-      startbuch.OriginalPoints = newPoints;
-      startbuch.OriginalPlacings = newPlacings;
-
-      // update participants per the new startbook data
-      foreach (var participant in
-        context.Participants.Where(
-          p => p.Couple.Id == coupleId && p.Competition.Section.Id == sectionId && (p.State == CoupleState.Registered ||
-                                                                                    p.State == CoupleState.Called ||
-                                                                                    p.State == CoupleState.OnTheFloor)))
-      {
-        participant.OriginalPoints = newPoints;
-        participant.OriginalPlacings = newPlacings;
-        // A participant already in the new class keeps its targets, and only its points and
-        // placings change.
-        if (participant.Class.Id != nwClassId)
-        {
-          // The class is looked up once for each participant, and the targets are copied from the
-          // startbook as updated above.
-          participant.Class = context.Classes.Single(c => c.Id == nwClassId);
-          participant.TargetClass = startbuch.NextClass;
-          participant.TargetPlacings = startbuch.TargetPlacings;
-          participant.TargetPoints = startbuch.TargetPoints;
-          participant.PlacingsUpto = startbuch.PlacingsUpto;
-          participant.MinimumPoints = startbuch.MinimumPoints;
-        }
-      }
-      // One save covers the startbook and every participant, so the changes are stored together.
-      context.SaveChanges();
+      context.UpdateStartbuchData(startbuchId, newPoints, newPlacings, nwClassId);
     }
 
     public void UpdateEntity(object entity)

@@ -147,6 +147,66 @@ namespace DataModel.Models
             this.Qualifieds.Remove(qualified);
         }
 
+        /// <summary>
+        /// Sets a start book's points, placings and class (a new class takes its targets from the
+        /// climb-up table) and updates the couple's participants of the section with it.
+        /// </summary>
+        public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+        {
+            // Single throws when there is no startbook of this id; nothing is changed in that case.
+            var startbuch = this.Startbuecher.Single(s => s.Id == startbuchId);
+            var coupleId = startbuch.Couple.Id;
+            var sectionId = startbuch.Section.Id;
+
+            if (startbuch.Class.Id != nwClassId)
+            {
+                // Throws when no climb-up row matches the section, the age group, the couple's region and
+                // the new class; it is looked up before anything changes, so the shared context keeps no
+                // half-made edit.
+                var newclimbup =
+                    this.ClimbUpTables.First(
+                        c =>
+                            c.Section.Id == sectionId && c.AgeGroup.Id == startbuch.AgeGroup.Id &&
+                            c.LTV == startbuch.Couple.Region && c.Class.Id == nwClassId);
+
+                startbuch.Class = newclimbup.Class;
+                startbuch.TargetPlacings = newclimbup.Placings;
+                startbuch.TargetPoints = newclimbup.Points;
+                startbuch.NextClass = newclimbup.TargetClass;
+                startbuch.PlacingsUpto = newclimbup.MinimumPlace;
+                startbuch.MinimumPoints = newclimbup.MinPoints;
+                startbuch.PrintLaufzettel = true; // so that you can print a new laufzettel! 
+            }
+            startbuch.OriginalPoints = newPoints;
+            startbuch.OriginalPlacings = newPlacings;
+
+            // update participants per the new startbook data
+            foreach (var participant in
+                this.Participants.Where(
+                    p => p.Couple.Id == coupleId && p.Competition.Section.Id == sectionId && (p.State == CoupleState.Registered ||
+                                                                                         p.State == CoupleState.Called ||
+                                                                                         p.State == CoupleState.OnTheFloor)))
+            {
+                participant.OriginalPoints = newPoints;
+                participant.OriginalPlacings = newPlacings;
+                // A participant already in the new class keeps its targets, and only its points and
+                // placings change.
+                if (participant.Class.Id != nwClassId)
+                {
+                    // The class is looked up once for each participant, and the targets are copied from the
+                    // startbook as updated above.
+                    participant.Class = this.Classes.Single(c => c.Id == nwClassId);
+                    participant.TargetClass = startbuch.NextClass;
+                    participant.TargetPlacings = startbuch.TargetPlacings;
+                    participant.TargetPoints = startbuch.TargetPoints;
+                    participant.PlacingsUpto = startbuch.PlacingsUpto;
+                    participant.MinimumPoints = startbuch.MinimumPoints;
+                }
+            }
+            // One save covers the startbook and every participant, so the changes are stored together.
+            this.SaveChanges();
+        }
+
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             modelBuilder.Configurations.Add(new DrawingTypeMap());

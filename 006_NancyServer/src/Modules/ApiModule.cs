@@ -45,45 +45,15 @@ namespace NancyServer.Modules
             {
                 var model = this.Bind<DataModel.JsonModels.JsonStartbuch>();
 
-                ScrutinusContext m_db = new ScrutinusContext();
-                Startbuch startbuch = m_db.Startbuecher.SingleOrDefault(s => s.Id == model.Id);
-                if (startbuch == null)
+                try
+                {
+                    new ScrutinusContext().UpdateStartbuchData(model.Id, model.OriginalPoints, model.OriginalPlacings, model.ClassId);
+                }
+                catch (InvalidOperationException)
+                {
+                    // No start book of this id, or no climb-up row for the new class.
                     return new Response() { StatusCode = HttpStatusCode.NotFound };
-
-                int sectionId = startbuch.Section.Id;
-                if (startbuch.Class.Id != model.ClassId)
-                {
-                    ClimbUpTable climbUp = m_db.ClimbUpTables.FirstOrDefault(c => c.Section.Id == sectionId && c.AgeGroup.Id == startbuch.AgeGroup.Id && c.LTV == startbuch.Couple.Region && c.Class.Id == model.ClassId);
-                    if (climbUp == null)
-                        return new Response() { StatusCode = HttpStatusCode.NotFound };
-
-                    startbuch.Class = climbUp.Class;
-                    startbuch.TargetPlacings = climbUp.Placings;
-                    startbuch.TargetPoints = climbUp.Points;
-                    startbuch.NextClass = climbUp.TargetClass;
-                    startbuch.PlacingsUpto = climbUp.MinimumPlace;
-                    startbuch.MinimumPoints = climbUp.MinPoints;
-                    startbuch.PrintLaufzettel = true;
                 }
-                startbuch.OriginalPoints = model.OriginalPoints;
-                startbuch.OriginalPlacings = model.OriginalPlacings;
-
-                int coupleId = startbuch.Couple.Id;
-                foreach (Participant participant in m_db.Participants.Where(p => p.Couple.Id == coupleId && p.Competition.Section.Id == sectionId && (p.State == CoupleState.Registered || p.State == CoupleState.Called || p.State == CoupleState.OnTheFloor)))
-                {
-                    participant.OriginalPoints = model.OriginalPoints;
-                    participant.OriginalPlacings = model.OriginalPlacings;
-                    if (participant.Class.Id != model.ClassId)
-                    {
-                        participant.Class = startbuch.Class;
-                        participant.TargetClass = startbuch.NextClass;
-                        participant.TargetPlacings = startbuch.TargetPlacings;
-                        participant.TargetPoints = startbuch.TargetPoints;
-                        participant.PlacingsUpto = startbuch.PlacingsUpto;
-                        participant.MinimumPoints = startbuch.MinimumPoints;
-                    }
-                }
-                m_db.SaveChanges();
                 return new Response() { StatusCode = HttpStatusCode.OK };
             };
 
