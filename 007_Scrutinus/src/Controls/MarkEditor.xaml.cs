@@ -107,6 +107,8 @@ namespace Scrutinus.Controls
 
         private void MarkEditor_OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            // The clicked editor takes the focus, so the keys go on from it.
+            Focus();
             Mark = !Mark;
         }
 
@@ -123,9 +125,15 @@ namespace Scrutinus.Controls
             
         }
 
+        /// <summary>
+        /// Shows the couple's number, the cross when marked, and the tooltip.
+        /// </summary>
         private void RenderControl()
         {
-
+            NumberText.Text = Number.ToString();
+            CrossText.Visibility = Mark ? Visibility.Visible : Visibility.Hidden;
+            var tooltip = (string)GetValue(TooltipProperty);
+            ToolTip = string.IsNullOrEmpty(tooltip) ? null : tooltip;
         }
     }
 }
