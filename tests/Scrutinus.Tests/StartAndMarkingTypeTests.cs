@@ -32,8 +32,8 @@ namespace Scrutinus.Tests
         public void EachSeededRoundTypeOffersTheMarkingPagesOfItsRounds()
         {
             var context = TestDatabase.Create();
-            // The names NavigationHelper routes: crosses and skating to EnterMarking, MarkSumOnly to
-            // EnterMarkingSumOnly, Js1 to JudgingSystem1_0, JudgesSystem2 to NewJudgingMarking.
+            // The names NavigationHelper routes: crosses to EnterMarking, skating to EnterMarkingSkating,
+            // MarkSumOnly to EnterMarkingSumOnly, Js1 to JudgingSystem1_0, JudgesSystem2 to NewJudgingMarking.
             var round = new[] { MarkingTypes.Marking, MarkingTypes.MarkSumOnly, MarkingTypes.Js1, MarkingTypes.JudgesSystem2 };
             var final = new[] { MarkingTypes.Js1, MarkingTypes.JudgesSystem2, MarkingTypes.Skating };
 

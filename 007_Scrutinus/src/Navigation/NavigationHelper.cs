@@ -121,8 +121,24 @@ namespace Scrutinus.Navigation
 
 
         /// <summary>
+        /// The couples of a final leave the competition with the places and points of the final
+        /// (the marking pages leave them on the final's qualified rows).
+        /// </summary>
+        private static void SetPlacesOfFinal(Round final)
+        {
+            foreach (var qualified in final.Qualifieds)
+            {
+                qualified.Participant.PlaceFrom = qualified.PlaceFrom;
+                qualified.Participant.PlaceTo = qualified.PlaceTo;
+                qualified.Participant.Points = qualified.Points;
+                qualified.Participant.State = CoupleState.Final;
+            }
+        }
+
+        /// <summary>
         /// Picks the round and page after marks are entered: second first round, round type 5 (next
-        /// round already exists), round type 4 (finish and print), else qualification.
+        /// round already exists; the B final's couples get their places), round type 4 (places,
+        /// finish and print), else qualification.
         /// </summary>
         public static void GetNextAfterEnterMarking(ScrutinusContext context, CompetitionElement competition)
         {
@@ -133,6 +149,7 @@ namespace Scrutinus.Navigation
             }
             else if (competition.CurrentRound.RoundType.Id == 5)
             {
+                SetPlacesOfFinal(competition.CurrentRound);
                 // Type 5 expects round Number+1 to exist already; Single throws otherwise.
                 var nextRound = context.Rounds.Single(r =>
                     r.Competition.Id == competition.Competition.Id && r.Number == competition.CurrentRound.Number + 1);
@@ -149,6 +166,7 @@ namespace Scrutinus.Navigation
             }
             else if (competition.CurrentRound.RoundType.Id == 4)
             {
+                SetPlacesOfFinal(competition.CurrentRound);
                 competition.CurrentRound.Competition.State =
                     competition.CurrentRound.State = CompetitionState.Finished;
                     context.SaveChanges();
@@ -209,7 +227,7 @@ namespace Scrutinus.Navigation
                     ? new CompetitionResult(competitionId, round.Id)
                     : GetMarkingPage(competitionId, round);
             }
-            else if (leftPage is EnterMarking || leftPage is EnterMarkingSumOnly || leftPage is NewJudgingMarking || leftPage is JudgingSystem1_0)
+            else if (leftPage is EnterMarking || leftPage is EnterMarkingSumOnly || leftPage is EnterMarkingSkating || leftPage is NewJudgingMarking || leftPage is JudgingSystem1_0)
             {
                 GetNextAfterEnterMarking(context, competition);
                 context.SaveChanges();
@@ -273,6 +291,8 @@ namespace Scrutinus.Navigation
             {
                 case MarkingTypes.MarkSumOnly:
                     return new EnterMarkingSumOnly(competitionId, round.Id);
+                case MarkingTypes.Skating:
+                    return new EnterMarkingSkating(competitionId, round.Id);
                 case MarkingTypes.JudgesSystem2:
                 case MarkingTypes.JudgesSystem3:
                     return new NewJudgingMarking(competitionId, round.Id);

@@ -69,9 +69,9 @@ namespace Scrutinus.Pages
 			}
 			else if (CurrentRound.RoundType.IsFinal)
 			{
-				// A final counts as danced once every qualified couple is still present; otherwise
-				// the pre-final configuration is loaded.
-				if (CurrentRound.Qualifieds.All(q => q.Participant.State == CoupleState.IsPresent))
+				// A final counts as danced once closing it gave every couple its place (state Final);
+				// otherwise the pre-final configuration is loaded.
+				if (CurrentRound.Qualifieds.All(q => q.Participant.State == CoupleState.Final))
 				{
 					printConfiguration = "PrintingAfterFinal";
 				}
