@@ -45,11 +45,6 @@ namespace Scrutinus.Pages
 		public EnterMarking(int competitionId, int roundId)
 			: base(competitionId, roundId, false)
 		{
-			// Loaded without tracking, so the Points set here for display are not written back by
-			// SaveChanges.
-			Qualifieds =
-				new ObservableCollection<Qualified>(context.Qualifieds.Where(q => q.Round.Id == roundId).AsNoTracking());
-
 			InitializeComponent();
 			MainWindow.MainWindowHandle.ViewModel.MarkingInputEnabled = context.GetParameter("MarkingInputEnabled", true);
 			judgements = new List<JudgementViewModel>();
@@ -681,6 +676,12 @@ namespace Scrutinus.Pages
 
 			MarkingTab.Items.Clear();
 			judgements.Clear();
+			// Loaded again with the tabs, so a couple added or removed since is in the list. Loaded
+			// without tracking, so the Points set here for display are not written back by
+			// SaveChanges.
+			Qualifieds =
+				new ObservableCollection<Qualified>(context.Qualifieds.Where(q => q.Round.Id == currentRoundId).AsNoTracking());
+
 			// The task only hands the work back to the UI thread at background priority, so the
 			// page can show before the tabs are built.
 			var task = new Task(() =>

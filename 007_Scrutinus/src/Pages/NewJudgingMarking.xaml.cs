@@ -77,9 +77,8 @@ namespace Scrutinus.Pages
           
             task.Start();
             // This runs on the UI thread while the task may still be running. list[0] requires the
-            // round to have at least one dance. The captions follow the list's own order and not
-            // SortOrder.
-            var list = CurrentRound.DancesInRound.ToList();
+            // round to have at least one dance. The captions follow SortOrder, as the grids do.
+            var list = CurrentRound.DancesInRound.OrderBy(d => d.SortOrder).ToList();
             DanceName1.Content = list[0].Dance.DanceName;
             DanceName2.Content = (list.Count > 1 ? list[1].Dance.DanceName : "");
             DanceName3.Content = (list.Count > 2 ? list[2].Dance.DanceName : "");
