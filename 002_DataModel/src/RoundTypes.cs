@@ -16,13 +16,14 @@ namespace DataModel
     }
 
     /// <summary>
-    /// The round type ids under the names the round creation uses.
+    /// The round type ids under the names the round creation uses (the next round types the
+    /// qualification offers): SKT is the Stichrunde, a redance of the couples tied at the cut.
     /// </summary>
     public enum RoundTypeId
     {
         Couple1 = 1,
         Redance = 2,
-        SKT = 3,
+        SKT = 7,
         Final = 4,
         BFinal = 5
     }

@@ -98,7 +98,8 @@ namespace Scrutinus.ViewModels
         }
 
         /// <summary>
-        /// Values 3 and 4 are not offered as next round types here.
+        /// The next round types SelectQualifiedViewModel.SaveData creates (RoundTypeId); 3 and 4
+        /// are not offered here, nor an A/B/C final, for which it creates no rounds.
         /// </summary>
         public static List<ItemValue> GetNextRoundTypes()
         {
@@ -107,7 +108,6 @@ namespace Scrutinus.ViewModels
                 new ItemValue(1, LocalizationService.Resolve(() => Text.QualificationOrFinalRound)),
                 new ItemValue(2, LocalizationService.Resolve(() => Text.Redance)),
                 new ItemValue(5, LocalizationService.Resolve(() => Text.ABFinal)),
-                new ItemValue(6, LocalizationService.Resolve(() => Text.ABCFinal)),
                 new ItemValue(7, LocalizationService.Resolve(() => Text.Stichrunde))
             };
         }

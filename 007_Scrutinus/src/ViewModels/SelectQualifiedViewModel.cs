@@ -16,7 +16,7 @@ using mobileControl.Helper;
 
 namespace Scrutinus.ViewModels
 {
-    class SelectQualifiedViewModel : BaseViewModel
+    public class SelectQualifiedViewModel : BaseViewModel
     {
         readonly int currentRoundId;
 
