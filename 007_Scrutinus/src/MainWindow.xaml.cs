@@ -187,7 +187,11 @@ namespace Scrutinus
                     return;
                 }
 
-                page.OnNext();
+                if (!page.OnNext())
+                {
+                    return;
+                }
+
                 page.OnLeft();
             }
 

@@ -139,7 +139,11 @@ namespace Scrutinus.Pages
         {
         }
 
-        public void OnNext()
+        /// <summary>
+        /// Stores the page's data; false when another workstation changed the competition's state
+        /// meanwhile (network mode), and nothing is stored.
+        /// </summary>
+        public bool OnNext()
         {
             if (context != null && Competition != null && MainWindow.IsInNetworkMode)
             {
@@ -157,7 +161,7 @@ namespace Scrutinus.Pages
                     {
                         // Another workstation changed the state, so the page stays put.
                         // OnNextInternal is skipped, and the context and cached entities are kept.
-                        return;
+                        return false;
                     }
                 }
             }
@@ -167,6 +171,7 @@ namespace Scrutinus.Pages
             context = null;
             competition = null;
             round = null;
+            return true;
         }
 
         protected int competitionId;
