@@ -68,6 +68,11 @@ namespace Scrutinus.Tests
             var arguments = offered.ToDictionary(t => t.Name, t => PrintManagerHelper.GetConstructorArguments(t.GetConstructors().First(), context, competition, round, participant));
 
             Assert.Equal(new object[] { competition, participant }, arguments["LaufzettelPrinter"]);
+            // The printing pages' variants (sorted by place, seeded couples, competition report) are optional
+            // arguments: the print manager prints the plain report.
+            Assert.Equal(new object[] { competition, false, null }, arguments["CouplesResultPrinter"]);
+            Assert.Equal(new object[] { null, null }, arguments["RegisteredCouplesPrinter"].Skip(1));
+            Assert.Equal(new object[] { competition, false }, arguments["OfficialsPrinter"]);
             Assert.Equal(new[] { "A", "B" }, ((IEnumerable<Official>)arguments["WdsfChecksumsEventPrinter"][1]).Select(j => j.Sign));
             var marks = (MarkingV2Model)arguments["Js2MarkingPrinter"].Single();
             Assert.Equal(new[] { 7.5.ToString("#0.00"), "-" }, marks.Markings["Samba"].Single().Marks);

@@ -271,7 +271,8 @@ namespace Scrutinus.Helper
         }
 
         /// <summary>
-        /// The arguments of a report's constructor by their types; a type not known here throws.
+        /// The arguments of a report's constructor by their types (an optional one keeps its default,
+        /// so the report prints in its plain form); a type not known here throws.
         /// </summary>
         public static object[] GetConstructorArguments(System.Reflection.ConstructorInfo ctor, ScrutinusContext context,
             Competition competition, Round round, Participant participant)
@@ -280,7 +281,11 @@ namespace Scrutinus.Helper
             var ps = new List<object>();
             foreach (var param in p)
             {
-                if (param.ParameterType == typeof(ScrutinusContext))
+                if (param.HasDefaultValue)
+                {
+                    ps.Add(param.DefaultValue);
+                }
+                else if (param.ParameterType == typeof(ScrutinusContext))
                 {
                     ps.Add(context);
                 }

@@ -27,8 +27,7 @@ namespace Scrutinus.Reports
 
         /// <summary>
         /// Maps each ticked and enabled report to its printer. Reports of the round before need that
-        /// round; the result service prints the collected reports defined under Settings; reports
-        /// of the program without a printer class are named to the user.
+        /// round; the result service prints the collected reports defined under Settings.
         /// </summary>
         public static void DoPrintJob(ScrutinusContext context, Competition competition, Round round, PrintingViewModel model, bool preview)
         {
@@ -36,11 +35,16 @@ namespace Scrutinus.Reports
 
             Print(model.CoverPage, () => new CoverPagePrinter(competition.Event ?? context.Events.First(), context), Printing.CoverPage, preview);
             Print(model.Officals, () => new OfficialsPrinter(competition), Printing.Officials, preview);
+            Print(model.CYROFENPart1, () => new OfficialsPrinter(competition, true), Printing.CYROFENCompetitionReportPart1, preview);
+            Print(model.CYROFENAnnex, () => new CouplesResultPrinter(competition, true, Printing.CYROFENAnnex), Printing.CYROFENAnnex, preview);
             Print(model.RegisteredCouples, () => new RegisteredCouplesPrinter(new[] { competition }), Printing.RegisteredCouples, preview);
             Print(model.CorrectedStartList, () => new RegisteredCouplesPrinter(new[] { competition }), Printing.CorrectedStartList, preview);
+            Print(model.CoupleState, () => new RegisteredCouplesPrinter(new[] { competition }, Printing.StatusOfCouples), Printing.StatusOfCouples, preview);
+            Print(model.SeededCouples, () => new RegisteredCouplesPrinter(new[] { competition }, Printing.SeededCouples, p => p.Star > 0), Printing.SeededCouples, preview);
             Print(model.EventCorrectedStartList, () => new RegisteredCouplesPrinter(context.Competitions.OrderBy(c => c.StartTime).ToList()), Printing.EventCorrectedStartList, preview);
             Print(model.ResultSortedByRegions, () => new ResultOrderedByRegions(competition), Printing.ResultOrderedByRegions, preview);
             Print(model.CouplesResult, () => new CouplesResultPrinter(competition), Printing.CouplesResults, preview);
+            Print(model.CouplesResultSorted, () => new CouplesResultPrinter(competition, true), Printing.ResultSortedByPlace, preview);
             Print(model.FinalResult, () => new CouplesResultPrinter(competition), Printing.FinalResult, preview);
             Print(model.OverviewOfCompetitions, () => new CompetitionOverviewPrinter(context.Events.First(), context), Printing.OverviewOfCompetitions, preview);
             Print(model.CompetitionOfJudge, () => new CompetitionsByJudgePrinter(context), Printing.CompetitionOfJudge, preview);
@@ -78,19 +82,6 @@ namespace Scrutinus.Reports
             if (previousRound != null)
             {
                 Print(model.MarkingLastRound, () => new MarkingSumsPrinter(previousRound, context), Printing.MarkingLastRound, preview);
-            }
-
-            var withoutReport = new Dictionary<string, PrintDefinition>
-            {
-                { Printing.CYROFENAnnex, model.CYROFENAnnex },
-                { Printing.CYROFENCompetitionReportPart1, model.CYROFENPart1 },
-                { Printing.ResultSortedByPlace, model.CouplesResultSorted },
-                { Printing.StatusOfCouples, model.CoupleState },
-                { Printing.SeededCouples, model.SeededCouples }
-            }.Where(d => IsTicked(d.Value)).Select(d => d.Key).ToList();
-            if (withoutReport.Any())
-            {
-                MainWindow.MainWindowHandle.ShowMessage("No report to print: " + string.Join(", ", withoutReport));
             }
         }
 

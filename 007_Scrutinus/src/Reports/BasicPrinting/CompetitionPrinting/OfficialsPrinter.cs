@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
+using DataModel;
 using DataModel.Models;
 using GalaSoft.MvvmLight.Ioc;
 using Scrutinus.Localization;
@@ -19,12 +20,15 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
     public class OfficialsPrinter : GenericTablePrinter<OfficialInCompetition>
     {
         private FixedPage page;
+        private readonly bool competitionReport;
 
         /// <summary>
         ///Creates an Officials Printer
         /// </summary>
         /// <param name="competition"></param>
-        public OfficialsPrinter( Competition competition)
+        /// <param name="competitionReport">the CYROFEN competition report (part 1): the officials, then
+        /// start and end, the couples by state and the incidents</param>
+        public OfficialsPrinter( Competition competition, bool competitionReport = false)
         {
             ShowComplexHeader = true;
             ShowSimpleHeader = false;
@@ -34,7 +38,12 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             CompetitionTitle = competition.Title;
             RoundTitle = "";
             DocumentTitle = LocalizationService.Resolve(() => Printing.Officials) + " " + competition.Title;
-            
+            if (competitionReport)
+            {
+                DocumentTitle = LocalizationService.Resolve(() => Printing.CompetitionReport) + " " + competition.Title;
+            }
+
+            this.competitionReport = competitionReport;
             CreateContent();
         }
 
@@ -48,6 +57,11 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             PrintJudges();
             
             PrintOtherOfficials();
+            if (competitionReport)
+            {
+                PrintCompetitionReport();
+            }
+
             sw.Stop();
         }
 
@@ -141,6 +155,34 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             // Every role except judges, in unsorted database order.
             dataList = Competition.Officials.Where(o => o.Role.Id != 1).ToList();
             page = PrintTable(page, false);
+        }
+
+        /// <summary>
+        /// What the result sent to CYROFEN holds beside officials and couples: start and end of the
+        /// competition, the couples by state and the incidents (Competition.Report).
+        /// </summary>
+        private void PrintCompetitionReport()
+        {
+            var lines = new[]
+            {
+                LocalizationService.Resolve(() => Printing.CompetitionDateStarted) + ": " + (Competition.ActualStartTime ?? Competition.StartTime)?.ToString("g"),
+                LocalizationService.Resolve(() => Printing.CompetitionDateEnded) + ": " + Competition.EndTime?.ToString("g"),
+                LocalizationService.Resolve(() => Printing.CouplesRegistered) + ": " + Competition.Participants.Count,
+                LocalizationService.Resolve(() => Printing.CouplesDancing) + ": " + Competition.Participants.Count(p => p.State == CoupleState.Dancing),
+                LocalizationService.Resolve(() => Printing.CouplesExcused) + ": " + Competition.Participants.Count(p => p.State == CoupleState.Excused),
+                LocalizationService.Resolve(() => Printing.CouplesMissing) + ": " + Competition.Participants.Count(p => p.State == CoupleState.Missing)
+            };
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            foreach (var line in lines)
+            {
+                AddText(page, line, AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12);
+                HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.6);
+            }
+
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            AddText(page, LocalizationService.Resolve(() => Printing.NoteableEvents), AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
+            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.8);
+            AddText(page, Competition.Report ?? "", AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, UseablePageWidthInCm, TextAlignment.Left);
         }
 
     }

@@ -21,12 +21,15 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
     public class RegisteredCouplesPrinter : GenericTablePrinter<Participant>
     {
         private FixedPage page;
+        private readonly Func<Participant, bool> selection;
 
         /// <summary>
-        /// Create a printer
+        /// Create a printer; a title and a selection print some of the couples with their state
+        /// (e.g. the seeded couples)
         /// </summary>
-        public RegisteredCouplesPrinter(IEnumerable<Competition> competitions)
+        public RegisteredCouplesPrinter(IEnumerable<Competition> competitions, string title = null, Func<Participant, bool> selection = null)
         {
+            this.selection = selection ?? (p => true);
 
             ShowComplexHeader = false;
             ShowSimpleHeader = true;
@@ -47,6 +50,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                 {
                     DocumentTitle = LocalizationService.Resolve(() => Printing.RegisteredCouples); 
                 } 
+                DocumentTitle = title ?? DocumentTitle;
                 // Calls CreateCustomContent directly rather than CreateContent, so there is no new
                 // document per competition.
                 CreateCustomContent();
@@ -59,7 +63,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
 
     protected override void CreateCustomContent()
         {
-            dataList = Competition.Participants.OrderBy(p => p.Number).ToList();
+            dataList = Competition.Participants.Where(selection).OrderBy(p => p.Number).ToList();
             columns = new List<ColumnDescriptor<Participant>>()
             {
                 new ColumnDescriptor<Participant>()
@@ -110,12 +114,12 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             page = PrintTable(page, false);
             if (Doc.Pages.Any())
             {
-                // The first number is all participants; the second counts only those in
+                // The first number is all couples printed; the second counts only those in
                 // CoupleState.Normal.
                 AddText(twopage, 
                     string.Format(LocalizationService.Resolve(() => Text.NumberCouples),
-                        Competition.Participants.Count,
-                        Competition.Participants.Count(p => p.State == CoupleState.Normal)), 2.0,LeftPageMargin, 12);
+                        dataList.Count,
+                        dataList.Count(p => p.State == CoupleState.Normal)), 2.0,LeftPageMargin, 12);
             }
         }
 

@@ -34,8 +34,13 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
     {
 
         private FixedPage page;
+        private readonly bool sortedByPlace;
 
-        public CouplesResultPrinter(Competition competition)
+        /// <summary>
+        /// The couples with their results in start-number order, or in the order of their places
+        /// (couples without a place last) under another title, e.g. the CYROFEN annex.
+        /// </summary>
+        public CouplesResultPrinter(Competition competition, bool sortedByPlace = false, string title = null)
         {
             ShowComplexHeader = false;
             ShowSimpleHeader = true;
@@ -43,15 +48,16 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             Competition = competition;
             CompetitionTitle = competition.Title;
             RoundTitle = "";
-            DocumentTitle = Localization.Printing.CouplesResults;
+            DocumentTitle = title ?? (sortedByPlace ? Localization.Printing.ResultSortedByPlace : Localization.Printing.CouplesResults);
+            this.sortedByPlace = sortedByPlace;
             CreateContent();
         }
 
         protected override void CreateCustomContent()
         {
             // Rows cover every participant of the competition, not only one round, sorted by start
-            // number.
-            dataList = Competition.Participants.OrderBy(p => p.Number).Select(p =>
+            // number (or first by place).
+            dataList = Competition.Participants.OrderBy(p => sortedByPlace ? p.PlaceFrom ?? int.MaxValue : 0).ThenBy(p => p.Number).Select(p =>
                  new CouplesResultPrintModel
                  {
                      Participant = p,
