@@ -179,12 +179,31 @@ static void last_rows_affected(sqlite3_context *ctx, int argc, sqlite3_value **a
     sqlite3_result_int(ctx, sqlite3_changes(sqlite3_context_db_handle(ctx)));
 }
 
+/* charindex(needle, haystack), which the EF6 provider's SQL for string Contains, StartsWith and IndexOf
+   calls; added on open when the connection asks for extension functions (extFuncs). The 1-based character
+   position of the needle in the haystack, 0 when it is not there, NULL when either is NULL. */
+static void charindex(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    const char *needle = (const char *)sqlite3_value_text(argv[0]);
+    const char *haystack = (const char *)sqlite3_value_text(argv[1]);
+    const char *found, *c;
+    int position = 1;
+    if (!needle || !haystack)
+        return;
+    found = strstr(haystack, needle);
+    for (c = haystack; found && c < found; c++)
+        position += (*c & 0xC0) != 0x80;
+    sqlite3_result_int(ctx, found ? position : 0);
+}
+
 /* sqlite3_open_interop */
 int SIfcfad09d1b0a60ec(const char *filename, const char *vfs, int flags, int extFuncs, sqlite3 **db)
 {
     int rc = sqlite3_open_v2(filename, db, flags, vfs);
     if (rc == SQLITE_OK)
         rc = sqlite3_create_function(*db, "last_rows_affected", 0, SQLITE_UTF8, NULL, last_rows_affected, NULL, NULL);
+    if (rc == SQLITE_OK && extFuncs)
+        rc = sqlite3_create_function(*db, "charindex", 2, SQLITE_UTF8 | SQLITE_DETERMINISTIC, NULL, charindex, NULL, NULL);
     return rc;
 }
 
