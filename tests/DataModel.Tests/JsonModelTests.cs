@@ -35,10 +35,10 @@ namespace DataModel.Tests
             var classes = new List<Class> { new Class { Id = 1 }, new Class { Id = 2 } };
             var sections = new List<Section> { new Section { Id = 1 } };
             var couples = new List<Couple> { new Couple { Id = 8 }, new Couple { Id = 9 } };
-            var competition = new Competition { Id = 7, Title = "Cup", AgeGroup = ageGroups[1], Class = classes[0] };
+            var competition = new Competition { Id = 7, Title = "Cup", AgeGroup = ageGroups[1], Class = classes[0], Section = sections[0], State = CompetitionState.Scanned };
 
-            var restored = RoundTrip(new[] { new JsonCompetition(competition) }).Single().GetCompetition(classes, ageGroups);
-            Assert.Equal(new object[] { 7, "Cup", ageGroups[1], classes[0] }, new object[] { restored.Id, restored.Title, restored.AgeGroup, restored.Class });
+            var restored = RoundTrip(new[] { new JsonCompetition(competition) }).Single().GetCompetition(classes, ageGroups, sections);
+            Assert.Equal(new object[] { 7, "Cup", ageGroups[1], classes[0], sections[0], CompetitionState.Scanned }, new object[] { restored.Id, restored.Title, restored.AgeGroup, restored.Class, restored.Section, restored.State });
 
             var participant = new Participant { Couple = couples[1], Competition = competition, Class = classes[0], AgeGroup = ageGroups[1], TargetClass = classes[1], Number = 12, State = CoupleState.Excused, OriginalPoints = 30, OriginalPlacings = 2 };
             var back = RoundTrip<IEnumerable<JsonParticipant>>(new[] { new JsonParticipant(participant) }).Single().GetParticipants(classes, ageGroups, new[] { competition }, couples);

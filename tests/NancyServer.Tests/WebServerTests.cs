@@ -64,8 +64,11 @@ namespace NancyServer.Tests
             CheckIn.CheckInSettings.Default.ApiUrl = "";
 
             var participant = provider.GetParticipants().Single(p => p.Number == 23);
+            var couple23 = provider.GetCouples().Single(c => c.Id == participant.Couple.Id);
             Assert.Equal(12, provider.GetCouples().Count());
-            Assert.Equal("Youth Latin", participant.Competition.Title);
+            Assert.Equal(new object[] { participant, "Youth Latin", CompetitionState.Started, "Latin", 230 },
+                new object[] { couple23.Participants.Single(), participant.Competition.Title, participant.Competition.State, participant.Competition.Section.SectionName, couple23.Startbooks.Single().OriginalPoints });
+            Assert.Same(participant.Competition, provider.GetCompetitions().Single(c => c.Participants.Contains(participant)));
             Assert.Equal(new[] { 230 }, provider.GetStartbuchsForCouple(participant.Couple.Id).Select(b => b.OriginalPoints));
 
             provider.UpdateParticipantState(participant.Id, CoupleState.CheckedOut);
@@ -74,6 +77,8 @@ namespace NancyServer.Tests
             var seniors = provider.GetCompetitions().Single(c => c.Title == "Seniors Standard");
             var entry = new Participant { Couple = couple, Competition = seniors, Class = seniors.Class, AgeGroup = seniors.AgeGroup, Number = 31, TargetPoints = 400 };
             provider.CreateNewParticipant(entry);
+            Assert.Contains(couple, provider.GetCouples());
+            Assert.Same(entry, seniors.Participants.Single());
             using (var context = new ScrutinusContext())
             {
                 Assert.Equal(CoupleState.CheckedOut, context.Participants.Single(p => p.Number == 23).State);

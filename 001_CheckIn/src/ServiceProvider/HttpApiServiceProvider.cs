@@ -9,8 +9,8 @@ namespace CheckIn.ServiceProvider
   internal partial class HttpApiServiceProvider : IServiceProvider
   {
     /// <summary>
-    /// Every read goes through this client, and the client keeps no state that the class uses
-    /// beyond the base URL read once at construction.
+    /// Every read goes through this client, which loads the lists once (from the base URL read at
+    /// construction) and hands out the same, connected objects from then on.
     /// </summary>
     private readonly ScrutinusApiClient apiClient;
 

@@ -16,7 +16,7 @@ namespace CheckIn.ServiceProvider
     private readonly string baseUrl;
     private IEnumerable<DataModel.Models.Class> classes;
     private IEnumerable<Competition> competitions;
-    private IEnumerable<Couple> couples;
+    private List<Couple> couples;
     private IEnumerable<Section> sections; 
 
     public ScrutinusApiClient(string baseurl)
@@ -49,27 +49,24 @@ namespace CheckIn.ServiceProvider
       return jsonModels.Select(s => s.GetSection()).ToList();
     }
 
+    /// <summary>
+    /// The couples with their participants and start books, the same objects on each call.
+    /// </summary>
     public IEnumerable<Couple> GetCouples()
     {
-      var jsonModels = GetResource<JsonCouple[]>("/Couples");
+      CheckBaseLists();
 
-      return jsonModels.Select(jsonCouple => jsonCouple.GetCouple()).ToList();
+      return couples;
     }
 
+    /// <summary>
+    /// The competitions with their participants, the same objects on each call.
+    /// </summary>
     public IEnumerable<Competition> GetCompetitions()
     {
-      // Both lookup lists are fetched together when either is missing, because each competition
-      // resolves its class and age group from them.
-      if (ageGroups == null || classes == null)
-      {
-        ageGroups = GetAgeGroups();
-        classes = GetClasses();
-      }
+      CheckBaseLists();
 
-      var jsonModels = GetResource<JsonCompetition[]>("/Competitions");
-
-      // The result is lazy, so the conversion runs only when the caller enumerates it.
-      return jsonModels.Select(comp => comp.GetCompetition(classes, ageGroups));
+      return competitions;
     }
 
     public IEnumerable<Startbuch> GetStartbuchsForCouple(int coupleId)
@@ -85,11 +82,7 @@ namespace CheckIn.ServiceProvider
     {
       CheckBaseLists();
 
-      // Each participant is resolved against the cached lists, so the lists stay as they were when
-      // first loaded until a new client is created. The API lists the participants by competition.
-      var jsonModels = competitions.SelectMany(c => GetResource<IEnumerable<JsonParticipant>>("/Participants/" + c.Id));
-
-      return jsonModels.Select(j => j.GetParticipants(classes, ageGroups, competitions, couples));
+      return couples.SelectMany(c => c.Participants);
     }
 
     /// <summary>
@@ -97,15 +90,20 @@ namespace CheckIn.ServiceProvider
     /// </summary>
     public Couple CreateNewCouple()
     {
-      return General.JsonHelper.DeserializeData<JsonCouple>(SaveResource(null, "/Couples")).GetCouple();
+      CheckBaseLists();
+      var couple = General.JsonHelper.DeserializeData<JsonCouple>(SaveResource(null, "/Couples")).GetCouple();
+      couples.Add(couple);
+      return couple;
     }
 
     /// <summary>
-    /// Stores the participant through the API; it takes the id given to it there.
+    /// Stores the participant through the API; it takes the id given to it there and joins its
+    /// competition's participants (the caller adds it to its couple's).
     /// </summary>
     public void CreateNewParticipant(Participant participant)
     {
       participant.Id = General.JsonHelper.DeserializeData<JsonParticipant>(SaveResource(new JsonParticipant(participant), "/Participants")).Id;
+      participant.Competition.Participants.Add(participant);
     }
 
     public void UpdateParticipantState(int id, CoupleState state)
@@ -119,8 +117,9 @@ namespace CheckIn.ServiceProvider
     }
 
     /// <summary>
-    /// Order matters here, because competitions are built from age groups and classes, so those two
-    /// must be loaded first.
+    /// Order matters here, because competitions are built from age groups, classes and sections, and
+    /// start books and participants from those and the couples. The lists stay as they were when
+    /// first loaded until a new client is created.
     /// </summary>
     private void CheckBaseLists()
     {
@@ -130,16 +129,31 @@ namespace CheckIn.ServiceProvider
       if (classes == null)
         classes = GetClasses();
 
-      if (competitions == null)
-        competitions = GetCompetitions();
-
-      if (couples == null)
-        couples = GetCouples();
-
       if (sections == null)
         sections = GetSections();
 
+      if (competitions == null)
+        competitions = GetResource<JsonCompetition[]>("/Competitions").Select(comp => comp.GetCompetition(classes, ageGroups, sections)).ToList();
 
+      if (couples == null)
+      {
+        couples = GetResource<JsonCouple[]>("/Couples").Select(jsonCouple => jsonCouple.GetCouple()).ToList();
+        var startbuecher = GetResource<JsonStartbuch[]>("/Startbuch").Select(s => s.GetStartbuch(sections, ageGroups, classes, couples)).ToList();
+        foreach (var startbuch in startbuecher)
+        {
+          startbuch.Couple.Startbooks.Add(startbuch);
+        }
+
+        // The API lists the participants by competition; each takes its start book and joins its
+        // couple's and its competition's participants, as the database's do.
+        foreach (var jsonParticipant in competitions.SelectMany(c => GetResource<IEnumerable<JsonParticipant>>("/Participants/" + c.Id)))
+        {
+          var participant = jsonParticipant.GetParticipants(classes, ageGroups, competitions, couples);
+          participant.Startbuch = startbuecher.SingleOrDefault(b => b.Id == jsonParticipant.StartbuchId);
+          participant.Couple.Participants.Add(participant);
+          participant.Competition.Participants.Add(participant);
+        }
+      }
     }
 
     private T GetResource<T>(string path)

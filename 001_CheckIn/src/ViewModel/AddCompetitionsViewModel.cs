@@ -23,16 +23,12 @@ namespace CheckIn.ViewModel
   /// </summary>
   public class AddCompetitionsViewModel: ViewModelBase
   {
-    private readonly ScrutinusContext context;
-
-    public AddCompetitionsViewModel(Couple couple)
+    public AddCompetitionsViewModel(IServiceProvider serviceProvider, Couple couple)
     {
       SaveCommand = new RelayCommand(SaveClose);
       CancelCommand = new RelayCommand(CancelClose);
-      // A context of its own, separate from the main view's service provider; the main view later
-      // matches these competitions by id.
-      context = new ScrutinusContext();
-      Competitions = context.Competitions.Where(c => c.State == CompetitionState.Scanned)
+      // The main view's service provider; the main view later matches these competitions by id.
+      Competitions = serviceProvider.GetCompetitions().Where(c => c.State == CompetitionState.Scanned)
                                          .Where(c => c.Participants.All(p => p.Couple.Id != couple.Id))
                                          .OrderBy(c => c.Section.Id)
                                          .ThenBy(c => c.StartTime)

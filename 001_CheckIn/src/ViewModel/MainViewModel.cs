@@ -281,7 +281,7 @@ namespace CheckIn.ViewModel
         MainWindow.Instance.ShowErrorMessage(LocalizationService.Resolve(() => Text.PleaseSelectCouple));
         return;
       }
-      addCompetitionDialog = new AddCompetitionDialog(AddCompetitionClosed, new AddCompetitionsViewModel(SelectedCouple));
+      addCompetitionDialog = new AddCompetitionDialog(AddCompetitionClosed, new AddCompetitionsViewModel(serviceProvider, SelectedCouple));
       MainWindow.Instance.ShowMetroDialog(addCompetitionDialog);
     }
 
@@ -355,14 +355,15 @@ namespace CheckIn.ViewModel
       var couples = serviceProvider.GetCouples().AsQueryable();
 
       // The text filter applies only from three characters on, which keeps very short input from
-      // matching nearly every couple.
+      // matching nearly every couple. An empty field matches nothing, also where the couples are
+      // filtered in memory (those of the API).
       if (searchText.Length > 2)
       {
         couples = couples.Where(
           c =>
-          c.FirstMan.Contains(searchText) || c.LastMan.Contains(searchText) || c.MINMan.Contains(searchText)
-          || c.WdsfIdMan.Contains(searchText) || c.WdsfIdWoman.Contains(searchText) || c.FirstWoman.Contains(searchText)
-          || c.LastWoman.Contains(searchText) || c.MINWoman.Contains(searchText));
+          (c.FirstMan ?? "").Contains(searchText) || (c.LastMan ?? "").Contains(searchText) || (c.MINMan ?? "").Contains(searchText)
+          || (c.WdsfIdMan ?? "").Contains(searchText) || (c.WdsfIdWoman ?? "").Contains(searchText) || (c.FirstWoman ?? "").Contains(searchText)
+          || (c.LastWoman ?? "").Contains(searchText) || (c.MINWoman ?? "").Contains(searchText));
       }
 
       if (null != selectedCompetition)

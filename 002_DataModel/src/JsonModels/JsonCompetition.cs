@@ -22,11 +22,13 @@ namespace DataModel.JsonModels
             Id = c.Id;
             Title = c.Title;
             StartTime = c.StartTime;
+            State = c.State;
 
-            // Requires the competition's AgeGroup and Class to be loaded, otherwise this
+            // Requires the competition's AgeGroup, Class and Section to be loaded, otherwise this
             // dereferences null.
             AgeGroupId = c.AgeGroup.Id;
             ClassId = c.Class.Id;
+            SectionId = c.Section.Id;
         }
 
         public int Id { get; set; }
@@ -34,21 +36,25 @@ namespace DataModel.JsonModels
         public string Title { get; set; }
 
         public DateTime? StartTime { get; set; }
+        public CompetitionState State { get; set; }
         public int AgeGroupId { get; set; }
         public int ClassId { get; set; }
+        public int SectionId { get; set; }
 
         /// <summary>
-        /// Age group and class are taken from the given lists by id.
+        /// Age group, class and section are taken from the given lists by id.
         /// </summary>
-        public Competition GetCompetition(IEnumerable<Class> classes, IEnumerable<AgeGroup> ageGroups)
+        public Competition GetCompetition(IEnumerable<Class> classes, IEnumerable<AgeGroup> ageGroups, IEnumerable<Section> sections)
         {
             return new Competition()
             {
                 Id = Id,
                 Title = Title,
                 StartTime = StartTime,
+                State = State,
                 AgeGroup = ageGroups.Single(a => a.Id == AgeGroupId),
-                Class = classes.Single(c => c.Id == ClassId)
+                Class = classes.Single(c => c.Id == ClassId),
+                Section = sections.Single(s => s.Id == SectionId)
             };
         }
     }

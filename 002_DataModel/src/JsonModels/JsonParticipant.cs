@@ -18,8 +18,8 @@ namespace DataModel.JsonModels
         }
 
         /// <summary>
-        /// Couple, Competition, Class and AgeGroup must be loaded; TargetClass may be null and then
-        /// maps to a null id.
+        /// Couple, Competition, Class and AgeGroup must be loaded; TargetClass and Startbuch may be
+        /// null and then map to a null id.
         /// </summary>
         public JsonParticipant(Participant p)
         {
@@ -40,6 +40,7 @@ namespace DataModel.JsonModels
             this.PlacingsUpto = p.PlacingsUpto;
 
             this.TargetClassId = p.TargetClass != null ? p.TargetClass.Id : (int?)null;
+            this.StartbuchId = p.Startbuch != null ? p.Startbuch.Id : (int?)null;
         }
 
         #endregion
@@ -73,6 +74,8 @@ namespace DataModel.JsonModels
         public int? PlacingsUpto { get; set; }
 
         public int? TargetClassId { get; set; }
+
+        public int? StartbuchId { get; set; }
 
         #endregion
 

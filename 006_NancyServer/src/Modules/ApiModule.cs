@@ -30,6 +30,12 @@ namespace NancyServer.Modules
                 return GetJsonReponse(m_db.Sections.ToList().Select(s => new DataModel.JsonModels.JsonSection(s)).ToArray());
             };
 
+            Get["/Startbuch"] = _ =>
+            {
+                ScrutinusContext m_db = new ScrutinusContext();
+                return GetJsonReponse(m_db.Startbuecher.ToList().Select(s => new DataModel.JsonModels.JsonStartbuch(s)).ToArray());
+            };
+
             Get["/Startbuch/{id:int}"] = request =>
             {
                 ScrutinusContext m_db = new ScrutinusContext();
