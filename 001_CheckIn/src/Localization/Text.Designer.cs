@@ -9,21 +9,21 @@ namespace CheckIn.Localization {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Text {
+    public class Text {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
         private static global::System.Globalization.CultureInfo resourceCulture;
         
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Text() {
+        public Text() {
         }
         
         /// <summary>
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("CheckIn.Localization.Text", typeof(Text).Assembly);
@@ -38,7 +38,7 @@ namespace CheckIn.Localization {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -50,7 +50,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Add competitors/competitions.
         /// </summary>
-        internal static string AddCompetitions {
+        public static string AddCompetitions {
             get {
                 return ResourceManager.GetString("AddCompetitions", resourceCulture);
             }
@@ -59,7 +59,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Add Couple/Team.
         /// </summary>
-        internal static string AddCouple {
+        public static string AddCouple {
             get {
                 return ResourceManager.GetString("AddCouple", resourceCulture);
             }
@@ -68,7 +68,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Age Group.
         /// </summary>
-        internal static string AgeGroup {
+        public static string AgeGroup {
             get {
                 return ResourceManager.GetString("AgeGroup", resourceCulture);
             }
@@ -77,7 +77,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Check-In.
         /// </summary>
-        internal static string Checkin {
+        public static string Checkin {
             get {
                 return ResourceManager.GetString("Checkin", resourceCulture);
             }
@@ -86,7 +86,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Class.
         /// </summary>
-        internal static string Class {
+        public static string Class {
             get {
                 return ResourceManager.GetString("Class", resourceCulture);
             }
@@ -95,7 +95,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Clear.
         /// </summary>
-        internal static string Clear {
+        public static string Clear {
             get {
                 return ResourceManager.GetString("Clear", resourceCulture);
             }
@@ -104,7 +104,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Club / Country.
         /// </summary>
-        internal static string ClubCountry {
+        public static string ClubCountry {
             get {
                 return ResourceManager.GetString("ClubCountry", resourceCulture);
             }
@@ -113,7 +113,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Competition is..
         /// </summary>
-        internal static string CompetitionState {
+        public static string CompetitionState {
             get {
                 return ResourceManager.GetString("CompetitionState", resourceCulture);
             }
@@ -122,7 +122,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Couple.
         /// </summary>
-        internal static string Couple {
+        public static string Couple {
             get {
                 return ResourceManager.GetString("Couple", resourceCulture);
             }
@@ -131,7 +131,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Date.
         /// </summary>
-        internal static string Date {
+        public static string Date {
             get {
                 return ResourceManager.GetString("Date", resourceCulture);
             }
@@ -140,7 +140,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Edit Startbook.
         /// </summary>
-        internal static string EditStartbook {
+        public static string EditStartbook {
             get {
                 return ResourceManager.GetString("EditStartbook", resourceCulture);
             }
@@ -149,7 +149,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Excused.
         /// </summary>
-        internal static string Excused {
+        public static string Excused {
             get {
                 return ResourceManager.GetString("Excused", resourceCulture);
             }
@@ -158,7 +158,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to First Name.
         /// </summary>
-        internal static string FirstMan {
+        public static string FirstMan {
             get {
                 return ResourceManager.GetString("FirstMan", resourceCulture);
             }
@@ -167,7 +167,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to First Name.
         /// </summary>
-        internal static string FirstWoman {
+        public static string FirstWoman {
             get {
                 return ResourceManager.GetString("FirstWoman", resourceCulture);
             }
@@ -176,7 +176,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to ID.
         /// </summary>
-        internal static string IDMan {
+        public static string IDMan {
             get {
                 return ResourceManager.GetString("IDMan", resourceCulture);
             }
@@ -185,7 +185,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to ID.
         /// </summary>
-        internal static string IDWoman {
+        public static string IDWoman {
             get {
                 return ResourceManager.GetString("IDWoman", resourceCulture);
             }
@@ -194,7 +194,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Last Name.
         /// </summary>
-        internal static string LastMan {
+        public static string LastMan {
             get {
                 return ResourceManager.GetString("LastMan", resourceCulture);
             }
@@ -203,7 +203,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Last Name.
         /// </summary>
-        internal static string LastWoman {
+        public static string LastWoman {
             get {
                 return ResourceManager.GetString("LastWoman", resourceCulture);
             }
@@ -212,7 +212,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to #.
         /// </summary>
-        internal static string NumberShort {
+        public static string NumberShort {
             get {
                 return ResourceManager.GetString("NumberShort", resourceCulture);
             }
@@ -221,7 +221,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Reached Placings:.
         /// </summary>
-        internal static string Placings {
+        public static string Placings {
             get {
                 return ResourceManager.GetString("Placings", resourceCulture);
             }
@@ -230,7 +230,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Please select a couple.
         /// </summary>
-        internal static string PleaseSelectCouple {
+        public static string PleaseSelectCouple {
             get {
                 return ResourceManager.GetString("PleaseSelectCouple", resourceCulture);
             }
@@ -239,7 +239,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Reached Points:.
         /// </summary>
-        internal static string Points {
+        public static string Points {
             get {
                 return ResourceManager.GetString("Points", resourceCulture);
             }
@@ -248,7 +248,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Print.
         /// </summary>
-        internal static string PrintNumber {
+        public static string PrintNumber {
             get {
                 return ResourceManager.GetString("PrintNumber", resourceCulture);
             }
@@ -257,7 +257,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Print.
         /// </summary>
-        internal static string PrintNumbers {
+        public static string PrintNumbers {
             get {
                 return ResourceManager.GetString("PrintNumbers", resourceCulture);
             }
@@ -266,7 +266,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Region.
         /// </summary>
-        internal static string Region {
+        public static string Region {
             get {
                 return ResourceManager.GetString("Region", resourceCulture);
             }
@@ -275,7 +275,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Save.
         /// </summary>
-        internal static string Save {
+        public static string Save {
             get {
                 return ResourceManager.GetString("Save", resourceCulture);
             }
@@ -284,7 +284,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Scan Checkin Barcode.
         /// </summary>
-        internal static string ScanLaufzettel {
+        public static string ScanLaufzettel {
             get {
                 return ResourceManager.GetString("ScanLaufzettel", resourceCulture);
             }
@@ -293,7 +293,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Search.
         /// </summary>
-        internal static string Search {
+        public static string Search {
             get {
                 return ResourceManager.GetString("Search", resourceCulture);
             }
@@ -302,7 +302,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Stars.
         /// </summary>
-        internal static string Stars {
+        public static string Stars {
             get {
                 return ResourceManager.GetString("Stars", resourceCulture);
             }
@@ -311,7 +311,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to State.
         /// </summary>
-        internal static string State {
+        public static string State {
             get {
                 return ResourceManager.GetString("State", resourceCulture);
             }
@@ -320,7 +320,7 @@ namespace CheckIn.Localization {
         /// <summary>
         ///   Looks up a localized string similar to Checkin.
         /// </summary>
-        internal static string Title {
+        public static string Title {
             get {
                 return ResourceManager.GetString("Title", resourceCulture);
             }
