@@ -212,8 +212,11 @@ namespace DataModel.Tests
                     context.Refresh(competition);
                     Assert.Equal("B", competition.Title);
                     change("C");
+                    round.EjudgeEnabled = true;
                     context.RefreshAll();
                     Assert.Equal("C", competition.Title);
+                    Assert.True(round.EjudgeEnabled);
+                    context.SaveChanges();
                 }
 
                 using (var context = new ScrutinusContext())
@@ -223,6 +226,7 @@ namespace DataModel.Tests
                     Assert.Equal(2, context.Parameters.Count());
                     Assert.Equal("broken", context.LogEntries.Single().Message);
                     Assert.Empty(context.Qualifieds);
+                    Assert.True(context.Rounds.Single().EjudgeEnabled);
                 }
             }
         }

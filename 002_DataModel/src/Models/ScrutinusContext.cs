@@ -106,12 +106,15 @@ namespace DataModel.Models
         }
 
         /// <summary>
-        /// Reloads every tracked entity from the database.
+        /// Reloads every tracked entity from the database; pending changes are kept (client wins for
+        /// modified entities).
         /// </summary>
         public void RefreshAll()
         {
-            var entities = this.ChangeTracker.Entries().Where(e => e.State != EntityState.Added).Select(e => e.Entity).ToList();
-            ((IObjectContextAdapter)this).ObjectContext.Refresh(RefreshMode.StoreWins, entities);
+            var entries = this.ChangeTracker.Entries().Where(e => e.State != EntityState.Added).ToList();
+            var objectContext = ((IObjectContextAdapter)this).ObjectContext;
+            objectContext.Refresh(RefreshMode.StoreWins, entries.Where(e => e.State == EntityState.Unchanged).Select(e => e.Entity).ToList());
+            objectContext.Refresh(RefreshMode.ClientWins, entries.Where(e => e.State != EntityState.Unchanged).Select(e => e.Entity).ToList());
         }
 
         /// <summary>
