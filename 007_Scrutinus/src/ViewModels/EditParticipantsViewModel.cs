@@ -119,6 +119,7 @@ namespace Scrutinus.ViewModels
                 {
                     competition.IsSelected = false;
                     competition.CoupleState = CoupleState.Unknown;
+                    competition.ParticipantId = 0;
                 }
 
                 if (SelectedCouple != null)

@@ -60,8 +60,8 @@ namespace Scrutinus.Pages.Teams
                 return;
             }
 
-            Teams.Remove(SelectedTeam);
             dataContext.Teams.Remove(SelectedTeam);
+            Teams.Remove(SelectedTeam);
 
             SelectedTeam = null;
         }
