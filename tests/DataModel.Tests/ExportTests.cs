@@ -24,8 +24,7 @@ namespace DataModel.Tests
                 round.DancesInRound.Add(new DanceInRound { Round = round, Dance = new Dance { DanceName = dance } });
             }
 
-            context.CountryCodes.Add(new CountryCode { LongName = "Germany", IocCode = "GER" });
-            var couples = new[] { new Couple { FirstMan = "Max", LastMan = "Berg", FirstWoman = "Eva", LastWoman = "Dahl", Country = "Germany" }, new Couple { FirstMan = "Team", IsTeam = true, Country = "Chile" } };
+            var couples = new[] { new Couple { FirstMan = "Max", LastMan = "Berg", FirstWoman = "Eva", LastWoman = "Dahl", Country = "Germany" }, new Couple { FirstMan = "Team", IsTeam = true, Country = "Greenland" } };
             for (var i = 0; i < couples.Length; i++)
             {
                 var participant = new Participant { Number = 10 + i, Couple = couples[i], Competition = competition, PlaceFrom = 2 - i, Points = 2.5 * (1 - i) };
@@ -57,10 +56,10 @@ namespace DataModel.Tests
                 ExportWDSG.ExportWDSGFile(context, round.Id, database.Folder);
 
                 var samba = Lines(database.Folder, "WG1", "Final", "Samba", "data.csv");
-                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score", "10,2,Max_Berg/Eva_Dahl,GER,2.5", "11,1,Team,Chile,0" }, samba);
+                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score", "10,2,Max_Berg/Eva_Dahl,GER,2.5", "11,1,Team,Greenland,0" }, samba);
                 Assert.Equal(samba, Lines(database.Folder, "WG1", "Final", "Jive", "data.csv"));
                 // The round's and the competition's standings in rank order (skating sums: lower is better).
-                var standing = new[] { "Start number,Rank,Name,Country,Score", "11,1,Team,Chile,0.000", "10,2,Max_Berg/Eva_Dahl,GER,2.500" };
+                var standing = new[] { "Start number,Rank,Name,Country,Score", "11,1,Team,Greenland,0.000", "10,2,Max_Berg/Eva_Dahl,GER,2.500" };
                 Assert.Equal(standing, Lines(database.Folder, "WG1", "Final", "Current", "data.csv"));
                 Assert.Equal(standing, Lines(database.Folder, "WG1", "Overall", "data.csv"));
                 // The numbers are written in en-US format and the caller keeps its culture.
@@ -91,7 +90,7 @@ namespace DataModel.Tests
                 ExportWDSG.ExportWDSGFile(context, round.Id, database.Folder);
 
                 // Highest and lowest marks are dropped: (6 + 7) / 2 = 6.5, weighted 1 and 2.
-                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score,TQ,MM", "10,2,Max_Berg/Eva_Dahl,GER,19.500,6.500,13.000", "11,1,Team,Chile,0.000,0.000,0.000" },
+                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score,TQ,MM", "10,2,Max_Berg/Eva_Dahl,GER,19.500,6.500,13.000", "11,1,Team,Greenland,0.000,0.000,0.000" },
                     Lines(database.Folder, "WG1", "Round 1", "Samba", "data.csv"));
             }
         }

@@ -28,11 +28,12 @@ namespace Scrutinus.Controls
 		/// </summary>
 		public EditCoupleDetails()
 		{
-			this.InitializeComponent();
-
-			// Countries are read once at construction from a separate ScrutinusContext.
+			// Countries are read once at construction from a separate ScrutinusContext, before the
+			// bindings of the box read them.
 			var c = new ScrutinusContext();
 			this.Countries = new ObservableCollection<CountryCode>(c.CountryCodes);
+
+			this.InitializeComponent();
 		}
 
 		public Couple Couple
