@@ -74,6 +74,7 @@ namespace CyrofenEsvModule
                 competition.CompetitionType = Find(this.context.CompetitionTypes, t => t.Federation == "CYROFEN", () => new CompetitionType { TypeString = "CYROFEN National", Federation = "CYROFEN" });
                 competition.StartTime = turnier.datumVon.Date + TimeSpan.Parse(turnier.startzeitPlanKorrigiert ?? turnier.startzeitPlan);
                 competition.Floor = turnier.flaechenId;
+                competition.HasRankingPoints = turnier.aufstiegsturnier;
                 competition.LastCyrofenDownload = DateTime.Now;
                 this.AddOfficials(competition, turnier.wertungsrichter ?? new List<string>(), 1);
                 this.AddOfficials(competition, new[] { turnier.turnierleiter }, 5);

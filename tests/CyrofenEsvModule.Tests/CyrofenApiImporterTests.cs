@@ -40,6 +40,7 @@ namespace CyrofenEsvModule.Tests
             var standard = this.Competition("5001");
 
             Assert.Equal(new[] { "5001", "5002" }, context.Competitions.Select(c => c.ExternalId).OrderBy(i => i).ToArray());
+            Assert.Equal(new[] { true, false }, context.Competitions.OrderBy(c => c.ExternalId).Select(c => c.HasRankingPoints).ToArray());
             Assert.Equal(new DateTime(2026, 4, 18, 10, 0, 0), standard.StartTime);
             Assert.Equal("Hgr C Std", standard.AgeGroup.ShortName + " " + standard.Class.ClassShortName + " " + standard.Section.ShortName);
             Assert.Equal(new[] { "224401", "224402" }, standard.Participants.Select(p => p.Couple.ExternalId).OrderBy(i => i).ToArray());

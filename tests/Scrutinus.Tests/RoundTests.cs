@@ -38,6 +38,14 @@ namespace Scrutinus.Tests
             var context = TestDatabase.Create();
             var competition = Competition(context, 3);
             competition.FinalType = MarkingTypes.Skating;
+            competition.HasRankingPoints = true;
+            var climber = competition.Participants.Single(p => p.Number == 12);
+            climber.OriginalPoints = 8;
+            climber.OriginalPlacings = 1;
+            climber.TargetPoints = 10;
+            climber.TargetPlacings = 2;
+            climber.PlacingsUpto = 1;
+            climber.TargetClass = context.Classes.Find(3);
             competition.Dances.Add(new DancesInCompetition { Competition = competition, Dance = new Dance { DanceName = "Samba", ShortName = "SB" }, DanceOrder = 1 });
             context.SaveChanges();
             // Three couples: the start list goes straight to the final.
@@ -64,6 +72,22 @@ namespace Scrutinus.Tests
             pageContext.SaveChanges();
             var stored = new ScrutinusContext().Participants.OrderBy(p => p.Number).ToList().Select(p => $"{p.Number}:{p.Place}");
             Assert.Equal(new[] { "11:2.", "12:1.", "13:3." }, stored);
+
+            // The page leaves the places on the final's rows; closing the final calculates and stores the
+            // ranking points, and the couple that reaches its target gets the generated climb-up, once.
+            var closing = new ScrutinusContext();
+            var closed = closing.Rounds.Single(r => r.Id == final.Id);
+            foreach (var qualified in closed.Qualifieds)
+            {
+                qualified.PlaceFrom = qualified.Participant.PlaceFrom;
+            }
+
+            NavigationHelper.SetPlacesOfFinal(closing, closed);
+            NavigationHelper.SetPlacesOfFinal(closing, closed);
+            var result = new ScrutinusContext();
+            Assert.Equal(new int?[] { 1, 2, 0 }, result.Participants.OrderBy(p => p.Number).Select(p => p.RankingPoints).ToArray());
+            var climbUp = result.ClimbUps.Single();
+            Assert.Equal(new object[] { "M1", "A", ClimbupType.Regular }, new object[] { climbUp.Couple.FirstMan, climbUp.NewClass.ClassShortName, climbUp.ClimbupType });
         }
 
         private static Competition Competition(ScrutinusContext context, int couples)

@@ -60,6 +60,8 @@ namespace CyrofenEsvModule.Model
 
         public string turnierart { get; set; }
 
+        public bool aufstiegsturnier { get; set; }
+
         public List<string> wertungsrichter { get; set; }
 
         public string turnierleiter { get; set; }

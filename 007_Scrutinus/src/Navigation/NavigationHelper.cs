@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Controls;
 using DataModel;
 using DataModel.Models;
+using General.Rules.PointCalculation;
 using Scrutinus.Localization;
 using Scrutinus.Pages;
 using Scrutinus.ViewModels;
@@ -122,9 +123,10 @@ namespace Scrutinus.Navigation
 
         /// <summary>
         /// The couples of a final leave the competition with the places and points of the final
-        /// (the marking pages leave them on the final's qualified rows).
+        /// (the marking pages leave them on the final's qualified rows); the ranking points of the
+        /// competition's couples are calculated and stored as at the close of a qualification.
         /// </summary>
-        private static void SetPlacesOfFinal(Round final)
+        public static void SetPlacesOfFinal(ScrutinusContext context, Round final)
         {
             foreach (var qualified in final.Qualifieds)
             {
@@ -133,6 +135,8 @@ namespace Scrutinus.Navigation
                 qualified.Participant.Points = qualified.Points;
                 qualified.Participant.State = CoupleState.Final;
             }
+
+            PointCalculatorFactory.GetCalculator(final.Competition).CalculateRankingPoints(context.Participants.Where(p => p.Competition.Id == final.Competition.Id), context);
         }
 
         /// <summary>
@@ -149,7 +153,7 @@ namespace Scrutinus.Navigation
             }
             else if (competition.CurrentRound.RoundType.Id == 5)
             {
-                SetPlacesOfFinal(competition.CurrentRound);
+                SetPlacesOfFinal(context, competition.CurrentRound);
                 // Type 5 expects round Number+1 to exist already; Single throws otherwise.
                 var nextRound = context.Rounds.Single(r =>
                     r.Competition.Id == competition.Competition.Id && r.Number == competition.CurrentRound.Number + 1);
@@ -166,7 +170,7 @@ namespace Scrutinus.Navigation
             }
             else if (competition.CurrentRound.RoundType.Id == 4)
             {
-                SetPlacesOfFinal(competition.CurrentRound);
+                SetPlacesOfFinal(context, competition.CurrentRound);
                 competition.CurrentRound.Competition.State =
                     competition.CurrentRound.State = CompetitionState.Finished;
                     context.SaveChanges();

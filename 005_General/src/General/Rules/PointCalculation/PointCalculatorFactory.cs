@@ -16,7 +16,8 @@ namespace General.Rules.PointCalculation
     /// In a competition with ranking points a placed couple gets one point per couple placed behind it.
     /// The place counts as a placing when it is not behind PlacingsUpto and the points reach MinimumPoints.
     /// Added to the original points and placings, a couple reaching its target points and placings
-    /// climbs up to its target class.
+    /// climbs up to its target class and gets the competition's generated climb-up (once). What it
+    /// computes is stored through the context it is handed.
     /// </summary>
     public class PlacePointCalculator : IRankingPointCalculator
     {
@@ -34,8 +35,14 @@ namespace General.Rules.PointCalculation
                     participant.ClimbUp = participant.TargetPoints.HasValue && participant.TargetPlacings.HasValue &&
                                           participant.NewPoints >= participant.TargetPoints && participant.NewPlacings >= participant.TargetPlacings;
                     participant.NewClass = participant.ClimbUp ? participant.TargetClass : null;
+                    if (participant.ClimbUp && competition.Key.ClimbUps.All(c => c.Couple != participant.Couple))
+                    {
+                        competition.Key.ClimbUps.Add(new ClimbUp { Competition = competition.Key, Couple = participant.Couple, NewClass = participant.NewClass, ClimbupType = ClimbupType.Regular });
+                    }
                 }
             }
+
+            context?.SaveChanges();
         }
     }
 }
