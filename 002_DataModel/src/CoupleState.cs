@@ -7,9 +7,10 @@ namespace DataModel
     /// - Dancing: entered and still in the competition, the starters of the start list and of
     ///   the next round (start lists, CYROFEN import: Dancing; TPS import: Permitted; check-in:
     ///   CheckedIn; seeded and qualified couples: Present; Active, Normal, IsPresent, Called,
-    ///   OnTheFloor, Participating and Started where they are counted or printed).
+    ///   OnTheFloor and Started where they are counted or printed).
     /// - Eliminated: out of the competition with a place, in a round or in the final (Eliminated
-    ///   when not qualified, Final and Finaled after the final, Ended in the result).
+    ///   when not qualified, Final and Finaled after the final, Ended in the result, Participating
+    ///   when sent to the WDSF with its rank).
     /// - Excused: withdrawn (Excused; check-in: CheckedOut).
     /// - Missing: did not appear (Missing; check-in: Absent until checked in, Registered;
     ///   WDSF: Noshow).
@@ -36,12 +37,12 @@ namespace DataModel
         CheckedIn = Dancing,
         Called = Dancing,
         OnTheFloor = Dancing,
-        Participating = Dancing,
         Started = Dancing,
 
         Ended = Eliminated,
         Final = Eliminated,
         Finaled = Eliminated,
+        Participating = Eliminated,
 
         CheckedOut = Excused,
 

@@ -439,8 +439,7 @@ namespace Scrutinus.ExternalApi
 				{
 					switch (participant.State)
 					{
-						case CoupleState.Participating:
-						case CoupleState.Eliminated: good.Rank = participant.PlaceFrom.Value.ToString(); break;
+						case CoupleState.Participating: good.Rank = participant.PlaceFrom.Value.ToString(); break;
 						case CoupleState.Excused: good.Status = "Excused"; break;
 						case CoupleState.Noshow: good.Status = "Noshow"; break;
 					}
@@ -501,8 +500,7 @@ namespace Scrutinus.ExternalApi
 				{
 					switch (participant.State)
 					{
-						case CoupleState.Participating:
-						case CoupleState.Eliminated: good.Rank = participant.PlaceFrom.Value.ToString(); break;
+						case CoupleState.Participating: good.Rank = participant.PlaceFrom.Value.ToString(); break;
 						case CoupleState.Excused: good.Status = "Excused"; break;
 						case CoupleState.Noshow: good.Status = "Noshow"; break;
 					}

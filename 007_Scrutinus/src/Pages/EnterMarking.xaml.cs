@@ -795,22 +795,25 @@ namespace Scrutinus.Pages
 		private void OnSendToMyHeats(object sender, RoutedEventArgs e)
 		{
 			var service = new MyHeatsService();
-			// The round is flagged published and saved before uploading. Upload errors are only
-			// logged.
+			// The round is flagged published and saved before uploading. The upload runs on a task,
+			// so the page does not wait for the service; its errors are only logged.
 			Round.IsPublished = true;
 			context.SaveChanges();
-			try
+			Task.Factory.StartNew(() =>
 			{
-				service.UploadCompetitions(new[] { competitionId });
-				if (Settings.Default.MyHeatsUploadPlaces)
+				try
 				{
-					service.UploadPlacings();
+					service.UploadCompetitions(new[] { competitionId });
+					if (Settings.Default.MyHeatsUploadPlaces)
+					{
+						service.UploadPlacings();
+					}
 				}
-			}
-			catch (Exception exception)
-			{
-				LogManager.GetCurrentClassLogger().Log(NLog.LogLevel.Error, exception, exception.Message);
-			}
+				catch (Exception exception)
+				{
+					LogManager.GetCurrentClassLogger().Log(NLog.LogLevel.Error, exception, exception.Message);
+				}
+			});
 		}
 
 		private void OnUnlockButtonClick(object sender, RoutedEventArgs e)

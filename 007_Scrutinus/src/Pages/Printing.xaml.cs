@@ -101,13 +101,10 @@ namespace Scrutinus.Pages
 			model.CoupleState.Enabled = true;
 			model.WinnerCertificate.Enabled = true;
 			model.Officals.Enabled = true;
-			// Run sheets are offered only if at least one present couple has a Startbuch that asks
-			// for them and is not self-generated; with no source round they stay disabled.
-			model.Laufzettel.Enabled = round != null && round.Qualifieds.Any(q =>
-				                             q.Participant.State == CoupleState.IsPresent &&
-				                             q.Participant.Startbuch != null &&
-											 q.Participant.Startbuch.PrintLaufzettel &&
-				                             !q.Participant.Startbuch.IsSelfGenerated);
+			// Run sheets are offered only if the source round has a couple to print one for (a couple
+			// that left it with a Startbuch that asks for one and is not self-generated); with no
+			// source round they stay disabled.
+			model.Laufzettel.Enabled = round != null && PrintHelper.GetLaufzettelParticipants(round).Any();
 			// Run-sheet printing starts ticked whenever it is possible, so it is not forgotten
 			// before moving on.
 			model.Laufzettel.Print = model.Laufzettel.Enabled;

@@ -62,7 +62,7 @@ namespace Scrutinus.Reports
                 Print(model.RoundWithNames, () => new CouplesByHeatPrinter(round, context), Printing.HeatsWithNames, preview);
                 Print(model.EmptyJudgingSheets, () => new JudgingSheetsPrinter(competition, round), Printing.EmptyJudgingSheets, preview);
                 Print(model.MarkingRound, () => new MarkingRoundPrinter(round, context), Printing.MarkingRound, preview);
-                Print(model.MarkingTableTotal, () => new MarkingSumsPrinter(round, context), Printing.MarkingTableTotal, preview);
+                Print(model.MarkingTableTotal, () => CreateMarkingPrinter(round, context), Printing.MarkingTableTotal, preview);
                 Print(model.Qualified, () => new QualifiedCouplesPrinter(round, context), Printing.QualifiedCouples, preview);
                 Print(model.CouplesDroppedOut, () => new CouplesDroppedOutPrinter(round, context), Printing.CouplesDroppedOut, preview);
                 Print(model.FinalTable, () => new FinalTablePrinter(context, round), Printing.FinalTable, preview);
@@ -81,8 +81,16 @@ namespace Scrutinus.Reports
 
             if (previousRound != null)
             {
-                Print(model.MarkingLastRound, () => new MarkingSumsPrinter(previousRound, context), Printing.MarkingLastRound, preview);
+                Print(model.MarkingLastRound, () => CreateMarkingPrinter(previousRound, context), Printing.MarkingLastRound, preview);
             }
+        }
+
+        /// <summary>
+        /// The round's marks in the form they were entered: one sum per couple, or crosses per dance.
+        /// </summary>
+        private static AbstractPrinter CreateMarkingPrinter(Round round, ScrutinusContext context)
+        {
+            return round.MarksInputType == DataModel.MarkingTypes.MarkSumOnly ? (AbstractPrinter)new MarkingSumsPrinter(round, context) : new MarkingRoundPrinter(round, context);
         }
 
         public static void PrintDropedOut(ScrutinusContext context, Round round, string printer, int copies, bool preview)
