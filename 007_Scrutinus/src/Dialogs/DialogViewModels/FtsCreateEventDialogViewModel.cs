@@ -89,10 +89,11 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
                 CreateData();
 
+                // Result waits on this thread, not the UI thread, until the progress dialog is open.
+                var controller = controllerTask.Result;
                 dispatcher.Invoke(() =>
                 {
-                    // Result blocks until the progress dialog is open before it is closed.
-                    controllerTask.Result.CloseAsync();
+                    controller.CloseAsync();
                 });
             });
         }
