@@ -64,6 +64,16 @@ namespace Scrutinus.Tests
         }
 
         [Fact]
+        public void DanceSportEuropeNamesTheFileWithoutTheCharactersAFileNameCannotHold()
+        {
+            this.competitions[0].Title = "Adults 1/2 Standard";
+
+            new DanceSportEuropeExporter().ExportRound(this.competitions[0], this.competitions[0].CurrentRound, this.folder);
+
+            Assert.StartsWith(";Man11 Miller;", this.Read("Adults 1_2 Standard.csv"));
+        }
+
+        [Fact]
         public void HtmlSiteHasAnIndexAndTheWebServersPagesPerCompetition()
         {
             Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts"));

@@ -41,8 +41,9 @@ namespace Scrutinus.Export
         public void ExportRound(Competition competition, Round round, string outputPath)
         {
             StreamWriter w;
-            // One file per competition named after its title, overwritten on each run.
-            w = new StreamWriter(new FileStream(outputPath + "\\" + competition.Title + ".csv"
+            // One file per competition named after its title (characters a file name cannot hold
+            // become '_'), overwritten on each run.
+            w = new StreamWriter(new FileStream(outputPath + "\\" + string.Join("_", competition.Title.Split(Path.GetInvalidFileNameChars())) + ".csv"
                 , FileMode.Create), System.Text.Encoding.UTF8);
 
             // Sorted by PlaceFrom, so couples sharing a place stay together in placing
