@@ -62,6 +62,8 @@ namespace Wdsf.Api.Client
 
         public bool UpdateTeamParticipant(ParticipantTeamDetail participant) => this.Update("teamparticipant/" + participant.Id, participant);
 
+        public bool DeleteTeamParticipant(int id) => this.Delete("teamparticipant/" + id);
+
         public IList<Official> GetOfficials(int competitionId) => this.Get<List<Official>>("official?competitionId=" + competitionId);
 
         public OfficialDetail GetOfficial(int id) => this.Get<OfficialDetail>("official/" + id);

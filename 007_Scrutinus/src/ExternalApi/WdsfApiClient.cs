@@ -180,7 +180,7 @@ namespace Scrutinus.ExternalApi
 				else
 				{
 					SearchByName(participant.Couple);
-					if (createIfNotExisting && participant.WdsfApiStatus == ApiStatus.Create)
+					if (createIfNotExisting && participant.Couple.WdsfApiStatus == ApiStatus.Create)
 					{
 						CreateCouple(participant);
 					}
@@ -222,7 +222,7 @@ namespace Scrutinus.ExternalApi
                 foreach (var participant in participants)
                 {
                     MainWindow.MainWindowHandle.ReportStatus("Clearing all Teams", i, all);
-					apiClient.DeleteCoupleParticipant(participant.Id);
+					apiClient.DeleteTeamParticipant(participant.Id);
 					i++;
                 }
             }
