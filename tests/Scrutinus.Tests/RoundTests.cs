@@ -33,6 +33,17 @@ namespace Scrutinus.Tests
         }
 
         [Fact]
+        public void ARoundCreatedForCouplesOfAnotherContextLinksTheStoredCouples()
+        {
+            var competition = Competition(TestDatabase.Create(), 2);
+            var context = new ScrutinusContext();
+            var round = NavigationHelper.CreateRound(context, 1, 1, 0, competition.Id, competition.Participants);
+            context.SaveChanges();
+
+            Assert.Equal(2, new ScrutinusContext().Participants.Count(p => p.QualifiedRound.Id == round.Id));
+        }
+
+        [Fact]
         public void SkatingFinalIsPlacedFromTheEnteredPlacesAndStoredOnTheCouples()
         {
             var context = TestDatabase.Create();

@@ -100,10 +100,10 @@ namespace Scrutinus.Navigation
             {
                 foreach (var participant in participants)
                 {
-                    participant.QualifiedRound = round;
                     // Links the context's own copy of the participant so an entity from another
                     // context is not attached.
                     var dbParticipant = context.Participants.Single(p => p.Id == participant.Id);
+                    dbParticipant.QualifiedRound = round;
                     round.Qualifieds.Add(new Qualified() { Participant = dbParticipant, Round = round});
                 }
             }
