@@ -24,6 +24,9 @@ namespace Scrutinus.Tests
             roundId = CrossMarkedRound(2, 4);
             var model = new SelectQualifiedViewModel(roundId);
             Assert.Empty(Qualifiers(roundId));
+            // The single-couple button with no couple chosen changes nothing.
+            model.SelectSingleCouple.Execute(null);
+            Assert.Empty(Qualifiers(roundId));
             model.SelectedCouple = model.Couples[1];
             model.SelectCouplesNextRound();
             Assert.Equal(new[] { 11, 12 }, Qualifiers(roundId));

@@ -190,9 +190,12 @@ namespace Scrutinus.ViewModels
                     // with their places.
                     var nextRound = CreateNextRound(currentRound.Number + 1, currentRound.Competition, numberCouplesNextRound < 8 ? (int)RoundTypeId.Final : (int)RoundTypeId.Couple1, true);
                     nextRound.IsRedanceRound = false;
-                    nextRound.Name = "2nd Round";
+                    // No fixed name: the round is named after its number and type.
+                    nextRound.Name = null;
                     var earlierStarCouples = competiton.Rounds.Any(r => r.RoundType.Id == (int) RoundTypeId.Redance);
-                    if (nextRound.Number == (int)RoundTypeId.Final && earlierStarCouples)
+                    // After the redance (round 2, offered only after round 1), round 4 is the third
+                    // regular round, which the two-star couples join.
+                    if (nextRound.Number == 4 && earlierStarCouples)
                     {
                         AddStarCouples(nextRound, 2);
                     }
@@ -310,6 +313,10 @@ namespace Scrutinus.ViewModels
 
         void AddSelectedCouple()
         {
+            if (this.SelectedCouple == null)
+            {
+                return;
+            }
             // This toggles the couple, so pressing it twice restores the previous state.
             this.SelectedCouple.QualifiedNextRound = !this.SelectedCouple.QualifiedNextRound;
             this.tl.SaveChanges();
