@@ -111,8 +111,8 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
             }
             if (nextClassObj != null)
             {
-                // With an alternative, the text has the form "alternative / table class" or
-                // "alternative / next age group".
+                // With an alternative, the text has the form "alternative / table class",
+                // "alternative / next age group" or "alternative / table class / next age group".
                 nextClass = participant.Startbuch.AgeGroup.ShortName + " " + nextClassObj.ClassShortName + " " + participant.Startbuch.Section.SectionName + " / ";
             }
             if (climbupTable != null)
@@ -122,7 +122,7 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
             }
             if (nextAgeGroup != null)
             {
-                nextClass = nextClass + nextAgeGroup.ShortName + " " +  participant.Startbuch.Class.ClassShortName + " " + participant.Startbuch.Section.SectionName;
+                nextClass = nextClass + (climbupTable != null ? " / " : "") + nextAgeGroup.ShortName + " " +  participant.Startbuch.Class.ClassShortName + " " + participant.Startbuch.Section.SectionName;
             }
             // With nothing found, the current age group, class and section are printed as the next
             // class.
@@ -131,6 +131,7 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
                 nextClass = nextClass + participant.Startbuch.AgeGroup.ShortName + " " + participant.Startbuch.Class.ClassShortName + " " + participant.Startbuch.Section.SectionName;
             }
 
+            context.Dispose();
             climbUpTable = climbupTable;
             return nextClass;
         }
