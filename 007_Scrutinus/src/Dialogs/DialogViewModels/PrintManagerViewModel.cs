@@ -476,8 +476,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
 			foreach (PrintReportDefinition report in deserializedData.PrintReportDefinitions)
 			{
 				// Definitions are relinked by printer name to the imported printers only; a
-				// duplicate name picks the first match, and a definition with no printer throws.
-				report.Printer = deserializedData.Printers.FirstOrDefault(p => p.Name == report.Printer.Name);
+				// duplicate name picks the first match, and a definition with no printer keeps none.
+				report.Printer = report.Printer == null ? null : deserializedData.Printers.FirstOrDefault(p => p.Name == report.Printer.Name);
 				context.PrintReportDefinitions.Add(report);
 				// Imported definitions are shown whatever stage is selected until the stage
 				// changes again.
