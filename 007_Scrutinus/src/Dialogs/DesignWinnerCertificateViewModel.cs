@@ -291,7 +291,8 @@ namespace Scrutinus.Dialogs
             {
                 var context = new ScrutinusContext();
 
-                Round round = context.Rounds.FirstOrDefault();
+                // The preview prints for a couple, so it takes the first round that has one.
+                Round round = context.Rounds.FirstOrDefault(r => r.Qualifieds.Any());
                 if (round == null)
                 {
                     var message = LocalizationService.Resolve(() => Text.CertificatePrinterNoRoundMessage);

@@ -84,8 +84,9 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                 return;
             }
 
-            // The file stays open only while the image is decoded and copied into memory.
-            using (Stream stream = File.Open(element.Text, FileMode.Open))
+            // The file stays open, for reading only and shared with other programs, only while the
+            // image is decoded and copied into memory.
+            using (Stream stream = File.Open(element.Text, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 try
                 {
