@@ -116,9 +116,10 @@ namespace Scrutinus.Dialogs.DialogViewModels
                         couple.PlaceTo = couple.PlaceTo - 1;
                     }
                 }
-                else
+                else if (couple.PlaceTo > couple.PlaceFrom)
                 {
-                    couple.PlaceFrom = couple.PlaceFrom - 1;
+                    // A couple that shared the place keeps its start and loses the shared end.
+                    couple.PlaceTo = couple.PlaceTo - 1;
                 }
             }
             context.SaveChanges();
@@ -141,9 +142,10 @@ namespace Scrutinus.Dialogs.DialogViewModels
                         couple.PlaceTo = couple.PlaceTo - 1;
                     }
                 }
-                else
+                else if (couple.PlaceTo > couple.PlaceFrom)
                 {
-                    couple.PlaceFrom = couple.PlaceFrom - 1;
+                    // A couple that shared the place keeps its start and loses the shared end.
+                    couple.PlaceTo = couple.PlaceTo - 1;
                 }
             }
             context.SaveChanges();
