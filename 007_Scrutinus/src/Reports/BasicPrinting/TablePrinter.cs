@@ -238,10 +238,15 @@ namespace Scrutinus.Reports.BasicPrinting
                 }
 
                 var t = pi.GetValue(s, null);
-                // For a list, only its first element is followed.
+                // For a list, only its first element is followed; an empty list or a null first
+                // element gives null, as a null property does.
                 if (t is IList)
                 {
-                    s = (t as IList)[0];
+                    s = (t as IList).Count > 0 ? (t as IList)[0] : null;
+                    if (s == null)
+                    {
+                        return null;
+                    }
                     type = s.GetType();
                 }
                 else
