@@ -104,7 +104,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
                                     MainWindow.License != null && MainWindow.License.Ejudge ? MarkingTypes.Ordinals : MarkingTypes.Binary).ContinueWith(t =>
                                     {
                                         MainWindow.MainWindowHandle.RemoveStatusReport();
-                                        MainWindow.MainWindowHandle.ShowMessage("Die Daten wurden vom CYROFEN Portal importiert.");
+                                        // A failed import shows its innermost error instead.
+                                        MainWindow.MainWindowHandle.ShowMessage(t.IsFaulted ? t.Exception.GetBaseException().Message : "Die Daten wurden vom CYROFEN Portal importiert.");
 
 #pragma warning disable 4014
                                         // The competition lists are bound to the UI, so they are

@@ -344,9 +344,12 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         private void ImportLegacyTps()
         {
-            // The returned task is discarded, so exceptions thrown during the import are not
-            // observed here.
-            ImportLegacyTpsAsync();
+            // A failed import removes the status report and shows its innermost error.
+            ImportLegacyTpsAsync().ContinueWith(t =>
+            {
+                MainWindow.MainWindowHandle?.RemoveStatusReport();
+                MainWindow.MainWindowHandle?.ShowMessage(t.Exception.GetBaseException().Message);
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
         }
 
