@@ -57,13 +57,13 @@ namespace Scrutinus.Reports.BasicPrinting
             page.Children.Add(control);
             // Measures with the control attached; if it overflows, it is moved to a new page at
             // the same top.
-            if (!ControlFitsOnPage(page, control, pageSize, top))
+            if (!ControlFitsOnPage(page, control, pageSize, AbstractPrinter.DotsFromCm(top)))
             {
                 page.Children.Remove(control);
                 page = newPageFunc.Invoke();
 
                 FixedPage.SetLeft(control, AbstractPrinter.DotsFromCm(left));
-                FixedPage.SetTop(control, top);
+                FixedPage.SetTop(control, AbstractPrinter.DotsFromCm(top));
                 page.Children.Add(control);
             }
             return page;

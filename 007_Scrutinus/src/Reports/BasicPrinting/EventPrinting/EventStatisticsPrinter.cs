@@ -158,9 +158,9 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
                               },
                           };
             double dummy;
-            // Here only 1 dot is taken off the page height, not the 1 cm used for the competition
-            // table.
-            var pageSize = new Size(Doc.DocumentPaginator.PageSize.Width, Doc.DocumentPaginator.PageSize.Height - 1);
+            // As for the competition table, the page is made 1 cm shorter, so the table breaks to
+            // a new page before the bottom edge.
+            var pageSize = new Size(Doc.DocumentPaginator.PageSize.Width, Doc.DocumentPaginator.PageSize.Height - DotsFromCm(1));
             page = TablePrintHelper.PrintTable(page, printModel.CouplesByRegions, regionColumns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, HeaderHeigthInDots, pageHeaderHeight, out dummy);
         }
     }

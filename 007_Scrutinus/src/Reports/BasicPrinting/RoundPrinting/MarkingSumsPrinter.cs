@@ -66,7 +66,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             var j = 1;
             foreach (var judge in round.Competition.GetJudges().OrderBy (o => o.Sign))
             {
-                grid.ColumnDefinitions.Add (new ColumnDefinition());
+                // The judge columns themselves come from CreateGrid.
                 var tbJudge = new TextBlock {Text = judge.Sign};
                 grid.Children.Add (tbJudge);
                 Grid.SetColumn (tbJudge, j);
