@@ -28,10 +28,11 @@ namespace Scrutinus.Controls
 		/// </summary>
 		public EditCoupleDetails()
 		{
-			// Countries are read once at construction from a separate ScrutinusContext, before the
-			// bindings of the box read them.
+			// Countries are read once at construction from a separate ScrutinusContext, closed
+			// again right after, before the bindings of the box read them.
 			var c = new ScrutinusContext();
 			this.Countries = new ObservableCollection<CountryCode>(c.CountryCodes);
+			c.Dispose();
 
 			this.InitializeComponent();
 		}

@@ -167,7 +167,9 @@ namespace Scrutinus.Pages
             }
 
             OnNextInternal();
-            // Afterwards Competition returns null, since GetCompetition tolerates a null context.
+            // The context is closed; afterwards Competition returns null, since GetCompetition
+            // tolerates a null context.
+            context?.Dispose();
             context = null;
             competition = null;
             round = null;

@@ -60,8 +60,10 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             FixedPage p = CreatePage();
  
             // Dances are read through a fresh context, so their order and data come from the
-            // database, while places come from the view model built in the constructor.
-            foreach(DanceInRound danceRound in  new ScrutinusContext().Rounds.Single(r => r.Id == this.competition.CurrentRound.Id)
+            // database, while places come from the view model built in the constructor. The
+            // context is closed once the page's tables are built.
+            var context = new ScrutinusContext();
+            foreach(DanceInRound danceRound in  context.Rounds.Single(r => r.Id == this.competition.CurrentRound.Id)
                                                                    .DancesInRound.Where(d => d.Dance.Id >= fromId && d.Dance.Id <= toId))
             {
                 // first sum the result places up
@@ -94,6 +96,8 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 p.Children.Add(control);
                 HeaderHeigthInDots += control.ActualHeight;
             }
+
+            context.Dispose();
  
             if (addSignature)
             {
