@@ -166,6 +166,11 @@ namespace Scrutinus.Dialogs.DialogViewModels
                 LateEntriesAllowed = FirstCompetition.LateEntriesAllowed && SecondCompetition.LateEntriesAllowed
             };
             context.Competitions.Add(newCompetition);
+            // The merged competition dances the first competition's dances in their order.
+            foreach (var d in FirstCompetition.Dances)
+            {
+                newCompetition.Dances.Add(new DancesInCompetition { Competition = newCompetition, Dance = d.Dance, DanceOrder = d.DanceOrder, IsSolo = d.IsSolo });
+            }
             // Couples are copied as new participants that keep their original age group and class,
             // so each couple still belongs to its own group inside the merged competition.
             foreach (var p in FirstCompetition.Participants)
