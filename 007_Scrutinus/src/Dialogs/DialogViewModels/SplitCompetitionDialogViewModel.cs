@@ -141,9 +141,14 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         private bool ValidateData()
         {
-            
+            // Without a range nothing would be split, yet the competition would be finished.
+            if (!SplittedCompetitions.Any())
+            {
+                MainWindow.MainWindowHandle.ShowMessage("Please add the new competitions to the list before splitting.", "Split competition");
+                return false;
+            }
             // Ranges are sorted by FromPlace, so the order they were entered in does not matter;
-            // with zero or one range the loop does not run and validation passes.
+            // with one range the loop does not run and validation passes.
             List<SplittedCompetition> splittedCompetitions = SplittedCompetitions.OrderBy(s => s.FromPlace).ToList();
             for(int i=0; i< splittedCompetitions.Count -1;i++)
             {
