@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -31,10 +32,10 @@ namespace Scrutinus.Pages
             InitializeComponent();
             ImportPath.Text = Settings.Default.NewJudgingSystemInputFolder + "\\" + competitionId + "_" +
                               GetRoundNumber();
-            // Every marking of this round is deleted before the view data is rebuilt, so opening
-            // the page always starts from empty markings. GenerateViewData then recreates one zero
-            // marking per participant, dance and judge.
-            context.Database.ExecuteSqlCommand("DELETE FROM Markings WHERE Round_Id = {0}", roundId);
+            // The markings of this round that hold no score are deleted before the view data is
+            // rebuilt; imported scores stay. GenerateViewData then reuses the kept markings and
+            // recreates one zero marking per participant, dance and judge for the others.
+            context.Database.ExecuteSqlCommand("DELETE FROM Markings WHERE Round_Id = {0} AND Mark20 = 0 AND MarkA = 0 AND MarkB = 0 AND MarkC = 0 AND MarkD = 0", roundId);
             // A new context is created after the raw delete, so no markings from the earlier
             // context stay cached and reach the grids.
             context = new ScrutinusContext();
@@ -195,9 +196,9 @@ namespace Scrutinus.Pages
             judgingData.SetAttribute("MinScore","0");
             judgingData.SetAttribute("MaxScore", "10");
             // Devices score from 0 to 10 in steps of 0.25. The cut-off comes from the round and is
-            // written with the current culture's number format.
+            // written with a decimal point, as the interval is.
             judgingData.SetAttribute("Intervall", "0.25");
-            judgingData.SetAttribute("CutOff", CurrentRound.Js3CutOffValue.ToString());
+            judgingData.SetAttribute("CutOff", CurrentRound.Js3CutOffValue.ToString(CultureInfo.InvariantCulture));
             root.AppendChild(judgingData);
 
 
@@ -208,7 +209,7 @@ namespace Scrutinus.Pages
                 XmlElement component = doc.CreateElement("Component");
                 component.SetAttribute("ShortName",c.Code);
                 component.SetAttribute("Name", c.Code);
-                component.SetAttribute("Weight",c.Weight.ToString());
+                component.SetAttribute("Weight",c.Weight.ToString(CultureInfo.InvariantCulture));
                 component.InnerText = c.Description;
                 components.AppendChild(component);
             }
@@ -378,7 +379,7 @@ namespace Scrutinus.Pages
 
                 // In round 1 the overall export is written. In later rounds the previous round,
                 // number minus one, is exported. SingleOrDefault can return null there, and then
-                // firstRound.Id throws inside the task.
+                // firstRound.Id throws inside the task; the error is shown when the task ends.
                 if (thisRound.Number == 1)
                 {
                     ExportWDSG.ExportOverall(Settings.Default.WDSGExportFolder, thisRound, context);
@@ -392,6 +393,7 @@ namespace Scrutinus.Pages
                 }
             });
             task.Start();
+            task.ContinueWith(CheckErrorResult);
         }
 
         private void BtnWdsfApi_OnClick(object sender, System.Windows.RoutedEventArgs e)
