@@ -75,8 +75,9 @@ namespace Scrutinus.Pages
 				fileSystemWatcher.Created += EjudgeSignaturesDone;
 			}
 
+			// Combined sections write "S" and "L" files, so the "S" start list tells that data exists.
 			var filenameData = string.Format("{2}\\{0:0000}_{1}_{3}_Sl.dat", Competition.Id, CurrentRound.Number,
-				Settings.Default.MobileControlExchange, "##");
+				Settings.Default.MobileControlExchange, Competition.Section.Id == 3 ? "S" : "##");
 			EjudgeDataExists = File.Exists(filenameData);
 			// The exchange files are written when missing. A failure is only logged, so the page
 			// still opens.
@@ -94,7 +95,8 @@ namespace Scrutinus.Pages
 
 			if (Settings.Default.MyHeatsUploadAutomatically)
 			{
-				Task.Factory.StartNew(() => { OnSendToMyHeats(null, null); });
+				// The round is saved here on the page's thread; the upload itself runs on a task.
+				OnSendToMyHeats(null, null);
 			}
 		}
 
@@ -162,7 +164,7 @@ namespace Scrutinus.Pages
 				var position = 1;
 				// position is the dance SortOrder, counted from 1, while marks is indexed from 0,
 				// hence marks[position - 1].
-				while (position < marks.Count)
+				while (position <= marks.Count)
 				{
 					var judgment =
 						judgList.FirstOrDefault(j => j.Participant.Number == participant && j.Dance.SortOrder == position);
@@ -431,6 +433,8 @@ namespace Scrutinus.Pages
 
 		public override void OnLeft()
 		{
+			// A done file written after the page was left no longer starts a reading on it.
+			fileSystemWatcher.EnableRaisingEvents = false;
 			judgements.Clear();
 		}
 
@@ -936,130 +940,137 @@ namespace Scrutinus.Pages
 				return;
 			}
 
-			using (var reader = new StreamReader(filename, Encoding.UTF8))
+			try
 			{
-				doNotSaveJudgements = true;
-				// Change detection is off during the bulk add and runs once before the save below.
-				// doNotSaveJudgements stops each Mark change from saving on its own.
-				context.Configuration.AutoDetectChangesEnabled = false;
-
-				var danceMinimum = 0;
-				var danceMaxium = 10;
-				// Combined sections are split by dance id as in WriteEjudgeData: an "_L_" file
-				// covers ids 6-10 and any other covers 1-5. Otherwise ids 0-10 are taken.
-				if (Competition.Section.Id == 3) //standard or latin
+				using (var reader = new StreamReader(filename, Encoding.UTF8))
 				{
-					if (filename.Contains("_L_"))
-					{
-						danceMinimum = 6;
-						danceMaxium = 10;
-					}
-					else
-					{
-						danceMinimum = 1;
-						danceMaxium = 5;
-					}
-				}
+					doNotSaveJudgements = true;
+					// Change detection is off during the bulk add and runs once before the save below.
+					// doNotSaveJudgements stops each Mark change from saving on its own.
+					context.Configuration.AutoDetectChangesEnabled = false;
 
-				// The line count only drives the loop and the progress. The lines themselves come
-				// from reader, which stays in step because every pass reads exactly one line.
-				var lines = File.ReadAllLines(filename);
-				var i = 0;
-				var judges = Competition.GetJudges().ToDictionary(o => o.Sign);
-				var stopwatch = new Stopwatch();
-				stopwatch.Start();
-				var round = CurrentRound;
-				var couples = CurrentRound.Qualifieds.ToList();
-				while (i < lines.Length)
-				{
-					MainWindow.MainWindowHandle.ReportStatus("Reading marking", i, lines.Length);
-					var values = CSVHelper.CSVSplitter(reader.ReadLine());
-					int coupleNumber;
-					// Lines that do not start with a couple number are skipped.
-					if (!int.TryParse(values[0], out coupleNumber))
+					var danceMinimum = 0;
+					var danceMaxium = 10;
+					// Combined sections are split by dance id as in WriteEjudgeData: an "_L_" file
+					// covers ids 6-10 and any other covers 1-5. Otherwise ids 0-10 are taken.
+					if (Competition.Section.Id == 3) //standard or latin
 					{
-						i++;
-						continue;
-					}
-
-					var couple = couples.SingleOrDefault(c => c.Participant.Number == coupleNumber);
-					if (couple == null)
-					{
-						var message = Resolve(() => Text.CoupleNotFound);
-						MainWindow.MainWindowHandle.ShowMessage(string.Format(message, coupleNumber));
-						i++;
-						continue;
-					}
-
-					if (!int.TryParse(values[1], out var numberOfJudges))
-					{
-						MainWindow.MainWindowHandle.ShowMessage(Resolve(() => Text.NumberOfJudgesWrongFormat));
-						i++;
-						continue;
-					}
-
-					for (var j = 0; j < numberOfJudges; j++)
-					{
-						var stopwatchO = new Stopwatch();
-						stopwatchO.Start();
-						// After the couple number and judge count, each judge takes three fields:
-						// sign, then the ";"-separated marks, and a third that is not read.
-						// Example: the second judge (j = 1) has its sign in field 5 and its marks
-						// in field 6.
-						var judgeSign = values[2 + (j * 3)];
-						if (!judges.ContainsKey(judgeSign))
+						if (filename.Contains("_L_"))
 						{
-							MainWindow.MainWindowHandle.ShowMessage(
-								string.Format(Resolve(() => Text.UnknownJudgeSign), judgeSign));
+							danceMinimum = 6;
+							danceMaxium = 10;
+						}
+						else
+						{
+							danceMinimum = 1;
+							danceMaxium = 5;
+						}
+					}
+
+					// The line count only drives the loop and the progress. The lines themselves come
+					// from reader, which stays in step because every pass reads exactly one line.
+					var lines = File.ReadAllLines(filename);
+					var i = 0;
+					var judges = Competition.GetJudges().ToDictionary(o => o.Sign);
+					var stopwatch = new Stopwatch();
+					stopwatch.Start();
+					var round = CurrentRound;
+					var couples = CurrentRound.Qualifieds.ToList();
+					while (i < lines.Length)
+					{
+						MainWindow.MainWindowHandle.ReportStatus("Reading marking", i, lines.Length);
+						var values = CSVHelper.CSVSplitter(reader.ReadLine());
+						int coupleNumber;
+						// Lines that do not start with a couple number are skipped.
+						if (!int.TryParse(values[0], out coupleNumber))
+						{
+							i++;
 							continue;
 						}
 
-						var judge = judges[judgeSign];
-						var marks = values[3 + (j * 3)].Replace("\"", "").Split(';');
-						var dances = round.DancesInRound.Where(d => d.Dance.Id >= danceMinimum && d.Dance.Id <= danceMaxium)
-							.OrderBy(o => o.SortOrder).ToList();
-						for (var m = 0; m < dances.Count; m++)
+						var couple = couples.SingleOrDefault(c => c.Participant.Number == coupleNumber);
+						if (couple == null)
 						{
-							var dance = dances[m];
-							var judgement = judgements.SingleOrDefault(jud =>
-								jud.Official.Sign == judge.Sign && jud.Participant.Number == couple.Participant.Number &&
-								jud.Dance.Dance == dance.Dance);
-							if (judgement == null)
-							{
-								var message = Resolve(() => Text.MismatchInputFile);
-								MainWindow.MainWindowHandle.ShowMessage(string.Format(message, judge.Sign, couple.Participant.Number,
-									dance.Dance.ShortName));
-								continue;
-							}
-
-							// Marks are matched to dances by position in SortOrder within the
-							// range. A missing or non-"X" mark counts as no cross.
-							if (m >= marks.Length || marks[m] != "X")
-							{
-								judgement.Mark = false;
-								continue;
-							}
-
-							judgement.Mark = true;
-							var marking = new Marking(couple.Participant, round, dance.Dance, judge)
-							{
-								Created = DateTime.Now, HasError = false, Mark = 1
-							};
-							context.Markings.Add(marking);
+							var message = Resolve(() => Text.CoupleNotFound);
+							MainWindow.MainWindowHandle.ShowMessage(string.Format(message, coupleNumber));
+							i++;
+							continue;
 						}
 
-						stopwatchO.Stop();
+						if (!int.TryParse(values[1], out var numberOfJudges))
+						{
+							MainWindow.MainWindowHandle.ShowMessage(Resolve(() => Text.NumberOfJudgesWrongFormat));
+							i++;
+							continue;
+						}
+
+						for (var j = 0; j < numberOfJudges; j++)
+						{
+							var stopwatchO = new Stopwatch();
+							stopwatchO.Start();
+							// After the couple number and judge count, each judge takes three fields:
+							// sign, then the ";"-separated marks, and a third that is not read.
+							// Example: the second judge (j = 1) has its sign in field 5 and its marks
+							// in field 6.
+							var judgeSign = values[2 + (j * 3)];
+							if (!judges.ContainsKey(judgeSign))
+							{
+								MainWindow.MainWindowHandle.ShowMessage(
+									string.Format(Resolve(() => Text.UnknownJudgeSign), judgeSign));
+								continue;
+							}
+
+							var judge = judges[judgeSign];
+							var marks = values[3 + (j * 3)].Replace("\"", "").Split(';');
+							var dances = round.DancesInRound.Where(d => d.Dance.Id >= danceMinimum && d.Dance.Id <= danceMaxium)
+								.OrderBy(o => o.SortOrder).ToList();
+							for (var m = 0; m < dances.Count; m++)
+							{
+								var dance = dances[m];
+								var judgement = judgements.SingleOrDefault(jud =>
+									jud.Official.Sign == judge.Sign && jud.Participant.Number == couple.Participant.Number &&
+									jud.Dance.Dance == dance.Dance);
+								if (judgement == null)
+								{
+									var message = Resolve(() => Text.MismatchInputFile);
+									MainWindow.MainWindowHandle.ShowMessage(string.Format(message, judge.Sign, couple.Participant.Number,
+										dance.Dance.ShortName));
+									continue;
+								}
+
+								// Marks are matched to dances by position in SortOrder within the
+								// range. A missing or non-"X" mark counts as no cross.
+								if (m >= marks.Length || marks[m] != "X")
+								{
+									judgement.Mark = false;
+									continue;
+								}
+
+								judgement.Mark = true;
+								var marking = new Marking(couple.Participant, round, dance.Dance, judge)
+								{
+									Created = DateTime.Now, HasError = false, Mark = 1
+								};
+								context.Markings.Add(marking);
+							}
+
+							stopwatchO.Stop();
+						}
+
+						i++;
 					}
-
-					i++;
 				}
-			}
 
-			MainWindow.MainWindowHandle.ReportStatus("Saving data ...", 0, 0);
-			context.ChangeTracker.DetectChanges();
-			context.SaveChanges();
-			context.Configuration.AutoDetectChangesEnabled = true;
-			doNotSaveJudgements = false;
+				MainWindow.MainWindowHandle.ReportStatus("Saving data ...", 0, 0);
+				context.ChangeTracker.DetectChanges();
+				context.SaveChanges();
+			}
+			finally
+			{
+				// Also after a failed line, so later mark changes are saved again.
+				context.Configuration.AutoDetectChangesEnabled = true;
+				doNotSaveJudgements = false;
+			}
 			MainWindow.MainWindowHandle.ReportStatus("", 0, 0);
 		}
 
@@ -1120,6 +1131,7 @@ namespace Scrutinus.Pages
 				}
 			});
 			task.Start();
+			task.ContinueWith(CheckTaskError);
 		}
 
 		private void WriteEjudgeData(string suffix, int minDanceId, int maxDanceId,
