@@ -354,6 +354,14 @@ namespace Scrutinus.Pages
                     reader.Close();
                     return;
                 }
+                // Only a couple that dances this dance in this round has a view model.
+                var model = _viewData.SingleOrDefault(p => p.Participant.Number == number && p.Dance.Id == dance.Id);
+                if (model == null)
+                {
+                    MainWindow.MainWindowHandle.ShowMessage(String.Format(LocalizationService.Resolve(() => Text.ParticipantWithNumberNotFound), number));
+                    reader.Close();
+                    return;
+                }
 
                 var marking = new Marking(participant, CurrentRound, dance, judge)
                 {
@@ -365,10 +373,6 @@ namespace Scrutinus.Pages
                     MarkE = parts[7].SaveParse()
                 };
                 context.Markings.Add(marking);
-
-                // Assumes the couple danced this dance in this round; a participant from the
-                // competition who is not qualified here gives null.
-                var model = _viewData.SingleOrDefault(p => p.Participant.Number == number && p.Dance.Id == dance.Id);
                 model.AddMarking(marking);
             }
             context.SaveChanges();
