@@ -309,6 +309,13 @@ namespace Scrutinus.Controls
 				// Matched by official id and role id, because AllOfficials holds its own instances
 				// rather than the competition's rows.
 				var o = AllOfficials.FirstOrDefault(o1 => o1.Official.Id == official.Official.Id && o1.Role.Id == official.Role.Id);
+				// An official whose role is missing from the candidate list is added so it can be
+				// shown as selected, as judges are above.
+				if (o == null)
+				{
+					o = new OfficialInCompetition { Competition = Competition, Official = official.Official, Role = official.Role };
+					AllOfficials.Add(o);
+				}
 				SelectedOfficials.Add(o);
 			}
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedOfficials)));
