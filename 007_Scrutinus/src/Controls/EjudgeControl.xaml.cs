@@ -308,6 +308,8 @@ namespace Scrutinus.Controls
 
         private void FillEjudgeList()
         {
+            // Cleared first, so a new round or a second call does not keep or repeat devices.
+            Devices.Clear();
             Devices.AddRange(DeviceHelper.CreateEjudgeData(ScrutinusContext, RoundToJudge,
                 MainWindow.MainWindowHandle.ViewModel.Devices));
 
