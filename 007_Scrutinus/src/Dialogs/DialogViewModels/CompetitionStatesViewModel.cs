@@ -26,6 +26,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         private Thread refreshThread;
         private bool refreshing;
+        // SaveChanges and RefreshAll take turns on the one context.
+        private readonly object contextLock = new object();
 
         public CompetitionStatesViewModel()
         {
@@ -103,8 +105,11 @@ namespace Scrutinus.Dialogs.DialogViewModels
             {
                 Thread.Sleep(250);
             }
-            SelectedCompetition.State = state;
-            context.SaveChanges();
+            lock (contextLock)
+            {
+                SelectedCompetition.State = state;
+                context.SaveChanges();
+            }
         }
 
         private void OpenInExtraWindow()
@@ -173,7 +178,10 @@ namespace Scrutinus.Dialogs.DialogViewModels
                 {
                     Thread.Sleep(3000);
                     refreshing = true;
-                    context.RefreshAll();
+                    lock (contextLock)
+                    {
+                        context.RefreshAll();
+                    }
                     refreshing = false;
                 }
                 catch (ThreadAbortException)
