@@ -49,10 +49,13 @@ namespace Scrutinus.Dialogs.DialogViewModels
             FieldList.Add(new Tuple<string, int>("Number in Competition", 7));
             FieldList.Add(new Tuple<string, int>("Country", 8));
             FieldList.Add(new Tuple<string, int>("Competition Id", 9));
+            ImportDefinitions = new List<ExcelImportDefinition>();
         }
 
         private void Import(string fileName, string workbookName, bool hasHeader, ScrutinusContext context)
         {
+            ImportedData = new List<ImportViewModel>();
+
             using (var package = new ExcelPackage(new System.IO.FileInfo(fileName)))
             {
                 ExcelWorksheet ws = package.Workbook.Worksheets.FirstOrDefault(n => n.Name == workbookName);
@@ -62,10 +65,11 @@ namespace Scrutinus.Dialogs.DialogViewModels
                     return;
                 }
 
-                // Rows are 1-based; with a header the data starts at row 2.
-                for (int row = hasHeader ? 2 : 1; row <= ws.Cells.Rows; row++)
+                // Rows are 1-based; with a header the data starts at row 2. Only the used rows are
+                // read; an empty sheet has no Dimension.
+                for (int row = hasHeader ? 2 : 1; row <= (ws.Dimension?.End.Row ?? 0); row++)
                 {
-                    // A model is added for every row, including empty ones.
+                    // A model is added for every used row, including empty ones.
                     var model = new ImportViewModel();
                     ImportedData.Add(model);
 
@@ -157,7 +161,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                 }
 
                 // read headers
-                for (int col = 1; col <= ws.Cells.Columns; col++)
+                for (int col = 1; col <= (ws.Dimension?.End.Column ?? 0); col++)
                 {
                     if (hasHeaders)
                     {
