@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using DataModel.Models;
+using Scrutinus.Pages;
 using Scrutinus.ViewModels;
 using Xunit;
 
@@ -27,6 +29,17 @@ namespace Scrutinus.Tests
 
             model.ClearMarking();
             Assert.Equal(0, model.Total);
+        }
+
+        [Fact]
+        public void AJudgesSumFollowsAnEditOfAMarkHandedOverWithTheCollection()
+        {
+            var mark = new Marking { Mark = 10 };
+            var model = new MarkingViewModel(CalculationMode.Marks) { CouplesMarks = new ObservableCollection<Marking> { mark, new Marking { Mark = 5 } } };
+
+            mark.Mark = 12;
+
+            Assert.Equal(17, model.TotalPoints);
         }
     }
 }

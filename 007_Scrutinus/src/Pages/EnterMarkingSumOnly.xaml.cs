@@ -38,8 +38,12 @@ namespace Scrutinus.Pages
             set
             {
                 couplesMarks = value;
-                // The handler only sees items added later, so marks already in the collection get
-                // no change subscription here; the call below still totals them once.
+                // Marks already in the collection are followed here, those added later by the
+                // handler.
+                foreach (var mark in couplesMarks)
+                {
+                    mark.PropertyChanged += MarkingOnPropertyChanged;
+                }
                 couplesMarks.CollectionChanged += CouplesMarksOnCollectionChanged;
                 // Passing this as sender with null args just recomputes the total from the whole
                 // collection.
