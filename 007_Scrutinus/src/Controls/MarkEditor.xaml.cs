@@ -36,9 +36,10 @@ namespace Scrutinus.Controls
         public MarkEditor()
         {
             InitializeComponent();
-            // The control is its own DataContext, so its inner XAML binds to Mark, Number and
-            // Tooltip rather than to the parent's data.
-            DataContext = this;
+            // The control's content has the control as its DataContext, so its inner XAML binds to
+            // Mark, Number and Tooltip, while the control itself keeps the parent's data for the
+            // bindings set on it.
+            ((FrameworkElement)Content).DataContext = this;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
