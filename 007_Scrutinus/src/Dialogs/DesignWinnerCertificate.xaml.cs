@@ -96,9 +96,9 @@ namespace Scrutinus.Dialogs
                 if (File.Exists(item.Text))
                 {
                     bitmapImage.BeginInit();
-                    // The path is given as a relative URI, so it is read against the application's
-                    // base location.
-                    bitmapImage.UriSource = new System.Uri(item.Text, UriKind.Relative);
+                    // A path chosen in the file dialog is absolute; a relative one is read against
+                    // the application's base location.
+                    bitmapImage.UriSource = new System.Uri(item.Text, UriKind.RelativeOrAbsolute);
                     // OnLoad reads the whole image during EndInit, so the file is not held open
                     // afterwards.
                     bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
@@ -408,7 +408,7 @@ namespace Scrutinus.Dialogs
                 if (File.Exists(item.Text))
                 {
                     bitmap.BeginInit();
-                    bitmap.UriSource = new System.Uri(item.Text, UriKind.Relative);
+                    bitmap.UriSource = new System.Uri(item.Text, UriKind.RelativeOrAbsolute);
                     bitmap.CacheOption = BitmapCacheOption.OnLoad;
                     bitmap.EndInit();
                 }
