@@ -137,9 +137,9 @@ namespace Scrutinus.Dialogs
                 {
                     return;
                 }
-                // Any entered character moves on to the next box; with MaxLength 2, a two-digit
-                // place must be typed after the first digit has already moved focus.
-                if (senderBox.Text.Length > 0)
+                // A full box moves on to the next one, and so does a first digit that no second
+                // digit can follow: with twelve couples "1" waits for "0" to "2", "2" moves on.
+                if (senderBox.Text.Length >= senderBox.MaxLength || int.TryParse(senderBox.Text, out var place) && place * 10 > viewModel.Participants.Count)
                 {
                     senderBox.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                 }
