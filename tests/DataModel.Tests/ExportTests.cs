@@ -96,6 +96,30 @@ namespace DataModel.Tests
         }
 
         [Fact]
+        public void JudgingSystemTwoWritesComponentsWithoutMarksAsZero()
+        {
+            using (var database = new TestDatabase())
+            using (var context = new ScrutinusContext())
+            {
+                var round = AddRound(context, 1, MarkingTypes.NewJudgingSystemV2, "Samba");
+                var participant = round.Qualifieds.First().Participant;
+                foreach (var mark in new[] { 6.0, 7.0, 8.0 })
+                {
+                    context.Markings.Add(new Marking(participant, round, round.DancesInRound.Single().Dance, new Official { Sign = mark.ToString() }) { MarkingComponent = 1, Mark20 = mark });
+                }
+
+                context.SaveChanges();
+                Directory.CreateDirectory(Path.Combine(database.Folder, "WG1", "Overall"));
+
+                ExportWDSG.ExportWDSGFile(context, round.Id, database.Folder);
+
+                // TQ: (2 * 21 - 6 - 8) / 4 = 7; the other components and the couple without marks get 0.
+                Assert.Equal(new[] { "Start number,Rank,Name,Country,Score,TQ,MM,PS,CP", "10,2,Max_Berg/Eva_Dahl,GER,7.000,7.000,0.000,0.000,0.000", "11,1,Team,Greenland,0.000,0.000,0.000,0.000,0.000" },
+                    Lines(database.Folder, "WG1", "Round 1", "Samba", "data.csv"));
+            }
+        }
+
+        [Fact]
         public void SampleHeatsUseTheFirstCouple()
         {
             using (new TestDatabase())

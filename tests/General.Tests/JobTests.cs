@@ -109,6 +109,27 @@ namespace General.Tests
             Assert.Equal(new[] { "12:28:1", "11:27:2" }, js3Result.Select(q => $"{q.Participant.Number}:{q.Participant.Points}:{q.PlaceFrom}"));
         }
 
+        /// <summary>
+        /// V2 with two components: 8, 9, 10 in each gives 9 + 9; the missing components count 0.
+        /// </summary>
+        [Fact]
+        public void NewJudgingSystemV2TakesFewerThanFourComponents()
+        {
+            var data = new TestData(1, 3, new[] { "Samba" }, true, MarkingTypes.NewJudgingSystemV2);
+            for (int j = 0; j < 3; j++)
+            {
+                data.Add(j, 0, 0, m => { m.MarkingComponent = 1; m.Mark20 = 8 + j; });
+                data.Add(j, 0, 0, m => { m.MarkingComponent = 2; m.Mark20 = 8 + j; });
+            }
+
+            data.Context.SaveChanges();
+            var components = Enumerable.Range(1, 2).Select(i => new JudgingComponent { Order = i, Weight = 1 }).ToList();
+
+            var result = PointPlaceCalculatorFactory.GetPointPlaceCalculator(NewJudgingSystemCaluclationType.V2, 0)
+                .CalculatePointsAndPlaces(data.Context, data.Round, components);
+            Assert.Equal(18, result.Single().Points);
+        }
+
         [Fact]
         public void DrawingsPutEveryCoupleInOneHeatPerDance()
         {

@@ -155,17 +155,17 @@ namespace DataModel.Export
 
                 var markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 1 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
                 // Twice the sum minus the lowest and highest, over 4: for marks 6, 7, 8 this gives
-                // (42 - 6 - 8) / 4 = 7. Min and Max throw when no marks exist for the component.
-                var raw_marks1 = (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4;
+                // (42 - 6 - 8) / 4 = 7. A component without marks gives 0.
+                var raw_marks1 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
                 markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 2 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
-                var raw_marks2 = (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4;
+                var raw_marks2 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
                 markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 3 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
-                var raw_marks3 = (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4;
+                var raw_marks3 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
                 markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 4 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
-                var raw_marks4 = (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4;
+                var raw_marks4 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
                 // Components are applied by position in Order; when fewer than four are
                 // configured, the rest get weight 1.
