@@ -66,6 +66,23 @@ namespace DataModel.Tests
             }
         }
 
+        /// <summary>
+        /// A round type 0 is a round whose type is not set yet; round type 2 is the redance.
+        /// </summary>
+        [Theory]
+        [InlineData(new[] { 1, 1, 0 }, "1 2")]
+        [InlineData(new[] { 1, 1, 2, 1 }, "1 2 R 3")]
+        public void WdsfNamesCountARedanceForTheRoundsAfterIt(int[] types, string names)
+        {
+            var competition = new Competition();
+            foreach (var type in types)
+            {
+                competition.Rounds.Add(new Round { Number = competition.Rounds.Count + 1, Competition = competition, RoundType = type > 0 ? new RoundType { Id = type } : null, IsRedanceRound = type == 2 });
+            }
+
+            Assert.Equal(names, string.Join(" ", competition.Rounds.Where(r => r.RoundType != null).Select(r => r.WdsfName)));
+        }
+
         [Fact]
         public void OfficialsWithRolesAndCompetitionsAreStoredAndLoaded()
         {

@@ -240,6 +240,28 @@ namespace General.Tests
         }
 
         [Fact]
+        public void ARoundBeforeARedanceIsSentUnderItsNumber()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            using (new WdsfService.Service(url))
+            {
+                var data = new TestData(1, 1, new[] { "Samba" }, false, MarkingTypes.Marking);
+                data.Round.Number = 2;
+                data.Competition.Rounds.Add(new DataModel.Models.Round { Number = 1, Competition = data.Competition, RoundType = data.Context.RoundTypes.Find(1) });
+                data.Competition.Rounds.Add(new DataModel.Models.Round { Number = 3, Competition = data.Competition, RoundType = data.Context.RoundTypes.Find(2), IsRedanceRound = true });
+                data.Places(0, "1");
+                var client = new Client("user", "secret", url);
+
+                new WdsfResultSender(client, data.Context, new NoStatus()).SendResult(data.Round.Id);
+
+                Assert.Equal("2", client.GetCoupleParticipant(int.Parse(data.Participants[0].ExternalId)).Rounds.Single().Name);
+            }
+        }
+
+        [Fact]
         public void JsonIsPostedAndTheReplyRead()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -585,8 +585,8 @@ namespace DataModel.Models
         {
             get
             {
-                // Needs RoundType and Competition to be set, and every round of the competition to
-                // have a RoundType.
+                // Needs RoundType and Competition to be set; rounds of the competition without a
+                // RoundType are skipped.
                 if (this.IsRedanceRound)
                 {
                     return "R";
@@ -597,9 +597,9 @@ namespace DataModel.Models
                     return "F";
                 }
 
-                // A redance anywhere in the competition shifts all numbers after the first down by
-                // one. For example, round 3 becomes "2", while round 1 stays "1".
-                var hasRedance = this.Competition.Rounds.Any(r => r.RoundType.Id == (int)RoundTypes.Redance);
+                // A redance before this round shifts its number down by one. For example, with
+                // rounds 1, R (2) and 3, round 3 becomes "2"; rounds before the redance keep theirs.
+                var hasRedance = this.Competition.Rounds.Any(r => r.Number < this.Number && r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
                 if (this.Number > 1 && hasRedance)
                 {
                     return $"{this.Number - 1}";

@@ -235,8 +235,8 @@ namespace General.WdsfApi
                 return "F";
 
             // A redance round takes up a round number. With rounds 1, R (2) and 3, round 3 is sent
-            // as "2".
-            if (round.Competition.Rounds.Any(r => r.RoundType.Id == 2)) //if there is a redance round in the comp
+            // as "2"; rounds before the redance keep their number.
+            if (round.Competition.Rounds.Any(r => r.Number < round.Number && r.RoundType.Id == 2)) //if there is a redance round before this one
                 return (round.Number - 1).ToString();
             else
                 return round.Number.ToString();
