@@ -72,6 +72,7 @@ namespace General.Tests
         [Theory]
         [InlineData(4, new[] { 154.0, 153, 142, 141 }, new[] { 1, 2, 2, 3 })]
         [InlineData(6, new[] { 231.0, 230, 213, 212 }, new[] { 1, 2, 2, 3 })]
+        [InlineData(3, new[] { 116.0, 115, 107, 106 }, new[] { 1, 2, 2, 3 })]
         public void LatvianBandsDependOnTheDanceCount(int dances, double[] points, int[] places)
         {
             var data = new TestData(4, 1, Enumerable.Range(1, dances).Select(d => "Dance " + d).ToArray(), true, MarkingTypes.Marking);

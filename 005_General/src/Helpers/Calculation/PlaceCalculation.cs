@@ -99,33 +99,32 @@ namespace Helpers.Calculation
             var tmpQualifieds = qualifieds
                 .ToList();
 
-            IEnumerable<Qualified> firsts = null;
-            IEnumerable<Qualified> seconds = null;
-            IEnumerable<Qualified> thirds = null;
+            // The bands of 2, 4 and 6 dances are 38.5 and 35.5 points per dance; any other count
+            // takes the same per dance.
+            IEnumerable<Qualified> firsts = tmpQualifieds.Where(q => q.Points >= 38.5 * numberOfDancesInRound);
+            IEnumerable<Qualified> seconds = tmpQualifieds.Where(q => q.Points >= 35.5 * numberOfDancesInRound && q.Points < 38.5 * numberOfDancesInRound);
+            IEnumerable<Qualified> thirds = tmpQualifieds.Where(q => q.Points < 35.5 * numberOfDancesInRound);
 
-            // Only 2, 4 or 6 dances have bands; any other count leaves the sets null and the loops
-            // below fail.
             if (numberOfDancesInRound == 2)
             {
                 firsts = tmpQualifieds.Where(q => q.Points >= 77);
-                // With fractional points, a value between two bands, such as 70.5, falls into no
-                // band and keeps place 0.
-                seconds = tmpQualifieds.Where(q => q.Points >= 71d && q.Points <= 76);
-                thirds = tmpQualifieds.Where(q => q.Points <= 70);
+                // A fractional value between two bands, such as 70.5, takes the lower band.
+                seconds = tmpQualifieds.Where(q => q.Points >= 71d && q.Points < 77);
+                thirds = tmpQualifieds.Where(q => q.Points < 71);
             }
 
             if (numberOfDancesInRound == 4)
             {
                 firsts = tmpQualifieds.Where(q => q.Points >= 154);
-                seconds = tmpQualifieds.Where(q => q.Points >= 142 && q.Points <= 153);
-                thirds = tmpQualifieds.Where(q => q.Points <= 141);
+                seconds = tmpQualifieds.Where(q => q.Points >= 142 && q.Points < 154);
+                thirds = tmpQualifieds.Where(q => q.Points < 142);
             }
 
             if (numberOfDancesInRound == 6)
             {
                 firsts = tmpQualifieds.Where(q => q.Points >= 231);
-                seconds = tmpQualifieds.Where(q => q.Points >= 213 && q.Points <= 230);
-                thirds = tmpQualifieds.Where(q => q.Points <= 212);
+                seconds = tmpQualifieds.Where(q => q.Points >= 213 && q.Points < 231);
+                thirds = tmpQualifieds.Where(q => q.Points < 213);
             }
 
             foreach (var place in firsts)
