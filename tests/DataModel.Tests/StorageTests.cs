@@ -66,6 +66,32 @@ namespace DataModel.Tests
             }
         }
 
+        [Fact]
+        public void ARoundAndASplitCompetitionAreStoredWithTheCompetitionGivenLast()
+        {
+            using (new TestDatabase())
+            {
+                using (var context = new ScrutinusContext())
+                {
+                    var first = new Competition { Title = "First" };
+                    var second = new Competition { Title = "Second" };
+                    var split = new Competition { Title = "Split", ParentCompetition = first };
+                    var round = new Round { Number = 1, Competition = first, RoundType = context.RoundTypes.Find(1) };
+                    split.ParentCompetition = second;
+                    round.Competition = second;
+                    context.Competitions.Add(split);
+                    context.Rounds.Add(round);
+                    context.SaveChanges();
+                }
+
+                using (var context = new ScrutinusContext())
+                {
+                    Assert.Equal("Second", context.Competitions.Single(c => c.Title == "Split").ParentCompetition.Title);
+                    Assert.Equal("Second", context.Rounds.Single().Competition.Title);
+                }
+            }
+        }
+
         /// <summary>
         /// A round type 0 is a round whose type is not set yet; round type 2 is the redance.
         /// </summary>

@@ -387,7 +387,7 @@ namespace DataModel.Models
 		public virtual Competition ParentCompetition{
 			get => parentCompetition;
 			set{
-				if (Equals(parentCompetition, value))
+				if (ReferenceEquals(parentCompetition, value))
 					return;
 				parentCompetition = value;
 				OnPropertyChanged(nameof(ParentCompetition));
@@ -423,6 +423,7 @@ namespace DataModel.Models
 				if (Equals(participants, value))
 					return;
 				participants = value;
+				numberParticipantsDancing = -1;
 				OnPropertyChanged(nameof(NumberParticipantsDancing));
 				OnPropertyChanged(nameof(Statistic));
 				OnPropertyChanged(nameof(Participants));
@@ -675,8 +676,9 @@ namespace DataModel.Models
 		public int? NumberParticipantsDancing{
 			// Minus one means the count is not yet known. The first read counts participants in
 			// the Dancing state and caches the result, and a null collection counts as 0. Later
-			// changes to Participants do not update the cached value; assign a negative value to
-			// force a recount. A null value is returned as null, because null < 0 is false.
+			// changes within Participants do not update the cached value (a new collection does);
+			// assign a negative value to force a recount. A null value is returned as null,
+			// because null < 0 is false.
 			get => numberParticipantsDancing < 0 ? numberParticipantsDancing = Participants?.Count(p => p.State == CoupleState.Dancing) ?? 0 : numberParticipantsDancing;
 
 			set{
@@ -711,9 +713,9 @@ namespace DataModel.Models
 
 		/// <summary>
 		/// Identity is the Id alone, so all unsaved instances with Id 0 compare equal, and null
-		/// never does. The setters compare through this, so swapping one unsaved competition for
-		/// another raises no change. Changing Id while the instance sits in a hash set breaks
-		/// lookups.
+		/// never does. The setters of competitions compare the instances, so swapping one unsaved
+		/// competition for another takes effect. Changing Id while the instance sits in a hash set
+		/// breaks lookups.
 		/// </summary>
 		public override bool Equals(object obj){
 			return (obj as Competition)?.Id == Id;

@@ -415,7 +415,7 @@ namespace DataModel.Models
             }
             set
             {
-                if (Equals(this.competition, value))
+                if (ReferenceEquals(this.competition, value))
                 {
                     return;
                 }
