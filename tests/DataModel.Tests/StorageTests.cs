@@ -67,6 +67,49 @@ namespace DataModel.Tests
         }
 
         [Fact]
+        public void ARoundAndASplitCompetitionAreStoredWithTheCompetitionGivenLast()
+        {
+            using (new TestDatabase())
+            {
+                using (var context = new ScrutinusContext())
+                {
+                    var first = new Competition { Title = "First" };
+                    var second = new Competition { Title = "Second" };
+                    var split = new Competition { Title = "Split", ParentCompetition = first };
+                    var round = new Round { Number = 1, Competition = first, RoundType = context.RoundTypes.Find(1) };
+                    split.ParentCompetition = second;
+                    round.Competition = second;
+                    context.Competitions.Add(split);
+                    context.Rounds.Add(round);
+                    context.SaveChanges();
+                }
+
+                using (var context = new ScrutinusContext())
+                {
+                    Assert.Equal("Second", context.Competitions.Single(c => c.Title == "Split").ParentCompetition.Title);
+                    Assert.Equal("Second", context.Rounds.Single().Competition.Title);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A round type 0 is a round whose type is not set yet; round type 2 is the redance.
+        /// </summary>
+        [Theory]
+        [InlineData(new[] { 1, 1, 0 }, "1 2")]
+        [InlineData(new[] { 1, 1, 2, 1 }, "1 2 R 3")]
+        public void WdsfNamesCountARedanceForTheRoundsAfterIt(int[] types, string names)
+        {
+            var competition = new Competition();
+            foreach (var type in types)
+            {
+                competition.Rounds.Add(new Round { Number = competition.Rounds.Count + 1, Competition = competition, RoundType = type > 0 ? new RoundType { Id = type } : null, IsRedanceRound = type == 2 });
+            }
+
+            Assert.Equal(names, string.Join(" ", competition.Rounds.Where(r => r.RoundType != null).Select(r => r.WdsfName)));
+        }
+
+        [Fact]
         public void OfficialsWithRolesAndCompetitionsAreStoredAndLoaded()
         {
             using (new TestDatabase())

@@ -109,6 +109,27 @@ namespace General.Tests
             Assert.Equal(new[] { "12:28:1", "11:27:2" }, js3Result.Select(q => $"{q.Participant.Number}:{q.Participant.Points}:{q.PlaceFrom}"));
         }
 
+        /// <summary>
+        /// V2 with two components: 8, 9, 10 in each gives 9 + 9; the missing components count 0.
+        /// </summary>
+        [Fact]
+        public void NewJudgingSystemV2TakesFewerThanFourComponents()
+        {
+            var data = new TestData(1, 3, new[] { "Samba" }, true, MarkingTypes.NewJudgingSystemV2);
+            for (int j = 0; j < 3; j++)
+            {
+                data.Add(j, 0, 0, m => { m.MarkingComponent = 1; m.Mark20 = 8 + j; });
+                data.Add(j, 0, 0, m => { m.MarkingComponent = 2; m.Mark20 = 8 + j; });
+            }
+
+            data.Context.SaveChanges();
+            var components = Enumerable.Range(1, 2).Select(i => new JudgingComponent { Order = i, Weight = 1 }).ToList();
+
+            var result = PointPlaceCalculatorFactory.GetPointPlaceCalculator(NewJudgingSystemCaluclationType.V2, 0)
+                .CalculatePointsAndPlaces(data.Context, data.Round, components);
+            Assert.Equal(18, result.Single().Points);
+        }
+
         [Fact]
         public void DrawingsPutEveryCoupleInOneHeatPerDance()
         {
@@ -215,6 +236,28 @@ namespace General.Tests
                         Assert.All(scores.Where((s, i) => i % 4 == 3), s => Assert.Equal(10 * c + d + 0.4m, s.CP));
                     }
                 }
+            }
+        }
+
+        [Fact]
+        public void ARoundBeforeARedanceIsSentUnderItsNumber()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            using (new WdsfService.Service(url))
+            {
+                var data = new TestData(1, 1, new[] { "Samba" }, false, MarkingTypes.Marking);
+                data.Round.Number = 2;
+                data.Competition.Rounds.Add(new DataModel.Models.Round { Number = 1, Competition = data.Competition, RoundType = data.Context.RoundTypes.Find(1) });
+                data.Competition.Rounds.Add(new DataModel.Models.Round { Number = 3, Competition = data.Competition, RoundType = data.Context.RoundTypes.Find(2), IsRedanceRound = true });
+                data.Places(0, "1");
+                var client = new Client("user", "secret", url);
+
+                new WdsfResultSender(client, data.Context, new NoStatus()).SendResult(data.Round.Id);
+
+                Assert.Equal("2", client.GetCoupleParticipant(int.Parse(data.Participants[0].ExternalId)).Rounds.Single().Name);
             }
         }
 
