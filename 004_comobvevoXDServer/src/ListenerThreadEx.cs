@@ -157,7 +157,8 @@ namespace com.obvevo.XD_Server
                 }
 
                 var length = BitConverter.ToInt32(lengthbuf, 0);
-                var messageBuffer = new byte[length];
+                // The buffer grows with the bytes that arrive, not with the length the prefix claims.
+                var messageBuffer = new byte[Math.Min(length, 4096)];
 
                 if (length == 1)
                 {
@@ -170,12 +171,15 @@ namespace com.obvevo.XD_Server
 
                 while (true)
                 {
+                    if (read == messageBuffer.Length)
+                        Array.Resize(ref messageBuffer, (int) Math.Min(length, 2L * read));
+
                     var count = networkStream.Read(messageBuffer, read, messageBuffer.Length - read);
                     if (count <= 0)
                         break;
 
                     read += count;
-                    if (read >= messageBuffer.Length)
+                    if (read >= length)
                         break;
                 }
 
