@@ -64,7 +64,7 @@ namespace com.obvevo.XD_Server
         [MethodImpl(MethodImplOptions.Synchronized)]
         public static IEnumerable<string> GetAllUser()
         {
-            return UsersIpAddresses.Keys;
+            return UsersIpAddresses.Keys.ToList();
         }
     }
 }

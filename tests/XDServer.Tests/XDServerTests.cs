@@ -78,6 +78,21 @@ namespace XDServer.Tests
         }
 
         [Fact]
+        public void UserListIsACopyThatALogonDoesNotDisturb()
+        {
+            UserManager.Logon("list1", IPAddress.Parse("127.0.0.9"));
+            using (var users = UserManager.GetAllUser().GetEnumerator())
+            {
+                Assert.True(users.MoveNext());
+                UserManager.Logon("list2", IPAddress.Parse("127.0.0.10"));
+                users.MoveNext();
+            }
+
+            UserManager.Logoff("list1");
+            UserManager.Logoff("list2");
+        }
+
+        [Fact]
         public void FrameIsReadWholeAndPingIsAcknowledged()
         {
             using (var client = new TcpClient(new IPEndPoint(IPAddress.Parse("127.0.0.8"), 0)))
