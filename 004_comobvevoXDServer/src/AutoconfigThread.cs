@@ -53,7 +53,7 @@ namespace com.obvevo.XD_Server
 
                 if (s.Length == 2)
                 {
-                    _deviceList.Add(s[0], s[1]);
+                    _deviceList[s[0]] = s[1];
 
                     int id;
                     if (Int32.TryParse(s[1].StartsWith("eJS") ? s[1].Substring(3) : s[1], out id))
@@ -163,11 +163,13 @@ namespace com.obvevo.XD_Server
         private static void SendConfig(IPEndPoint remoteIPEndPoint, string device)
         {
             Thread.Sleep(250);
-            var client = new UdpClient();
-            var bytes = new UnicodeEncoding().GetBytes(device);
-            var endPoint = new IPEndPoint(remoteIPEndPoint.Address, 9095);
-            remoteIPEndPoint.Port = 9095;
-            client.Send(bytes, bytes.Length, endPoint);
+            using (var client = new UdpClient())
+            {
+                var bytes = new UnicodeEncoding().GetBytes(device);
+                var endPoint = new IPEndPoint(remoteIPEndPoint.Address, 9095);
+                remoteIPEndPoint.Port = 9095;
+                client.Send(bytes, bytes.Length, endPoint);
+            }
 
             ServerCore.WriteLine("send configuration to: " + remoteIPEndPoint + ": " + device);
         }

@@ -56,13 +56,13 @@ namespace com.obvevo.XD_Server
                     }
                     catch (Exception e)
                     {
-                        ServerCore.WriteLine(e.Message);
+                        ServerCore.WriteLine("{0}", e.Message);
                     }
                 }
             }
             catch (Exception e)
             {
-                ServerCore.WriteLine(e.Message);
+                ServerCore.WriteLine("{0}", e.Message);
             }
         }
 
@@ -94,7 +94,7 @@ namespace com.obvevo.XD_Server
             }
             catch (Exception e)
             {
-                ServerCore.WriteLine(e.Message);
+                ServerCore.WriteLine("{0}", e.Message);
                 return 1;
             }
             finally

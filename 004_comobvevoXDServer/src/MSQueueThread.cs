@@ -36,7 +36,7 @@ namespace com.obvevo.XD_Server
             }
             catch (Exception e)
             {
-                ServerCore.WriteLine(e.Message);
+                ServerCore.WriteLine("{0}", e.Message);
                 throw;
             }
         }
@@ -111,7 +111,7 @@ namespace com.obvevo.XD_Server
             {
                 if (!ex.Message.Contains("Timeout"))
                 {
-                    ServerCore.WriteLine(ex.Message);
+                    ServerCore.WriteLine("{0}", ex.Message);
                 }
             }
 
@@ -136,7 +136,7 @@ namespace com.obvevo.XD_Server
             }
             catch (Exception ex)
             {
-                ServerCore.WriteLine(ex.Message);
+                ServerCore.WriteLine("{0}", ex.Message);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace com.obvevo.XD_Server
             if (e.ExceptionObject is Exception)
             {
                 var exception = (Exception) e.ExceptionObject;
-                WriteLine("Unhandlelt Exception: \r\n" + exception.Message + "\r\n" + exception.StackTrace);
+                WriteLine("Unhandlelt Exception: \r\n{0}\r\n{1}", exception.Message, exception.StackTrace);
                 Log.Error("Unhandelt Exception: " + exception.Message);
                 Log.Error(exception.StackTrace);
             }
