@@ -375,6 +375,7 @@ namespace CyrofenEsvModule
                     {
                         return;
                     }
+                    throw new Exception("Fehler beim Hochladen der Wertungsrichter-Zettel (PDF): " + resultString);
                 }
                 catch (WebException ex)
                 {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using DataModel.Models;
@@ -83,6 +85,29 @@ namespace CyrofenEsvModule.Tests
 
             Assert.Equal(pdf, File.ReadAllBytes(this.portal.Received("wrzettelpdf/5001/WRZettel1.pdf")));
             Assert.Equal(second, File.ReadAllBytes(this.portal.Received("wrzettelpdf/5001/WRZettel2.pdf")));
+        }
+
+        [Fact]
+        public void JudgingSheetUploadThatThePortalDoesNotConfirmFails()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            using (var listener = new HttpListener { Prefixes = { url } })
+            {
+                listener.Start();
+                listener.GetContextAsync().ContinueWith(t =>
+                {
+                    var reply = Encoding.UTF8.GetBytes("Turnier ist bereits abgeschlossen");
+                    t.Result.Response.OutputStream.Write(reply, 0, reply.Length);
+                    t.Result.Response.Close();
+                });
+                File.WriteAllBytes(Path.Combine(this.portal.Folder, "C.pdf"), Encoding.ASCII.GetBytes("%PDF-1.4\n"));
+
+                var ex = Assert.Throws<Exception>(() => new ApiClient(url.TrimEnd('/'), PortalFixture.User, PortalFixture.Password).UploadJudgingSheets(new[] { Path.Combine(this.portal.Folder, "C.pdf") }, "5001"));
+                Assert.EndsWith("Turnier ist bereits abgeschlossen", ex.Message);
+            }
         }
 
         [Fact]
