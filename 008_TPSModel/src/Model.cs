@@ -169,49 +169,55 @@ namespace TPSModel
             // The lookup files are read as UTF-7, unlike the data files, which use the configured
             // code page.
             StreamReader sr = new StreamReader(path, Encoding.UTF7);
-            while (!sr.EndOfStream)
+            try
             {
-                var line = TPSSplitter(sr.ReadLine());
-                // The record type is in the first field. Unknown types are ignored. A short line
-                // of a known type throws an index exception.
-                switch (line[0])
+                while (!sr.EndOfStream)
                 {
-                    case "StKl":
-                        // The first entry for a key wins, so earlier files take precedence over
-                        // later ones.
-                        if (!StartClasses.ContainsKey(line[2]))
-                        {
-                            StartClasses.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
-                        }
-                        break;
-                    case "TnFm":
-                        if (!CompetitionTypes.ContainsKey(line[3]))
-                        {
-                            // Competition types are keyed one field later than the other tables.
-                            CompetitionTypes.Add(line[3], new TranslationElement(line[3], line[4], line[6], line[5]));
-                        }
-                        break;
-                    case "StGr":
-                        if (!AgeGroups.ContainsKey(line[2]))
-                        {
-                            AgeGroups.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
-                        }
-                        break;
-                    case "TnArt":
-                        if (!Sections.ContainsKey(line[2]))
-                        {
-                            Sections.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
-                        }
-                        break;
-                    case "Tanz":
-                        if (!DanceNames.ContainsKey(line[2]))
-                        {
-                            DanceNames.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
-                        }
-                        break;
+                    var line = TPSSplitter(sr.ReadLine());
+                    // The record type is in the first field. Unknown types are ignored. A short line
+                    // of a known type throws an index exception.
+                    switch (line[0])
+                    {
+                        case "StKl":
+                            // The first entry for a key wins, so earlier files take precedence over
+                            // later ones.
+                            if (!StartClasses.ContainsKey(line[2]))
+                            {
+                                StartClasses.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
+                            }
+                            break;
+                        case "TnFm":
+                            if (!CompetitionTypes.ContainsKey(line[3]))
+                            {
+                                // Competition types are keyed one field later than the other tables.
+                                CompetitionTypes.Add(line[3], new TranslationElement(line[3], line[4], line[6], line[5]));
+                            }
+                            break;
+                        case "StGr":
+                            if (!AgeGroups.ContainsKey(line[2]))
+                            {
+                                AgeGroups.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
+                            }
+                            break;
+                        case "TnArt":
+                            if (!Sections.ContainsKey(line[2]))
+                            {
+                                Sections.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
+                            }
+                            break;
+                        case "Tanz":
+                            if (!DanceNames.ContainsKey(line[2]))
+                            {
+                                DanceNames.Add(line[2], new TranslationElement(line[2], line[3], line[5], line[4]));
+                            }
+                            break;
+                    }
                 }
             }
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
         }
 
         private void LoadInfFiles()
