@@ -52,14 +52,13 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                  }).ToList().GroupBy(p => p.Participant.Couple.Region).ToList();
             foreach (IGrouping<string, CouplesResultPrintModel> group in grouped)
             {
-                // The numbering starts after the count of Normal-state couples in this region.
-                // With 3 such couples the first row of the group gets "4.".
-                int placeInRegion = 1 + Competition.Participants.Count(p => p.Couple.Region == group.Key && p.State == CoupleState.Normal);
+                // The numbering starts at 1 in each region.
+                int placeInRegion = 1;
                 CouplesResultPrintModel last = null;
                 foreach (CouplesResultPrintModel p in group)
                 {
                     // Equal places share the earlier rank, yet the counter still advances, so with
-                    // places 1,1,3 the ranks become 4.,4.,6.
+                    // places 1,1,3 the ranks become 1.,1.,3.
                     if (last != null && last.Place == p.Place)
                     {
                         p.PlaceInRegion = last.PlaceInRegion;
