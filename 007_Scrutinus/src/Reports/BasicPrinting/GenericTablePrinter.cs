@@ -71,8 +71,9 @@ namespace Scrutinus.Reports.BasicPrinting
 
         protected FixedPage PrintTable(FixedPage page, bool multipleCalls = false)
         {
-            // Starts a fresh grid so a table never joins rows from an earlier call.
-            grid = null;
+            // Starts a fresh grid so a table never joins rows from an earlier call; with
+            // multipleCalls the open grid (group titles and earlier groups) is kept.
+            grid = multipleCalls ? grid : null;
             page = page ?? CreatePage();
 
             if (dataList == null)
@@ -91,8 +92,9 @@ namespace Scrutinus.Reports.BasicPrinting
 
             while (startIndex < dataList.Count)
             {
-                // Resets before each page so FillGrid builds a new grid on the new page.
-                grid = null;
+                // Resets before each page so FillGrid builds a new grid on the new page; with
+                // multipleCalls the first pass keeps the open grid.
+                grid = multipleCalls && newPage == null ? grid : null;
 
                 startIndex = FillGrid(startIndex, page, multipleCalls,  out newPage);
                 page = newPage;
