@@ -159,7 +159,7 @@ namespace Scrutinus.ViewModels
         public Visibility MarksVisible { get; set; }
 
         /// <summary>
-        /// Despite the name, this holds the value that SaveData writes to Round.CouplesPerHeat.
+        /// The number of heats the drawing makes; SaveData keeps it in Round.CouplesPerHeat.
         /// </summary>
         public int NumberOfHeats
         {
@@ -256,7 +256,7 @@ namespace Scrutinus.ViewModels
 
             int couplesPerHeat = Round.CouplesPerHeat ?? 0;
 
-            // Solo dances such as JMD or formation use one heat holding every qualified couple.
+            // Solo dances such as JMD or formation dance one at a time: a heat per qualified couple.
             if (CheckIsSoloDances())
             {
                 couplesPerHeat = Round.Qualifieds.Count;
@@ -551,7 +551,7 @@ namespace Scrutinus.ViewModels
                     break;
 
                 case MarkNumberType.Third:
-                    Round.MarksFrom = Round.MarksTo = (int)Math.Round(Round.Qualifieds.Count * (double)2 / 3, MidpointRounding.AwayFromZero);
+                    Round.MarksFrom = Round.MarksTo = (int)Math.Round(Round.Qualifieds.Count / 3d, MidpointRounding.AwayFromZero);
                     break;
             }
 

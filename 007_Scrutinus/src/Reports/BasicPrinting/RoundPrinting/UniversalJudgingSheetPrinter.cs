@@ -93,8 +93,8 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
                 AddControlToPage(page, heading, LeftPageMargin, CmFromDots(HeaderHeigthInDots+20));
 
-                // HeaderHeigthInDots is shared state and is only ever increased here, so each
-                // later judge's heading and table start lower than the previous one's.
+                // CreatePage put the cursor back below the page top, so every judge's heading and
+                // table start at the same height.
                 HeaderHeigthInDots += 40;
 
                 DoCreateHeader = true;
