@@ -248,11 +248,14 @@ namespace Scrutinus.ViewModels
             LaufzettelToPrint.Add(new WriteableTuple<bool, string, Participant>(true, SelectedParticipant.NiceNameWithNumber, SelectedParticipant));
             context.ClimbUps.Add(cu);
 
-            // Only under the CYROFEN National rules is the Startbuch flagged for a slip and the CYROFEN
-            // checksum refreshed, since the checksum covers promotions.
+            // Only under the CYROFEN National rules is the Startbuch (if the couple has one) flagged
+            // for a slip and the CYROFEN checksum refreshed, since the checksum covers promotions.
             if (Competition.Event.RuleName == "CYROFEN National")
             {
-                SelectedParticipant.Startbuch.PrintLaufzettel = true;
+                if (SelectedParticipant.Startbuch != null)
+                {
+                    SelectedParticipant.Startbuch.PrintLaufzettel = true;
+                }
                 RecalculateCheckSum();
             }
             context.SaveChanges();
@@ -383,6 +386,7 @@ namespace Scrutinus.ViewModels
                     if (competition.Rounds.First().EjudgeData.Any())
                     {
                         m = dtvapi.SendDigitalJudgingSheets(competition);
+                        any2 = true;
                     }
                     else if (Directory.Exists(Settings.Default.MobileControlExchange))
                     {
@@ -455,7 +459,7 @@ namespace Scrutinus.ViewModels
                 }
                 // Results are sent for the competition's current round, looked up again in the
                 // task's own context.
-                client.SendResults(context.Rounds.Single(r => r.Id == Competition.CurrentRound.Id));
+                client.SendResults(context.Rounds.Single(r => r.Id == competition.CurrentRound.Id));
                 client.SetStatus("Processing");
                 context.SaveChanges();
             });
@@ -474,7 +478,7 @@ namespace Scrutinus.ViewModels
                 var localContext = new ScrutinusContext();
                 var competition = localContext.Competitions.Single(c => c.Id == Competition.Id);
 
-                var client = new WdsfApiClient(context, competition);
+                var client = new WdsfApiClient(localContext, competition);
                 client.SetStatus("Closed");
             });
             resultTask.ContinueWith(ErrorHandling);
