@@ -348,9 +348,9 @@ namespace Scrutinus.ViewModels
                 if(selectedParticipant == null)
                     return;
 
-                // A participant with no stored placings never gets them through this setter. The
-                // edit is silently dropped, and the field shows 0 from the getter.
-                if(!selectedParticipant.OriginalPlacings.HasValue)
+                // An unchanged value returns early, as for the points; no stored placings count as
+                // the 0 the getter shows, and any other value is stored.
+                if((selectedParticipant.OriginalPlacings ?? 0) == value)
                     return;
 
                 selectedParticipant.OriginalPlacings = value;
@@ -1303,11 +1303,15 @@ namespace Scrutinus.ViewModels
                                   // required to get the infos about new available classes
                                   AvailableClasses.Clear();
                                   // Lists only the mapped classes, without the extra classes the
-                                  // constructor adds; as there, every class without a mapping.
-                                  var mapping = Competition.Section.AgeGroupClassesMappings.SingleOrDefault(m => m.AgeGroup.Id == Competition.AgeGroup.Id);
-                                  foreach(var c in mapping != null ? mapping.Classes : tl.Classes.ToList())
+                                  // constructor adds; as there, every class without a mapping and
+                                  // none without section or age group.
+                                  if(Competition.AgeGroup != null && Competition.Section != null)
                                   {
-                                      AvailableClasses.Add(c);
+                                      var mapping = Competition.Section.AgeGroupClassesMappings.SingleOrDefault(m => m.AgeGroup.Id == Competition.AgeGroup.Id);
+                                      foreach(var c in mapping != null ? mapping.Classes : tl.Classes.ToList())
+                                      {
+                                          AvailableClasses.Add(c);
+                                      }
                                   }
 
                                   RaisePropertyChanged(() => Competition);
