@@ -184,12 +184,19 @@ namespace Scrutinus.ViewModels
         private void UploadCouples()
         {
             // Set on the UI thread before the work starts. The worker sets it back through the
-            // dispatcher once the upload returns.
+            // dispatcher once the upload returns or fails; a failure is logged.
             UploadingMyCouples = true;
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
-                var api = new MyHeatsService ();
-                api.UploadCouples();
+                try
+                {
+                    var api = new MyHeatsService ();
+                    api.UploadCouples();
+                }
+                catch (Exception ex)
+                {
+                    ScrutinusContext.WriteLogEntry(ex);
+                }
                 dispatcher.Invoke(() => { UploadingMyCouples = false; });
             });
         }
