@@ -193,9 +193,7 @@ namespace Scrutinus.ViewModels
                     // No fixed name: the round is named after its number and type.
                     nextRound.Name = null;
                     var earlierStarCouples = competiton.Rounds.Any(r => r.RoundType.Id == (int) RoundTypeId.Redance);
-                    // After the redance (round 2, offered only after round 1), round 4 is the third
-                    // regular round, which the two-star couples join.
-                    if (nextRound.Number == 4 && earlierStarCouples)
+                    if (nextRound.Number == (int)RoundTypeId.Final && earlierStarCouples)
                     {
                         AddStarCouples(nextRound, 2);
                     }
