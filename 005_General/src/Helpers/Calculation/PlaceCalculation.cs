@@ -99,33 +99,12 @@ namespace Helpers.Calculation
             var tmpQualifieds = qualifieds
                 .ToList();
 
-            // The bands of 2, 4 and 6 dances are 38.5 and 35.5 points per dance; any other count
-            // takes the same per dance.
+            // The bands are 38.5 and 35.5 points per dance (77 and 71 for 2 dances, 154 and 142 for
+            // 4, 231 and 213 for 6). A fractional value between two bands, such as 70.5 with 2
+            // dances, takes the lower band.
             IEnumerable<Qualified> firsts = tmpQualifieds.Where(q => q.Points >= 38.5 * numberOfDancesInRound);
             IEnumerable<Qualified> seconds = tmpQualifieds.Where(q => q.Points >= 35.5 * numberOfDancesInRound && q.Points < 38.5 * numberOfDancesInRound);
             IEnumerable<Qualified> thirds = tmpQualifieds.Where(q => q.Points < 35.5 * numberOfDancesInRound);
-
-            if (numberOfDancesInRound == 2)
-            {
-                firsts = tmpQualifieds.Where(q => q.Points >= 77);
-                // A fractional value between two bands, such as 70.5, takes the lower band.
-                seconds = tmpQualifieds.Where(q => q.Points >= 71d && q.Points < 77);
-                thirds = tmpQualifieds.Where(q => q.Points < 71);
-            }
-
-            if (numberOfDancesInRound == 4)
-            {
-                firsts = tmpQualifieds.Where(q => q.Points >= 154);
-                seconds = tmpQualifieds.Where(q => q.Points >= 142 && q.Points < 154);
-                thirds = tmpQualifieds.Where(q => q.Points < 142);
-            }
-
-            if (numberOfDancesInRound == 6)
-            {
-                firsts = tmpQualifieds.Where(q => q.Points >= 231);
-                seconds = tmpQualifieds.Where(q => q.Points >= 213 && q.Points < 231);
-                thirds = tmpQualifieds.Where(q => q.Points < 213);
-            }
 
             foreach (var place in firsts)
             {
