@@ -23,35 +23,35 @@ namespace DataModel.Export
             // at the end.
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            Round r = context.Rounds.Single(p => p.Id == roundId);
+            Round round = context.Rounds.Single(p => p.Id == roundId);
 
             string roundPath = "";
             Round lastRound = null;
             // The first round has no predecessor, so lastRound stays null there.
-            if (r.Number > 1)
-                lastRound = context.Rounds.SingleOrDefault(p => p.Competition.Id == r.Competition.Id && p.Number == r.Number - 1);
+            if (round.Number > 1)
+                lastRound = context.Rounds.SingleOrDefault(p => p.Competition.Id == round.Competition.Id && p.Number == round.Number - 1);
 
             // A round of type 4 goes to "Final A" only when the round before it is of type 5,
             // which goes to "Final B"; otherwise it goes to "Final", and every other type to
             // "Round N", e.g. "Round 2".
-            if (r.RoundType.Id == 4)
+            if (round.RoundType.Id == 4)
             {
                 if (lastRound != null && lastRound.RoundType.Id == 5)
                 {
-                    roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, r.Competition.WGFolderCode, "Final A");
+                    roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, round.Competition.WGFolderCode, "Final A");
                 }
                 else
                 {
-                    roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, r.Competition.WGFolderCode, "Final");
+                    roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, round.Competition.WGFolderCode, "Final");
                 }
             }
-            else if (r.RoundType.Id == 5)
+            else if (round.RoundType.Id == 5)
             {
-                roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, r.Competition.WGFolderCode, "Final B");
+                roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, round.Competition.WGFolderCode, "Final B");
             }
             else
             {
-                roundPath = string.Format("{0}\\{1}\\Round {2}", baseFolder, r.Competition.WGFolderCode, r.Number);
+                roundPath = string.Format("{0}\\{1}\\Round {2}", baseFolder, round.Competition.WGFolderCode, round.Number);
             }
 
             if (!Directory.Exists(roundPath))
@@ -59,7 +59,7 @@ namespace DataModel.Export
                 Directory.CreateDirectory(roundPath);
             }
 
-            foreach (DanceInRound dance in r.DancesInRound)
+            foreach (DanceInRound dance in round.DancesInRound)
             {
                 // The dance name becomes a folder name, so it must be valid in a path.
                 var dancePath = roundPath + '\\' + dance.Dance.DanceName;
@@ -71,25 +71,25 @@ namespace DataModel.Export
                 dancePath = dancePath + "\\data.csv";
 
                 // Marking types not listed here write no data.csv for the dance.
-                switch (r.MarksInputType)
+                switch (round.MarksInputType)
                 {
                     case MarkingTypes.NewJudgingSystemV1:
-                        ExportJudgingSystem1(dancePath, r, dance.Dance.Id, context);
+                        ExportJudgingSystem1(dancePath, round, dance.Dance.Id, context);
                         break;
                     case MarkingTypes.NewJudgingSystemV2:
-                        ExportJudgingSystem2(dancePath, r, dance.Dance.Id, context);
+                        ExportJudgingSystem2(dancePath, round, dance.Dance.Id, context);
                         break;
                     case MarkingTypes.Marking:
-                        ExportQualificationRound(dancePath, r, context);
+                        ExportQualificationRound(dancePath, round, context);
                         break;
                     case MarkingTypes.Skating:
-                        ExportFinal(dancePath, r, context);
+                        ExportFinal(dancePath, round, context);
                         break;
                 }
                 // Both calls sit inside the dance loop, so they run once per dance and rewrite the
                 // same output each time.
-                ExportCurrent(roundPath, r, context);
-                ExportOverall(string.Format("{0}", baseFolder), r, context);
+                ExportCurrent(roundPath, round, context);
+                ExportOverall(baseFolder, round, context);
             }
 
             Thread.CurrentThread.CurrentCulture = culture;
@@ -101,8 +101,8 @@ namespace DataModel.Export
         /// </summary>
         private static void ExportFinal(string dancePath, Round round, ScrutinusContext context)
         {
-            StreamWriter swPlaceFrom = new StreamWriter(dancePath, false, Encoding.UTF8);
-            swPlaceFrom.WriteLine("Start number,Rank,Name,Country,Score");
+            StreamWriter sw = new StreamWriter(dancePath, false, Encoding.UTF8);
+            sw.WriteLine("Start number,Rank,Name,Country,Score");
 
             var participants = round.Qualifieds.OrderBy(p => p.Participant.Number);
             foreach (var qualified in participants)
@@ -111,9 +111,9 @@ namespace DataModel.Export
                 // throws if the long name occurs twice.
                 var iocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
 
-                swPlaceFrom.WriteLine("{0},{1},{2},{3},{4}", qualified.Participant.Number, qualified.PlaceFrom, getName(qualified.Participant), iocCode != null ? iocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
+                sw.WriteLine("{0},{1},{2},{3},{4}", qualified.Participant.Number, qualified.PlaceFrom, getName(qualified.Participant), iocCode != null ? iocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
             }
-            swPlaceFrom.Close();
+            sw.Close();
         }
 
         /// <summary>
@@ -121,23 +121,23 @@ namespace DataModel.Export
         /// </summary>
         private static void ExportQualificationRound(string dancePath, Round round, ScrutinusContext context)
         {
-            StreamWriter swPlaceFrom = new StreamWriter(dancePath, false, Encoding.UTF8);
-            swPlaceFrom.WriteLine("Start number,Rank,Name,Country,Score");
+            StreamWriter sw = new StreamWriter(dancePath, false, Encoding.UTF8);
+            sw.WriteLine("Start number,Rank,Name,Country,Score");
 
             var participants = round.Qualifieds.OrderBy(p => p.Participant.Number);
             foreach (var qualified in participants)
             {
-                var isocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
+                var iocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
 
-                swPlaceFrom.WriteLine("{0},{1},{2},{3},{4}", qualified.Participant.Number, qualified.PlaceFrom, getName(qualified.Participant), isocCode != null ? isocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
+                sw.WriteLine("{0},{1},{2},{3},{4}", qualified.Participant.Number, qualified.PlaceFrom, getName(qualified.Participant), iocCode != null ? iocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
             }
-            swPlaceFrom.Close();
+            sw.Close();
         }
 
         /// <summary>
         /// Rows follow points in descending order, with four component columns.
         /// </summary>
-        private static void ExportJudgingSystem2(string dancePath, Round round, int DanceId, ScrutinusContext context)
+        private static void ExportJudgingSystem2(string dancePath, Round round, int danceId, ScrutinusContext context)
         {
             StreamWriter sw = new StreamWriter(dancePath, false, Encoding.UTF8);
             sw.WriteLine("Start number,Rank,Name,Country,Score,TQ,MM,PS,CP");
@@ -151,20 +151,20 @@ namespace DataModel.Export
             foreach (var qualified in participants)
             {
                 double result = 0;
-                var CurrentRoundId = round.Id;
+                var currentRoundId = round.Id;
 
-                var markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 1 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
+                var markings = context.Markings.Where(m => m.Round.Id == currentRoundId && m.MarkingComponent == 1 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId);
                 // Twice the sum minus the lowest and highest, over 4: for marks 6, 7, 8 this gives
                 // (42 - 6 - 8) / 4 = 7. A component without marks gives 0.
                 var raw_marks1 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
-                markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 2 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
+                markings = context.Markings.Where(m => m.Round.Id == currentRoundId && m.MarkingComponent == 2 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId);
                 var raw_marks2 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
-                markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 3 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
+                markings = context.Markings.Where(m => m.Round.Id == currentRoundId && m.MarkingComponent == 3 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId);
                 var raw_marks3 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
-                markings = context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.MarkingComponent == 4 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == DanceId);
+                markings = context.Markings.Where(m => m.Round.Id == currentRoundId && m.MarkingComponent == 4 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId);
                 var raw_marks4 = markings.Any() ? (markings.Sum(s => s.Mark20) * 2 - markings.Min(s => s.Mark20) - markings.Max(s => s.Mark20)) / 4 : 0;
 
                 // Components are applied by position in Order; when fewer than four are
@@ -205,7 +205,7 @@ namespace DataModel.Export
             foreach (var qualified in participants)
             {
                 var result = 0.0;
-                var CurrentRoundId = round.Id;
+                var currentRoundId = round.Id;
                 var raw_marksA = 0.0;
                 var raw_marksB = 0.0;
                 var raw_marksC = 0.0;
@@ -213,15 +213,15 @@ namespace DataModel.Export
 
                 // Without marks for this dance, all scores stay 0 rather than the averages being
                 // attempted.
-                if (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Any())
+                if (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Any())
                 {
                     // Drops the highest and lowest mark and averages the rest: marks 5, 6, 7, 8
                     // give (26 - 8 - 5) / 2 = 6.5. Two or fewer marks make the divisor zero or
                     // negative.
-                    raw_marksA = (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkA) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkA) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkA)) / (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
-                    raw_marksB = (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkB) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkB) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkB)) / (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
-                    raw_marksC = (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkC) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkC) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkC)) / (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
-                    raw_marksD = (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkD) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkD) - context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkD)) / (context.Markings.Where(m => m.Round.Id == CurrentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
+                    raw_marksA = (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkA) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkA) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkA)) / (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
+                    raw_marksB = (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkB) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkB) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkB)) / (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
+                    raw_marksC = (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkC) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkC) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkC)) / (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
+                    raw_marksD = (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Sum(m => m.MarkD) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Max(m => m.MarkD) - context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Min(m => m.MarkD)) / (context.Markings.Where(m => m.Round.Id == currentRoundId && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceId).Count() - 2);
 
                     raw_marksA *= components.Count > 0 ? components[0].Weight : 1;
                     raw_marksB *= components.Count > 1 ? components[1].Weight : 1;
@@ -231,10 +231,10 @@ namespace DataModel.Export
                     result += raw_marksA + raw_marksB + raw_marksC + raw_marksD;
                 }
 
-                var isocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
+                var iocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
 
                 var componentValues = new[] { raw_marksA, raw_marksB, raw_marksC, raw_marksD }.Take(components.Count).Select(v => string.Format(",{0:0.000}", v));
-                sw.WriteLine("{0},{1},{2},{3},{4:0.000}{5}", qualified.Participant.Number, qualified.Participant.PlaceFrom ?? 0, getName(qualified.Participant), isocCode != null ? isocCode.IocCode : qualified.Participant.Couple.Country, result, string.Concat(componentValues));
+                sw.WriteLine("{0},{1},{2},{3},{4:0.000}{5}", qualified.Participant.Number, qualified.Participant.PlaceFrom ?? 0, getName(qualified.Participant), iocCode != null ? iocCode.IocCode : qualified.Participant.Couple.Country, result, string.Concat(componentValues));
             }
             sw.Close();
         }
@@ -266,10 +266,10 @@ namespace DataModel.Export
 
             foreach (Participant participant in participants)
             {
-                var isocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == participant.Couple.Country);
+                var iocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == participant.Couple.Country);
 
                 // A participant without a place is written with rank 0.
-                sw.WriteLine("{0},{1},{2},{3},{4:0.000}", participant.Number, participant.PlaceFrom.HasValue ? participant.PlaceFrom.Value : 0, getName(participant), isocCode != null ? isocCode.IocCode : participant.Couple.Country, participant.Points);
+                sw.WriteLine("{0},{1},{2},{3},{4:0.000}", participant.Number, participant.PlaceFrom.HasValue ? participant.PlaceFrom.Value : 0, getName(participant), iocCode != null ? iocCode.IocCode : participant.Couple.Country, participant.Points);
             }
             sw.Close();
             Thread.CurrentThread.CurrentCulture = culture;
@@ -292,9 +292,9 @@ namespace DataModel.Export
 
             foreach (var qualified in round.Qualifieds.OrderBy(q => q.PlaceFrom).ThenBy(q => q.Participant.Number))
             {
-                var isocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
+                var iocCode = context.CountryCodes.SingleOrDefault(c => c.LongName == qualified.Participant.Couple.Country);
 
-                sw.WriteLine("{0},{1},{2},{3},{4:0.000}", qualified.Participant.Number, qualified.PlaceFrom ?? 0, getName(qualified.Participant), isocCode != null ? isocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
+                sw.WriteLine("{0},{1},{2},{3},{4:0.000}", qualified.Participant.Number, qualified.PlaceFrom ?? 0, getName(qualified.Participant), iocCode != null ? iocCode.IocCode : qualified.Participant.Couple.Country, qualified.Points);
             }
             sw.Close();
         }
