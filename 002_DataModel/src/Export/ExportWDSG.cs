@@ -31,12 +31,12 @@ namespace DataModel.Export
             if (round.Number > 1)
                 lastRound = context.Rounds.SingleOrDefault(p => p.Competition.Id == round.Competition.Id && p.Number == round.Number - 1);
 
-            // A round of type 4 goes to "Final A" only when the round before it is of type 5,
-            // which goes to "Final B"; otherwise it goes to "Final", and every other type to
-            // "Round N", e.g. "Round 2".
-            if (round.RoundType.Id == 4)
+            // A final goes to "Final A" only when the round before it is a B final, which goes to
+            // "Final B"; otherwise it goes to "Final", and every other type to "Round N", e.g.
+            // "Round 2".
+            if (round.RoundType.Id == (int)RoundTypes.Final)
             {
-                if (lastRound != null && lastRound.RoundType.Id == 5)
+                if (lastRound != null && lastRound.RoundType.Id == (int)RoundTypes.BFinal)
                 {
                     roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, round.Competition.WGFolderCode, "Final A");
                 }
@@ -45,7 +45,7 @@ namespace DataModel.Export
                     roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, round.Competition.WGFolderCode, "Final");
                 }
             }
-            else if (round.RoundType.Id == 5)
+            else if (round.RoundType.Id == (int)RoundTypes.BFinal)
             {
                 roundPath = string.Format("{0}\\{1}\\{2}", baseFolder, round.Competition.WGFolderCode, "Final B");
             }

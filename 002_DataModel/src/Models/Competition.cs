@@ -726,8 +726,8 @@ namespace DataModel.Models
 		}
 
 		public List<Official> GetJudges(){
-			// Officials without a role are skipped. Only role Id 1 is returned, ordered by Sign.
-			return Officials.Where(o => o.Role != null && o.Role.Id == 1).Select(o => o.Official).OrderBy(j => j.Sign).ToList();
+			// Officials without a role are skipped. Only judges are returned, ordered by Sign.
+			return Officials.Where(o => o.Role != null && o.Role.Id == (int)BuiltInRoleType.Judge).Select(o => o.Official).OrderBy(j => j.Sign).ToList();
 		}
 
 		/// <summary>

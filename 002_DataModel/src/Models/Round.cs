@@ -14,12 +14,6 @@ namespace DataModel.Models
     /// </summary>
     public class Round : INotifyPropertyChanged
     {
-        /// <summary>
-        /// Round type id checked against the competition's rounds (and, for German names,
-        /// Competition.FirstRoundType). When it is present, later rounds are numbered one lower.
-        /// </summary>
-        private const int SecondFirstRoundTypeId = 3;
-
         private int id;
         private int number;
         private int? marksFrom;
@@ -642,7 +636,7 @@ namespace DataModel.Models
             }
 
             var hasRedance = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
-            var has1StRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == SecondFirstRoundTypeId);
+            var has1StRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.SecondFirst);
             if (this.Number == 2)
             {
                 if (hasRedance)
@@ -677,7 +671,7 @@ namespace DataModel.Models
             var hasRedance = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
             // A second first round counts whether it appears among the rounds or is set as the
             // competition's first round type.
-            var has2NdRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == SecondFirstRoundTypeId) || this.Competition.FirstRoundType == SecondFirstRoundTypeId;
+            var has2NdRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.SecondFirst) || this.Competition.FirstRoundType == (int)RoundTypes.SecondFirst;
             if (this.Number == 2)
             {
                 if (hasRedance)
