@@ -34,7 +34,7 @@ namespace DataModel.Models
         private bool isPublished;
         private ICollection<EjudgeData> ejudgeData;
         private Competition competition;
-        private ICollection<DanceInRound> danceInRound;
+        private ICollection<DanceInRound> dancesInRound;
         private ICollection<Marking> markings;
         private ICollection<Qualified> qualifieds;
         private ICollection<Drawing> drawings;
@@ -428,16 +428,16 @@ namespace DataModel.Models
         {
             get
             {
-                return this.danceInRound;
+                return this.dancesInRound;
             }
             set
             {
-                if (Equals(this.danceInRound, value))
+                if (Equals(this.dancesInRound, value))
                 {
                     return;
                 }
 
-                this.danceInRound = value;
+                this.dancesInRound = value;
                 this.OnPropertyChanged(new PropertyChangedEventArgs(nameof(this.DancesInRound)));
             }
         }
@@ -636,7 +636,7 @@ namespace DataModel.Models
             }
 
             var hasRedance = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
-            var has1StRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.SecondFirst);
+            var hasSecondFirstRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.SecondFirst);
             if (this.Number == 2)
             {
                 if (hasRedance)
@@ -645,12 +645,12 @@ namespace DataModel.Models
                 }
                 // If a redance exists, round 2 counts as the redance. If a second first round
                 // exists, round 2 is that round.
-                return has1StRound ? "2. First Round" : "2. Round";
+                return hasSecondFirstRound ? "2. First Round" : "2. Round";
             }
 
             // Either kind of extra round shifts the count down by one. For example, round 4
             // becomes "3. Round" if one exists and "4. Round" if not.
-            return (hasRedance || has1StRound) ? $"{this.Number - 1}. Round" : $"{this.Number}. Round";
+            return (hasRedance || hasSecondFirstRound) ? $"{this.Number - 1}. Round" : $"{this.Number}. Round";
         }
 
         /// <summary>
@@ -671,7 +671,7 @@ namespace DataModel.Models
             var hasRedance = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.Redance);
             // A second first round counts whether it appears among the rounds or is set as the
             // competition's first round type.
-            var has2NdRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.SecondFirst) || this.Competition.FirstRoundType == (int)RoundTypes.SecondFirst;
+            var hasSecondFirstRound = this.Competition.Rounds.Any(r => r.RoundType != null && r.RoundType.Id == (int)RoundTypes.SecondFirst) || this.Competition.FirstRoundType == (int)RoundTypes.SecondFirst;
             if (this.Number == 2)
             {
                 if (hasRedance)
@@ -679,7 +679,7 @@ namespace DataModel.Models
                     return "Redance";
                 }
 
-                if (has2NdRound)
+                if (hasSecondFirstRound)
                 {
                     return "2. Vorrunde";
                 }
@@ -693,7 +693,7 @@ namespace DataModel.Models
             // Zwischenrunden are counted after the Vorrunde(n) and any redance. For example, round
             // 4 gives "3. Zwischenrunde" normally and "2. Zwischenrunde" when a redance or second
             // first round exists.
-            return (hasRedance || has2NdRound) ? $"{this.Number - 2}. Zwischenrunde" : $"{this.Number - 1}. Zwischenrunde";
+            return (hasRedance || hasSecondFirstRound) ? $"{this.Number - 2}. Zwischenrunde" : $"{this.Number - 1}. Zwischenrunde";
         }
 
         protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
