@@ -41,7 +41,7 @@ namespace DataModel.Models
 		private bool canceled;
 		private int? placeOffset;
 		private Competition parentCompetition;
-		private string _WinnerCertificateTemplate;
+		private string winnerCertificateTemplate;
 		private ICollection<OfficialInCompetition> officials;
 		private ICollection<Participant> participants;
 		private ICollection<JudgingSheetData> judgingSheets;
@@ -60,7 +60,7 @@ namespace DataModel.Models
 		private int? minStarters;
 		private int? maxStarters;
 		private int? maxForeingnStarters;
-		private string _WGFolderCode;
+		private string wgFolderCode;
 		private int? numberCouplesRegistered;
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -395,11 +395,11 @@ namespace DataModel.Models
 		}
 
 		public string WinnerCertificateTemplate{
-			get => _WinnerCertificateTemplate;
+			get => winnerCertificateTemplate;
 			set{
-				if (string.Equals(_WinnerCertificateTemplate, value, StringComparison.Ordinal))
+				if (string.Equals(winnerCertificateTemplate, value, StringComparison.Ordinal))
 					return;
-				_WinnerCertificateTemplate = value;
+				winnerCertificateTemplate = value;
 				OnPropertyChanged(nameof(WinnerCertificateTemplate));
 			}
 		}
@@ -640,11 +640,11 @@ namespace DataModel.Models
 		public string ShortNameWithDate => ShortName + " (" + StartTime?.ToString("dd.MM HH:mm") + ")";
 
 		public string WGFolderCode{
-			get => _WGFolderCode;
+			get => wgFolderCode;
 			set{
-				if (string.Equals(_WGFolderCode, value, StringComparison.Ordinal))
+				if (string.Equals(wgFolderCode, value, StringComparison.Ordinal))
 					return;
-				_WGFolderCode = value;
+				wgFolderCode = value;
 				OnPropertyChanged(nameof(WGFolderCode));
 			}
 		}
