@@ -154,30 +154,30 @@ namespace DataModel.Models
         /// Sets a start book's points, placings and class (a new class takes its targets from the
         /// climb-up table) and updates the couple's participants of the section with it.
         /// </summary>
-        public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+        public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int newClassId)
         {
             // Single throws when there is no startbook of this id; nothing is changed in that case.
             var startbuch = this.Startbuecher.Single(s => s.Id == startbuchId);
             var coupleId = startbuch.Couple.Id;
             var sectionId = startbuch.Section.Id;
 
-            if (startbuch.Class.Id != nwClassId)
+            if (startbuch.Class.Id != newClassId)
             {
                 // Throws when no climb-up row matches the section, the age group, the couple's region and
                 // the new class; it is looked up before anything changes, so the shared context keeps no
                 // half-made edit.
-                var newclimbup =
+                var newClimbUp =
                     this.ClimbUpTables.First(
                         c =>
                             c.Section.Id == sectionId && c.AgeGroup.Id == startbuch.AgeGroup.Id &&
-                            c.LTV == startbuch.Couple.Region && c.Class.Id == nwClassId);
+                            c.LTV == startbuch.Couple.Region && c.Class.Id == newClassId);
 
-                startbuch.Class = newclimbup.Class;
-                startbuch.TargetPlacings = newclimbup.Placings;
-                startbuch.TargetPoints = newclimbup.Points;
-                startbuch.NextClass = newclimbup.TargetClass;
-                startbuch.PlacingsUpto = newclimbup.MinimumPlace;
-                startbuch.MinimumPoints = newclimbup.MinPoints;
+                startbuch.Class = newClimbUp.Class;
+                startbuch.TargetPlacings = newClimbUp.Placings;
+                startbuch.TargetPoints = newClimbUp.Points;
+                startbuch.NextClass = newClimbUp.TargetClass;
+                startbuch.PlacingsUpto = newClimbUp.MinimumPlace;
+                startbuch.MinimumPoints = newClimbUp.MinPoints;
                 startbuch.PrintLaufzettel = true; // so that you can print a new laufzettel! 
             }
             startbuch.OriginalPoints = newPoints;
@@ -194,11 +194,11 @@ namespace DataModel.Models
                 participant.OriginalPlacings = newPlacings;
                 // A participant already in the new class keeps its targets, and only its points and
                 // placings change.
-                if (participant.Class.Id != nwClassId)
+                if (participant.Class.Id != newClassId)
                 {
                     // The class is looked up once for each participant, and the targets are copied from the
                     // startbook as updated above.
-                    participant.Class = this.Classes.Single(c => c.Id == nwClassId);
+                    participant.Class = this.Classes.Single(c => c.Id == newClassId);
                     participant.TargetClass = startbuch.NextClass;
                     participant.TargetPlacings = startbuch.TargetPlacings;
                     participant.TargetPoints = startbuch.TargetPoints;
