@@ -56,24 +56,24 @@ namespace DataModel.ReportModels
 
         private static void AddCouples(List<Heat> result, string dance, ScrutinusContext data, int order)
         {
-            Heat h = null;
-            int c = 0;
+            Heat heat = null;
+            int heatNo = 0;
             // Makes 30 sample participants. A new heat starts at i = 0, 14 and 28, so the heats
             // hold 14, 14 and 2 participants.
             for (int i = 0; i < 30; i++)
             {
-                // This is true at i = 0, so h is set before the first Add.
+                // This is true at i = 0, so heat is set before the first Add.
                 if ((i % 14) == 0)
                 {
-                    c++;
-                    h = new Heat()
+                    heatNo++;
+                    heat = new Heat()
                     {
                         Dance = dance,
-                        HeatNo = c,
+                        HeatNo = heatNo,
                         Participants = new List<Participant>(),
                         Order = order
                     };
-                    result.Add(h);
+                    result.Add(heat);
                 }
 
                 // Every sample participant points at the same first couple with start number i.
@@ -83,7 +83,7 @@ namespace DataModel.ReportModels
                     Couple = data.Couples.First(),
                     Number = i
                 };
-                h.Participants.Add(p);
+                heat.Participants.Add(p);
             }
         }
     }
