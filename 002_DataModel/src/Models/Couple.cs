@@ -728,10 +728,7 @@ namespace DataModel.Models
 
         protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
         {
-            // Reading the delegate once into a local means a subscriber removed on another thread
-            // between the check and the call cannot cause a null dereference.
-            PropertyChangedEventHandler handler = this.PropertyChanged;
-            handler?.Invoke(this, eventArgs);
+            this.PropertyChanged?.Invoke(this, eventArgs);
         }
     }
 }

@@ -392,9 +392,7 @@ namespace DataModel.Models
 
         protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
         {
-            // The delegate is read once into a local for the same reason as in Couple.
-            PropertyChangedEventHandler handler = this.PropertyChanged;
-            handler?.Invoke(this, eventArgs);
+            this.PropertyChanged?.Invoke(this, eventArgs);
         }
     }
 }
