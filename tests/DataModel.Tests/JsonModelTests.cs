@@ -41,7 +41,7 @@ namespace DataModel.Tests
             Assert.Equal(new object[] { 7, "Cup", ageGroups[1], classes[0], sections[0], CompetitionState.Scanned }, new object[] { restored.Id, restored.Title, restored.AgeGroup, restored.Class, restored.Section, restored.State });
 
             var participant = new Participant { Couple = couples[1], Competition = competition, Class = classes[0], AgeGroup = ageGroups[1], TargetClass = classes[1], Number = 12, State = CoupleState.Excused, OriginalPoints = 30, OriginalPlacings = 2 };
-            var back = RoundTrip<IEnumerable<JsonParticipant>>(new[] { new JsonParticipant(participant) }).Single().GetParticipants(classes, ageGroups, new[] { competition }, couples);
+            var back = RoundTrip<IEnumerable<JsonParticipant>>(new[] { new JsonParticipant(participant) }).Single().GetParticipant(classes, ageGroups, new[] { competition }, couples);
             Assert.Equal(new object[] { couples[1], competition, classes[0], ageGroups[1], classes[1], 12, CoupleState.Excused, 30, 2 },
                 new object[] { back.Couple, back.Competition, back.Class, back.AgeGroup, back.TargetClass, back.Number, back.State, back.OriginalPoints, back.OriginalPlacings });
 

@@ -148,7 +148,7 @@ namespace CheckIn.ServiceProvider
         // couple's and its competition's participants, as the database's do.
         foreach (var jsonParticipant in competitions.SelectMany(c => GetResource<IEnumerable<JsonParticipant>>("/Participants/" + c.Id)))
         {
-          var participant = jsonParticipant.GetParticipants(classes, ageGroups, competitions, couples);
+          var participant = jsonParticipant.GetParticipant(classes, ageGroups, competitions, couples);
           participant.Startbuch = startbuecher.SingleOrDefault(b => b.Id == jsonParticipant.StartbuchId);
           participant.Couple.Participants.Add(participant);
           participant.Competition.Participants.Add(participant);

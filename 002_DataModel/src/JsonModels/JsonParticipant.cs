@@ -83,7 +83,7 @@ namespace DataModel.JsonModels
         /// Each Single throws when an id matches no entry or more than one, so the lists passed in
         /// must hold every referenced id exactly once.
         /// </summary>
-        public Participant GetParticipants(
+        public Participant GetParticipant(
             IEnumerable<Class> classes,
             IEnumerable<AgeGroup> ageGroups,
             IEnumerable<Competition> competitions,

@@ -104,7 +104,7 @@ namespace NancyServer.Modules
                 var model = this.Bind<DataModel.JsonModels.JsonParticipant>();
 
                 ScrutinusContext m_db = new ScrutinusContext();
-                Participant p = m_db.Participants.Add(model.GetParticipants(m_db.Classes, m_db.AgeGroups, m_db.Competitions, m_db.Couples));
+                Participant p = m_db.Participants.Add(model.GetParticipant(m_db.Classes, m_db.AgeGroups, m_db.Competitions, m_db.Couples));
                 m_db.SaveChanges();
                 return GetJsonReponse(new DataModel.JsonModels.JsonParticipant(p));
             };
