@@ -47,17 +47,17 @@ namespace TPSModel
             if (Results == null)
                 Results = new Dictionary<string, List<Mark>>();
 
-            string[] d = Model.TPSSplitter(data);
-            int judgeCount = int.Parse(d[2]);
+            string[] fields = Model.TPSSplitter(data);
+            int judgeCount = int.Parse(fields[2]);
 
             for (int i = 0; i < judgeCount; i++)
             {
-                string[] część = Model.TPSSplitter(d[i * 3 + 4]);
+                string[] judgeMarks = Model.TPSSplitter(fields[i * 3 + 4]);
                 // A judge with an empty or "0" mark field gave this couple nothing, so no list
                 // entry is made for that judge.
-                if (część.Length == 1 && (część[0]=="" || część[0]=="0"))
+                if (judgeMarks.Length == 1 && (judgeMarks[0]=="" || judgeMarks[0]=="0"))
                     continue;
-                string judgeSign = d[i * 3 + 3];
+                string judgeSign = fields[i * 3 + 3];
                 Offical judge = Model.Instance.Officals.SingleOrDefault(o => o.Sign == judgeSign);
                 
                 List<Mark> markings;
@@ -73,12 +73,12 @@ namespace TPSModel
                 {
                     // "X" counts as 1. Numeric marks are kept only in the final, and anything else
                     // is dropped.
-                    if (część.Length > j && część[j] == "X")
+                    if (judgeMarks.Length > j && judgeMarks[j] == "X")
                         markings.Add(new Mark { Dance = Competition.Dances[j], Judge = judge, Value = 1 });
                     else
                     {
                         int numMark = 0;
-                        if (część.Length > j && int.TryParse(część[j], out numMark) && round == "F")
+                        if (judgeMarks.Length > j && int.TryParse(judgeMarks[j], out numMark) && round == "F")
                             markings.Add(new Mark { Dance = Competition.Dances[j], Judge = judge, Value = numMark });
                     }
                 }

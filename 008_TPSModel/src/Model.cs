@@ -31,12 +31,12 @@ namespace TPSModel
         private string _tpsPath;
         private readonly string _infPath;
 
-        public Model(string tpspath, string path, string pathToInfFiles, int CodePage)
+        public Model(string tpspath, string path, string pathToInfFiles, int codePage)
         {
             this._dataPath = path;
             this._tpsPath = tpspath;
             this._infPath = pathToInfFiles;
-            this._codePage = CodePage;
+            this._codePage = codePage;
             // The last constructed model becomes the shared instance, before any loading is done.
             Instance = this;
             Language = Languages.English;
@@ -54,19 +54,19 @@ namespace TPSModel
                 else
                 {
                     // First empty directory
-                    foreach (string f in Directory.GetFiles(path))
+                    foreach (string file in Directory.GetFiles(path))
                     {
-                        File.Delete(f);
+                        File.Delete(file);
                     }
                 }
 
                 //copy files
                 string[] eventfiles = Directory.GetFiles(tpspath, "*.dat");
-                foreach (string s in eventfiles)
+                foreach (string eventfile in eventfiles)
                 {
                     // Overwrite is set, although the folder was just emptied, so a file name that
                     // repeats cannot make the copy throw.
-                    File.Copy(s, path + "\\" + Path.GetFileName(s), true);
+                    File.Copy(eventfile, path + "\\" + Path.GetFileName(eventfile), true);
                 }
             }
             else
@@ -104,13 +104,13 @@ namespace TPSModel
         {
             List<string> result = new List<string>();
             bool inText = false;
-            string tmp = "";
+            string field = "";
             for (int index = 0; index < data.Length; index++)
             {
                 if (data[index] == ';' && !inText)
                 {
-                    result.Add(tmp);
-                    tmp = "";
+                    result.Add(field);
+                    field = "";
                 }
                 else if (data[index] == '"')
                 {
@@ -120,10 +120,10 @@ namespace TPSModel
                 }
                 else
                 {
-                    tmp += data[index];
+                    field += data[index];
                 }
             }
-            result.Add(tmp);
+            result.Add(field);
             return result.ToArray();
         }
 
@@ -260,10 +260,10 @@ namespace TPSModel
             StreamReader sr = new StreamReader(file, Encoding.GetEncoding(_codePage));
             // Only the first line is read here and handed to the competition, which loads the rest
             // itself.
-            string testForStandard = sr.ReadLine();
-            var testForStandardSplitted = TPSSplitter(testForStandard);
+            string firstLine = sr.ReadLine();
+            var firstLineFields = TPSSplitter(firstLine);
             sr.Close();
-            Competition comp = new Competition(id, testForStandardSplitted, _dataPath);
+            Competition comp = new Competition(id, firstLineFields, _dataPath);
             comp.LoadData();
             this.Competitions.Add(comp);            
         }
@@ -297,19 +297,19 @@ namespace TPSModel
             StreamReader sr = new StreamReader(fileName, Encoding.GetEncoding(_codePage));
             while (!sr.EndOfStream)
             {
-                var sp = TPSSplitter(sr.ReadLine());
+                var fields = TPSSplitter(sr.ReadLine());
                 int min = 0;
                 // A non-numeric value in the fifth field leaves the value at 0.
-                Int32.TryParse(sp[4], out min);
-                var offi = new Offical
+                Int32.TryParse(fields[4], out min);
+                var official = new Offical
                 {
-                    Club = sp[3],
-                    FirstName = sp[1],
-                    LastName = sp[2],
-                    Sign = sp[0],
+                    Club = fields[3],
+                    FirstName = fields[1],
+                    LastName = fields[2],
+                    Sign = fields[0],
                     MIN = min
                 };
-                Officals.Add(offi);
+                Officals.Add(official);
             }
             sr.Close();
         }
