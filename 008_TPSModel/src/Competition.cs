@@ -303,19 +303,19 @@ namespace TPSModel
                     // Fields 9 and 10 are joined and split on ";". A value such as "Z;2" gives
                     // "3", "V;..." gives "1" and "E;..." gives "F". A leading space, no ";" or a
                     // non-numeric second part gives "".
-                    string[] ar = competitor.LastRound.Split(';');
+                    string[] lastRoundParts = competitor.LastRound.Split(';');
                     
-                    if (competitor.LastRound.StartsWith(" ") || (ar.Length <2))
+                    if (competitor.LastRound.StartsWith(" ") || (lastRoundParts.Length <2))
                         competitor.LastRound = "";
-                    else if (ar[0] == "V")
+                    else if (lastRoundParts[0] == "V")
                         competitor.LastRound = "1";
-                    else if (ar[0] == "E")
+                    else if (lastRoundParts[0] == "E")
                         competitor.LastRound = "F";
                     else
                     {
-                        int rd = 0;
-                        if (int.TryParse(ar[1], out rd))
-                            competitor.LastRound = (rd +1).ToString();
+                        int finishedRounds = 0;
+                        if (int.TryParse(lastRoundParts[1], out finishedRounds))
+                            competitor.LastRound = (finishedRounds +1).ToString();
                         else
                             competitor.LastRound = "";
                     }
@@ -350,7 +350,7 @@ namespace TPSModel
         /// </summary>
         public void SaveStartList()
         {
-            using (var s = new StreamWriter(string.Format(dataPath + @"\{0:0000}Sl.dat", Id), false, Encoding.ASCII))
+            using (var writer = new StreamWriter(string.Format(dataPath + @"\{0:0000}Sl.dat", Id), false, Encoding.ASCII))
             {
                 foreach (Competitor couple in Couples.Concat(unknownCouples).OrderBy(c => c.Number))
                 {
@@ -361,16 +361,16 @@ namespace TPSModel
                             switch (couple.State)
                             {
                                 case CoupleState.Dancing:
-                                    s.Write("-;");
+                                    writer.Write("-;");
                                     break;
                                 case CoupleState.Excused:
-                                    s.Write("E;");
+                                    writer.Write("E;");
                                     break;
                                 case CoupleState.Missing:
-                                    s.Write("F;");
+                                    writer.Write("F;");
                                     break;
                                 default:
-                                    s.Write(couple.RawData[6] + ";");
+                                    writer.Write(couple.RawData[6] + ";");
                                     break;
                             }
                         }
@@ -378,22 +378,22 @@ namespace TPSModel
                         {
                             // Blank or whitespace fields are written as a pair of quote
                             // characters, and fields holding ";" are quoted.
-                            string data = string.IsNullOrWhiteSpace(couple.RawData[i]) ? "\"\";" : couple.RawData[i].Contains(";") ? "\"" + couple.RawData[i] + "\";" : couple.RawData[i] + ";";
-                            s.Write(data);
+                            string field = string.IsNullOrWhiteSpace(couple.RawData[i]) ? "\"\";" : couple.RawData[i].Contains(";") ? "\"" + couple.RawData[i] + "\";" : couple.RawData[i] + ";";
+                            writer.Write(field);
                         }
                     }
-                    s.WriteLine("");
+                    writer.WriteLine("");
                 }
-                s.Close();
+                writer.Close();
             }
             
            
             // The touch file is named after Id and the machine name. It is overwritten on every
             // save with the current time.
-            using (var s = new StreamWriter(string.Format(dataPath + @"\Touch.TuStl.{0:0000}.{1}.dat", Id, Environment.MachineName), false, Encoding.ASCII))
+            using (var writer = new StreamWriter(string.Format(dataPath + @"\Touch.TuStl.{0:0000}.{1}.dat", Id, Environment.MachineName), false, Encoding.ASCII))
             {
-                s.WriteLine("\"{0}\";{1}", DateTime.Now.ToString(), Environment.MachineName);
-                s.Close();
+                writer.WriteLine("\"{0}\";{1}", DateTime.Now.ToString(), Environment.MachineName);
+                writer.Close();
             }
 
         }
@@ -406,7 +406,7 @@ namespace TPSModel
         private void LoadFinale()
         {
             StreamReader reader = new StreamReader(string.Format(dataPath + @"\{0:0000}Sl.dat", Id), Encoding.UTF7);
-            Round r = new Round { Title = "Final", Type = RoundType.Final, Qualified = new List<Competitor>(), Id = Guid.NewGuid(), Competition = this, WDSF_Name = "F" };
+            Round final = new Round { Title = "Final", Type = RoundType.Final, Qualified = new List<Competitor>(), Id = Guid.NewGuid(), Competition = this, WDSF_Name = "F" };
             
             while (!reader.EndOfStream)
             {
@@ -416,12 +416,12 @@ namespace TPSModel
                     if (data[6] == "-")
                     {
                         int id = int.Parse(data[0]);
-                        r.Qualified.AddRange(Couples.Where(c => c.Couple.Id == id));
+                        final.Qualified.AddRange(Couples.Where(c => c.Couple.Id == id));
                     }
                 }
             }
             reader.Close();
-            Rounds.Add(r);
+            Rounds.Add(final);
         }
 
         /// <summary>
@@ -439,16 +439,16 @@ namespace TPSModel
 
             StreamReader reader = new StreamReader(file ,Encoding.UTF7);
             string line = "";
-            string last = "";
+            string previousLine = "";
             while (!reader.EndOfStream)
             {
-                last = line;
+                previousLine = line;
                 line = reader.ReadLine();
             }
             reader.Close();
 
             if (line == "")
-                line = last;
+                line = previousLine;
             
             string[] data = Model.TPSSplitter(line);
 
@@ -467,8 +467,8 @@ namespace TPSModel
                 case "Z":
                     // For "Z" the next field is the finished round count, so "Z;3" gives "4.
                     // Round".
-                    int no = int.Parse(data[2]);
-                    State = (no + 1) + ". Round";
+                    int finishedRounds = int.Parse(data[2]);
+                    State = (finishedRounds + 1) + ". Round";
                     break;
                 case "E":
                     State = "Final";
@@ -503,7 +503,7 @@ namespace TPSModel
         /// Returns false only when the file is missing. Line i is dance Dances[i]. Field 0 is the
         /// number of heats, and fields 1 to n each hold a nested list of couple ids.
         /// </summary>
-        private bool LoadRound(string filename, string roundname, RoundType type, string WDSF_Name)
+        private bool LoadRound(string filename, string roundname, RoundType type, string wdsfName)
         {     
             if (!File.Exists(filename))
                 return false;
@@ -517,7 +517,7 @@ namespace TPSModel
                                   Id = Guid.NewGuid(),
                                   Qualified = new List<Competitor>(),
                                   Competition = this,
-                                  WDSF_Name = WDSF_Name
+                                  WDSF_Name = wdsfName
                               };
 
             // The round is added before parsing, so it stays in Rounds even if reading fails.
@@ -543,8 +543,8 @@ namespace TPSModel
                 {
                     string[] couples = Model.TPSSplitter(dance[j]);
 
-                    List<Competitor> cs = new List<Competitor>();
-                    players.Add(cs);
+                    List<Competitor> heat = new List<Competitor>();
+                    players.Add(heat);
                     
                     foreach (string c in couples)
                     {
@@ -556,7 +556,7 @@ namespace TPSModel
                             // unknown couples.
                             if (couple == null)
                                 continue;
-                            cs.Add(couple);
+                            heat.Add(couple);
                             // A couple dancing several dances appears only once in Qualified, in
                             // order of first appearance.
                             if (!round.Qualified.Contains(couple))
@@ -587,8 +587,8 @@ namespace TPSModel
                     // Only rows with role "WR" become judges. All other rows are ignored.
                     if (data[1] == "WR")
                     {
-                        Offical off = Model.Instance.Officals.SingleOrDefault(o => o.Sign == data[0]);
-                        Judges.Add(new OfficalWithRole {Offical = off, Role = "Adjudicator"});
+                        Offical official = Model.Instance.Officals.SingleOrDefault(o => o.Sign == data[0]);
+                        Judges.Add(new OfficalWithRole {Offical = official, Role = "Adjudicator"});
                     }
                 }
                 reader.Close();
@@ -598,12 +598,12 @@ namespace TPSModel
             if (!File.Exists(file))
                 return;
 
-            StreamReader r = new StreamReader(file, Encoding.UTF7);
-            while (!r.EndOfStream)
+            StreamReader officialsReader = new StreamReader(file, Encoding.UTF7);
+            while (!officialsReader.EndOfStream)
             {
-                string[] data = Model.TPSSplitter(r.ReadLine());
-                // off is null when the sign is not in Model.Instance.Officals.
-                Offical off = Model.Instance.Officals.SingleOrDefault(o => o.Sign == data[0]);
+                string[] data = Model.TPSSplitter(officialsReader.ReadLine());
+                // official is null when the sign is not in Model.Instance.Officals.
+                Offical official = Model.Instance.Officals.SingleOrDefault(o => o.Sign == data[0]);
 
                 // Unknown role codes keep an empty role, but the row is still added.
                 string role="";
@@ -622,9 +622,9 @@ namespace TPSModel
                         role = "Scrutineer";
                         break;
                 }
-                Officals.Add(new OfficalWithRole {Offical = off, Role = role});
+                Officals.Add(new OfficalWithRole {Offical = official, Role = role});
             }
-            r.Close();
+            officialsReader.Close();
         }
 
         /// <summary>
@@ -637,8 +637,8 @@ namespace TPSModel
             while (!reader.EndOfStream)
             {
                 string data = reader.ReadLine();
-                string[] d = Model.TPSSplitter(data);
-                int id = int.Parse(d[0]);
+                string[] fields = Model.TPSSplitter(data);
+                int id = int.Parse(fields[0]);
                 Competitor couple = this.Couples.FirstOrDefault(c => c.Couple.Id == id);
                 if (couple != null)
                     couple.SetMarks(data, round);
@@ -679,10 +679,10 @@ namespace TPSModel
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected void RaiseEvent(string Property)
+        protected void RaiseEvent(string property)
         {
             if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(Property));
+                PropertyChanged(this, new PropertyChangedEventArgs(property));
         }
 
         #endregion
