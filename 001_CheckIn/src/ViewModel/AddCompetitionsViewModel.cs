@@ -56,14 +56,14 @@ namespace CheckIn.ViewModel
     private void SaveClose()
     {
       ResultOk = true;
-      DialogManager.HideMetroDialogAsync((MainWindow)MainWindow.Instance, Dialog);
+      DialogManager.HideMetroDialogAsync(MainWindow.Instance, Dialog);
       ClosingAction();
     }
 
     private void CancelClose()
     {
       ResultOk = false;
-      DialogManager.HideMetroDialogAsync((MainWindow)MainWindow.Instance, Dialog);
+      DialogManager.HideMetroDialogAsync(MainWindow.Instance, Dialog);
       ClosingAction();
     }
   }

@@ -57,7 +57,7 @@ namespace CheckIn.ViewModel
 
     private void Cancel()
     {
-      DialogManager.HideMetroDialogAsync((MainWindow)MainWindow.Instance, Dialog);
+      DialogManager.HideMetroDialogAsync(MainWindow.Instance, Dialog);
     }
 
     private void Save()
@@ -75,7 +75,7 @@ namespace CheckIn.ViewModel
           , startbuch.OriginalPlacings
           , startbuch.Class.Id);
       }
-      DialogManager.HideMetroDialogAsync((MainWindow)MainWindow.Instance, Dialog);
+      DialogManager.HideMetroDialogAsync(MainWindow.Instance, Dialog);
     }
 
     /// <summary>

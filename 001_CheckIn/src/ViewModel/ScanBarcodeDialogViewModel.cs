@@ -192,12 +192,12 @@ namespace CheckIn.ViewModel
       {
         UpdateParticipantHelper.UpdateAllParticipants(serviceProvider, Startbuch);
       }
-      DialogManager.HideMetroDialogAsync((MainWindow) MainWindow.Instance, Dialog);
+      DialogManager.HideMetroDialogAsync(MainWindow.Instance, Dialog);
     }
 
     private void Cancel()
     {
-      DialogManager.HideMetroDialogAsync((MainWindow)MainWindow.Instance, Dialog);
+      DialogManager.HideMetroDialogAsync(MainWindow.Instance, Dialog);
     }
   }
 }
