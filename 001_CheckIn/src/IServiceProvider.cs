@@ -25,6 +25,6 @@ namespace CheckIn
     /// Points and placings of the start book with this id are copied as given, and the class targets
     /// change only when the class id differs.
     /// </summary>
-    void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId);
+    void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int newClassId);
   }
 }

@@ -69,9 +69,9 @@ namespace CheckIn.ServiceProvider
       apiClient.UpdateParticipantState(id, state);
     }
 
-    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int newClassId)
     {
-      apiClient.UpdateStartbuchData(startbuchId, newPoints, newPlacings, nwClassId);
+      apiClient.UpdateStartbuchData(startbuchId, newPoints, newPlacings, newClassId);
     }
 
     /// <summary>

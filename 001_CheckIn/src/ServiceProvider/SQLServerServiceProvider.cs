@@ -87,9 +87,9 @@ namespace CheckIn.ServiceProvider
     /// <summary>
     ///   updates all participants in the database for a given startbook
     /// </summary>
-    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int newClassId)
     {
-      context.UpdateStartbuchData(startbuchId, newPoints, newPlacings, nwClassId);
+      context.UpdateStartbuchData(startbuchId, newPoints, newPlacings, newClassId);
     }
 
     public void UpdateEntity(object entity)

@@ -111,9 +111,9 @@ namespace CheckIn.ServiceProvider
       SaveResource(new ParticipantStateUpdate() { ParticipantId = id, State = state }, "/ParticipantState/");
     }
 
-    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int nwClassId)
+    public void UpdateStartbuchData(int startbuchId, int newPoints, int newPlacings, int newClassId)
     {
-      SaveResource(new JsonStartbuch() { Id = startbuchId, OriginalPoints = newPoints, OriginalPlacings = newPlacings, ClassId = nwClassId }, "/Startbuch");
+      SaveResource(new JsonStartbuch() { Id = startbuchId, OriginalPoints = newPoints, OriginalPlacings = newPlacings, ClassId = newClassId }, "/Startbuch");
     }
 
     /// <summary>
