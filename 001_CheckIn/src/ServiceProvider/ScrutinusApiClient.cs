@@ -169,8 +169,8 @@ namespace CheckIn.ServiceProvider
         {
           // The file name comes from the URI with slashes turned into underscores and colons
           // removed.
-          string temp = uri.Replace(@"/", "_").Replace(":", "");
-          System.IO.File.WriteAllText(@"C:\Temp\json\" + temp, responseJson);
+          string fileName = uri.Replace(@"/", "_").Replace(":", "");
+          System.IO.File.WriteAllText(@"C:\Temp\json\" + fileName, responseJson);
         }
         return General.JsonHelper.DeserializeData<T>(responseJson);
       }
@@ -184,9 +184,9 @@ namespace CheckIn.ServiceProvider
       using (WebClient httpClient = new WebClient())
       {
         string uri = baseUrl + path;
-        string s = General.JsonHelper.SerializeObject(objectToSave, null);
+        string json = General.JsonHelper.SerializeObject(objectToSave, null);
         httpClient.Headers[HttpRequestHeader.ContentType] = "application/json";
-        return httpClient.UploadString(uri, s);
+        return httpClient.UploadString(uri, json);
       }
     }
   }

@@ -140,10 +140,10 @@ namespace CheckIn.ViewModel
     /// <summary>
     /// Maps the one-character section code to section id 1 or 2; any other code gives null.
     /// </summary>
-    private Section GetSection(string section)
+    private Section GetSection(string sectionCode)
     {
       var sections = serviceProvider.GetSections();
-      switch (section)
+      switch (sectionCode)
       {
         case "1": // Section: 1=Standard
 {
