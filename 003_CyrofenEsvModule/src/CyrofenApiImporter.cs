@@ -76,10 +76,10 @@ namespace CyrofenEsvModule
                 competition.Floor = turnier.flaechenId;
                 competition.HasRankingPoints = turnier.aufstiegsturnier;
                 competition.LastCyrofenDownload = DateTime.Now;
-                this.AddOfficials(competition, turnier.wertungsrichter ?? new List<string>(), 1);
+                this.AddOfficials(competition, turnier.wertungsrichter ?? new List<string>(), (int)BuiltInRoleType.Judge);
                 this.AddOfficials(competition, new[] { turnier.turnierleiter }, 5);
                 this.AddOfficials(competition, new[] { turnier.beisitzer }, 4);
-                this.AddOfficials(competition, new[] { turnier.chairman }, 2);
+                this.AddOfficials(competition, new[] { turnier.chairman }, (int)BuiltInRoleType.Chairman);
                 competitions[turnier.id] = competition;
             }
 
@@ -159,10 +159,10 @@ namespace CyrofenEsvModule
             var ergebnis = new Ergebnis
             {
                 taenze = competition.Dances.OrderBy(d => d.DanceOrder).Select(d => d.Dance.ShortName).ToList(),
-                wr = GetOfficials(competition, 1),
+                wr = GetOfficials(competition, (int)BuiltInRoleType.Judge),
                 tl = GetOfficials(competition, 5),
                 bs = GetOfficials(competition, 4),
-                ch = GetOfficials(competition, 2),
+                ch = GetOfficials(competition, (int)BuiltInRoleType.Chairman),
                 vorkommnisse = competition.Report,
                 beginn = competition.ActualStartTime ?? competition.StartTime,
                 ende = competition.EndTime,
@@ -251,7 +251,7 @@ namespace CyrofenEsvModule
                             var sign = values[2 + (j * 3)];
                             if (!sheets.ContainsKey(sign))
                             {
-                                var judge = competition.Officials.FirstOrDefault(o => o.Role.Id == 1 && o.Official.Sign == sign)?.Official;
+                                var judge = competition.Officials.FirstOrDefault(o => o.Role.Id == (int)BuiltInRoleType.Judge && o.Official.Sign == sign)?.Official;
                                 sheets[sign] = new DigitalJudgingSheet { wr = judge?.ExternalId, kuerzel = sign, wertungen = new List<DigitalMark>(), unterschrift = new List<SignatureLine>() };
                             }
 
