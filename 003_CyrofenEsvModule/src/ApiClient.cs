@@ -220,7 +220,6 @@ namespace CyrofenEsvModule
                     client.Headers.Add("X-CYROFEN-Pruefsumme", checksum.Substring(0, 6));
                 }
 
-                result = null;
                 try
                 {
                     result = client.UploadData(url, Encoding.UTF8.GetBytes(inhalt));
@@ -324,8 +323,7 @@ namespace CyrofenEsvModule
                 File.WriteAllText(@"c:\temp\json.json", json);
             }
 
-            string checksum = Hash(json);
-            return checksum;
+            return Hash(json);
         }
 
         public void UploadFile(string path, IEnumerable<string> files)
