@@ -355,8 +355,8 @@ namespace CyrofenEsvModule
                     // content.
                     sw.Flush();
                     i++;
-                    byte[] file_bytes = File.ReadAllBytes(file);
-                    memstream.Write(file_bytes, 0, file_bytes.Length);
+                    byte[] fileBytes = File.ReadAllBytes(file);
+                    memstream.Write(fileBytes, 0, fileBytes.Length);
                     // Ends the file's line, so the next boundary starts on a fresh line.
                     sw.WriteLine();
                 }
