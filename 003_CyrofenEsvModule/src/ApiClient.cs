@@ -128,7 +128,7 @@ namespace CyrofenEsvModule
             UploadFile(path, files);
         }
 
-        public string[] SendCancledCompetition(AusgefallenesTurnier turnier, string cyrofenId)
+        public string[] SendCanceledCompetition(AusgefallenesTurnier turnier, string cyrofenId)
         {
             string path = "/api/v1/ausgefallen/" + cyrofenId;
             return SaveResource(turnier, path, false);

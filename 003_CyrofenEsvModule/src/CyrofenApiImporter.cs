@@ -144,7 +144,7 @@ namespace CyrofenEsvModule
                     grund = competition.Report,
                     anzahlStarter = competition.Participants.Count
                 };
-                return this.apiClient.SendCancledCompetition(turnier, competition.ExternalId);
+                return this.apiClient.SendCanceledCompetition(turnier, competition.ExternalId);
             }
 
             this.CalculateChecksum(competition);
