@@ -146,13 +146,13 @@ namespace CyrofenEsvModule
             {
                 SetupProxy(client);
                 // Encoding.ASCII turns non-ASCII characters in the name or password into '?'.
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
                 // The content type is also sent as Accept, so callers can request a versioned
                 // media type, as the start list and event calls do.
                 client.Headers.Add("Content-Type", contentType);
                 client.Headers.Add("Accept", contentType);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
                 string url = baseUrl + path;
                 string download = "";
                 try
@@ -203,9 +203,9 @@ namespace CyrofenEsvModule
             using (var client = new WebClient())
             {
                 SetupProxy(client);
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
 
                 string url = baseUrl + path;
                 string inhalt = JsonHelper.SerializeObject(objectToSave);
@@ -268,9 +268,9 @@ namespace CyrofenEsvModule
             using (var client = new WebClient())
             {
                 SetupProxy(client);
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
 
                 string url = baseUrl + path;
                 // The checksum must have at least 6 characters, or Substring throws
@@ -331,10 +331,10 @@ namespace CyrofenEsvModule
             using (var client = new WebClient())
             {
                 SetupProxy(client);
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 string boundary = "Boundary121314";
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
                 client.Headers.Add("Content-Type", "multipart/form-data; boundary=" + boundary);
 
 
