@@ -49,14 +49,14 @@ namespace com.obvevo.XD_Server
             while (!file.EndOfStream)
             {
                 var line = file.ReadLine();
-                var s = line.Split('=');
+                var parts = line.Split('=');
 
-                if (s.Length == 2)
+                if (parts.Length == 2)
                 {
-                    _deviceList[s[0]] = s[1];
+                    _deviceList[parts[0]] = parts[1];
 
                     int id;
-                    if (Int32.TryParse(s[1].StartsWith("eJS") ? s[1].Substring(3) : s[1], out id))
+                    if (Int32.TryParse(parts[1].StartsWith("eJS") ? parts[1].Substring(3) : parts[1], out id))
                     {
                         if(_currentDevice <= id)
                             _currentDevice =  id + 1;
@@ -108,23 +108,23 @@ namespace com.obvevo.XD_Server
             {
                 return;
             }
-            var groupEP = new IPEndPoint(0, 0);
+            var senderEndPoint = new IPEndPoint(0, 0);
 
             while (true)
             {
                 try
                 {
-                    var bytes = listener.Receive(ref groupEP);
-                    var pkFirma = Encoding.Unicode.GetString(bytes, 0, bytes.Length);
-                    ServerCore.WriteLine("Received data from: {0}: {1}", groupEP, pkFirma);
+                    var bytes = listener.Receive(ref senderEndPoint);
+                    var request = Encoding.Unicode.GetString(bytes, 0, bytes.Length);
+                    ServerCore.WriteLine("Received data from: {0}: {1}", senderEndPoint, request);
 
-                    var ss = pkFirma.Split(';');
-                    if (ss.Length < 2)
+                    var fields = request.Split(';');
+                    if (fields.Length < 2)
                     {
-                        throw new Exception("Data not correct: " + pkFirma);
+                        throw new Exception("Data not correct: " + request);
                     }
 
-                    if (_accessPoints.Contains(ss[0].ToLower()) || _accessPoints.Contains("*"))
+                    if (_accessPoints.Contains(fields[0].ToLower()) || _accessPoints.Contains("*"))
                     {
                         if (_accessPoints.Contains("*"))
                         {
@@ -134,21 +134,21 @@ namespace com.obvevo.XD_Server
                         lock (_deviceList)
                         {
                             string deviceId;
-                            if (_deviceList.ContainsKey(ss[1]))
+                            if (_deviceList.ContainsKey(fields[1]))
                             {
-                                deviceId = _deviceList[ss[1]];
-                                SendConfig(groupEP, deviceId);
+                                deviceId = _deviceList[fields[1]];
+                                SendConfig(senderEndPoint, deviceId);
                             }
                             else
                             {
                                 deviceId = FindNextId();
-                                _deviceList.Add(ss[1], deviceId);
-                                SendConfig(groupEP, deviceId);
+                                _deviceList.Add(fields[1], deviceId);
+                                SendConfig(senderEndPoint, deviceId);
 
                                 SaveDeviceList();
                             }
                             
-                            UserManager.Logon(deviceId, groupEP.Address);
+                            UserManager.Logon(deviceId, senderEndPoint.Address);
                         }
                     }
                 }
