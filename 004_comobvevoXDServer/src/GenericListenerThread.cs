@@ -28,8 +28,7 @@ namespace com.obvevo.XD_Server
 
         private void ConnectionThread(Object socket)
         {
-            var s = (Socket)socket;
-            HandleIncommingConnection(s);
+            HandleIncommingConnection((Socket)socket);
         }
 
         private void Run()
@@ -38,18 +37,18 @@ namespace com.obvevo.XD_Server
 
             try
             {
-                var lsn = new Socket(AddressFamily.InterNetwork,
+                var listener = new Socket(AddressFamily.InterNetwork,
                       SocketType.Stream,
                                               ProtocolType.Tcp);
                 var local = new IPEndPoint(IPAddress.Parse("0.0.0.0"), _localPort);
-                lsn.Bind(local);
+                listener.Bind(local);
 
                 while (true)
                 {
                     try
                     {
-                        lsn.Listen(1024);
-                        var handler = lsn.Accept();
+                        listener.Listen(1024);
+                        var handler = listener.Accept();
                         handler.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, false);
                         ServerCore.WriteLine("[{0}] Connection from {1}", _localPort, handler.RemoteEndPoint);
                         HandleConnection(handler);
