@@ -69,9 +69,9 @@ namespace com.obvevo.XD_Server
                     }
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                ServerCore.WriteLine("Could not Ping User {0}: {1}", user, e1.Message);
+                ServerCore.WriteLine("Could not Ping User {0}: {1}", user, ex.Message);
                 return 1;
             }
             finally
@@ -109,10 +109,10 @@ namespace com.obvevo.XD_Server
                     }
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                Log.Error(e1);
-                Log.Error(e1.StackTrace);
+                Log.Error(ex);
+                Log.Error(ex.StackTrace);
                 return 1;
             }
             finally
@@ -217,10 +217,10 @@ namespace com.obvevo.XD_Server
                         tps.ReceiverIP = tpsMsg.FReceiverIP;
                         tps.Receiver = tpsMsg.FReceiver;
 
-                        var endPoint1 = (IPEndPoint) tcpClient.Client.RemoteEndPoint;
+                        var senderEndPoint = (IPEndPoint) tcpClient.Client.RemoteEndPoint;
                         // A frame without a sender is given one from the device's address below.
                         if (tps.Sender != null)
-                            UserManager.Logon(tps.Sender, endPoint1.Address);
+                            UserManager.Logon(tps.Sender, senderEndPoint.Address);
                         break;
 
                     default:
