@@ -25,9 +25,7 @@ namespace com.obvevo.XD_Server
         {
             try
             {
-                String qpath = outQueueName;
-
-                queue = new MessageQueue(qpath);
+                queue = new MessageQueue(outQueueName);
 
                 queue.Formatter = new XmlMessageFormatter(new Type[] {typeof (TMQeJSMsg)});
                 ServerCore.WriteLine("MS Queue Thread started");
