@@ -150,10 +150,10 @@ namespace com.obvevo.XD_Server
 
         public static void WriteLine(string format, params object[] parameter)
         {
-            var s = string.Format(format, parameter);
+            var message = string.Format(format, parameter);
             Console.WriteLine(format, parameter);
             if (Instance.NewLogMessageEvent != null)
-                Instance.NewLogMessageEvent(Instance, s);
+                Instance.NewLogMessageEvent(Instance, message);
         }
     }
 }
