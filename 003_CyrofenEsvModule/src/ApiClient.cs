@@ -128,7 +128,7 @@ namespace CyrofenEsvModule
             UploadFile(path, files);
         }
 
-        public string[] SendCancledCompetition(AusgefallenesTurnier turnier, string cyrofenId)
+        public string[] SendCanceledCompetition(AusgefallenesTurnier turnier, string cyrofenId)
         {
             string path = "/api/v1/ausgefallen/" + cyrofenId;
             return SaveResource(turnier, path, false);
@@ -146,13 +146,13 @@ namespace CyrofenEsvModule
             {
                 SetupProxy(client);
                 // Encoding.ASCII turns non-ASCII characters in the name or password into '?'.
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
                 // The content type is also sent as Accept, so callers can request a versioned
                 // media type, as the start list and event calls do.
                 client.Headers.Add("Content-Type", contentType);
                 client.Headers.Add("Accept", contentType);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
                 string url = baseUrl + path;
                 string download = "";
                 try
@@ -203,9 +203,9 @@ namespace CyrofenEsvModule
             using (var client = new WebClient())
             {
                 SetupProxy(client);
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
 
                 string url = baseUrl + path;
                 string inhalt = JsonHelper.SerializeObject(objectToSave);
@@ -220,7 +220,6 @@ namespace CyrofenEsvModule
                     client.Headers.Add("X-CYROFEN-Pruefsumme", checksum.Substring(0, 6));
                 }
 
-                result = null;
                 try
                 {
                     result = client.UploadData(url, Encoding.UTF8.GetBytes(inhalt));
@@ -269,9 +268,9 @@ namespace CyrofenEsvModule
             using (var client = new WebClient())
             {
                 SetupProxy(client);
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
 
                 string url = baseUrl + path;
                 // The checksum must have at least 6 characters, or Substring throws
@@ -324,8 +323,7 @@ namespace CyrofenEsvModule
                 File.WriteAllText(@"c:\temp\json.json", json);
             }
 
-            string checksum = Hash(json);
-            return checksum;
+            return Hash(json);
         }
 
         public void UploadFile(string path, IEnumerable<string> files)
@@ -333,10 +331,10 @@ namespace CyrofenEsvModule
             using (var client = new WebClient())
             {
                 SetupProxy(client);
-                var textAsBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
+                var credentialBytes = Encoding.ASCII.GetBytes(userName + ":" + password);
                 string boundary = "Boundary121314";
                 client.Headers.Add("user-agent", "TPS.net/1.0; Token=" + token);
-                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(textAsBytes));
+                client.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(credentialBytes));
                 client.Headers.Add("Content-Type", "multipart/form-data; boundary=" + boundary);
 
 
@@ -357,8 +355,8 @@ namespace CyrofenEsvModule
                     // content.
                     sw.Flush();
                     i++;
-                    byte[] file_bytes = File.ReadAllBytes(file);
-                    memstream.Write(file_bytes, 0, file_bytes.Length);
+                    byte[] fileBytes = File.ReadAllBytes(file);
+                    memstream.Write(fileBytes, 0, fileBytes.Length);
                     // Ends the file's line, so the next boundary starts on a fresh line.
                     sw.WriteLine();
                 }
