@@ -1,4 +1,5 @@
 using System.Linq;
+using DataModel;
 using DataModel.Models;
 
 namespace General.Extensions
@@ -10,14 +11,14 @@ namespace General.Extensions
 			string roundName = "";
 			switch(round.RoundType.Id)
 			{
-				case 2:
+				case (int)RoundTypes.Redance:
 					roundName = "Redance";
 					break;
-				case 4:
+				case (int)RoundTypes.Final:
 					roundName = "Final";
 					break;
 				default:
-					if(round.Competition.Rounds.Any(r => r.RoundType.Id == 2 && r.Number < round.Number))
+					if(round.Competition.Rounds.Any(r => r.RoundType.Id == (int)RoundTypes.Redance && r.Number < round.Number))
 					{
 						roundName = (round.Number - 1) + ". Round";
 					}

@@ -140,7 +140,7 @@ namespace General.WdsfApi
         private void UpdateScoreV2(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
             // Role 1 is the adjudicator role, as RegisterOfficial maps it.
-            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
+            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == (int)DataModel.BuiltInRoleType.Judge))
             {
                 foreach (var marking in _context.Markings.Where(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id))
                 {
@@ -175,7 +175,7 @@ namespace General.WdsfApi
         /// </summary>
         private void UpdateScoreV1(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
-            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
+            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == (int)DataModel.BuiltInRoleType.Judge))
             {
                 var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id);
                 if (marking == null)
@@ -203,7 +203,7 @@ namespace General.WdsfApi
         /// </summary>
         private void UpdateMarking(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
-            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
+            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == (int)DataModel.BuiltInRoleType.Judge))
             {
                 var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id);
 
@@ -236,7 +236,7 @@ namespace General.WdsfApi
 
             // A redance round takes up a round number. With rounds 1, R (2) and 3, round 3 is sent
             // as "2"; rounds before the redance keep their number.
-            if (round.Competition.Rounds.Any(r => r.Number < round.Number && r.RoundType.Id == 2)) //if there is a redance round before this one
+            if (round.Competition.Rounds.Any(r => r.Number < round.Number && r.RoundType.Id == (int)DataModel.RoundTypes.Redance)) //if there is a redance round before this one
                 return (round.Number - 1).ToString();
             else
                 return round.Number.ToString();
@@ -349,11 +349,11 @@ namespace General.WdsfApi
 
             };
             // Roles other than 1 and 2 are sent with no Task.
-            if (officialCompetition.Role.Id == 1)
+            if (officialCompetition.Role.Id == (int)DataModel.BuiltInRoleType.Judge)
             {
                 wdsfOfficial.Task = "Adjudicator";
             }
-            else if(officialCompetition.Role.Id ==2)
+            else if(officialCompetition.Role.Id == (int)DataModel.BuiltInRoleType.Chairman)
             {
                 wdsfOfficial.Task = "Chairman";
             }
