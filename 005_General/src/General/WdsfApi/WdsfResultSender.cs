@@ -70,7 +70,7 @@ namespace General.WdsfApi
             int count = participants.Count;
             int progress = 0;
 
-            string roundName = getWdsfRoundName(round);
+            string roundName = GetWdsfRoundName(round);
 
             foreach (var qualified in round.Qualifieds)
             {
@@ -223,7 +223,7 @@ namespace General.WdsfApi
         /// The checks run in order: round 1 is always "1", then a redance round is "R", then a
         /// final is "F".
         /// </summary>
-        private string getWdsfRoundName(DataModel.Models.Round round)
+        private string GetWdsfRoundName(DataModel.Models.Round round)
         {
             if (round.Number == 1)
                 return "1";
@@ -247,7 +247,7 @@ namespace General.WdsfApi
         /// Only couples with an empty ExternalId are registered. The passed participant list is not
         /// consulted here.
         /// </summary>
-        private void CheckParticipantsRegistered(DataModel.Models.Round round, IList<ParticipantCouple> WdsfParticipants)
+        private void CheckParticipantsRegistered(DataModel.Models.Round round, IList<ParticipantCouple> wdsfParticipants)
         {
             int progress = 0;
             int count = round.Qualifieds.Count;
@@ -289,10 +289,10 @@ namespace General.WdsfApi
                 // Saved per couple so that Ids already assigned survive a later failure.
                 this._context.SaveChanges();
             }
-            catch (Exception _ex)
+            catch (Exception ex)
             {
                 // A failure is logged and the remaining couples are still processed.
-                this.Log(_ex.Message);
+                this.Log(ex.Message);
             }
         }
 
@@ -369,11 +369,11 @@ namespace General.WdsfApi
                 // fails.
                 this._context.SaveChanges();
             }
-            catch (Exception _ex)
+            catch (Exception ex)
             {
                 // Failures only add to the log. Later results for this judge then fail where
                 // ExternalId is parsed.
-                this.Log(string.Format("Could not update Official {0}: {1}", officialCompetition.Official.NiceName, _ex.Message));
+                this.Log(string.Format("Could not update Official {0}: {1}", officialCompetition.Official.NiceName, ex.Message));
             }
         }
 
