@@ -12,22 +12,22 @@ namespace General.NewJudgingSystem
 			{
 				double totalPoints = 0.0;
 
-				foreach(DanceInRound danceround in round.DancesInRound)
+				foreach(DanceInRound danceInRound in round.DancesInRound)
 				{
-					var resultJudge1 = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 1 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceround.Dance.Id);
+					var component1Markings = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 1 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceInRound.Dance.Id);
 
-					if(resultJudge1.Any())
+					if(component1Markings.Any())
 					{
-						double score1 = (resultJudge1.Sum(s => s.Mark20) * 2.0 - resultJudge1.Min(s => s.Mark20) - resultJudge1.Max(s => s.Mark20))/4.0;
+						double score1 = (component1Markings.Sum(s => s.Mark20) * 2.0 - component1Markings.Min(s => s.Mark20) - component1Markings.Max(s => s.Mark20))/4.0;
 
-						var resultJudge2 = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 2 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceround.Dance.Id);
-						double score2 = resultJudge2.Any() ? (resultJudge2.Sum(s => s.Mark20) * 2.0 - resultJudge2.Min(s => s.Mark20) - resultJudge2.Max(s => s.Mark20))/4.0 : 0.0;
+						var component2Markings = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 2 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceInRound.Dance.Id);
+						double score2 = component2Markings.Any() ? (component2Markings.Sum(s => s.Mark20) * 2.0 - component2Markings.Min(s => s.Mark20) - component2Markings.Max(s => s.Mark20))/4.0 : 0.0;
 
-						var resultJudge3 = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 3 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceround.Dance.Id);
-						double score3 = resultJudge3.Any() ? (resultJudge3.Sum(s => s.Mark20) * 2.0 - resultJudge3.Min(s => s.Mark20) - resultJudge3.Max(s => s.Mark20))/4.0 : 0.0;
+						var component3Markings = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 3 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceInRound.Dance.Id);
+						double score3 = component3Markings.Any() ? (component3Markings.Sum(s => s.Mark20) * 2.0 - component3Markings.Min(s => s.Mark20) - component3Markings.Max(s => s.Mark20))/4.0 : 0.0;
 
-						var resultJudge4 = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 4 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceround.Dance.Id);
-						double score4 = resultJudge4.Any() ? (resultJudge4.Sum(s => s.Mark20) * 2.0 - resultJudge4.Min(s => s.Mark20) - resultJudge4.Max(s => s.Mark20))/4.0 : 0.0;
+						var component4Markings = context.Markings.Where(m => m.Round.Id == round.Id && m.MarkingComponent == 4 && m.Participant.Id == qualified.Participant.Id && m.Dance.Id == danceInRound.Dance.Id);
+						double score4 = component4Markings.Any() ? (component4Markings.Sum(s => s.Mark20) * 2.0 - component4Markings.Min(s => s.Mark20) - component4Markings.Max(s => s.Mark20))/4.0 : 0.0;
 
 						totalPoints += score1 * (components.Count > 0 ? components[0].Weight : 1.0)
 						+ score2 * (components.Count > 1 ? components[1].Weight : 1.0)
