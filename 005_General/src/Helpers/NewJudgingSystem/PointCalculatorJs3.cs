@@ -25,19 +25,19 @@ namespace Helpers.NewJudgingSystem
             foreach ( Qualified qualified in round.Qualifieds)
             {
                 double result = 0;
-                foreach ( DanceInRound danceround in round.DancesInRound)
+                foreach ( DanceInRound danceInRound in round.DancesInRound)
                 {
-                    bool isSoloDance = danceround.IsSolo;
-                    var marks = context.Markings.Where(m => m.Round.Id == round.Id && m.Dance.Id == danceround.Dance.Id && m.Participant.Id == qualified.Participant.Id).ToList();
+                    bool isSoloDance = danceInRound.IsSolo;
+                    var marks = context.Markings.Where(m => m.Round.Id == round.Id && m.Dance.Id == danceInRound.Dance.Id && m.Participant.Id == qualified.Participant.Id).ToList();
 
                     if (isSoloDance)
                     {
 
-                        result += CalculateSoloDance(marks, components, qualified.Participant, danceround);
+                        result += CalculateSoloDance(marks, components, qualified.Participant, danceInRound);
                     }
                     else
                     {
-                        result += CalcuateGroupDance(marks, components, qualified.Participant, danceround);
+                        result += CalculateGroupDance(marks, components, qualified.Participant, danceInRound);
 
                     }
                 }
@@ -46,7 +46,7 @@ namespace Helpers.NewJudgingSystem
             }
         }
 
-        private double CalcuateGroupDance(IList<Marking> marks, IList<JudgingComponent> components, Participant participant, DanceInRound danceInRound)
+        private double CalculateGroupDance(IList<Marking> marks, IList<JudgingComponent> components, Participant participant, DanceInRound danceInRound)
         {
             // A group dance has two components, each doubled, while a solo dance uses four. This
             // presumably keeps the two kinds on a similar scale. The components list must hold at
@@ -90,30 +90,30 @@ namespace Helpers.NewJudgingSystem
                 return 0;
             }
 
-            var avg = CaluclateMedian(values);
+            var median = CalculateMedian(values);
 
-            var validMarks = GetMarksInRange(values, avg);
+            var validMarks = GetMarksInRange(values, median);
             // For example, marks 5, 6, 6 and 9 with a deviation of 1.5 have a median of 6. The 9
             // is dropped, giving an average of 5.667 rounded to 3 places.
             return Math.Round(validMarks.Average(), 3, MidpointRounding.AwayFromZero);
         }
 
-        private IEnumerable<double> GetMarksInRange(IList<double> marks, double avg)
+        private IEnumerable<double> GetMarksInRange(IList<double> marks, double median)
         {
-            var orderedDescending = new List<double>(marks.Where(m => Math.Abs(m - avg) <= maximumDeviation));
+            var marksInRange = new List<double>(marks.Where(m => Math.Abs(m - median) <= maximumDeviation));
 
             // If no mark lies within the deviation, all marks are used, so Average never runs on
             // an empty list.
-            if (!orderedDescending.Any())
+            if (!marksInRange.Any())
             {
-                orderedDescending = new List<double>(marks);
+                marksInRange = new List<double>(marks);
             }
             
-            return orderedDescending;
+            return marksInRange;
             
         }
 
-        private static double CaluclateMedian(IList<double> marks)
+        private static double CalculateMedian(IList<double> marks)
         {
             List<double> ordered = new List<double>(marks.OrderBy(o => o));
             int middle = ordered.Count / 2;
