@@ -32,24 +32,24 @@ namespace General.Drawing
 
 			List<Participant> listForDrawing = _orderAscending ? Participants.OrderBy(p => p.Number).ToList() : Participants.OrderByDescending(p => p.Number).ToList();
 
-			Dictionary<string, List<List<Participant>>> dic = new Dictionary<string, List<List<Participant>>>();
-			dic.Add("All Dances", new List<List<Participant>>());
+			Dictionary<string, List<List<Participant>>> drawing = new Dictionary<string, List<List<Participant>>>();
+			drawing.Add("All Dances", new List<List<Participant>>());
 
 			int index = 0;
 
 			for(int i = 0;i < HeatCount;i++)
 			{
-				int particiapntsCount = i < restParticipants ? participantsPerHeat : participantsPerHeat - 1;
+				int participantsCount = i < restParticipants ? participantsPerHeat : participantsPerHeat - 1;
 				List<Participant> heat = new List<Participant>();
-				while(heat.Count < particiapntsCount && index < listForDrawing.Count)
+				while(heat.Count < participantsCount && index < listForDrawing.Count)
 				{
 					heat.Add(listForDrawing[index]);
 					index++;
 				}
-				dic["All Dances"].Add(heat.OrderBy(p => p.Number).ToList());
+				drawing["All Dances"].Add(heat.OrderBy(p => p.Number).ToList());
 			}
 
-			return dic;
+			return drawing;
 		}
 
 	}

@@ -31,16 +31,16 @@ namespace General.Drawing
 			Dictionary<string, List<List<Participant>>> result = new Dictionary<string, List<List<Participant>>>();
 			if(dances != null)
 			{
-				List<Participant> shuffledParticipantsForPercentage = null;
+				List<Participant> shuffledParticipants = null;
 
 				foreach(DanceInRound dance in dances)
 				{
 					List<List<Participant>> heats = new List<List<Participant>>();
 					result.Add(dance.Dance.ShortName, heats);
-					int percentage = random.Next(5, 15);
-					for(int i = 0;i < percentage;i++)
+					int shuffleCount = random.Next(5, 15);
+					for(int i = 0;i < shuffleCount;i++)
 					{
-						shuffledParticipantsForPercentage = Shuffle(participants.ToList(), random).ToList();
+						shuffledParticipants = Shuffle(participants.ToList(), random).ToList();
 					}
 
 					int usedParticipantsCount = 0;
@@ -50,7 +50,7 @@ namespace General.Drawing
 
 					if(dance.IsSolo)
 					{
-						foreach(var participant in shuffledParticipantsForPercentage)
+						foreach(var participant in shuffledParticipants)
 						{
 							List<Participant> soloHeat = new List<Participant>() { participant };
 							heats.Add(soloHeat);
@@ -61,18 +61,18 @@ namespace General.Drawing
 						for(int j = 0;j < heatLength;j++)
 						{
 							List<Participant> heat = new List<Participant>();
-							int particiapntsCount = j < restParticipants ? participantsPerHeat : participantsPerHeat - 1;
+							int participantsCount = j < restParticipants ? participantsPerHeat : participantsPerHeat - 1;
 							//fill the first heat with participants not in the last heat, to avoid dancing with the same person again
 							if(j == 0 && lastHeat != null)
 							{
 								int count = 0;
-								while(heat.Count < particiapntsCount)
+								while(heat.Count < participantsCount)
 								{
-									Participant participant = shuffledParticipantsForPercentage[count];
+									Participant participant = shuffledParticipants[count];
 									if(lastHeat.All(p => p.Number != participant.Number))
 									{
 										heat.Add(participant);
-										shuffledParticipantsForPercentage.Remove(participant);
+										shuffledParticipants.Remove(participant);
 									}
 									else
 										count++;
@@ -80,7 +80,7 @@ namespace General.Drawing
 							}
 							else
 							{
-								heat.AddRange(shuffledParticipantsForPercentage.GetRange(usedParticipantsCount, particiapntsCount));
+								heat.AddRange(shuffledParticipants.GetRange(usedParticipantsCount, participantsCount));
 								usedParticipantsCount += j < restParticipants ? participantsPerHeat : participantsPerHeat - 1;
 							}
 
