@@ -22,7 +22,7 @@ namespace Helpers.Checksum
                 case DataModel.MarkingTypes.Marking:
                     return CalculateChecksumMarking(round, judge);
                 case DataModel.MarkingTypes.Skating:
-                    return CalculatChecksumSkating(round, judge);
+                    return CalculateChecksumSkating(round, judge);
                 case DataModel.MarkingTypes.Js2:
                     return CalculateChecksumJs2(round, judge);
                 default:
@@ -33,19 +33,19 @@ namespace Helpers.Checksum
         private static string CalculateChecksumJs2(Round round, Official official)
         {
             // The judge's four component marks (MarkA to MarkD) of each couple, per dance.
-            var dances = round.Markings.Where(m => m.Judge.Id == official.Id)
+            var markingsByDance = round.Markings.Where(m => m.Judge.Id == official.Id)
                 .GroupBy(g => new { g.Dance.Id }).ToList();
 
-            var danceInRound = round.Markings.GroupBy(m => m.Dance)
+            var dances = round.Markings.GroupBy(m => m.Dance)
                 .Select(d => d.Key)
                 .OrderBy(d => d.DanceName)
                 .ToList();
 
             List<byte> buffer = new List<byte>();
 
-            foreach (var dance in danceInRound)
+            foreach (var dance in dances)
             {
-                var danceMarkings = dances.FirstOrDefault(m => m.Key.Id == dance.Id);
+                var danceMarkings = markingsByDance.FirstOrDefault(m => m.Key.Id == dance.Id);
 
                 if (danceMarkings != null)
                 {
@@ -60,25 +60,25 @@ namespace Helpers.Checksum
             return CalculateChecksumHash(buffer).ToString();
         }
 
-        private static string CalculatChecksumSkating(Round round, Official judge)
+        private static string CalculateChecksumSkating(Round round, Official judge)
         {
             // Only this judge's marks, grouped per dance so each dance contributes its own hash.
-            var dances = round.Markings.Where(m => m.Judge.Id == judge.Id)
+            var markingsByDance = round.Markings.Where(m => m.Judge.Id == judge.Id)
                                                                                     .GroupBy(g => new { g.Dance.Id })
                                                                                     .ToList();
 
             // Dances are taken from all judges' marks and sorted by name, so the hash order is
             // fixed no matter how the marks are stored.
-            var danceInRound = round.Markings.GroupBy(m => m.Dance)
+            var dances = round.Markings.GroupBy(m => m.Dance)
                                                                    .Select(d => d.Key)
                                                                    .OrderBy(d => d.DanceName)
                                                                    .ToList();
 
             List<byte> buffer = new List<byte>();
 
-            foreach (var dance in danceInRound)
+            foreach (var dance in dances)
             {
-                var danceMarkings = dances.FirstOrDefault(m => m.Key.Id == dance.Id);
+                var danceMarkings = markingsByDance.FirstOrDefault(m => m.Key.Id == dance.Id);
 
                 // A dance this judge left unmarked adds nothing to the buffer instead of a hash of
                 // an empty string.
@@ -102,19 +102,19 @@ namespace Helpers.Checksum
         {
             // Only marks equal to 1 count here, so the checksum covers which couples this judge
             // called back.
-            var dances = round.Markings.Where(m => m.Mark == 1 && m.Judge.Id == judge.Id)
+            var markingsByDance = round.Markings.Where(m => m.Mark == 1 && m.Judge.Id == judge.Id)
                 .GroupBy(g => new { g.Dance.Id}).ToList();
 
-            var danceInRound = round.Markings.GroupBy(m => m.Dance)
+            var dances = round.Markings.GroupBy(m => m.Dance)
                 .Select(d => d.Key)
                 .OrderBy(d => d.DanceName)
                 .ToList();
 
             List<byte> buffer = new List<byte>();
 
-            foreach (var dance in danceInRound)
+            foreach (var dance in dances)
             {
-                var danceMarkings = dances.FirstOrDefault(m => m.Key.Id == dance.Id);
+                var danceMarkings = markingsByDance.FirstOrDefault(m => m.Key.Id == dance.Id);
 
                 if(danceMarkings != null)
                 {
@@ -142,7 +142,7 @@ namespace Helpers.Checksum
         }
 
         /// <summary>
-        /// Caluclates the checksum number from a buffer of bytes
+        /// Calculates the checksum number from a buffer of bytes
         /// </summary>
         /// <param name="buffer">Buffer as byte array</param>
         /// <returns>Checksum as int</returns>
@@ -153,9 +153,7 @@ namespace Helpers.Checksum
                 var hash = sha1.ComputeHash(buffer.ToArray());
 
                 // ((byte19 & 0xff) | (byte18 & 0xff) << 8) mod 10000
-                var result = (hash[19] & 0xff | (hash[18] & 0xff) << 8) % 10000;
-
-                return result;
+                return (hash[19] & 0xff | (hash[18] & 0xff) << 8) % 10000;
             }
         }
     }
