@@ -96,37 +96,37 @@ namespace Helpers.Calculation
         private static IEnumerable<Qualified> CalculatePlacesLatviaInternal(IEnumerable<Qualified> qualifieds)
         {
             var numberOfDancesInRound = qualifieds.First().Round.DancesInRound.Count;
-            var tmpQualifieds = qualifieds
+            var qualifiedList = qualifieds
                 .ToList();
 
             // The bands are 38.5 and 35.5 points per dance (77 and 71 for 2 dances, 154 and 142 for
             // 4, 231 and 213 for 6). A fractional value between two bands, such as 70.5 with 2
             // dances, takes the lower band.
-            IEnumerable<Qualified> firsts = tmpQualifieds.Where(q => q.Points >= 38.5 * numberOfDancesInRound);
-            IEnumerable<Qualified> seconds = tmpQualifieds.Where(q => q.Points >= 35.5 * numberOfDancesInRound && q.Points < 38.5 * numberOfDancesInRound);
-            IEnumerable<Qualified> thirds = tmpQualifieds.Where(q => q.Points < 35.5 * numberOfDancesInRound);
+            IEnumerable<Qualified> firsts = qualifiedList.Where(q => q.Points >= 38.5 * numberOfDancesInRound);
+            IEnumerable<Qualified> seconds = qualifiedList.Where(q => q.Points >= 35.5 * numberOfDancesInRound && q.Points < 38.5 * numberOfDancesInRound);
+            IEnumerable<Qualified> thirds = qualifiedList.Where(q => q.Points < 35.5 * numberOfDancesInRound);
 
-            foreach (var place in firsts)
+            foreach (var qualified in firsts)
             {
-                place.PlaceFrom = 1;
-                place.PlaceTo = 1;
+                qualified.PlaceFrom = 1;
+                qualified.PlaceTo = 1;
             }
 
-            foreach (var place in seconds)
+            foreach (var qualified in seconds)
             {
-                place.PlaceFrom = 2;
-                place.PlaceTo = 2;
+                qualified.PlaceFrom = 2;
+                qualified.PlaceTo = 2;
             }
 
-            foreach (var place in thirds)
+            foreach (var qualified in thirds)
             {
-                place.PlaceFrom = 3;
-                place.PlaceTo = 3;
+                qualified.PlaceFrom = 3;
+                qualified.PlaceTo = 3;
             }
 
             // Sorted by place and then by couple number, so couples sharing a band are listed in
             // number order.
-            return tmpQualifieds.OrderBy(q => q.PlaceFrom)
+            return qualifiedList.OrderBy(q => q.PlaceFrom)
                 .ThenBy(q => q.Participant.Number);
         }
     }

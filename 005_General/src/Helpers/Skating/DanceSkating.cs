@@ -40,15 +40,15 @@ namespace Helpers.Skating
 				c.DoCalculations();
 			});
 
-			int qualified = judges.Count() / 2 + 1;
+			int majority = judges.Count() / 2 + 1;
 
-			SkatingHelper.CalculateSkating(qualified, 1, participants.Count(), CoupleResults.Cast<SkatingModelBase>().ToList(), true, false, false);
+			SkatingHelper.CalculateSkating(majority, 1, participants.Count(), CoupleResults.Cast<SkatingModelBase>().ToList(), true, false, false);
 
 			foreach(CoupleResultFinal final in CoupleResults)
 			{
 				for(int i = 0;i < final.NumberPlaces.Count;i++)
 				{
-					if(final.NumberPlaces[i] < qualified)
+					if(final.NumberPlaces[i] < majority)
 					{
 						final.NumberPlaces[i] = 0;
 						final.CalculationUsed[i] = false;
@@ -94,12 +94,12 @@ namespace Helpers.Skating
 				return;
 			}
 
-			var useData = context.Markings.Where(m => m.Round.Id == round.Id).ToList();
+			var roundMarkings = context.Markings.Where(m => m.Round.Id == round.Id).ToList();
 
 			List<Marking> markings = new List<Marking>();
 			foreach(var judge in judges)
 			{
-				var marking = useData.FirstOrDefault(m => m.Dance.Id == dance.Id && m.Judge.Id == judge.Id && m.Participant.Id == participant.Id && m.Round.Id == round.Id);
+				var marking = roundMarkings.FirstOrDefault(m => m.Dance.Id == dance.Id && m.Judge.Id == judge.Id && m.Participant.Id == participant.Id && m.Round.Id == round.Id);
 				if(marking == null)
 				{
 					marking = new Marking(participant, round, dance, judge) { Mark = 0 };

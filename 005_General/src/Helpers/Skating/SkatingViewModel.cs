@@ -134,10 +134,10 @@ namespace Helpers.Skating
             // Sums are grouped in ascending order, so a lower sum gets the better place. A group
             // of one takes the next place outright; for example, sums 4, 6, 6, 9 give 1, then a
             // tie for 2–3, then 4.
-            var orderedByMostPlaces = Rule9ViewModels.OrderBy(r => r.Sum).GroupBy(r => r.Sum);
+            var groupsBySum = Rule9ViewModels.OrderBy(r => r.Sum).GroupBy(r => r.Sum);
             placeToGive = 1;
             
-            foreach (var group in orderedByMostPlaces)
+            foreach (var group in groupsBySum)
             {
                 if (group.Count() == 1)
                 {
@@ -182,16 +182,16 @@ namespace Helpers.Skating
                     // Still-tied couples are ordered by their count of places at or better than
                     // the current place, then by the sum of those places. Only the group with the
                     // highest count and lowest sum goes on to Rule11 in this pass.
-                    var candidatess = candidates.Where(c => c.IsResolved == false).OrderByDescending(o => o.NumberPlaces[placeToGive - 1]).ThenBy(o => o.Sums[placeToGive - 1]).GroupBy(r => new { Count = r.NumberPlaces[placeToGive - 1], Sum = r.Sums[placeToGive - 1] });
-                    placeToGive = HandleRule11(candidatess.First().ToList(), rule11Candidates);
+                    var tiedGroups = candidates.Where(c => c.IsResolved == false).OrderByDescending(o => o.NumberPlaces[placeToGive - 1]).ThenBy(o => o.Sums[placeToGive - 1]).GroupBy(r => new { Count = r.NumberPlaces[placeToGive - 1], Sum = r.Sums[placeToGive - 1] });
+                    placeToGive = HandleRule11(tiedGroups.First().ToList(), rule11Candidates);
                     rule11Candidates.Where(c => c.IsResolved).ToList().ForEach(c =>
                     {
-                        var res = candidatesNotYetResolved.First(ca => ca.Participant.Number == c.Participant.Number);
-                        res.IsResolvedRule11 = true;
+                        var placedCandidate = candidatesNotYetResolved.First(ca => ca.Participant.Number == c.Participant.Number);
+                        placedCandidate.IsResolvedRule11 = true;
                         // A couple placed by Rule11 has its sums and counts reset from the new
                         // place onward, and it is excluded from the next Rule10 pass by the filter
                         // below.
-                        SkatingHelper.ResetSkatingSumsAndPlaces(placeToGive, Participants.Count, res);
+                        SkatingHelper.ResetSkatingSumsAndPlaces(placeToGive, Participants.Count, placedCandidate);
                     });
                 }
 
@@ -279,10 +279,10 @@ namespace Helpers.Skating
 
                 // Counts and sums are filled only from placeToGive onward. Better places have
                 // already been given and are never looked at.
-                for (int plc = placeToGive; plc <= Participants.Count; plc ++)
+                for (int place = placeToGive; place <= Participants.Count; place ++)
                 {
-                    coupleResult.NumberPlaces[plc - 1] = coupleResult.Marks.Count(m => m <= plc);
-                    coupleResult.Sums[plc - 1] = coupleResult.Marks.Where(m => m <= plc).Sum(m => m);
+                    coupleResult.NumberPlaces[place - 1] = coupleResult.Marks.Count(m => m <= place);
+                    coupleResult.Sums[place - 1] = coupleResult.Marks.Where(m => m <= place).Sum(m => m);
                 }
             }
 
