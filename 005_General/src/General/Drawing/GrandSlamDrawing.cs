@@ -29,7 +29,7 @@ namespace General.Drawing
 				i++;
 			}
 
-			Dictionary<string, List<List<Participant>>> result = danceArray.ToDictionary(dance => dance.Dance.ShortName,
+			return danceArray.ToDictionary(dance => dance.Dance.ShortName,
 				dance =>
 				{
 					if(solos.Any(d => d.Dance.ShortName == dance.Dance.ShortName))
@@ -39,8 +39,6 @@ namespace General.Drawing
 					return Create(couples, 1, dance);
 				}
 			);
-
-			return result;
 		}
 
 		private List<List<Participant>> Create(List<Participant> couples, int heats, DanceInRound dance)
