@@ -146,7 +146,7 @@ namespace NancyServer.Modules
 			var droppedOut = round.Qualifieds.Where(q => q.QualifiedNextRound == false).OrderBy(q => q.PlaceFrom).ToList();
 			// Clearing the source list too makes the page count zero, so the carousel moves
 			// straight to the next round.
-			if(currentRound.RoundType.Id == 2) // If do not show
+			if(currentRound.RoundType.Id == (int)RoundTypes.Redance) // If do not show
 			{
 				DroppedOut = new List<Qualified>(); // Empty
 				droppedOut.Clear();

@@ -66,7 +66,7 @@ namespace NancyServer.ViewModels
                 Competition = competition,
                 RunningCompetitions = GetRunningCompetitions(context),
                 Judges = competition.GetJudges().OrderBy(j => j.Sign),
-                Officials = competition.Officials.Where(o => o.Role.Id != 1).OrderBy(o => o.Official.Sign).ToList()
+                Officials = competition.Officials.Where(o => o.Role.Id != (int)BuiltInRoleType.Judge).OrderBy(o => o.Official.Sign).ToList()
             };
         }
 
