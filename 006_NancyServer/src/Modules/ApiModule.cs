@@ -20,28 +20,28 @@ namespace NancyServer.Modules
         {
             Get["/AgeGroups"] = _ =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
-                return GetJsonReponse(m_db.AgeGroups.ToList().Select(h => new DataModel.JsonModels.JsonAgeGroup(h)).ToArray());
+                ScrutinusContext context = new ScrutinusContext();
+                return GetJsonResponse(context.AgeGroups.ToList().Select(h => new DataModel.JsonModels.JsonAgeGroup(h)).ToArray());
             };
 
             Get["/Sections"] = _ =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
-                return GetJsonReponse(m_db.Sections.ToList().Select(s => new DataModel.JsonModels.JsonSection(s)).ToArray());
+                ScrutinusContext context = new ScrutinusContext();
+                return GetJsonResponse(context.Sections.ToList().Select(s => new DataModel.JsonModels.JsonSection(s)).ToArray());
             };
 
             Get["/Startbuch"] = _ =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
-                return GetJsonReponse(m_db.Startbuecher.ToList().Select(s => new DataModel.JsonModels.JsonStartbuch(s)).ToArray());
+                ScrutinusContext context = new ScrutinusContext();
+                return GetJsonResponse(context.Startbuecher.ToList().Select(s => new DataModel.JsonModels.JsonStartbuch(s)).ToArray());
             };
 
             Get["/Startbuch/{id:int}"] = request =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
+                ScrutinusContext context = new ScrutinusContext();
 
                 int coupleId = request.id;
-                return m_db.Startbuecher.Where(s => s.Couple.Id == coupleId).ToList().Select(s => new DataModel.JsonModels.JsonStartbuch(s)).ToArray();
+                return context.Startbuecher.Where(s => s.Couple.Id == coupleId).ToList().Select(s => new DataModel.JsonModels.JsonStartbuch(s)).ToArray();
             };
 
             // Sets a start book's points, placings and class as the check-in does on its database: a new
@@ -65,60 +65,60 @@ namespace NancyServer.Modules
 
             Get["/Classes"] = _ =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
-                return GetJsonReponse(m_db.Classes.ToList().Select(h => new DataModel.JsonModels.JsonClass(h)).ToArray());
+                ScrutinusContext context = new ScrutinusContext();
+                return GetJsonResponse(context.Classes.ToList().Select(h => new DataModel.JsonModels.JsonClass(h)).ToArray());
             };
 
             Get["/Couples"] = _ =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
-                return GetJsonReponse(m_db.Couples.ToList().Select(h => new DataModel.JsonModels.JsonCouple(h)).ToArray());
+                ScrutinusContext context = new ScrutinusContext();
+                return GetJsonResponse(context.Couples.ToList().Select(h => new DataModel.JsonModels.JsonCouple(h)).ToArray());
             };
 
             Post["/Couples"] = _ =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
-                Couple couple = m_db.Couples.Add(new Couple());
-                m_db.SaveChanges();
-                return GetJsonReponse(new DataModel.JsonModels.JsonCouple(couple));
+                ScrutinusContext context = new ScrutinusContext();
+                Couple couple = context.Couples.Add(new Couple());
+                context.SaveChanges();
+                return GetJsonResponse(new DataModel.JsonModels.JsonCouple(couple));
             };
 
             Get["/Competitions"] = request =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
+                ScrutinusContext context = new ScrutinusContext();
 
-                return GetJsonReponse(m_db.Competitions.ToList().Select(c => new DataModel.JsonModels.JsonCompetition(c)).ToArray());
+                return GetJsonResponse(context.Competitions.ToList().Select(c => new DataModel.JsonModels.JsonCompetition(c)).ToArray());
             };
 
 
             Get["/Participants/{id:int}"] = request =>
             {
-                ScrutinusContext m_db = new ScrutinusContext();
+                ScrutinusContext context = new ScrutinusContext();
 
                 int competitionId = request.id;
-                return GetJsonReponse(m_db.Participants.Where(p => p.Competition.Id == competitionId).ToList().Select(p => new DataModel.JsonModels.JsonParticipant(p)));
+                return GetJsonResponse(context.Participants.Where(p => p.Competition.Id == competitionId).ToList().Select(p => new DataModel.JsonModels.JsonParticipant(p)));
             };
 
             Post["/Participants"] = request =>
             {
                 var model = this.Bind<DataModel.JsonModels.JsonParticipant>();
 
-                ScrutinusContext m_db = new ScrutinusContext();
-                Participant p = m_db.Participants.Add(model.GetParticipants(m_db.Classes, m_db.AgeGroups, m_db.Competitions, m_db.Couples));
-                m_db.SaveChanges();
-                return GetJsonReponse(new DataModel.JsonModels.JsonParticipant(p));
+                ScrutinusContext context = new ScrutinusContext();
+                Participant participant = context.Participants.Add(model.GetParticipants(context.Classes, context.AgeGroups, context.Competitions, context.Couples));
+                context.SaveChanges();
+                return GetJsonResponse(new DataModel.JsonModels.JsonParticipant(participant));
             };
 
             Post["/ParticipantState/"] = request =>
             {
                 var model = this.Bind<DataModel.JsonModels.ParticipantStateUpdate>();
 
-                ScrutinusContext m_db = new ScrutinusContext();
-                Participant p = m_db.Participants.SingleOrDefault(p_ => p_.Id == model.ParticipantId);
-                if (p != null)
+                ScrutinusContext context = new ScrutinusContext();
+                Participant participant = context.Participants.SingleOrDefault(p => p.Id == model.ParticipantId);
+                if (participant != null)
                 {
-                    p.State = model.State;
-                    m_db.SaveChanges();
+                    participant.State = model.State;
+                    context.SaveChanges();
                     return new Response() { StatusCode = HttpStatusCode.OK };
                 }
                 else
@@ -126,7 +126,7 @@ namespace NancyServer.Modules
             };
         }
 
-        public Response GetJsonReponse(object obj)
+        public Response GetJsonResponse(object obj)
         {
             String jsonString = JsonHelper.SerializeObject(obj, null);
             byte[] jsonBytes = Encoding.UTF8.GetBytes(jsonString);
