@@ -12,9 +12,9 @@ namespace NancyServer.Modules
     {
         public EjudgeModule()
         {
-            Get["/GetData/{Pin}"] = _ =>
+            Get["/GetData/{Pin}"] = parameters =>
             {
-                string pin = _.Pin.ToString();
+                string pin = parameters.Pin.ToString();
                 var device = Request.Query["device"];
                 using (var db = new ScrutinusContext())
                 {
@@ -50,18 +50,18 @@ namespace NancyServer.Modules
                     db.SaveChanges();
 
                     // Send the container data back:
-                    string s = ScrutinusCommunicationHandler.GetDataForJudge(round, eJudgeData).Replace('|', '-');
+                    string judgeData = ScrutinusCommunicationHandler.GetDataForJudge(round, eJudgeData).Replace('|', '-');
 
                     // Send the marks for this judge
-                    string s2 = ScrutinusCommunicationHandler.GetMarksForJudge(round, judge);
+                    string judgeMarks = ScrutinusCommunicationHandler.GetMarksForJudge(round, judge);
                     Messenger.Default.Send(new JudgeLogonMessage {Sender = device, DeviceId = device, Judge = judge, Round = round});
-                    return round.EjudgeName + "|" + s + "|" + s2;
+                    return round.EjudgeName + "|" + judgeData + "|" + judgeMarks;
                 }
             };
 
-            Get["/SetDevice/{PIN}"] = _ =>
+            Get["/SetDevice/{PIN}"] = parameters =>
             {
-                string pin = _.Pin.ToString();
+                string pin = parameters.Pin.ToString();
                 var device = Request.Query["device"];
                 int roundId = int.Parse((string)Request.Query["roundid"]);
 
@@ -83,12 +83,12 @@ namespace NancyServer.Modules
                     db.SaveChanges();
 
                     // Send the container data back:
-                    string s = ScrutinusCommunicationHandler.GetDataForJudge(round, eJudgeData).Replace('|', '-');
+                    string judgeData = ScrutinusCommunicationHandler.GetDataForJudge(round, eJudgeData).Replace('|', '-');
 
                     // Send the marks for this judge
-                    string s2 = ScrutinusCommunicationHandler.GetMarksForJudge(round, judge);
+                    string judgeMarks = ScrutinusCommunicationHandler.GetMarksForJudge(round, judge);
                     Messenger.Default.Send(new JudgeLogonMessage { Sender = device, DeviceId = device, Judge = judge, Round = round });
-                    return round.EjudgeName + "|" + s + "|" + s2;
+                    return round.EjudgeName + "|" + judgeData + "|" + judgeMarks;
                 }
             };
 

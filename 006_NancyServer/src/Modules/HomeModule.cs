@@ -17,22 +17,22 @@ namespace NancyServer.Modules
 			Get["/ScoreBoard/PricePresentation/"] = request =>
 				{
 					var parameters = this.Bind<PricePresentationModel>();
-					var r = new ScrutinusContext().Rounds.FirstOrDefault(q => q.Competition.Id == parameters.CompetitionId && q.RoundType.IsFinal);
-					var res = new PricePresentationViewModel();
-					if(r != null)
+					var finalRound = new ScrutinusContext().Rounds.FirstOrDefault(q => q.Competition.Id == parameters.CompetitionId && q.RoundType.IsFinal);
+					var viewModel = new PricePresentationViewModel();
+					if(finalRound != null)
 					{
 						// Only couples whose PlaceFrom is below UpToPlace are shown, ordered by
 						// final place.
-						res.Participants =
-							r.Qualifieds.Where(q => (q.PlaceFrom < parameters.UpToPlace)).OrderBy(q => q.PlaceFrom)
+						viewModel.Participants =
+							finalRound.Qualifieds.Where(q => (q.PlaceFrom < parameters.UpToPlace)).OrderBy(q => q.PlaceFrom)
 								.Select(q => q.Participant);
 					}
 					else
 					{
-						res.Participants = new List<Participant>();
+						viewModel.Participants = new List<Participant>();
 					}
-					res.FinalRound = r;
-					return View["PricePresentation", res];
+					viewModel.FinalRound = finalRound;
+					return View["PricePresentation", viewModel];
 				};
 			// Shows one heat of one dance and computes the next heat, dance or round to show.
 			Get["/ScoreBoard/Drawing"] = request =>

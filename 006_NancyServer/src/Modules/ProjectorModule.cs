@@ -37,12 +37,12 @@ namespace NancyServer.Modules
 
         private object GetRoundView(dynamic parameters)
         {
-            var rId = (int)parameters.roundId;
+            var roundId = (int)parameters.roundId;
             // A new context is created for every request and passed to the factory, so no context
             // is shared between requests.
             var context = new ScrutinusContext();
 
-            var vm = PresentationViewModelFactory.GetRoundViewModel(context, rId);
+            var vm = PresentationViewModelFactory.GetRoundViewModel(context, roundId);
 
             return View["Round", vm];
         }
@@ -59,35 +59,35 @@ namespace NancyServer.Modules
         public object GetHeatView(dynamic parameters)
         {
             var context = new ScrutinusContext();
-            var rId = (int)parameters.roundId;
+            var roundId = (int)parameters.roundId;
             // danceId and heatIndex come from the query string, not the route; the casts to int
             // fail when either is missing or not numeric.
             var danceId = (int)Request.Query["danceId"];
             var heatIndex = (int)Request.Query["heatIndex"];
 
-            var vm = PresentationViewModelFactory.GetHeatViewModel(context, rId, danceId, heatIndex);
+            var vm = PresentationViewModelFactory.GetHeatViewModel(context, roundId, danceId, heatIndex);
             return View["Heats", vm];
         }
 
         public object GetQualifiedCouplesView(dynamic parameters)
         {
             var context = new ScrutinusContext();
-            var rId = (int)parameters.roundId;
+            var roundId = (int)parameters.roundId;
             // The skip count is required in the query string, so a request without it fails on
             // this cast.
             var skip = (int) Request.Query["skip"];
 
-            var vm = PresentationViewModelFactory.GetQualifiedViewModel(context, rId, skip);
+            var vm = PresentationViewModelFactory.GetQualifiedViewModel(context, roundId, skip);
             return View["Qualified", vm];
         }
 
         public object GetPricePresentationView(dynamic parameters)
         {
             var context = new ScrutinusContext();
-            var cId = (int)parameters.competitionId;
+            var competitionId = (int)parameters.competitionId;
             var place = (int) Request.Query["place"];
 
-            var vm = PresentationViewModelFactory.GetPricePresentationViewModel(context, cId, place);
+            var vm = PresentationViewModelFactory.GetPricePresentationViewModel(context, competitionId, place);
             return View["PricePresentation", vm];
         }
     }

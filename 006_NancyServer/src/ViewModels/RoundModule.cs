@@ -32,108 +32,108 @@ namespace NancyServer.ViewModels
             Get["/Round/{id:int}"] = parameter =>
                                          {
                                              SetLanguage();
-                                             var d = new ScrutinusContext();
+                                             var context = new ScrutinusContext();
                                              int id = parameter.id;
                                              // Single throws when no competition has this id, so
                                              // an unknown id fails the request rather than
                                              // redirecting.
-                                             var compet = d.Competitions.Single(c => c.Id == id);
+                                             var competition = context.Competitions.Single(c => c.Id == id);
                                              // A competition with no running round has nothing to
                                              // show here, so the visitor is sent to the list of
                                              // its rounds instead.
-                                             if (compet.CurrentRound == null)
+                                             if (competition.CurrentRound == null)
                                              {
-                                                 return this.Response.AsRedirect("/Rounds/" + compet.Id.ToString());
+                                                 return this.Response.AsRedirect("/Rounds/" + competition.Id.ToString());
                                              }
                                              var vModel = new RoundViewModel
                                                               {
-                                                                  Round = compet.CurrentRound
+                                                                  Round = competition.CurrentRound
                                                               };
                                              return View["Index", vModel];
                                          };
 
-            Get["/Round/Officials/{id:int}"] = competitionId =>
+            Get["/Round/Officials/{id:int}"] = parameters =>
             {
                 SetLanguage();
-                var d = new ScrutinusContext();
-                int id = competitionId.id;
+                var context = new ScrutinusContext();
+                int id = parameters.id;
                 // SingleOrDefault yields null for an unknown id, so the Officials view is handed a
                 // null Competition and has to cope with it.
-                var compet = d.Competitions.SingleOrDefault(c => c.Id == id);
+                var competition = context.Competitions.SingleOrDefault(c => c.Id == id);
                 var vModel = new CompetitionViewModel
                                  {
-                                     Competition = compet,
-                                     RunningCompetitions = ViewModelFactory.GetRunningCompetitions(d)
+                                     Competition = competition,
+                                     RunningCompetitions = ViewModelFactory.GetRunningCompetitions(context)
                                  };
                 return View["Officials", vModel];
             };
-            Get["/Round/Qualified/{id:int}"] = roundId =>
+            Get["/Round/Qualified/{id:int}"] = parameters =>
             {
                 SetLanguage();
-                var d = new ScrutinusContext();
-                int id = roundId.id;
-                var round = d.Rounds.Single(r => r.Id == id);
+                var context = new ScrutinusContext();
+                int id = parameters.id;
+                var round = context.Rounds.Single(r => r.Id == id);
                 // Couples are listed by start number, not by the order in which they qualified.
                 var participants = round.Qualifieds.Select(q => q.Participant).OrderBy(p => p.Number).ToList();
-                var vModel = new QualifiedViewModel { Round = round, Participants = participants, RunningCompetitions = ViewModelFactory.GetRunningCompetitions(d) };
+                var vModel = new QualifiedViewModel { Round = round, Participants = participants, RunningCompetitions = ViewModelFactory.GetRunningCompetitions(context) };
                 return View["Qualified", vModel];
             };
 
-            Get["/Rounds/{id:int}"] = competitionId =>
+            Get["/Rounds/{id:int}"] = parameters =>
             {
                 SetLanguage();
-                var d = new ScrutinusContext();
-                int id = competitionId.id;
+                var context = new ScrutinusContext();
+                int id = parameters.id;
 
-                var competition = d.Competitions.Single(c => c.Id == id);
+                var competition = context.Competitions.Single(c => c.Id == id);
                 // Rounds are ordered by their number so that they appear in sequence.
                 var rounds = competition.Rounds.OrderBy(r => r.Number).ToList();
                 var vModel = new AllRoundsViewModel { Competition = competition, Rounds = rounds };
                 return View["Rounds", vModel];
             };
 
-            Get["/Round/Drawing/{id:int}"] = roundId =>
+            Get["/Round/Drawing/{id:int}"] = parameters =>
             {
                 SetLanguage();
-                var d = new ScrutinusContext();
-                int id = roundId.id;
+                var context = new ScrutinusContext();
+                int id = parameters.id;
                 // Single fails early on an unknown round id, before the heats are loaded for it.
-                var round = d.Rounds.Single(r => r.Id == id);
+                var round = context.Rounds.Single(r => r.Id == id);
                 // The heats are read through the same context as the round, so both come from one
                 // view of the data.
-                var heats = HeatsHelper.GetHeats(d, roundId.id);
+                var heats = HeatsHelper.GetHeats(context, parameters.id);
                 return View["Drawing",
                     new DrawingViewModel
                     {
                         Round = round,
                         Heats = heats,
-                        RunningCompetitions = ViewModelFactory.GetRunningCompetitions(d)
+                        RunningCompetitions = ViewModelFactory.GetRunningCompetitions(context)
                     }];
             };
             // Same model as the plain drawing; only the view differs, and it also shows the
             // couples' names.
-            Get["/Round/DrawingWithNames/{id:int}"] = roundId =>
+            Get["/Round/DrawingWithNames/{id:int}"] = parameters =>
             {
                 SetLanguage();
-                int id = roundId.id;
-                var d = new ScrutinusContext();
-                var round = d.Rounds.Single(r => r.Id == id);
-                var heats = HeatsHelper.GetHeats(d, roundId.id);
+                int id = parameters.id;
+                var context = new ScrutinusContext();
+                var round = context.Rounds.Single(r => r.Id == id);
+                var heats = HeatsHelper.GetHeats(context, parameters.id);
                 return View["DrawingWithNames",
                     new DrawingViewModel
                     {
                         Round = round,
                         Heats = heats,
-                        RunningCompetitions = ViewModelFactory.GetRunningCompetitions(d)
+                        RunningCompetitions = ViewModelFactory.GetRunningCompetitions(context)
                     }];
             };
             // The id here is a competition id, not a round id; the factory builds the whole model
             // itself.
-            Get["/Round/FinalResult/{id:int}"] = competitionId =>
+            Get["/Round/FinalResult/{id:int}"] = parameters =>
             {
                 SetLanguage();
 
-                return View["FinalResult", ViewModelFactory.GetFinalResultViewModel(competitionId.id)];
+                return View["FinalResult", ViewModelFactory.GetFinalResultViewModel(parameters.id)];
             };
 
             Get["/Round/Results/{id:int}"] = request =>
