@@ -16,8 +16,7 @@ namespace NancyServer.ViewModels
         public static List<Competition> GetCompetitionsViewModel()
         {
             var context = new ScrutinusContext();
-            var competitions = context.Competitions.OrderBy(c => c.StartTime);
-            return competitions.ToList();
+            return context.Competitions.OrderBy(c => c.StartTime).ToList();
         }
 
         public static List<Competition> GetCompetitionsViewModel(IEnumerable<string> ids)
@@ -30,8 +29,8 @@ namespace NancyServer.ViewModels
             {
                 // int.Parse throws on a non-numeric id, and Single throws on an unknown one;
                 // output order follows the input ids, and duplicates are repeated.
-                int iId = int.Parse(id);
-                competitions.Add(context.Competitions.Single(c => c.Id == iId));
+                int competitionId = int.Parse(id);
+                competitions.Add(context.Competitions.Single(c => c.Id == competitionId));
             }
             return competitions;
         }
@@ -43,8 +42,7 @@ namespace NancyServer.ViewModels
             ScrutinusContext context = new ScrutinusContext();
             // The query is returned unexecuted and runs when enumerated, on a context that stays
             // open.
-            var participants = context.Participants.Where(p => p.Competition.Id == competitionId).OrderBy(p => p.Number);
-            return participants;
+            return context.Participants.Where(p => p.Competition.Id == competitionId).OrderBy(p => p.Number);
         }
 
         public static CompetitionViewModel GetCompetitionViewModel(int competitionId)
@@ -195,14 +193,12 @@ namespace NancyServer.ViewModels
                 }
                 tableRows.Add(tableRow);
             }
-            var model = new TotalMarkingTableViewModel
+            return new TotalMarkingTableViewModel
             {
                 ParticipantsMarkings = tableRows,
                 Competition = competition,
                 RunningCompetitions = GetRunningCompetitions(context)
             };
-
-            return model;
         }
 
         private static double GetSumPerDance(Round round, Dance dance, Participant participant, Official judge)
@@ -262,7 +258,7 @@ namespace NancyServer.ViewModels
 
         private static string GetMarkingString(Round round, Dance dance, Participant participant, Official judge)
         {
-            string txt = "";
+            string markingString = "";
             Marking marking;
             // DanceCount marks are stored once per judge and couple with no dance, so the dance
             // argument is ignored here.
@@ -273,21 +269,21 @@ namespace NancyServer.ViewModels
 
                 if (marking == null)
                 {
-                    txt += "-";
+                    markingString += "-";
                     
                 }
                 else
                 {
                     switch (round.MarksInputType)
                     {
-                        case MarkingTypes.Checkbox: txt += marking.Mark == 1 ? "X" : "-"; break;
-                        case MarkingTypes.DanceCount: txt += marking.Mark.ToString(); break;
-                        case MarkingTypes.CompactCount: txt += marking.Mark.ToString(); break;
-                        case MarkingTypes.CountOne: txt += " " + marking.Mark20.ToString("#0.00") + " "; break;
+                        case MarkingTypes.Checkbox: markingString += marking.Mark == 1 ? "X" : "-"; break;
+                        case MarkingTypes.DanceCount: markingString += marking.Mark.ToString(); break;
+                        case MarkingTypes.CompactCount: markingString += marking.Mark.ToString(); break;
+                        case MarkingTypes.CountOne: markingString += " " + marking.Mark20.ToString("#0.00") + " "; break;
                     }
                 }
 
-                return txt;
+                return markingString;
             }
 
             // Only markings tied to the dance count; a missing one shows as "-".
@@ -301,14 +297,14 @@ namespace NancyServer.ViewModels
             }
             switch (round.MarksInputType)
             {
-                case MarkingTypes.Checkbox: txt += marking.Mark == 1 ? "X" : "-"; break;
-                case MarkingTypes.CompactCount: txt += marking.Mark.ToString(); break;
-                case MarkingTypes.CountOne: txt += " " + marking.Mark20.ToString("#0.00") + " "; break;
+                case MarkingTypes.Checkbox: markingString += marking.Mark == 1 ? "X" : "-"; break;
+                case MarkingTypes.CompactCount: markingString += marking.Mark.ToString(); break;
+                case MarkingTypes.CountOne: markingString += " " + marking.Mark20.ToString("#0.00") + " "; break;
                 // CountDouble and DanceCount leave the cell empty.
                 case MarkingTypes.CountDouble: break;
                 case MarkingTypes.DanceCount: break;
             }
-            return txt;
+            return markingString;
         }
 
         /// <summary>

@@ -33,13 +33,11 @@ namespace NancyServer.ViewModels.Presentation
             // First throws when no round has this id, so an unknown id never reaches the view.
             Round round = context.Rounds.First(r => r.Id == roundId);
 
-            var model = new RoundViewModel
+            return new RoundViewModel
             {
                 Competition = round.Competition,
                 Round = round
             };
-
-            return model;
         }
 
         public static HeatViewModel GetHeatViewModel(ScrutinusContext context, int roundId, int danceId, int heatIndex)
@@ -48,18 +46,17 @@ namespace NancyServer.ViewModels.Presentation
 
             // Heats are found by the key's Id matching danceId; heatIndex is zero-based, and an
             // index past the last heat throws.
-            var dance = DataModel.ModelHelper.HeatsHelper
+            var danceHeats = DataModel.ModelHelper.HeatsHelper
                 .GetHeats(context, roundId)
                 .First(h => h.Key.Id == danceId);
 
-            var model = new HeatViewModel
+            return new HeatViewModel
             {
-                Dance = dance.Key.Dance,
-                Heat = dance.Value[heatIndex],
+                Dance = danceHeats.Key.Dance,
+                Heat = danceHeats.Value[heatIndex],
                 HeatNumber = heatIndex + 1,
                 Round = round
             };
-            return model;
         }        
 
         public static QualifiedCouplesViewModel GetQualifiedViewModel(ScrutinusContext context, int roundId, int skip)
@@ -67,12 +64,11 @@ namespace NancyServer.ViewModels.Presentation
             var round = context.Rounds.First(r => r.Id == roundId);
             var participants = round.Qualifieds.Select(p => p.Participant);
 
-            var model = new QualifiedCouplesViewModel
+            return new QualifiedCouplesViewModel
             {
                 Qualified = participants.OrderBy(p => p.Number).Skip(skip).Take(8).ToList(),
                 Round = round
             };
-            return model;
         }
 
 
@@ -86,13 +82,11 @@ namespace NancyServer.ViewModels.Presentation
                 return new PricePresentationViewModel();
             }
 
-            var model = new PricePresentationViewModel
+            return new PricePresentationViewModel
             {
                 FinalRound = finalRound,
-                Participants = finalRound.Qualifieds.Where(q => q.PlaceFrom > place).OrderBy(q => { return q.PlaceFrom; }).Select(q => q.Participant)
+                Participants = finalRound.Qualifieds.Where(q => q.PlaceFrom > place).OrderBy(q => q.PlaceFrom).Select(q => q.Participant)
             };
-
-            return model;
         }
     }
 }
