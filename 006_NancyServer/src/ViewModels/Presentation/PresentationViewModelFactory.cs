@@ -1,6 +1,5 @@
 using System.Linq;
 using DataModel.Models;
-using Helpers.Draws;
 
 
 namespace NancyServer.ViewModels.Presentation
