@@ -13,17 +13,3 @@ namespace General.Print
     {
     }
 }
-
-namespace Helpers.Draws
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace DataModel.Wrapper
-{
-    internal static class NamespaceMarker
-    {
-    }
-}

@@ -1,5 +1,4 @@
 using DataModel.Models;
-using DataModel.Wrapper;
 using System.Collections.Generic;
 using System.Linq;
 
