@@ -70,7 +70,7 @@ namespace General.WdsfApi
             int count = participants.Count;
             int progress = 0;
 
-            string roundName = getWdsfRoundName(round);
+            string roundName = GetWdsfRoundName(round);
 
             foreach (var qualified in round.Qualifieds)
             {
@@ -140,7 +140,7 @@ namespace General.WdsfApi
         private void UpdateScoreV2(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
             // Role 1 is the adjudicator role, as RegisterOfficial maps it.
-            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
+            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == (int)DataModel.BuiltInRoleType.Judge))
             {
                 foreach (var marking in _context.Markings.Where(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id))
                 {
@@ -175,7 +175,7 @@ namespace General.WdsfApi
         /// </summary>
         private void UpdateScoreV1(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
-            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
+            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == (int)DataModel.BuiltInRoleType.Judge))
             {
                 var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id);
                 if (marking == null)
@@ -203,7 +203,7 @@ namespace General.WdsfApi
         /// </summary>
         private void UpdateMarking(Wdsf.Api.Client.Models.Dance wdsfDance, DataModel.Models.Round round, DataModel.Models.DanceInRound danceRound, DataModel.Models.Participant participant)
         {
-            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == 1))
+            foreach (var judge in round.Competition.Officials.Where(o => o.Role.Id == (int)DataModel.BuiltInRoleType.Judge))
             {
                 var marking = _context.Markings.SingleOrDefault(m => m.Judge.Id == judge.Official.Id && m.Round.Id == round.Id && m.Participant.Id == participant.Id && m.Dance.Id == danceRound.Dance.Id);
 
@@ -223,7 +223,7 @@ namespace General.WdsfApi
         /// The checks run in order: round 1 is always "1", then a redance round is "R", then a
         /// final is "F".
         /// </summary>
-        private string getWdsfRoundName(DataModel.Models.Round round)
+        private string GetWdsfRoundName(DataModel.Models.Round round)
         {
             if (round.Number == 1)
                 return "1";
@@ -236,7 +236,7 @@ namespace General.WdsfApi
 
             // A redance round takes up a round number. With rounds 1, R (2) and 3, round 3 is sent
             // as "2"; rounds before the redance keep their number.
-            if (round.Competition.Rounds.Any(r => r.Number < round.Number && r.RoundType.Id == 2)) //if there is a redance round before this one
+            if (round.Competition.Rounds.Any(r => r.Number < round.Number && r.RoundType.Id == (int)DataModel.RoundTypes.Redance)) //if there is a redance round before this one
                 return (round.Number - 1).ToString();
             else
                 return round.Number.ToString();
@@ -247,7 +247,7 @@ namespace General.WdsfApi
         /// Only couples with an empty ExternalId are registered. The passed participant list is not
         /// consulted here.
         /// </summary>
-        private void CheckParticipantsRegistered(DataModel.Models.Round round, IList<ParticipantCouple> WdsfParticipants)
+        private void CheckParticipantsRegistered(DataModel.Models.Round round, IList<ParticipantCouple> wdsfParticipants)
         {
             int progress = 0;
             int count = round.Qualifieds.Count;
@@ -289,10 +289,10 @@ namespace General.WdsfApi
                 // Saved per couple so that Ids already assigned survive a later failure.
                 this._context.SaveChanges();
             }
-            catch (Exception _ex)
+            catch (Exception ex)
             {
                 // A failure is logged and the remaining couples are still processed.
-                this.Log(_ex.Message);
+                this.Log(ex.Message);
             }
         }
 
@@ -349,11 +349,11 @@ namespace General.WdsfApi
 
             };
             // Roles other than 1 and 2 are sent with no Task.
-            if (officialCompetition.Role.Id == 1)
+            if (officialCompetition.Role.Id == (int)DataModel.BuiltInRoleType.Judge)
             {
                 wdsfOfficial.Task = "Adjudicator";
             }
-            else if(officialCompetition.Role.Id ==2)
+            else if(officialCompetition.Role.Id == (int)DataModel.BuiltInRoleType.Chairman)
             {
                 wdsfOfficial.Task = "Chairman";
             }
@@ -369,11 +369,11 @@ namespace General.WdsfApi
                 // fails.
                 this._context.SaveChanges();
             }
-            catch (Exception _ex)
+            catch (Exception ex)
             {
                 // Failures only add to the log. Later results for this judge then fail where
                 // ExternalId is parsed.
-                this.Log(string.Format("Could not update Official {0}: {1}", officialCompetition.Official.NiceName, _ex.Message));
+                this.Log(string.Format("Could not update Official {0}: {1}", officialCompetition.Official.NiceName, ex.Message));
             }
         }
 
