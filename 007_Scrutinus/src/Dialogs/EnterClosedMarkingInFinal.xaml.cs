@@ -53,47 +53,47 @@ namespace Scrutinus.Dialogs
                 grid.ColumnDefinitions.Add(new ColumnDefinition() { Width =  new GridLength(1, GridUnitType.Auto) } );
             }
 
-            int j , k;
-            j = 1;
-            k = 0;
+            int column , row;
+            column = 1;
+            row = 0;
             // Column headers come from the first dance only, so every dance must hold the same
             // couples; with no dances First throws.
-            foreach (var group in viewModel.DanceSkating.First().CoupleResults.OrderBy(p => p.Participant.Number))
+            foreach (var coupleResult in viewModel.DanceSkating.First().CoupleResults.OrderBy(p => p.Participant.Number))
             {
-                var label = new Label { Content = group.Participant.Number };
+                var label = new Label { Content = coupleResult.Participant.Number };
                 grid.Children.Add(label);
-                Grid.SetColumn(label, j);
+                Grid.SetColumn(label, column);
                 Grid.SetRow(label, 0);
-                j++;
+                column++;
             }
 
-            int l = 0;
-            k = 1;
-            foreach (var round in viewModel.DanceSkating)
+            int tabIndex = 0;
+            row = 1;
+            foreach (var danceSkating in viewModel.DanceSkating)
             {
-                var label = new Label { Content = round.DanceInRound.Dance.ShortName };
+                var label = new Label { Content = danceSkating.DanceInRound.Dance.ShortName };
                 grid.Children.Add(label);
                 Grid.SetColumn(label, 0);
-                Grid.SetRow(label, k);
-                j = 1;
+                Grid.SetRow(label, row);
+                column = 1;
                 // Sorting by number here matches the header order, so each mark lands under its
                 // couple's number.
-                foreach (var groupEntry in round.CoupleResults.OrderBy(c => c.Participant.Number))
+                foreach (var coupleResult in danceSkating.CoupleResults.OrderBy(c => c.Participant.Number))
                 {
                     var textbox = CreateTextBox();
                     // TabIndex runs row by row across all dances, so the arrow keys can find
                     // neighbours by arithmetic: with 6 couples, the box below index 8 is index 14.
-                    textbox.TabIndex = l;
-                    l++;
+                    textbox.TabIndex = tabIndex;
+                    tabIndex++;
                     // Single throws if a couple has no mark, or more than one, for this judge.
-                    var mark = groupEntry.Marks.Single(m => m.Judge.Id == judgeId);
+                    var mark = coupleResult.Marks.Single(m => m.Judge.Id == judgeId);
                     textbox.DataContext = mark;
                     grid.Children.Add(textbox);
-                    Grid.SetColumn(textbox, j);
-                    Grid.SetRow(textbox, k);
-                    j++;
+                    Grid.SetColumn(textbox, column);
+                    Grid.SetRow(textbox, row);
+                    column++;
                 }
-                k++;
+                row++;
             }
         }
 
