@@ -60,34 +60,34 @@ namespace Scrutinus.Dialogs.DialogViewModels
             // starred first.
             var rankings = client.GetWorldRanking(section, agegroup, category, rankingDate).Where(r => r.Rank < 51).OrderBy(r => r.Rank);
 
-            int si = 0;
+            int starCount = 0;
 
             foreach (var r in rankings)
             {
                 // A participant matches only when both the man's and the woman's MIN equal the
                 // ranking entry.
-                var p = this.Competition.Participants.FirstOrDefault(pt => pt.Couple.MINMan == r.ManMin  && pt.Couple.MINWoman == r.WomanMin);
+                var participant = this.Competition.Participants.FirstOrDefault(pt => pt.Couple.MINMan == r.ManMin  && pt.Couple.MINWoman == r.WomanMin);
 
-                if(p != null)
+                if(participant != null)
                 {
-                    p.Star = 1;
+                    participant.Star = 1;
                     // The world rank is stored in OriginalPlacings.
-                    p.OriginalPlacings = r.Rank;
-                    si++;
+                    participant.OriginalPlacings = r.Rank;
+                    starCount++;
 
                     // Stops as soon as NumberOfStars couples are marked; if NumberOfStars is zero
                     // or below, this never matches and every ranked participant found is starred.
-                    if (si == this.NumberOfStars)
+                    if (starCount == this.NumberOfStars)
                     {
                         MainWindow.MainWindowHandle.CloseDialog();
-                        MainWindow.MainWindowHandle.ShowMessage(String.Format("Found {0} Star-Couples", si));
+                        MainWindow.MainWindowHandle.ShowMessage(String.Format("Found {0} Star-Couples", starCount));
                         return;
                     }
                 }
             }
 
             MainWindow.MainWindowHandle.CloseDialog();
-            MainWindow.MainWindowHandle.ShowMessage(String.Format("Found {0} Star-Couples", si));
+            MainWindow.MainWindowHandle.ShowMessage(String.Format("Found {0} Star-Couples", starCount));
         }
 
         private void Cancel()
