@@ -68,10 +68,10 @@ namespace Scrutinus.Dialogs.DialogViewModels
             NetworkAddresses.Add(localHostName);
 
             IPHostEntry ipEntry = Dns.GetHostEntry(localHostName);
-            IPAddress[] addr = ipEntry.AddressList;
+            IPAddress[] addresses = ipEntry.AddressList;
 
             // The server binds IPv4 addresses, 127.0.0.1 among them.
-            foreach (IPAddress ipAddress in addr.Where(a => a.AddressFamily == AddressFamily.InterNetwork).Append(IPAddress.Loopback).Distinct())
+            foreach (IPAddress ipAddress in addresses.Where(a => a.AddressFamily == AddressFamily.InterNetwork).Append(IPAddress.Loopback).Distinct())
             {
                 NetworkAddresses.Add(ipAddress.ToString());
             }
@@ -111,13 +111,12 @@ namespace Scrutinus.Dialogs.DialogViewModels
                     Password = Settings.Default.ChairmanPassword
                 });
 
-                string ms = Settings.Default.NancyHostNames;
                 // Host names are stored comma-separated; an empty setting yields a single empty
                 // host and an invalid URI, caught below.
-                string[] ips = ms.Split(',');
+                string[] hosts = Settings.Default.NancyHostNames.Split(',');
 
                 MainWindow.MainWindowHandle.ViewModel.NancyServer = new HttpServer(
-                    ips.Select(s => new System.Uri($"http://{s}:{Settings.Default.NancyServerPort}")).ToArray(),
+                    hosts.Select(s => new System.Uri($"http://{s}:{Settings.Default.NancyServerPort}")).ToArray(),
                     Settings.Default.DataSource,
                     userManager);
                 // These static settings are set after construction but before StartHost, so they
@@ -130,11 +129,11 @@ namespace Scrutinus.Dialogs.DialogViewModels
             }
             catch(System.Exception e)
             {
-                string mesg = "\r\n" + LocalizationService.Resolve(() => Text.NancyServerCannotStart);
-                System.Console.WriteLine(mesg);
+                string message = "\r\n" + LocalizationService.Resolve(() => Text.NancyServerCannotStart);
+                System.Console.WriteLine(message);
                 if (windowInitialized)
                 {
-                    MainWindow.MainWindowHandle.ShowMessage(e.Message + mesg,
+                    MainWindow.MainWindowHandle.ShowMessage(e.Message + message,
                         "Error starting Web Server",
                         MessageDialogStyle.Affirmative);
                 }
