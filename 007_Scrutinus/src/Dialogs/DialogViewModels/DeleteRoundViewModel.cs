@@ -66,7 +66,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             var maxNumber = selectedCompetition.Rounds.Max(r => r.Number);
             var round = selectedCompetition.Rounds.Single(r => r.Number == maxNumber);
 
-            var c = dataContext.Competitions.Single(comp => comp.Id == round.Competition.Id);
+            var competition = dataContext.Competitions.Single(comp => comp.Id == round.Competition.Id);
             Round newCurrentRound = null;
             // Round 1 has no earlier round, so the competition is left without a current round.
             if (round.Number > 1)
@@ -79,8 +79,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
             {
                 dataContext.Markings.Remove(m);
             }
-            var es = dataContext.EjudgeDatas.Where(e => e.Round.Id == round.Id);
-            dataContext.EjudgeDatas.RemoveRange(es);
+            var ejudgeData = dataContext.EjudgeDatas.Where(e => e.Round.Id == round.Id);
+            dataContext.EjudgeDatas.RemoveRange(ejudgeData);
             foreach (var d in round.Drawings.ToList())
             {
                 dataContext.Drawings.Remove(d);
@@ -96,24 +96,24 @@ namespace Scrutinus.Dialogs.DialogViewModels
                 q.Participant.QualifiedRound = newCurrentRound;
                 dataContext.Qualifieds.Remove(q);
             }
-            c.CurrentRound = newCurrentRound;
+            competition.CurrentRound = newCurrentRound;
             // References to the round are saved before the round itself is removed, so no saved
             // row still points to it when it is deleted.
             dataContext.SaveChanges();
             if (newCurrentRound != null)
             {
-                c.State = CompetitionState.Started;
+                competition.State = CompetitionState.Started;
                 newCurrentRound.State = CompetitionState.Started;
             }
             else
             {
-                c.State = CompetitionState.PoolsDefined; // Vorrunde oder Finale ohne Vorrunde
+                competition.State = CompetitionState.PoolsDefined; // Vorrunde oder Finale ohne Vorrunde
             }
 
             dataContext.Rounds.Remove(round);
             dataContext.SaveChanges();
 
-            Messenger.Default.Send(new InvalidateNavigationMessage {Competition = c});
+            Messenger.Default.Send(new InvalidateNavigationMessage {Competition = competition});
             Close();
         }
     }
