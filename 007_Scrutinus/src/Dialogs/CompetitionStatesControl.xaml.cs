@@ -39,8 +39,8 @@ namespace Scrutinus.Dialogs
                 return;
             }
 
-            var sf = VisualTreeHelperEx.FindAncestorByType<MetroWindow>(this);
-            sf?.Close();
+            var metroWindow = VisualTreeHelperEx.FindAncestorByType<MetroWindow>(this);
+            metroWindow?.Close();
         }
     }
 }

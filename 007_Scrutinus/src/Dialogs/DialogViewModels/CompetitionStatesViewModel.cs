@@ -122,14 +122,14 @@ namespace Scrutinus.Dialogs.DialogViewModels
             competitionStatesControl.CompetitionStatesViewModel.ClosingAction = window.Close;
             window.Closing += delegate(object sender, CancelEventArgs args)
             {
-                var w = sender as MetroWindow;
-                if (w != null)
+                var closingWindow = sender as MetroWindow;
+                if (closingWindow != null)
                 {
-                    var c = w.Content as CompetitionStatesControl;
-                    if (c != null)
+                    var control = closingWindow.Content as CompetitionStatesControl;
+                    if (control != null)
                     {
-                        c.CompetitionStatesViewModel.refreshThread?.Abort();
-                        c.CompetitionStatesViewModel.refreshThread = null;
+                        control.CompetitionStatesViewModel.refreshThread?.Abort();
+                        control.CompetitionStatesViewModel.refreshThread = null;
                     }
                 }
             };
@@ -157,9 +157,9 @@ namespace Scrutinus.Dialogs.DialogViewModels
             // example from SetState.
             competition.CurrentRound.EjudgeEnabled = !competition.CurrentRound.EjudgeEnabled;
         }
-        private void ShowCompetition(int Id)
+        private void ShowCompetition(int competitionId)
         {
-            var comp = MainWindow.MainWindowHandle.ViewModel.Competitions.Single(e => e.Competition.Id == Id);
+            var comp = MainWindow.MainWindowHandle.ViewModel.Competitions.Single(e => e.Competition.Id == competitionId);
 
             // Set to null first so the assignment below raises a change even if the same
             // competition was already selected.
