@@ -29,9 +29,8 @@ namespace Scrutinus.Dialogs
             {
                 // SingleOrDefault throws if the round holds the same dance twice. A dance not in
                 // the round is listed unselected and not solo.
-                var inround = round.DancesInRound.SingleOrDefault(d => d.Dance.Id == dance.Dance.Id);
-                var dorder = new ChangeDanceOrderViewData { Dance = dance.Dance, SortOrder = order, Selected = inround != null, IsSolo = inround != null && inround.IsSolo };
-                viewData.Add(dorder);
+                var danceInRound = round.DancesInRound.SingleOrDefault(d => d.Dance.Id == dance.Dance.Id);
+                viewData.Add(new ChangeDanceOrderViewData { Dance = dance.Dance, SortOrder = order, Selected = danceInRound != null, IsSolo = danceInRound != null && danceInRound.IsSolo });
                 order++;
             }
 
@@ -68,12 +67,12 @@ namespace Scrutinus.Dialogs
         private void BtnOk_Click(object sender, RoutedEventArgs e)
         {
             // Entferne alle DancesInRounds aus der Datenbank...
-            foreach (var diround in round.DancesInRound.ToList())
+            foreach (var danceInRound in round.DancesInRound.ToList())
             {
                 // Drawings are cleared before each entry is removed, and the removal is saved
                 // before new entries are added.
-                diround.Drawings.Clear();
-                context.DancesInRounds.Remove(diround);
+                danceInRound.Drawings.Clear();
+                context.DancesInRounds.Remove(danceInRound);
             }
 
             round.DancesInRound.Clear();
