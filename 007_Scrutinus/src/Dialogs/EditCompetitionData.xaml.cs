@@ -15,17 +15,17 @@ namespace Scrutinus.Dialogs
 
             // The three values are read before InitializeComponent and written back afterwards,
             // because bindings set up while the XAML loads can overwrite them.
-            var temp1 = viewModelData.Competition.Class;
-            var temp2 = viewModelData.Competition.CompetitionType;
-            var temp3 = viewModelData.Competition.AgeGroup;
+            var competitionClass = viewModelData.Competition.Class;
+            var competitionType = viewModelData.Competition.CompetitionType;
+            var ageGroup = viewModelData.Competition.AgeGroup;
 
             InitializeComponent();
 
             // Restores in a set order, type and age group before class, in case setting one
             // changes the others.
-            viewModelData.Competition.CompetitionType = temp2;
-            viewModelData.Competition.AgeGroup = temp3;
-            viewModelData.Competition.Class = temp1;
+            viewModelData.Competition.CompetitionType = competitionType;
+            viewModelData.Competition.AgeGroup = ageGroup;
+            viewModelData.Competition.Class = competitionClass;
         }
     }
 }
