@@ -398,7 +398,7 @@ namespace Scrutinus.Dialogs
             var border = contentControl.Content as Border;
             // Read before the image swap below; for Picture elements this is null, so the text
             // block update is skipped.
-            var tb = border.Child as TextBlock;
+            var textBlock = border.Child as TextBlock;
             // A new path on a Picture element replaces the child with a freshly loaded image; the
             // size is applied next.
             if (item.ElementType == WinnerCertificateElementTypes.Picture && propertyChangedEventArgs.PropertyName == "Text")
@@ -435,16 +435,16 @@ namespace Scrutinus.Dialogs
                 }
             }
 
-            if (tb != null)
+            if (textBlock != null)
             {
-                tb.Text = displayText;
-                tb.Background = Brushes.Transparent;
-                tb.Foreground = new SolidColorBrush(item.Color);
-                tb.FontFamily = item.FontFamily;
-                tb.FontSize = item.FontSize;
-                tb.FontWeight = FontWeight.FromOpenTypeWeight(item.FontWeight);
-                tb.HorizontalAlignment = item.HorizontalAlignment;
-                tb.VerticalAlignment = item.VerticalAlignment;
+                textBlock.Text = displayText;
+                textBlock.Background = Brushes.Transparent;
+                textBlock.Foreground = new SolidColorBrush(item.Color);
+                textBlock.FontFamily = item.FontFamily;
+                textBlock.FontSize = item.FontSize;
+                textBlock.FontWeight = FontWeight.FromOpenTypeWeight(item.FontWeight);
+                textBlock.HorizontalAlignment = item.HorizontalAlignment;
+                textBlock.VerticalAlignment = item.VerticalAlignment;
             }
 
             if (item.Rotation > 0)
