@@ -64,8 +64,8 @@ namespace Scrutinus.Dialogs.DialogViewModels
             }
             // GetBuffer returns the whole internal buffer, which can be longer than the written
             // data; the unused bytes after the serialized object are stored too.
-            var ar = ms.GetBuffer();
-            Settings.Default.CollectedReportDefinition = Convert.ToBase64String(ar);
+            var buffer = ms.GetBuffer();
+            Settings.Default.CollectedReportDefinition = Convert.ToBase64String(buffer);
             Settings.Default.Save();
 
             MainWindow.MainWindowHandle.CloseDialog();            
