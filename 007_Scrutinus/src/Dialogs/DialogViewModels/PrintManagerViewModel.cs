@@ -167,8 +167,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
 				{
 					// A printer whose stored queue name no longer exists gets a null queue here,
 					// which leaves its stored name unchanged.
-					PrinterViewModel pvm = PrintQueues.FirstOrDefault(q => q.Name == selectedPrinter.PrintQueueName);
-					SelectedPrintQueue = pvm;
+					SelectedPrintQueue = PrintQueues.FirstOrDefault(q => q.Name == selectedPrinter.PrintQueueName);
 				}
 
 				RaisePropertyChanged(() => SelectedPrinter);
@@ -272,34 +271,34 @@ namespace Scrutinus.Dialogs.DialogViewModels
 		private void FillAvailableReportList()
 		{
 			availableReports = new List<ReportViewModel>();
-			Type type = typeof(Reports.BasicPrinting.AbstractPrinter);
+			Type printerBaseType = typeof(Reports.BasicPrinting.AbstractPrinter);
 			// GetTypesSafely keeps the types that did load from assemblies that fail to load
 			// fully, so one broken assembly does not abort the scan.
-			IEnumerable<Type> classes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(GetTypesSafely).Where(p => type.IsAssignableFrom(p) && !p.IsAbstract);
-			foreach (Type c in classes)
+			IEnumerable<Type> classes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(GetTypesSafely).Where(p => printerBaseType.IsAssignableFrom(p) && !p.IsAbstract);
+			foreach (Type printerType in classes)
 			{
-				if (c.GetCustomAttributes(typeof(CanPrintBeforeFirstRoundAttribute), false).Any())
+				if (printerType.GetCustomAttributes(typeof(CanPrintBeforeFirstRoundAttribute), false).Any())
 				{
 					// The resource key drops "Printer" from the class name, so a class named
 					// ResultPrinter resolves "Scrutinus:Text:Result". One class can appear under
 					// several stages.
-					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.BeforeFirstRound, ReportClassName = c.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{c.Name.Replace("Printer", "")}") });
+					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.BeforeFirstRound, ReportClassName = printerType.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{printerType.Name.Replace("Printer", "")}") });
 				}
-				if (c.GetCustomAttributes(typeof(CanPrintBeforeQualificationRoundAttribute), false).Any())
+				if (printerType.GetCustomAttributes(typeof(CanPrintBeforeQualificationRoundAttribute), false).Any())
 				{
-					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.BeforeQualificationRound, ReportClassName = c.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{c.Name.Replace("Printer", "")}") });
+					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.BeforeQualificationRound, ReportClassName = printerType.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{printerType.Name.Replace("Printer", "")}") });
 				}
-				if (c.GetCustomAttributes(typeof(CanPrintAfterQualificationRoundAttribute), false).Any())
+				if (printerType.GetCustomAttributes(typeof(CanPrintAfterQualificationRoundAttribute), false).Any())
 				{
-					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.AfterQualificationRound, ReportClassName = c.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{c.Name.Replace("Printer", "")}") });
+					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.AfterQualificationRound, ReportClassName = printerType.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{printerType.Name.Replace("Printer", "")}") });
 				}
-				if (c.GetCustomAttributes(typeof(CanPrintBeforeFinalRoundAttribute), false).Any())
+				if (printerType.GetCustomAttributes(typeof(CanPrintBeforeFinalRoundAttribute), false).Any())
 				{
-					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.BeforeFinalRound, ReportClassName = c.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{c.Name.Replace("Printer", "")}") });
+					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.BeforeFinalRound, ReportClassName = printerType.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{printerType.Name.Replace("Printer", "")}") });
 				}
-				if (c.GetCustomAttributes(typeof(CanPrintAfterFinalRoundAttribute), false).Any())
+				if (printerType.GetCustomAttributes(typeof(CanPrintAfterFinalRoundAttribute), false).Any())
 				{
-					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.AfterFinalRound, ReportClassName = c.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{c.Name.Replace("Printer", "")}") });
+					availableReports.Add(new ReportViewModel { PrintCollectionType = PrintCollectionType.AfterFinalRound, ReportClassName = printerType.FullName, ReportName = LocalizationService.Resolve($"Scrutinus:Text:{printerType.Name.Replace("Printer", "")}") });
 				}
 			}
 		}
@@ -362,12 +361,12 @@ namespace Scrutinus.Dialogs.DialogViewModels
 			// one choice.
 			InputBins.Add("Standard");
 
-			foreach (XElement o in options)
+			foreach (XElement option in options)
 			{
-				InputBins.Add(o.Value);
-				foreach (XElement p in o.Descendants(XName.Get("Value", "psf")))
+				InputBins.Add(option.Value);
+				foreach (XElement value in option.Descendants(XName.Get("Value", "psf")))
 				{
-					InputBins.Add(o.Value);
+					InputBins.Add(option.Value);
 				}
 			}
 		}
@@ -387,9 +386,9 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
 			PrintQueues.Add(new PrinterViewModel { Name = "Standard", PrintQueue = null });
 
-			foreach (PrintQueue p in printQueuesOnLocalServer)
+			foreach (PrintQueue queue in printQueuesOnLocalServer)
 			{
-				PrintQueues.Add(new PrinterViewModel { Name = p.Name, PrintQueue = p });
+				PrintQueues.Add(new PrinterViewModel { Name = queue.Name, PrintQueue = queue });
 			}
 		}
 
