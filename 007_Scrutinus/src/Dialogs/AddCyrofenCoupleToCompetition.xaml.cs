@@ -13,8 +13,7 @@ namespace Scrutinus.Dialogs
 
             // The view model uses the caller's context, so the couples it adds are tracked by that
             // context.
-            var model = new AddCyrofenCoupleToCompetitionViewModel(context, competition);
-            DataContext = model;
+            DataContext = new AddCyrofenCoupleToCompetitionViewModel(context, competition);
         }
     }
 }
