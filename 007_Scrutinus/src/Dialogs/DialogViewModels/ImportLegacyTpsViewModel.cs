@@ -124,8 +124,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
         {
             // An unknown section name falls back to the first section in the table; an empty table
             // makes First throw.
-            Section result = context.Sections.FirstOrDefault(s => s.SectionName == section) ?? context.Sections.First();
-            return result;
+            return context.Sections.FirstOrDefault(s => s.SectionName == section) ?? context.Sections.First();
         }
 
 
@@ -180,14 +179,14 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
                 foreach (Dance dance in dances)
                 {
-                    DancesInCompetition dicc = new DancesInCompetition
+                    DancesInCompetition danceInCompetition = new DancesInCompetition
                     {
                         Competition = competition,
                         Dance = dance,
                         DanceOrder = dance.DefaultOrder,
                         IsSolo = false
                     };
-                    context.DancesCompetition.Add(dicc);
+                    context.DancesCompetition.Add(danceInCompetition);
                 }
 
                 context.SaveChanges();
@@ -355,7 +354,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         public Task ImportLegacyTpsAsync()
         {
-            Task t = Task.Factory.StartNew(() =>
+            Task importTask = Task.Factory.StartNew(() =>
             {
                 tpsModel = new TPSModel.Model(TpsCompetitionPath, null, TpsInfPath, 0);
                 ImportCouples();
@@ -365,7 +364,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             });
             // Closes the dialog straight away while the import keeps running in the background.
             Close();
-            return t;
+            return importTask;
         }
 
         private void ImportOfficials()
