@@ -104,7 +104,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             switch (tpsRole)
             {
                 case "Judge":
-                    return context.Roles.Single(r => r.Id == 1);
+                    return context.Roles.Single(r => r.Id == (int)BuiltInRoleType.Judge);
 
                 case "Scrutineer":
                     return context.Roles.Single(r => r.Id == 3);
@@ -164,7 +164,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                     ExternalId = tpsCompetition.Id.ToString("0000"),
                     DefaultCouplesPerHeat = 12,
                     StartTime = tpsCompetition.StartTime,
-                    FirstRoundType = 1,
+                    FirstRoundType = (int)RoundTypes.First,
                     MarkingType = MarkingTypes.Tps,
                     FinalType = MarkingTypes.Skating
                 };
@@ -239,7 +239,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                     {
                         Competition = competition,
                         Official = context.Officials.First(o => o.Sign == officalWithRole.Offical.Sign),
-                        Role = context.Roles.Single(r => r.Id == 1)  // This is a judge
+                        Role = context.Roles.Single(r => r.Id == (int)BuiltInRoleType.Judge)  // This is a judge
                     };
                     if (!official.Official.Roles.Any(r => r.Id == official.Role.Id))
                     {
