@@ -104,7 +104,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             switch (tpsRole)
             {
                 case "Judge":
-                    return context.Roles.Single(r => r.Id == 1);
+                    return context.Roles.Single(r => r.Id == (int)BuiltInRoleType.Judge);
 
                 case "Scrutineer":
                     return context.Roles.Single(r => r.Id == 3);
@@ -124,8 +124,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
         {
             // An unknown section name falls back to the first section in the table; an empty table
             // makes First throw.
-            Section result = context.Sections.FirstOrDefault(s => s.SectionName == section) ?? context.Sections.First();
-            return result;
+            return context.Sections.FirstOrDefault(s => s.SectionName == section) ?? context.Sections.First();
         }
 
 
@@ -165,7 +164,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                     ExternalId = tpsCompetition.Id.ToString("0000"),
                     DefaultCouplesPerHeat = 12,
                     StartTime = tpsCompetition.StartTime,
-                    FirstRoundType = 1,
+                    FirstRoundType = (int)RoundTypes.First,
                     MarkingType = MarkingTypes.Tps,
                     FinalType = MarkingTypes.Skating
                 };
@@ -180,14 +179,14 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
                 foreach (Dance dance in dances)
                 {
-                    DancesInCompetition dicc = new DancesInCompetition
+                    DancesInCompetition danceInCompetition = new DancesInCompetition
                     {
                         Competition = competition,
                         Dance = dance,
                         DanceOrder = dance.DefaultOrder,
                         IsSolo = false
                     };
-                    context.DancesCompetition.Add(dicc);
+                    context.DancesCompetition.Add(danceInCompetition);
                 }
 
                 context.SaveChanges();
@@ -240,7 +239,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                     {
                         Competition = competition,
                         Official = context.Officials.First(o => o.Sign == officalWithRole.Offical.Sign),
-                        Role = context.Roles.Single(r => r.Id == 1)  // This is a judge
+                        Role = context.Roles.Single(r => r.Id == (int)BuiltInRoleType.Judge)  // This is a judge
                     };
                     if (!official.Official.Roles.Any(r => r.Id == official.Role.Id))
                     {
@@ -355,7 +354,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
 
         public Task ImportLegacyTpsAsync()
         {
-            Task t = Task.Factory.StartNew(() =>
+            Task importTask = Task.Factory.StartNew(() =>
             {
                 tpsModel = new TPSModel.Model(TpsCompetitionPath, null, TpsInfPath, 0);
                 ImportCouples();
@@ -365,7 +364,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             });
             // Closes the dialog straight away while the import keeps running in the background.
             Close();
-            return t;
+            return importTask;
         }
 
         private void ImportOfficials()
