@@ -229,7 +229,7 @@ namespace Scrutinus.Reports.BasicPrinting
             FixedPage.SetLeft(control, DotsFromCm(LeftPageMargin));
             FixedPage.SetTop(control, HeaderHeigthInDots);
             page.Children.Add(control);
-            MeasurePageXX(page);
+            MeasurePage(page);
             HeaderHeigthInDots += control.ActualHeight;
             return page;
         }
@@ -242,7 +242,7 @@ namespace Scrutinus.Reports.BasicPrinting
             FixedPage.SetLeft(control, DotsFromCm(left));
             FixedPage.SetTop(control, DotsFromCm(top));
             page.Children.Add(control);
-            MeasurePageXX(page);
+            MeasurePage(page);
             HeaderHeigthInDots = Math.Max(HeaderHeigthInDots, DotsFromCm(top) + control.ActualHeight);
             return page;
         }
@@ -256,7 +256,7 @@ namespace Scrutinus.Reports.BasicPrinting
             var top = HeaderHeigthInDots;
             if (control.Parent == page)
             {
-                MeasurePageXX(page);
+                MeasurePage(page);
                 top = FixedPage.GetTop(control);
             }
             else
@@ -274,7 +274,7 @@ namespace Scrutinus.Reports.BasicPrinting
             control.UpdateLayout();
         }
 
-        public void MeasurePageXX(FixedPage page)
+        public void MeasurePage(FixedPage page)
         {
             page.Measure(PageSize);
             page.Arrange(new Rect(PageSize));

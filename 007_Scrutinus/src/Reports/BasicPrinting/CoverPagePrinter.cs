@@ -60,7 +60,7 @@ namespace Scrutinus.Reports.BasicPrinting
             var competitionList = string.Join(", ", eventData.Competitions.Select(c => c.Title));
 
             var tb = AddText(page, competitionList, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, PageWidth - LeftPageMargin - RightPageMargin, System.Windows.TextAlignment.Left, FontWeights.Normal);
-            MeasurePageXX(page);
+            MeasurePage(page);
             HeaderHeigthInDots += (tb.ActualHeight + 40);
 
             return page;

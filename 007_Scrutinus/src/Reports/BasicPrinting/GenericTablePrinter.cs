@@ -54,7 +54,7 @@ namespace Scrutinus.Reports.BasicPrinting
         /// Each group adds a bold title row and its rows to the same grid; the grid is placed once
         /// at the end and the cursor moves below it.
         /// </summary>
-        protected FixedPage PrintTabledGrouped(FixedPage page)
+        protected FixedPage PrintTableGrouped(FixedPage page)
         {
             foreach (var group in groupedDataList)
             {
@@ -64,7 +64,7 @@ namespace Scrutinus.Reports.BasicPrinting
                 page = PrintTable(page, true);
             }
             AddControlToPage(page, grid);
-            MeasurePageXX(page);
+            MeasurePage(page);
             HeaderHeigthInDots += grid.ActualHeight;
             return page;
         }
@@ -222,7 +222,7 @@ namespace Scrutinus.Reports.BasicPrinting
             else if (!multipleCalls)
             {
                 page = AddControlToPage(page, grid);
-                MeasurePageXX(page);
+                MeasurePage(page);
             }
             return startIndex;
         }

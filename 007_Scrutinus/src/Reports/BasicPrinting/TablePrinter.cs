@@ -58,8 +58,8 @@ namespace Scrutinus.Reports.BasicPrinting
         protected string GetIndexedValue(object obj, string path)
         {
             var propName = path.Substring(0, path.IndexOf("["));
-            int lenght = path.IndexOf("]") - path.IndexOf("[") - 1;
-            var index = int.Parse(path.Substring(path.IndexOf("[") + 1, lenght));
+            int length = path.IndexOf("]") - path.IndexOf("[") - 1;
+            var index = int.Parse(path.Substring(path.IndexOf("[") + 1, length));
 
             var arr = (obj.GetType().GetProperty(propName).GetValue(obj, null) as Array);
             return arr.GetValue(index).ToString();
@@ -220,7 +220,7 @@ namespace Scrutinus.Reports.BasicPrinting
             var propertyPaths = propertyPath.Split(new char[] { '.' });
 
             PropertyInfo pi = null;
-            object s = obj;
+            object current = obj;
 
             foreach (var pathComponent in propertyPaths)
             {
@@ -237,29 +237,29 @@ namespace Scrutinus.Reports.BasicPrinting
                     return null;
                 }
 
-                var t = pi.GetValue(s, null);
+                var value = pi.GetValue(current, null);
                 // For a list, only its first element is followed; an empty list or a null first
                 // element gives null, as a null property does.
-                if (t is IList)
+                if (value is IList)
                 {
-                    s = (t as IList).Count > 0 ? (t as IList)[0] : null;
-                    if (s == null)
+                    current = (value as IList).Count > 0 ? (value as IList)[0] : null;
+                    if (current == null)
                     {
                         return null;
                     }
-                    type = s.GetType();
+                    type = current.GetType();
                 }
                 else
                 {
-                    if (t == null)
+                    if (value == null)
                     {
                         return null;
                     }
-                    type = t.GetType();
-                    s = pi.GetValue(s, null);
+                    type = value.GetType();
+                    current = pi.GetValue(current, null);
                 }
             }
-            return s.ToString();
+            return current.ToString();
         }
     }
 }
