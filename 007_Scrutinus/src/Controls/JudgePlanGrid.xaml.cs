@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using DataModel;
 using DataModel.Models;
 
 namespace Scrutinus.Controls
@@ -43,7 +44,7 @@ namespace Scrutinus.Controls
             }
 
             var judges = context.Officials
-                .Where(o => o.Roles.Any(r => r.Id == 1)).OrderBy(o => o.Sign);
+                .Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge)).OrderBy(o => o.Sign);
             var numRow = 1;
             foreach (var j in judges)
             {

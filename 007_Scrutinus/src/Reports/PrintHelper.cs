@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Printing;
 using System.Windows.Controls;
+using DataModel;
 using DataModel.Models;
 using Scrutinus.Dialogs;
 using Scrutinus.Dialogs.DialogViewModels;
@@ -52,7 +53,7 @@ namespace Scrutinus.Reports
             Print(model.StartnumberOverview, () => new EventStartNumberOverviewPrinter(context.Competitions.OrderBy(c => c.StartTime).ToList()), Printing.StartnumberOverview, preview);
             Print(model.EventStatistics, () => new EventStatisticsPrinter(context.Events.First(), context), Printing.EventStatistics, preview);
             Print(model.JudgesWorkPlan, () => new JudgesWorkPlanPrinter(competition, true), Printing.JudgesWorkPlan, preview);
-            Print(model.WdsfChecksumOfEvent, () => new WdsfChecksumsEventPrinter(context.Competitions.ToList(), context.Officials.Where(o => o.Roles.Any(r => r.Id == 1)).ToList()), Printing.WdsfChecksumOfEvent, preview);
+            Print(model.WdsfChecksumOfEvent, () => new WdsfChecksumsEventPrinter(context.Competitions.ToList(), context.Officials.Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge)).ToList()), Printing.WdsfChecksumOfEvent, preview);
             Print(model.PinCodeJudges, () => new PinCodePrinter(context), Printing.PinCodeJudges, preview);
 
             if (round != null)

@@ -1,3 +1,4 @@
+using DataModel;
 using DataModel.Models;
 
 using Scrutinus.Localization;
@@ -109,12 +110,12 @@ namespace Scrutinus.Reports.BasicPrinting
         {
             // Role ids used here: 1 adjudicator, 2 chairman, 3 scrutineer, 4 associate, 5
             // supervisor; the print order is set by the calls, not by the ids.
-            return PrintOfficials(page, 1, LocalizationService.Resolve(() => Printing.Adjudicator));
+            return PrintOfficials(page, (int)BuiltInRoleType.Judge, LocalizationService.Resolve(() => Printing.Adjudicator));
         }
 
         internal FixedPage PrintOfficials(FixedPage page)
         {
-            page = PrintOfficials(page, 2, LocalizationService.Resolve(() => Printing.Chairman));
+            page = PrintOfficials(page, (int)BuiltInRoleType.Chairman, LocalizationService.Resolve(() => Printing.Chairman));
             page = PrintOfficials(page, 5, LocalizationService.Resolve(() => Printing.Supervisor));
             page = PrintOfficials(page, 4, LocalizationService.Resolve(() => Printing.Associate));
             page = PrintOfficials(page, 3, LocalizationService.Resolve(() => Printing.Scrutineer));

@@ -53,7 +53,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
         {
             // Only competitions where the official has a role other than 1 or 3 are listed; both
             // role ids are excluded here without further check.
-            var competitions = context.Competitions.Where(c => c.Officials.Any(o => o.Official.Id == official.Id && o.Role.Id != 1 && o.Role.Id != 3)).ToList();
+            var competitions = context.Competitions.Where(c => c.Officials.Any(o => o.Official.Id == official.Id && o.Role.Id != (int)BuiltInRoleType.Judge && o.Role.Id != 3)).ToList();
             List<CheckSumPrintModel> checkSumPrintModels = new List<CheckSumPrintModel>();
             CyrofenApiImporter cyrofenApiImporter = new CyrofenApiImporter("","","",context);
             // Only competitions in state ResultCalculated get a row; any other state is skipped

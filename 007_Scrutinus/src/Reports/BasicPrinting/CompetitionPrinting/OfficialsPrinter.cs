@@ -74,7 +74,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             sw2.Start();
             page = CreatePage();
             // Judges are rows with role id 1, sorted by sign so that A, B, C… appear in sequence.
-            dataList = Competition.Officials.Where(o => o.Role.Id == 1).OrderBy(j => j.Official.Sign).ToList();
+            dataList = Competition.Officials.Where(o => o.Role.Id == (int)BuiltInRoleType.Judge).OrderBy(j => j.Official.Sign).ToList();
             columns = new List<ColumnDescriptor<OfficialInCompetition>>()
             {
                 new ColumnDescriptor<OfficialInCompetition>()
@@ -153,7 +153,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                 },
             };
             // Every role except judges, in unsorted database order.
-            dataList = Competition.Officials.Where(o => o.Role.Id != 1).ToList();
+            dataList = Competition.Officials.Where(o => o.Role.Id != (int)BuiltInRoleType.Judge).ToList();
             page = PrintTable(page, false);
         }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
+using DataModel;
 using DataModel.Models;
 using Scrutinus.Localization;
 using Scrutinus.Reports.Attributes;
@@ -36,7 +37,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
         protected override void CreateCustomContent()
         {
             // Lists every official holding role id 1 in the whole context, not per competition.
-            dataList = context.Officials.Where(o => o.Roles.Any(r => r.Id == 1)).ToList();
+            dataList = context.Officials.Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge)).ToList();
             columns = new List<ColumnDescriptor<Official>>()
             {
                 new ColumnDescriptor<Official>()

@@ -230,7 +230,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                     break;
                 case WinnerCertificateElementTypes.NameOfChairperson:
                     // Role Id 2 is looked up as chairperson.
-                    OfficialInCompetition chairPerson = Competition.Officials.FirstOrDefault(o => o.Role.Id == 2);
+                    OfficialInCompetition chairPerson = Competition.Officials.FirstOrDefault(o => o.Role.Id == (int)BuiltInRoleType.Chairman);
                     if (chairPerson != null)
                     {
                         elementText = chairPerson.Official.NiceName;

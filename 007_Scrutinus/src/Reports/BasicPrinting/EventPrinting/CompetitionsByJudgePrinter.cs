@@ -32,7 +32,7 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
 
         protected override void CreateCustomContent()
         {
-            IQueryable<Official> judges = context.Officials.Where(o => o.Roles.Any(r => r.Id == 1));
+            IQueryable<Official> judges = context.Officials.Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge));
 
             // Each judge starts on a new page with their own title bar.
             foreach (Official judge in judges)
