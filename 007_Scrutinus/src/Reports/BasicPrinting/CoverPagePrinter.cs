@@ -60,9 +60,9 @@ namespace Scrutinus.Reports.BasicPrinting
             // competitions the text is empty and only the heading and spacing remain.
             var competitionList = string.Join(", ", eventData.Competitions.Select(c => c.Title));
 
-            var tb = AddText(page, competitionList, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, PageWidth - LeftPageMargin - RightPageMargin, System.Windows.TextAlignment.Left, FontWeights.Normal);
+            var competitionText = AddText(page, competitionList, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, PageWidth - LeftPageMargin - RightPageMargin, System.Windows.TextAlignment.Left, FontWeights.Normal);
             MeasurePage(page);
-            HeaderHeigthInDots += (tb.ActualHeight + 40);
+            HeaderHeigthInDots += (competitionText.ActualHeight + 40);
 
             return page;
         }

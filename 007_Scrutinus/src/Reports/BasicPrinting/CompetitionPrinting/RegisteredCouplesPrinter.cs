@@ -110,13 +110,13 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             page = CreatePage();
             // The first page is kept because PrintTable may return a later page, while the count
             // must go on the first one.
-            var twopage = page;
+            var firstPage = page;
             page = PrintTable(page, false);
             if (Doc.Pages.Any())
             {
                 // The first number is all couples printed; the second counts only those in
                 // CoupleState.Normal.
-                AddText(twopage, 
+                AddText(firstPage, 
                     string.Format(LocalizationService.Resolve(() => Text.NumberCouples),
                         dataList.Count,
                         dataList.Count(p => p.State == CoupleState.Normal)), 2.0,LeftPageMargin, 12);

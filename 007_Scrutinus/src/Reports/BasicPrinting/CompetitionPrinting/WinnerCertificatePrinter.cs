@@ -55,9 +55,9 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             foreach (var participant in participants.OrderByDescending(p => p.PlaceFrom))
             {
                 currentPage = CreatePage();
-                foreach (var e in winnerCertificateDefinition.Elements)
+                foreach (var element in winnerCertificateDefinition.Elements)
                 {
-                    AddElementToPage(e, participant);
+                    AddElementToPage(element, participant);
                 }
             }
         }

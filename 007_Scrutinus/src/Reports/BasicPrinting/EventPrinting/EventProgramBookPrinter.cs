@@ -67,9 +67,9 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             }
         }
 
-        private void PrintCoverPage(Event ev, ScrutinusContext context)
+        private void PrintCoverPage(Event eventData, ScrutinusContext context)
         {
-            CoverPagePrinter printer = new CoverPagePrinter(ev, context);
+            CoverPagePrinter printer = new CoverPagePrinter(eventData, context);
             printer.Document = Document;
             printer.PrintEventTitle(page);
             // Each cover section may start new pages, so the page returned by each call is the one

@@ -124,13 +124,13 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             HeaderHeigthInDots += DotsFromCm(0.8); // add some more space before Competition Statistics Subtitle
             AddText(page, LocalizationService.Resolve<string>(() => Printing.CouplesStatistic), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
             HeaderHeigthInDots += DotsFromCm(0.8); // add some more space 
-            double headerHeight;
+            double tableHeight;
             // The page is made 1 cm shorter than the paginator page, so the table breaks to a new
             // page before the bottom edge.
             var pageSize = new Size(Doc.DocumentPaginator.PageSize.Width, Doc.DocumentPaginator.PageSize.Height - DotsFromCm(1));
-            page = TablePrintHelper.PrintTable(page, printModel.CompetitionStatistics, columns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, HeaderHeigthInDots, pageHeaderHeight, out headerHeight);
+            page = TablePrintHelper.PrintTable(page, printModel.CompetitionStatistics, columns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, HeaderHeigthInDots, pageHeaderHeight, out tableHeight);
             // Moves the cursor past the printed table, so the region section starts below it.
-            HeaderHeigthInDots += headerHeight;
+            HeaderHeigthInDots += tableHeight;
         }
 
         private void PrintRegionStatistics()

@@ -75,7 +75,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
                 list.Add(drawingInfo);
 
-                int number = 0;
+                int danceIndex = 0;
 
                 foreach (DanceInRound danceInRound in round.DancesInRound.Where(d => d.Dance.Id >= minId && d.Dance.Id <= maxId))
                 {
@@ -85,8 +85,8 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                         d.Round.Id == round.Id && d.Participant.Id == qualified.Participant.Id && d.DanceRound.Dance.Id == danceInRound.Dance.Id);
 
                     // Stored heats are zero-based; heat 0 prints as 1.
-                    drawingInfo.HeatsNumbers[number] = drawing.Heat + 1;
-                    number++;
+                    drawingInfo.HeatsNumbers[danceIndex] = drawing.Heat + 1;
+                    danceIndex++;
                 }
             }
 
@@ -103,7 +103,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 }
             };
 
-            int c = 0;
+            int column = 0;
 
             // Columns use the same filter and order as the filling loop, so column c reads the
             // heat stored at index c.
@@ -111,17 +111,17 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             {
                 // The index is copied so each column's lambda keeps its own position instead of
                 // the loop counter's final value.
-                int numb = c;
+                int columnIndex = column;
 
                 columns.Add(new ColumnDescriptor<DrawingPerCouple>
                 {
                     Header = danceInRound.Dance.ShortName,
-                    ValueFunc = p => p.HeatsNumbers[numb],
+                    ValueFunc = p => p.HeatsNumbers[columnIndex],
                     Width = new GridLength(50, GridUnitType.Pixel),
                     FontSize = 18
                 });
 
-                c++;
+                column++;
             }
 
             DoCreateHeader = true;

@@ -37,7 +37,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
         protected override void CreateCustomContent()
         {
-            FixedPage p = CreatePage();
+            FixedPage page = CreatePage();
 
             // Rule 9 table
 
@@ -51,7 +51,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // The control must be measured before ActualHeight is read, otherwise the next table
             // would overlap it.
             MeasureControl(ruleTable9);
-            p.Children.Add(ruleTable9);
+            page.Children.Add(ruleTable9);
             HeaderHeigthInDots += ruleTable9.ActualHeight;
 
             HeaderHeigthInDots += 20;
@@ -64,7 +64,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             FixedPage.SetTop(ruleTable10, HeaderHeigthInDots);
 
             MeasureControl(ruleTable10);
-            p.Children.Add(ruleTable10);
+            page.Children.Add(ruleTable10);
             HeaderHeigthInDots += ruleTable10.ActualHeight;
 
             // Rule 11 table
@@ -79,7 +79,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             FixedPage.SetTop(ruleTable11, HeaderHeigthInDots);
 
             MeasureControl(ruleTable11);
-            p.Children.Add(ruleTable11);
+            page.Children.Add(ruleTable11);
             HeaderHeigthInDots += ruleTable11.ActualHeight;
 
             // Signature
@@ -87,10 +87,10 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             HeaderHeigthInDots += 20;
 
             // The signature is not measured, so nothing placed after it would know its height.
-            SignatureAssociateSupervisor sup = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
-            FixedPage.SetLeft(sup, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(sup, HeaderHeigthInDots);
-            p.Children.Add(sup);
+            SignatureAssociateSupervisor signature = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
+            FixedPage.SetLeft(signature, DotsFromCm(LeftPageMargin));
+            FixedPage.SetTop(signature, HeaderHeigthInDots);
+            page.Children.Add(signature);
         }
     }
 }

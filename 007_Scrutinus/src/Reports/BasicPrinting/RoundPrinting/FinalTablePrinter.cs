@@ -57,7 +57,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
  
         protected void CreateFinalTables(int fromId, int toId, bool addSignature)
         {
-            FixedPage p = CreatePage();
+            FixedPage page = CreatePage();
  
             // Dances are read through a fresh context, so their order and data come from the
             // database, while places come from the view model built in the constructor. The
@@ -86,14 +86,14 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
  
                 // AddText takes centimetres, so the dot offset is converted at 96 dots per inch:
                 // 96 dots become 2.54 cm.
-                AddText(p, danceRound.Dance.DanceName, ((HeaderHeigthInDots + 10) / 96.0 * 2.54), LeftPageMargin, 16, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Left);
+                AddText(page, danceRound.Dance.DanceName, ((HeaderHeigthInDots + 10) / 96.0 * 2.54), LeftPageMargin, 16, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Left);
  
                 HeaderHeigthInDots += 35;
                 FixedPage.SetLeft(control, DotsFromCm(LeftPageMargin));
                 FixedPage.SetTop(control, HeaderHeigthInDots);
                 MeasureControl(control);
  
-                p.Children.Add(control);
+                page.Children.Add(control);
                 HeaderHeigthInDots += control.ActualHeight;
             }
 
@@ -101,10 +101,10 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
  
             if (addSignature)
             {
-                SignatureAssociateSupervisor sup = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
-                FixedPage.SetLeft(sup, DotsFromCm(LeftPageMargin));
-                FixedPage.SetTop(sup, HeaderHeigthInDots);
-                p.Children.Add(sup);
+                SignatureAssociateSupervisor signature = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
+                FixedPage.SetLeft(signature, DotsFromCm(LeftPageMargin));
+                FixedPage.SetTop(signature, HeaderHeigthInDots);
+                page.Children.Add(signature);
             }
         }
     }

@@ -80,9 +80,9 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 // per dance.
                 if (round.MarksInputType == MarkingTypes.Marking)
                 {
-                    foreach (var f in round.DancesInRound)
+                    foreach (var danceInRound in round.DancesInRound)
                     {
-                        var dances = new List<Dance> { f.Dance };
+                        var dances = new List<Dance> { danceInRound.Dance };
 
                         if (page == null || Settings.Default.PrintJudgingSheetsOnSinglePage)
                         {
@@ -105,8 +105,8 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // first.
             var result = round.Qualifieds.OrderBy (p => p.Participant.Number).Select (p=>p.Participant).Chunk (15);
             bool first = true;
-            foreach (var partse in result) {
-                var block = new JudgingSheetBlockFormation (partse, round, currentPrintedJudge, first);
+            foreach (var teams in result) {
+                var block = new JudgingSheetBlockFormation (teams, round, currentPrintedJudge, first);
                 first = false;
                 block.Width = DotsFromCm (PageWidth - LeftPageMargin - RightPageMargin);
                 page = AddControlToPage (page, block);
@@ -116,16 +116,16 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
         private void CreateJudgingSheet(IEnumerable<Dance> dances, bool printSumRow)
         {
-            const int JUDGE_MAX = 15;
+            const int COUPLES_PER_BLOCK = 15;
 
             IEnumerable<IEnumerable<Participant>> participants = null;
 
-            var dn = dances.ToList();
+            var danceList = dances.ToList();
             // Several dances list all couples by number in blocks of 15; a single dance lists
             // couples grouped by heat as drawn.
-            if (dn.Count() > 1)
+            if (danceList.Count() > 1)
             {
-                participants = round.Qualifieds.OrderBy(p => p.Participant.Number).Select(p => p.Participant).Chunk(JUDGE_MAX);
+                participants = round.Qualifieds.OrderBy(p => p.Participant.Number).Select(p => p.Participant).Chunk(COUPLES_PER_BLOCK);
             }
             else
             {
@@ -133,19 +133,19 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 var drawings = round.Drawings.Where(d => d.DanceRound.Dance.Id == dances.First().Id)
                                              .GroupBy(d => d.Heat);
 
-                List<IEnumerable<Participant>> temp = new List<IEnumerable<Participant>>();
-                foreach (var pa in drawings)
+                List<IEnumerable<Participant>> heats = new List<IEnumerable<Participant>>();
+                foreach (var heat in drawings)
                 {
-                    temp.Add(pa.Select(p => p.Participant).OrderBy(p => p.Number));
+                    heats.Add(heat.Select(p => p.Participant).OrderBy(p => p.Number));
                 }
-                participants = temp;
+                participants = heats;
             }
 
             bool first = true;
 
-            foreach (var part in participants)
+            foreach (var couples in participants)
             {
-                var block = new JudgingSheetBlock(dances, part, round, currentPrintedJudge, printSumRow, first);
+                var block = new JudgingSheetBlock(dances, couples, round, currentPrintedJudge, printSumRow, first);
                 first = false;
                 block.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
                 page = AddControlToPage(page, block);
@@ -154,12 +154,12 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
             // The judge's electronic signature is optional; with no data for this judge null
             // coordinates are passed on.
-            EjudgeData eData = round.EjudgeData.FirstOrDefault(e => e.Judge.Id == this.currentPrintedJudge.Id);
+            EjudgeData ejudgeData = round.EjudgeData.FirstOrDefault(e => e.Judge.Id == this.currentPrintedJudge.Id);
 
             // add page and judge
             AddText(page, $"{Printing.Position}: {position}", CmFromDots(HeaderHeigthInDots), LeftPageMargin, 15, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Right);
-            var sm = new SignatureJudge(this.currentPrintedJudge.Sign + ") " + this.currentPrintedJudge.NiceName, eData?.SignatureCoordinates);
-            page = AddControlToPage(page, sm);
+            var signature = new SignatureJudge(this.currentPrintedJudge.Sign + ") " + this.currentPrintedJudge.NiceName, ejudgeData?.SignatureCoordinates);
+            page = AddControlToPage(page, signature);
             HeaderHeigthInDots += 9;
         }
     }

@@ -32,15 +32,15 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // Climb-up couples of class TALDENO get their own slip and receipt layouts; all others get
             // the standard ones.
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO") {
-                var control1 = new LaufzettelControlTALDENO(this.participant);
-                control1.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
-                page = AddControlToPage(page, control1);
+                var laufzettelControl = new LaufzettelControlTALDENO(this.participant);
+                laufzettelControl.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
+                page = AddControlToPage(page, laufzettelControl);
             }
             else
             {
-                var control2 = new LaufzettelControl(this.participant);
-                control2.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
-                page = AddControlToPage(page, control2);
+                var laufzettelControl = new LaufzettelControl(this.participant);
+                laufzettelControl.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
+                page = AddControlToPage(page, laufzettelControl);
             }
 
             // add delimiter line
@@ -52,21 +52,21 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO")
             {
-                var control4 = new AusrichterBelegControlTALDENO(this.participant) {
+                var ausrichterBelegControl = new AusrichterBelegControlTALDENO(this.participant) {
                             Width = DotsFromCm(
                                 this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
                            };
 
-                AddControlToPage(page, control4);
+                AddControlToPage(page, ausrichterBelegControl);
             }
             else
             {
-                var control3 = new AusrichterBelegControl(this.participant) {
+                var ausrichterBelegControl = new AusrichterBelegControl(this.participant) {
                             Width = DotsFromCm(
                                 this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
                            };
 
-                AddControlToPage(page, control3);
+                AddControlToPage(page, ausrichterBelegControl);
             }
         }
     }

@@ -114,10 +114,10 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 }
 
                 gridHeader.ColumnDefinitions.Add (new ColumnDefinition());
-                var totalH = new TextBlock {Text = "S"};
-                gridHeader.Children.Add (totalH);
-                Grid.SetColumn (totalH, j);
-                Grid.SetRow (totalH, 0);
+                var sumHeader = new TextBlock {Text = "S"};
+                gridHeader.Children.Add (sumHeader);
+                Grid.SetColumn (sumHeader, j);
+                Grid.SetRow (sumHeader, 0);
 
                 var headerLabel = new TextBlock
                 {
