@@ -46,7 +46,7 @@ namespace Scrutinus.Reports.BasicPrinting.Controls {
 
     // Private Methods (6) 
 
-    private void AddHorizonatalLine(int row, VerticalAlignment alignment = VerticalAlignment.Bottom) {
+    private void AddHorizontalLine(int row, VerticalAlignment alignment = VerticalAlignment.Bottom) {
       // A border 2 high with thickness 1 on every side draws a solid line 2 units thick.
       var border = new Border {
         BorderBrush = Brushes.Black,
@@ -113,15 +113,15 @@ namespace Scrutinus.Reports.BasicPrinting.Controls {
       for (int i = 0; i < 6; i++) {
         JudgingBlockGrid.RowDefinitions.Add(
                  new RowDefinition() { Height = new GridLength(60) });
-        AddHorizonatalLine(i, VerticalAlignment.Bottom);
+        AddHorizontalLine(i, VerticalAlignment.Bottom);
       }
       // Only row 0 needs a top line, because every other row's top is the previous row's bottom
       // line.
-      AddHorizonatalLine(0, VerticalAlignment.Top);
+      AddHorizontalLine(0, VerticalAlignment.Top);
       // Row 6 is twice as tall to fit the signature field.
       JudgingBlockGrid.RowDefinitions.Add(
                new RowDefinition() { Height = new GridLength(120) });
-      AddHorizonatalLine(6, VerticalAlignment.Bottom);
+      AddHorizontalLine(6, VerticalAlignment.Bottom);
       FillNumbers();
       FillLabels();
     }

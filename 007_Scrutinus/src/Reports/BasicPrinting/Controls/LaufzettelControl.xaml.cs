@@ -15,17 +15,13 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
     /// </summary>
     public partial class LaufzettelControl : UserControl
     {
-        internal LaufzettelControl TheControl;
-
         public LaufzettelControl(Participant participant)
         {
             Participant = participant;
             // Computed before InitializeComponent so the XAML bindings see NextClass,
             // PointsAndPlacings, TimeStamp and BarcodeData already set.
-            var nextClass = GetNextClassString(participant, out var clt);
-            NextClass = nextClass;
-            var pointsAndPlacings = GetPointsAndPlacingString(participant);
-            PointsAndPlacings = pointsAndPlacings;
+            NextClass = GetNextClassString(participant, out var climbUpTable);
+            PointsAndPlacings = GetPointsAndPlacingString(participant);
             if (participant.TimeStampLastPointUpdate != null)
             {
                 TimeStamp = participant.Competition.ExternalId + " am " + participant.TimeStampLastPointUpdate.Value.ToString("dd.MM.yyyy HH:mm");
@@ -37,23 +33,23 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
 
             // Without a climb-up table, MissingPointsAndPlaced stays null and nothing about
             // missing points or placings is shown.
-            if (clt != null)
+            if (climbUpTable != null)
             {
-                var missingPoints = GetMissingPoints(participant, clt);
-                var missingPlacings = GetMissingPlacings(participant, clt);
-                MissingPointsAndPlaced = string.Format("{0} Punkte / {1} Platzierung(en) 1. - {2}. Platz", missingPoints, missingPlacings, clt?.MinimumPlace ?? 0);
+                var missingPoints = GetMissingPoints(participant, climbUpTable);
+                var missingPlacings = GetMissingPlacings(participant, climbUpTable);
+                MissingPointsAndPlaced = string.Format("{0} Punkte / {1} Platzierung(en) 1. - {2}. Platz", missingPoints, missingPlacings, climbUpTable?.MinimumPlace ?? 0);
             }
             BarcodeData = GetBarcodeData();
             InitializeComponent();
         }
 
-        public static int GetMissingPlacings(Participant participant, ClimbUpTable clt)
+        public static int GetMissingPlacings(Participant participant, ClimbUpTable climbUpTable)
         {
             // A couple that has just climbed up starts over, so the full requirement of the table
             // counts as missing.
             if (participant.ClimbUp)
             {
-                return clt.Placings;
+                return climbUpTable.Placings;
             }
             // The new placings win over the original ones when present; a result already over
             // target is clamped to 0 rather than shown negative.
@@ -66,11 +62,11 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
             return missingPlacings;
         }
 
-        public static int GetMissingPoints(Participant participant, ClimbUpTable clt)
+        public static int GetMissingPoints(Participant participant, ClimbUpTable climbUpTable)
         {
             if (participant.ClimbUp)
             {
-                return clt.Points;
+                return climbUpTable.Points;
             }
             // Same rule as for placings, e.g. target 200 with 150 new points gives 50 missing, and
             // 230 new points gives 0.
@@ -150,24 +146,24 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
         private string GetBarcodeData()
         {
             // Section code is 1 for "Standard" and 2 for any other section name.
-            var barcodeData1 = "$" + (Participant.Startbuch.Section.SectionName == "Standard" ? 1 : 2) + GetClassCode(Participant.NewClass ?? Participant.Startbuch.Class);
-            var originalPoints = Participant.NewPoints ?? Participant.OriginalPoints;
-            var originalPlacings = Participant.NewPlacings ?? Participant.OriginalPlacings;
+            var barcodePrefix = "$" + (Participant.Startbuch.Section.SectionName == "Standard" ? 1 : 2) + GetClassCode(Participant.NewClass ?? Participant.Startbuch.Class);
+            var points = Participant.NewPoints ?? Participant.OriginalPoints;
+            var placings = Participant.NewPlacings ?? Participant.OriginalPlacings;
 
             // Field widths are fixed: 4-digit points, 2-digit placings, 3-digit target points,
             // 2-digit target placings, e.g. 85 points and 3 placings give "008503". Values wider
             // than the format make the field longer.
-            return barcodeData1 + string.Format("{0:0000}", originalPoints) + string.Format("{0:00}", originalPlacings) + GetClassCode(Participant.TargetClass) + string.Format("{0:000}", Participant.TargetPoints) + string.Format("{0:00}", Participant.TargetPlacings) + Participant.MinimumPoints + Participant.PlacingsUpto + "$";
+            return barcodePrefix + string.Format("{0:0000}", points) + string.Format("{0:00}", placings) + GetClassCode(Participant.TargetClass) + string.Format("{0:000}", Participant.TargetPoints) + string.Format("{0:00}", Participant.TargetPlacings) + Participant.MinimumPoints + Participant.PlacingsUpto + "$";
         }
 
-        private string GetClassCode(Class cl)
+        private string GetClassCode(Class startClass)
         {
             // A missing class encodes as "0", an unknown short name as "-".
-            if (cl == null)
+            if (startClass == null)
             {
                 return "0";
             }
-            switch (cl.ClassShortName)
+            switch (startClass.ClassShortName)
             {
                 case "D":
                     return 1.ToString();

@@ -12,14 +12,14 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
     [ExcludeFromCodeCoverage]
     public partial class SignatureJudge : UserControl
     {
-        public SignatureJudge(string name, IEnumerable<Coordinate> signatureCoordinate)
+        public SignatureJudge(string name, IEnumerable<Coordinate> signatureCoordinates)
         {
             SignatureName = name;
             InitializeComponent();
             // With no strokes the canvas is collapsed, so only the name is shown.
-            if (signatureCoordinate != null && signatureCoordinate.Any())
+            if (signatureCoordinates != null && signatureCoordinates.Any())
             {
-                DrawSignature(signatureCoordinate);
+                DrawSignature(signatureCoordinates);
             }
             else
             {

@@ -63,7 +63,7 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
             {
                 var number = new TextBlock() {Text = rule9ViewModel.Participant.Number.ToString()};
                 SkatingGrid.SetCellUiElement(number, 0, row, 1);
-                var xx = new TextBlock();
+                var resolvedMark = new TextBlock();
                 var placing = new TextBlock();
                 var sum = new TextBlock
                 {
@@ -73,15 +73,15 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
                 // place.
                 if (rule9ViewModel.IsResolved)
                 {
-                    xx.Text = "X";
+                    resolvedMark.Text = "X";
                     placing.Text = rule9ViewModel.Place.ToString();
                 }
                 else
                 {
-                    xx.Text = ">";
+                    resolvedMark.Text = ">";
                     placing.Text = "";
                 }
-                SkatingGrid.SetCellUiElement(xx, SkatingGrid.ColumnDefinitions.Count-1, row, 1);
+                SkatingGrid.SetCellUiElement(resolvedMark, SkatingGrid.ColumnDefinitions.Count-1, row, 1);
                 SkatingGrid.SetCellUiElement(placing, SkatingGrid.ColumnDefinitions.Count-2, row, 1);
                 SkatingGrid.SetCellUiElement(sum, SkatingGrid.ColumnDefinitions.Count-3, row, 1);
 

@@ -18,7 +18,7 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
     /// </summary>
     public partial class SkatingRuleTable : UserControl
     {
-        public SkatingRuleTable(int participants, int dances, List<CoupleResult> results, SkatingPrintTableType tableType)
+        public SkatingRuleTable(int participantCount, int danceCount, List<CoupleResult> results, SkatingPrintTableType tableType)
         {
             InitializeComponent();
             Title.Text = tableType == SkatingPrintTableType.Rule10
@@ -26,27 +26,27 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
                 : LocalizationService.Resolve(() => Printing.Rule11Long);
 
             // number, one column per place, place, resolved
-            for (var i = 0; i < participants + 3; i++)
+            for (var i = 0; i < participantCount + 3; i++)
             {
                 SkatingGrid.ColumnDefinitions.Add(new ColumnDefinition());
             }
 
             SkatingGrid.RowDefinitions.Add(new RowDefinition());
             SkatingGrid.SetCellUiElement(new TextBlock { Text = LocalizationService.Resolve(() => Printing.NumberShort) }, 0, 0);
-            for (var i = 1; i <= participants; i++)
+            for (var i = 1; i <= participantCount; i++)
             {
                 SkatingGrid.SetCellUiElement(new TextBlock { Text = i == 1 ? "1" : "1-" + i }, i, 0);
             }
 
-            SkatingGrid.SetCellUiElement(new TextBlock { Text = LocalizationService.Resolve(() => Printing.Place) }, participants + 1, 0);
-            SkatingGrid.SetCellUiElement(new TextBlock { Text = LocalizationService.Resolve(() => Printing.Resolved) }, participants + 2, 0);
+            SkatingGrid.SetCellUiElement(new TextBlock { Text = LocalizationService.Resolve(() => Printing.Place) }, participantCount + 1, 0);
+            SkatingGrid.SetCellUiElement(new TextBlock { Text = LocalizationService.Resolve(() => Printing.Resolved) }, participantCount + 2, 0);
 
             var row = 1;
             foreach (var result in results.OrderBy(r => r.Participant.Number))
             {
                 SkatingGrid.RowDefinitions.Add(new RowDefinition());
                 SkatingGrid.SetCellUiElement(new TextBlock { Text = result.Participant.Number.ToString() }, 0, row);
-                for (var i = 0; i < participants && i < result.NumberPlaces.Count; i++)
+                for (var i = 0; i < participantCount && i < result.NumberPlaces.Count; i++)
                 {
                     if (!result.CalculationUsed[i])
                     {
@@ -58,8 +58,8 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
                 }
 
                 var resolved = tableType == SkatingPrintTableType.Rule10 ? result.IsResolved : result.IsResolvedRule11;
-                SkatingGrid.SetCellUiElement(new TextBlock { Text = resolved ? result.Place.ToString("#0.#") : "" }, participants + 1, row);
-                SkatingGrid.SetCellUiElement(new TextBlock { Text = resolved ? "X" : ">" }, participants + 2, row);
+                SkatingGrid.SetCellUiElement(new TextBlock { Text = resolved ? result.Place.ToString("#0.#") : "" }, participantCount + 1, row);
+                SkatingGrid.SetCellUiElement(new TextBlock { Text = resolved ? "X" : ">" }, participantCount + 2, row);
                 row++;
             }
         }
