@@ -48,7 +48,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                      Number = p.Number,
                      Place = p.Place,
                      StateString = p.StateString,
-                     LastLastRoundQualified = p.QualifiedRound
+                     QualifiedRound = p.QualifiedRound
                  }).ToList().GroupBy(p => p.Participant.Couple.Region).ToList();
             foreach (IGrouping<string, CouplesResultPrintModel> group in grouped)
             {

@@ -15,7 +15,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
     public class CouplesResultPrintModel
     {
         public string IsClimbUp { get; set; }
-        public Round LastLastRoundQualified { get; set; }
+        public Round QualifiedRound { get; set; }
         public bool Laufzettel { get; set; }
         public int Number { get; set; }
         public Participant Participant { get; set; }
@@ -67,7 +67,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                      SumInFinal = p.Points ,
                      Place = p.Place,
                      StateString = p.StateString,
-                     Placing = (p.PlaceFrom != null && p.PlacingsUpto != null && p.RankingPoints != null && p.PlaceFrom <= p.PlacingsUpto.Value && p.RankingPoints >= 2) ? true : false,
+                     Placing = p.PlaceFrom != null && p.PlacingsUpto != null && p.RankingPoints != null && p.PlaceFrom <= p.PlacingsUpto.Value && p.RankingPoints >= 2,
                      Laufzettel = p.Startbuch != null && p.Startbuch.PrintLaufzettel,
                      IsClimbUp = p.ClimbUp ? "Aufst!" : ""
                  }).ToList();

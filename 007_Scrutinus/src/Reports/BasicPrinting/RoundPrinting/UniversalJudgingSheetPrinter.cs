@@ -28,7 +28,6 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             ShowSimpleHeader = false;
 
             Competition = round.Competition;
-            this.round = round;
             CompetitionTitle = Competition.Title;
             RoundTitle = "";
 
