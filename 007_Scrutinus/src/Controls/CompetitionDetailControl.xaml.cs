@@ -308,15 +308,15 @@ namespace Scrutinus.Controls
 			{
 				// Matched by official id and role id, because AllOfficials holds its own instances
 				// rather than the competition's rows.
-				var o = AllOfficials.FirstOrDefault(o1 => o1.Official.Id == official.Official.Id && o1.Role.Id == official.Role.Id);
+				var choice = AllOfficials.FirstOrDefault(o => o.Official.Id == official.Official.Id && o.Role.Id == official.Role.Id);
 				// An official whose role is missing from the candidate list is added so it can be
 				// shown as selected, as judges are above.
-				if (o == null)
+				if (choice == null)
 				{
-					o = new OfficialInCompetition { Competition = Competition, Official = official.Official, Role = official.Role };
-					AllOfficials.Add(o);
+					choice = new OfficialInCompetition { Competition = Competition, Official = official.Official, Role = official.Role };
+					AllOfficials.Add(choice);
 				}
-				SelectedOfficials.Add(o);
+				SelectedOfficials.Add(choice);
 			}
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedOfficials)));
 
@@ -480,13 +480,13 @@ namespace Scrutinus.Controls
 
 		private void SetupLists()
 		{
-			var c = DatabaseContext;
+			var context = DatabaseContext;
 			// Judge candidates are officials holding the judge role, sorted by Sign.
-			AllJudges.AddRange((from o in c.Officials where o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge) orderby o.Sign select o));
+			AllJudges.AddRange((from o in context.Officials where o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge) orderby o.Sign select o));
 
 			// One entry per official and non-judge role. An official with two such roles appears
 			// twice.
-			foreach (var o in c.Officials.Where(o => o.Roles.Any(r => r.Id != (int)BuiltInRoleType.Judge)))
+			foreach (var o in context.Officials.Where(o => o.Roles.Any(r => r.Id != (int)BuiltInRoleType.Judge)))
 			{
 				foreach (var r in o.Roles.Where(r => r.Id != (int)BuiltInRoleType.Judge))
 				{
@@ -499,11 +499,11 @@ namespace Scrutinus.Controls
 				}
 			}
 
-			AllDances.AddRange(c.Dances);
-			Sections.AddRange(c.Sections);
-			AgeGroups.AddRange(c.AgeGroups);
-			Classes.AddRange(c.Classes);
-			CompetitionTypes.AddRange(c.CompetitionTypes);
+			AllDances.AddRange(context.Dances);
+			Sections.AddRange(context.Sections);
+			AgeGroups.AddRange(context.AgeGroups);
+			Classes.AddRange(context.Classes);
+			CompetitionTypes.AddRange(context.CompetitionTypes);
 
 			OnCompetitionChanged();
 		}

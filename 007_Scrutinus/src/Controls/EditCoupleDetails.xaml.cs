@@ -30,9 +30,9 @@ namespace Scrutinus.Controls
 		{
 			// Countries are read once at construction from a separate ScrutinusContext, closed
 			// again right after, before the bindings of the box read them.
-			var c = new ScrutinusContext();
-			this.Countries = new ObservableCollection<CountryCode>(c.CountryCodes);
-			c.Dispose();
+			var context = new ScrutinusContext();
+			this.Countries = new ObservableCollection<CountryCode>(context.CountryCodes);
+			context.Dispose();
 
 			this.InitializeComponent();
 		}

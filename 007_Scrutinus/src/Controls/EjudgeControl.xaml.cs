@@ -333,11 +333,11 @@ namespace Scrutinus.Controls
         private void OnNewDevice(NewDeviceMessage message)
         {
             // Matched by DeviceId. Only the first matching entry gets the new Device.
-            var judge = Devices.FirstOrDefault(d => d.DeviceId == message.Device.DeviceId);
+            var ejudgeData = Devices.FirstOrDefault(d => d.DeviceId == message.Device.DeviceId);
 
-            if (judge != null)
+            if (ejudgeData != null)
             {
-                judge.Device = message.Device;
+                ejudgeData.Device = message.Device;
             }
         }
 
@@ -398,11 +398,11 @@ namespace Scrutinus.Controls
                 var deviceId = ejudgeData.DeviceId;
                 ejudgeData.DeviceId = null;
                 ejudgeData.Device = null;
-                var scrutdevice = context.EjudgeDatas.FirstOrDefault(d => d.DeviceId == deviceId);
+                var storedEjudgeData = context.EjudgeDatas.FirstOrDefault(d => d.DeviceId == deviceId);
 
-                if (scrutdevice!=null)
+                if (storedEjudgeData!=null)
                 {
-                    scrutdevice.DeviceId = null;
+                    storedEjudgeData.DeviceId = null;
                 }
             }
             context.SaveChanges();

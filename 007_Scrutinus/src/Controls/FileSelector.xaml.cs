@@ -15,11 +15,7 @@ namespace Scrutinus.Controls
             typeof(FileSelector),
             new PropertyMetadata(""));
 
-        /// <summary>
-        /// Registered as "SelectedFile", the name the XAML binds to, so it differs from the field
-        /// name.
-        /// </summary>
-        public static DependencyProperty SelectedPathProperty = DependencyProperty.Register("SelectedFile",
+        public static DependencyProperty SelectedFileProperty = DependencyProperty.Register("SelectedFile",
             typeof(string),
             typeof(FileSelector),
             new PropertyMetadata(""));
@@ -40,22 +36,22 @@ namespace Scrutinus.Controls
 
         private void FileOpen()
         {
-            var o = new OpenFileDialog
+            var dialog = new OpenFileDialog
             {
                 CheckFileExists = false,
                 Filter = FileFilter
             };
-            var r = o.ShowDialog();
+            var result = dialog.ShowDialog();
             // A cancelled dialog returns false or null and leaves SelectedFile unchanged.
-            if (r == true)
+            if (result == true)
             {
                 // Extension is appended as given, so with ".xml" a chosen "plan" becomes
                 // "plan.xml".
-                if (!string.IsNullOrEmpty(Extension) && !o.FileName.EndsWith(Extension))
+                if (!string.IsNullOrEmpty(Extension) && !dialog.FileName.EndsWith(Extension))
                 {
-                    o.FileName += Extension;
+                    dialog.FileName += Extension;
                 }
-                SelectedFile = o.FileName;
+                SelectedFile = dialog.FileName;
             }
         }
 
@@ -69,8 +65,8 @@ namespace Scrutinus.Controls
 
         public string SelectedFile
         {
-            get => (string)GetValue(SelectedPathProperty);
-            set => SetValue(SelectedPathProperty, value);
+            get => (string)GetValue(SelectedFileProperty);
+            set => SetValue(SelectedFileProperty, value);
         }
 
         public string Extension

@@ -33,41 +33,41 @@ namespace Scrutinus.Controls
             PlanGrid.ColumnDefinitions.Add(new ColumnDefinition());
 
             var numCol = 1;
-            var competitons = context.Competitions.OrderBy(c => c.StartTime);
-            foreach (var c in competitons)
+            var competitions = context.Competitions.OrderBy(c => c.StartTime);
+            foreach (var competition in competitions)
             {
                 PlanGrid.ColumnDefinitions.Add(new ColumnDefinition());
                 // Titles turn 90 degrees. Because this is a layout transform, the column is sized
                 // to the turned text.
-                AddText(c.Title, 0, numCol, 90);
+                AddText(competition.Title, 0, numCol, 90);
                 numCol++;
             }
 
             var judges = context.Officials
                 .Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge)).OrderBy(o => o.Sign);
             var numRow = 1;
-            foreach (var j in judges)
+            foreach (var judge in judges)
             {
                 PlanGrid.RowDefinitions.Add(new RowDefinition());
-                AddText(j.NiceName, numRow, 0, 0);
+                AddText(judge.NiceName, numRow, 0, 0);
                 numRow++;
             }
 
             // Both queries are deferred and run again here. Their orderings must match the header
             // loops so each mark lands in its judge's row and its competition's column.
-            FillJudges(competitons, judges);
+            FillJudges(competitions, judges);
         }
 
-        private void FillJudges(IEnumerable<Competition> competitons, IEnumerable<Official> judges)
+        private void FillJudges(IEnumerable<Competition> competitions, IEnumerable<Official> judges)
         {
             var numRow = 1;
             foreach (var judge in judges)
             {
                 var numCol = 1;
-                foreach (var c in competitons)
+                foreach (var competition in competitions)
                 {
                     // Judges are matched by Sign, not by entity.
-                    if (c.GetJudges().Any(j => j.Sign == judge.Sign))
+                    if (competition.GetJudges().Any(j => j.Sign == judge.Sign))
                     {
                         AddText("Y", numRow, numCol, 0);
                     }
@@ -103,9 +103,9 @@ namespace Scrutinus.Controls
         {
             var src = (UIElement)e.Source;
             Grid.GetColumn(src);
-            var r = Grid.GetRow(src);
-            var same = PlanGrid.Children.OfType<UIElement>().Where(ui => Grid.GetRow(ui) == r);
-            foreach (var ui in same)
+            var row = Grid.GetRow(src);
+            var cellsInRow = PlanGrid.Children.OfType<UIElement>().Where(ui => Grid.GetRow(ui) == row);
+            foreach (var ui in cellsInRow)
             {
             }
         }

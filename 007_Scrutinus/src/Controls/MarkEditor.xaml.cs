@@ -115,12 +115,12 @@ namespace Scrutinus.Controls
 
         private void MoveToNextUIElement(KeyEventArgs e)
         {
-            TraversalRequest tReq = new TraversalRequest(FocusNavigationDirection.Next);
+            TraversalRequest request = new TraversalRequest(FocusNavigationDirection.Next);
             UIElement keyboardFocus = Keyboard.FocusedElement as UIElement;
             if (keyboardFocus != null)
             {
                 // The key counts as handled only when focus actually moved.
-                if (keyboardFocus.MoveFocus(tReq))
+                if (keyboardFocus.MoveFocus(request))
                     e.Handled = true;
             }
             

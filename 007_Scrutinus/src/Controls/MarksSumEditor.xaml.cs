@@ -29,12 +29,12 @@ namespace Scrutinus.Controls
 
         public Action<MarksSumEditor> OnLastBoxLostFocus { get; set; }
 
-        public MarksSumEditor(IEnumerable<Marking> marking, int numberOfDances, CalculationMode calculationMode, bool isLastBlockForInput)
+        public MarksSumEditor(IEnumerable<Marking> markings, int numberOfDances, CalculationMode calculationMode, bool isLastBlockForInput)
         {
             InitializeComponent();
             _calculationMode = calculationMode;
             this.isLastBlockForInput = isLastBlockForInput;
-            _markings = marking;
+            _markings = markings;
             _numberOfDances = numberOfDances;
 
             BuildControl();
@@ -51,11 +51,11 @@ namespace Scrutinus.Controls
             foreach (var marking in _markings.OrderBy(m => m.Participant.Number))
             {
                 MarkingGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new System.Windows.GridLength(30) });
-                var titleTextBox = new TextBlock { Text = marking.Participant.Number.ToString() };
-                titleTextBox.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-                MarkingGrid.Children.Add(titleTextBox);
-                Grid.SetRow(titleTextBox, 0);
-                Grid.SetColumn(titleTextBox, column);
+                var numberTextBlock = new TextBlock { Text = marking.Participant.Number.ToString() };
+                numberTextBlock.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+                MarkingGrid.Children.Add(numberTextBlock);
+                Grid.SetRow(numberTextBlock, 0);
+                Grid.SetColumn(numberTextBlock, column);
 
                 TextBox textbox = new TextBox();
                 textbox.TextChanged += OnTextBoxTextChanged;
