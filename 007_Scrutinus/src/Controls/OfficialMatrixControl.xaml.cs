@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using DataModel;
 using DataModel.Models;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -53,11 +54,11 @@ namespace Scrutinus.Controls
 
         private void OfficialViewModels_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            foreach (OfficalViewModel off in e.NewItems)
+            foreach (OfficalViewModel officialViewModel in e.NewItems)
             {
                 // Each added view model updates the row total whenever its IsAssigned changes. The
                 // loop assumes NewItems is set, which holds for Add.
-                off.PropertyChanged += (object obj, System.ComponentModel.PropertyChangedEventArgs args) =>
+                officialViewModel.PropertyChanged += (object obj, System.ComponentModel.PropertyChangedEventArgs args) =>
                     {
                         if (args.PropertyName == "IsAssigned")
                         {
@@ -138,20 +139,20 @@ namespace Scrutinus.Controls
             // Roles are matched by fixed ids. The call order here (1, 2, 5, 4, 3) sets the
             // left-to-right column order, and every row must use the same order because columns
             // bind by index.
-            var chairmen = context.Officials.Where(o => o.Roles.Any(r => r.Id == 1)).OrderBy(j => j.Sign);
-            CreateRow(rowViewModel, competition, chairmen, 1);
+            var judges = context.Officials.Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Judge)).OrderBy(j => j.Sign);
+            CreateRow(rowViewModel, competition, judges, (int)BuiltInRoleType.Judge);
 
-            var scrutinizers = context.Officials.Where(o => o.Roles.Any(r => r.Id == 2)).OrderBy(j => j.Sign);
-            CreateRow(rowViewModel, competition, scrutinizers, 2);
+            var chairmen = context.Officials.Where(o => o.Roles.Any(r => r.Id == (int)BuiltInRoleType.Chairman)).OrderBy(j => j.Sign);
+            CreateRow(rowViewModel, competition, chairmen, (int)BuiltInRoleType.Chairman);
 
-            var announcers = context.Officials.Where(o => o.Roles.Any(r => r.Id == 5)).OrderBy(j => j.Sign);
-            CreateRow(rowViewModel, competition, announcers, 5);
+            var supervisors = context.Officials.Where(o => o.Roles.Any(r => r.Id == 5)).OrderBy(j => j.Sign);
+            CreateRow(rowViewModel, competition, supervisors, 5);
 
-            var presenters = context.Officials.Where(o => o.Roles.Any(r => r.Id == 4)).OrderBy(j => j.Sign);
-            CreateRow(rowViewModel, competition, presenters, 4);
+            var associates = context.Officials.Where(o => o.Roles.Any(r => r.Id == 4)).OrderBy(j => j.Sign);
+            CreateRow(rowViewModel, competition, associates, 4);
 
-            var replacements = context.Officials.Where(o => o.Roles.Any(r => r.Id == 3)).OrderBy(j => j.Sign);
-            CreateRow(rowViewModel, competition, replacements, 3);
+            var scrutineers = context.Officials.Where(o => o.Roles.Any(r => r.Id == 3)).OrderBy(j => j.Sign);
+            CreateRow(rowViewModel, competition, scrutineers, 3);
 
             // This recounts every row built so far after each new competition is added, so earlier
             // rows are counted again.
@@ -178,14 +179,14 @@ namespace Scrutinus.Controls
         {
             foreach (var official in officials)
             {
-                OfficalViewModel view = new OfficalViewModel()
+                OfficalViewModel officialViewModel = new OfficalViewModel()
                 {
                     Role = context.Roles.Single(r => r.Id == roleId),
                     Offical = official,
                     IsAssigned =
                         competition.Officials.Any(o => o.Official.Id == official.Id && o.Role.Id == roleId),
                 };
-                view.PropertyChanged+= (object sender, System.ComponentModel.PropertyChangedEventArgs args) =>
+                officialViewModel.PropertyChanged+= (object sender, System.ComponentModel.PropertyChangedEventArgs args) =>
                 {
                     OfficalViewModel inner = sender as OfficalViewModel;
 
@@ -194,8 +195,8 @@ namespace Scrutinus.Controls
                     // CreateControl binds to.
                     TotalSumsRow.FirstOrDefault(o => o.Offical.Id == inner.Offical.Id && o.Role.Id == inner.Role.Id).Sum = allOfficalViewModels.Count(o => o.Offical.Id == inner.Offical.Id && o.Role.Id == inner.Role.Id && o.IsAssigned);
                 };
-                rowViewModel.OfficialViewModels.Add(view);
-                allOfficalViewModels.Add(view);
+                rowViewModel.OfficialViewModels.Add(officialViewModel);
+                allOfficalViewModels.Add(officialViewModel);
                 // This entry is only a holder for the column total, so its own IsAssigned stays
                 // false.
                 TotalSumsRow.Add(new OfficalViewModel() { Offical = official, Role = context.Roles.Single(r => r.Id == roleId) });
@@ -236,7 +237,7 @@ namespace Scrutinus.Controls
             int column = 0;
             foreach (var official in officials)
             {
-                DataGridCheckBoxColumn column1 = new DataGridCheckBoxColumn
+                DataGridCheckBoxColumn checkBoxColumn = new DataGridCheckBoxColumn
                 {
                     Header = $"[{official.Offical.Sign}] {official.Offical.NiceName} [{official.Role.RoleShort}] ",
                     Binding =
@@ -254,7 +255,7 @@ namespace Scrutinus.Controls
                 // together.
                 style.Setters.Add(new Setter(LayoutTransformProperty, new RotateTransform(270))); // rotating text
 
-                column1.HeaderStyle = style;
+                checkBoxColumn.HeaderStyle = style;
 
                 OfficalViewModel totalRow = TotalSumsRow.FirstOrDefault(r => r.Offical.Id == official.Offical.Id && r.Role.Id == official.Role.Id);
                 Binding sumBinding = new Binding
@@ -263,10 +264,10 @@ namespace Scrutinus.Controls
                     Path = new PropertyPath(nameof(OfficalViewModel.Sum))
                 };
 
-                OfficialsMatrix.Columns.Add(column1);
+                OfficialsMatrix.Columns.Add(checkBoxColumn);
                 // Footer column i+1 gets its width from the matching grid column and shows that
                 // official's total.
-                AddGridColumn(column1, column + 1, null, sumBinding);
+                AddGridColumn(checkBoxColumn, column + 1, null, sumBinding);
 
                 Label label = new Label { Content = "Hell" };
                 // A checkbox in the footer row sets or clears this official in that role for every
@@ -316,19 +317,19 @@ namespace Scrutinus.Controls
         /// <param name="newValue"></param>
         private void SetAssignmentValues(object sender, bool newValue)
         {
-            if (!(sender is CheckBox cb))
+            if (!(sender is CheckBox checkBox))
             {
                 return;
             }
 
-            if (!(cb.Tag is OfficalViewModel offical))
+            if (!(checkBox.Tag is OfficalViewModel officialViewModel))
             {
                 return;
             }
 
             foreach (var row in DataRows)
             {
-                var viewModel = row.OfficialViewModels.FirstOrDefault(o => o.Offical.Id == offical.Offical.Id && o.Role.Id == offical.Role.Id);
+                var viewModel = row.OfficialViewModels.FirstOrDefault(o => o.Offical.Id == officialViewModel.Offical.Id && o.Role.Id == officialViewModel.Role.Id);
                 if (viewModel != null)
                 {
                     viewModel.IsAssigned = newValue;
@@ -338,15 +339,15 @@ namespace Scrutinus.Controls
 
         private void AddGridColumn(DataGridColumn column, int columnIndex, string text, Binding binding)
         {
-            ColumnDefinition col = new ColumnDefinition();
+            ColumnDefinition columnDefinition = new ColumnDefinition();
             // Each footer column follows the ActualWidth of its DataGrid column, so the totals
             // stay lined up when the grid columns resize.
-            col.SetBinding(ColumnDefinition.WidthProperty, new Binding("ActualWidth")
+            columnDefinition.SetBinding(ColumnDefinition.WidthProperty, new Binding("ActualWidth")
             {
                 Source = column,
                 Converter = new DoubleToThicknesConverter()
             });
-            SumGrid.ColumnDefinitions.Add(col);
+            SumGrid.ColumnDefinitions.Add(columnDefinition);
 
             Label label = new Label();
             if (binding != null)
@@ -366,15 +367,15 @@ namespace Scrutinus.Controls
         {
             // Any pending added or modified entities are written first, before the assignments are
             // rebuilt.
-            var invalidEntries = context.ChangeTracker.Entries().Where(e => e.State == System.Data.Entity.EntityState.Added || e.State == System.Data.Entity.EntityState.Modified).ToList();
+            var pendingEntries = context.ChangeTracker.Entries().Where(e => e.State == System.Data.Entity.EntityState.Added || e.State == System.Data.Entity.EntityState.Modified).ToList();
             context.SaveChanges();
 
             foreach (var row in DataRows)
             {
                 // first remove all
-                foreach (var off in row.Competition.Officials.ToList())
+                foreach (var officialInCompetition in row.Competition.Officials.ToList())
                 {
-                    context.OfficialCompetition.Remove(off);
+                    context.OfficialCompetition.Remove(officialInCompetition);
 
                 }
                 row.Competition.Officials.Clear();
@@ -402,15 +403,15 @@ namespace Scrutinus.Controls
         private void OfficialsMatrix_OnSelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             // Set all columns to default
-            Style baseheaderStyle = new Style(typeof(DataGridColumnHeader));
-            baseheaderStyle.BasedOn= (Style)FindResource("MetroDataGridColumnHeader");
-            baseheaderStyle.Setters.Add(new Setter(LayoutTransformProperty, new RotateTransform(270))); // rotating text
+            Style baseHeaderStyle = new Style(typeof(DataGridColumnHeader));
+            baseHeaderStyle.BasedOn= (Style)FindResource("MetroDataGridColumnHeader");
+            baseHeaderStyle.Setters.Add(new Setter(LayoutTransformProperty, new RotateTransform(270))); // rotating text
             // Every selection change first resets all headers and row flags, then highlights only
             // the columns and rows of the cells still selected.
             foreach (var row in DataRows)
                 row.IsSelected = false;
             foreach (DataGridColumn col in OfficialsMatrix.Columns)
-                col.HeaderStyle = baseheaderStyle; // default column style
+                col.HeaderStyle = baseHeaderStyle; // default column style
 
             // Highlight all columns used by selected cells
             if (OfficialsMatrix.SelectedCells != null)
@@ -423,9 +424,9 @@ namespace Scrutinus.Controls
                 {
                     cell.Column.HeaderStyle = headerStyle; // highlight
 
-                    var r = cell.Item as RowViewModel;
-                    if (r != null)
-                        r.IsSelected = true;
+                    var row = cell.Item as RowViewModel;
+                    if (row != null)
+                        row.IsSelected = true;
                 }
             }
         }
