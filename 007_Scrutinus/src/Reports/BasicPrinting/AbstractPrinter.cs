@@ -16,7 +16,7 @@ namespace Scrutinus.Reports.BasicPrinting
 {
     /// <summary>
     /// Base of every report: builds a FixedDocument of A4 pages, places texts and controls by cm
-    /// below a running vertical cursor (HeaderHeigthInDots) and prints or previews the document.
+    /// below a running vertical cursor (CurrentTopInDots) and prints or previews the document.
     /// Dots are WPF device independent units (1/96 inch).
     /// </summary>
     public abstract class AbstractPrinter
@@ -60,7 +60,7 @@ namespace Scrutinus.Reports.BasicPrinting
         public bool PrintLogo { get; set; }
         public bool Landscape { get; }
 
-        public double HeaderHeigthInDots { get; set; }
+        public double CurrentTopInDots { get; set; }
 
         public FixedDocument Document { get; set; }
         public FixedDocument Doc => Document;
@@ -132,8 +132,8 @@ namespace Scrutinus.Reports.BasicPrinting
         {
             var page = new FixedPage { Width = PageSize.Width, Height = PageSize.Height };
             Document.Pages.Add(new PageContent { Child = page });
-            HeaderHeigthInDots = DotsFromCm(TopPageMargin);
-            pageHeaderHeight = HeaderHeigthInDots;
+            CurrentTopInDots = DotsFromCm(TopPageMargin);
+            pageHeaderHeight = CurrentTopInDots;
 
             FrameworkElement header = null;
             if (ShowComplexHeader)
@@ -149,10 +149,10 @@ namespace Scrutinus.Reports.BasicPrinting
             {
                 header.Width = UseablePageWidthInDots;
                 AddControlToPage(page, header);
-                HeaderHeigthInDots += DotsFromCm(0.3);
+                CurrentTopInDots += DotsFromCm(0.3);
             }
 
-            pageHeaderHeight = HeaderHeigthInDots;
+            pageHeaderHeight = CurrentTopInDots;
             AddCommenContent(page);
             return page;
         }
@@ -198,7 +198,7 @@ namespace Scrutinus.Reports.BasicPrinting
             };
             bar.Width = UseablePageWidthInDots;
             AddControlToPage(page, bar);
-            HeaderHeigthInDots += DotsFromCm(0.3);
+            CurrentTopInDots += DotsFromCm(0.3);
         }
 
         public void AddHorizontalLine(FixedPage page, double top, double left, double width)
@@ -221,16 +221,16 @@ namespace Scrutinus.Reports.BasicPrinting
         /// </summary>
         public FixedPage AddControlToPage(FixedPage page, FrameworkElement control)
         {
-            if (HeaderHeigthInDots > pageHeaderHeight && !ControlFitsOnPage(page, control))
+            if (CurrentTopInDots > pageHeaderHeight && !ControlFitsOnPage(page, control))
             {
                 page = CreatePage();
             }
 
             FixedPage.SetLeft(control, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(control, HeaderHeigthInDots);
+            FixedPage.SetTop(control, CurrentTopInDots);
             page.Children.Add(control);
             MeasurePage(page);
-            HeaderHeigthInDots += control.ActualHeight;
+            CurrentTopInDots += control.ActualHeight;
             return page;
         }
 
@@ -243,7 +243,7 @@ namespace Scrutinus.Reports.BasicPrinting
             FixedPage.SetTop(control, DotsFromCm(top));
             page.Children.Add(control);
             MeasurePage(page);
-            HeaderHeigthInDots = Math.Max(HeaderHeigthInDots, DotsFromCm(top) + control.ActualHeight);
+            CurrentTopInDots = Math.Max(CurrentTopInDots, DotsFromCm(top) + control.ActualHeight);
             return page;
         }
 
@@ -253,7 +253,7 @@ namespace Scrutinus.Reports.BasicPrinting
         /// </summary>
         public bool ControlFitsOnPage(FixedPage page, FrameworkElement control)
         {
-            var top = HeaderHeigthInDots;
+            var top = CurrentTopInDots;
             if (control.Parent == page)
             {
                 MeasurePage(page);

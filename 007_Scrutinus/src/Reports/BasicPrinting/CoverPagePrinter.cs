@@ -11,7 +11,7 @@ namespace Scrutinus.Reports.BasicPrinting
 {
     /// <summary>
     /// Cover page printer: title block, competition list, then officials by role, all stacked
-    /// downward by advancing HeaderHeigthInDots.
+    /// downward by advancing CurrentTopInDots.
     /// </summary>
     public class CoverPagePrinter : GenericTablePrinter<Official>
     {
@@ -34,7 +34,7 @@ namespace Scrutinus.Reports.BasicPrinting
 
         protected override void CreateCustomContent()
         {
-            // Order matters: each step starts at the HeaderHeigthInDots left by the one before,
+            // Order matters: each step starts at the CurrentTopInDots left by the one before,
             // and the table steps may return a later page.
             var page = CreatePage();
 
@@ -51,18 +51,18 @@ namespace Scrutinus.Reports.BasicPrinting
         {
             // The competition list wraps, so its real height is only known after layout; the page
             // is measured before the cursor advances by the block's ActualHeight plus 40 dots.
-            HeaderHeigthInDots += 15;
+            CurrentTopInDots += 15;
 
-            AddText(page, LocalizationService.Resolve(() => Printing.Competitions), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, FontWeights.Bold);
-            HeaderHeigthInDots += 16;
+            AddText(page, LocalizationService.Resolve(() => Printing.Competitions), CmFromDots(CurrentTopInDots), LeftPageMargin, 12, FontWeights.Bold);
+            CurrentTopInDots += 16;
 
             // Titles are joined into one wrapping paragraph, e.g. "Latin, Standard"; with no
             // competitions the text is empty and only the heading and spacing remain.
             var competitionList = string.Join(", ", eventData.Competitions.Select(c => c.Title));
 
-            var competitionText = AddText(page, competitionList, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, PageWidth - LeftPageMargin - RightPageMargin, System.Windows.TextAlignment.Left, FontWeights.Normal);
+            var competitionText = AddText(page, competitionList, CmFromDots(CurrentTopInDots), LeftPageMargin, 12, PageWidth - LeftPageMargin - RightPageMargin, System.Windows.TextAlignment.Left, FontWeights.Normal);
             MeasurePage(page);
-            HeaderHeigthInDots += (competitionText.ActualHeight + 40);
+            CurrentTopInDots += (competitionText.ActualHeight + 40);
 
             return page;
         }
@@ -70,10 +70,10 @@ namespace Scrutinus.Reports.BasicPrinting
         internal void PrintEventTitle(FixedPage page)
         {
             // Resets the vertical cursor, so this must run first on the page.
-            HeaderHeigthInDots = DotsFromCm(TopPageMargin);
-            AddText(page, eventData.Title, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 16, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            CurrentTopInDots = DotsFromCm(TopPageMargin);
+            AddText(page, eventData.Title, CmFromDots(CurrentTopInDots), LeftPageMargin, 16, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
 
-            HeaderHeigthInDots += 35;
+            CurrentTopInDots += 35;
 
             // Stays empty when DateFrom is missing, which keeps the line's 35-dot slot blank and
             // leaves the layout below unchanged.
@@ -87,23 +87,23 @@ namespace Scrutinus.Reports.BasicPrinting
                 dateString = string.Format(LocalizationService.Resolve(() => Printing.HeaderCompetitionDate), eventData.DateFrom);
             }
 
-            AddText(page, dateString, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 16, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            AddText(page, dateString, CmFromDots(CurrentTopInDots), LeftPageMargin, 16, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
 
-            HeaderHeigthInDots += 35;
+            CurrentTopInDots += 35;
 
-            AddText(page, eventData.Place, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 16, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            AddText(page, eventData.Place, CmFromDots(CurrentTopInDots), LeftPageMargin, 16, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
 
-            HeaderHeigthInDots += 35;
+            CurrentTopInDots += 35;
 
-            AddText(page, LocalizationService.Resolve(() => Printing.Organizer), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
-            HeaderHeigthInDots += 20;
-            AddText(page, eventData.Federation, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
-            HeaderHeigthInDots += 25;
+            AddText(page, LocalizationService.Resolve(() => Printing.Organizer), CmFromDots(CurrentTopInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            CurrentTopInDots += 20;
+            AddText(page, eventData.Federation, CmFromDots(CurrentTopInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            CurrentTopInDots += 25;
 
-            AddText(page, LocalizationService.Resolve(() => Printing.Host), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
-            HeaderHeigthInDots += 20;
-            AddText(page, eventData.Organizer, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
-            HeaderHeigthInDots += 20;
+            AddText(page, LocalizationService.Resolve(() => Printing.Host), CmFromDots(CurrentTopInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            CurrentTopInDots += 20;
+            AddText(page, eventData.Organizer, CmFromDots(CurrentTopInDots), LeftPageMargin, 14, UseablePageWidthInCm, System.Windows.TextAlignment.Center);
+            CurrentTopInDots += 20;
         }
 
         internal FixedPage PrintJudges(FixedPage page)
@@ -134,10 +134,10 @@ namespace Scrutinus.Reports.BasicPrinting
                 return page;
             }
 
-            HeaderHeigthInDots += 15;
+            CurrentTopInDots += 15;
 
-            AddText(page, headLine, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, FontWeights.Bold);
-            HeaderHeigthInDots += 2;
+            AddText(page, headLine, CmFromDots(CurrentTopInDots), LeftPageMargin, 12, FontWeights.Bold);
+            CurrentTopInDots += 2;
 
             // The shared printer state (dataList, columns, DoCreateHeader) is overwritten for each
             // role before PrintTable reads it.
@@ -152,7 +152,7 @@ namespace Scrutinus.Reports.BasicPrinting
                 new ColumnDescriptor<Official> { Header = "Club / Country", ValueFunc = o => string.IsNullOrEmpty(o.Club) ? o.Nationality?.LongName ?? "" : o.Club + " / " +  (o.Nationality?.LongName ?? "n/a"), Width = new GridLength( 4, GridUnitType.Star) },
             };
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // With multipleCalls false the grid is placed on the page and measured when the table
             // ends.

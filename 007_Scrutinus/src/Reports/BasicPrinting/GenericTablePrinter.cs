@@ -65,7 +65,7 @@ namespace Scrutinus.Reports.BasicPrinting
             }
             AddControlToPage(page, grid);
             MeasurePage(page);
-            HeaderHeigthInDots += grid.ActualHeight;
+            CurrentTopInDots += grid.ActualHeight;
             return page;
         }
 
@@ -169,7 +169,7 @@ namespace Scrutinus.Reports.BasicPrinting
                 ShowGridLines = ShowGridLines
             };
             FixedPage.SetLeft(grid, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(grid, HeaderHeigthInDots);
+            FixedPage.SetTop(grid, CurrentTopInDots);
 
             CreateColumns();
 

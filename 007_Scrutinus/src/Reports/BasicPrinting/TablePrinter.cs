@@ -145,7 +145,7 @@ namespace Scrutinus.Reports.BasicPrinting
                 Width = UseablePageWidthInDots
             };
             FixedPage.SetLeft(grid, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(grid, HeaderHeigthInDots);
+            FixedPage.SetTop(grid, CurrentTopInDots);
 
             CreateColumns();
 

@@ -117,10 +117,10 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                     Width = new GridLength(3.0, GridUnitType.Star)
                 },
             };
-            // HeaderHeigthInDots grows by 0.5 cm on each run, so a repeated call on the same
+            // CurrentTopInDots grows by 0.5 cm on each run, so a repeated call on the same
             // instance moves the table further down.
             DoCreateHeader = true;
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
             TableFontSize = 14;
             page = PrintTable(page, false);
         }

@@ -107,9 +107,9 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             DoCreateHeader = false;
             // The first 0.5 cm gives a gap above the title and the second 0.5 cm places the table
             // below it; changing the order changes the layout.
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
-            AddText(page, LocalizationService.Resolve(() => Printing.Adjudicator), AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
+            AddText(page, LocalizationService.Resolve(() => Printing.Adjudicator), AbstractPrinter.CmFromDots(CurrentTopInDots), LeftPageMargin, 14);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
             page = PrintTable(page, false);
             sw2.Stop();
         }
@@ -122,9 +122,9 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
         {
             // This continues on the page and at the height left by PrintJudges, so PrintJudges
             // must run first.
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
-            AddText(page, LocalizationService.Resolve(() => Printing.OtherOfficials), AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
+            AddText(page, LocalizationService.Resolve(() => Printing.OtherOfficials), AbstractPrinter.CmFromDots(CurrentTopInDots), LeftPageMargin, 14);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
             columns = new List<ColumnDescriptor<OfficialInCompetition>>()
             {
                 new ColumnDescriptor<OfficialInCompetition>()
@@ -172,17 +172,17 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                 LocalizationService.Resolve(() => Printing.CouplesExcused) + ": " + Competition.Participants.Count(p => p.State == CoupleState.Excused),
                 LocalizationService.Resolve(() => Printing.CouplesMissing) + ": " + Competition.Participants.Count(p => p.State == CoupleState.Missing)
             };
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
             foreach (var line in lines)
             {
-                AddText(page, line, AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12);
-                HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.6);
+                AddText(page, line, AbstractPrinter.CmFromDots(CurrentTopInDots), LeftPageMargin, 12);
+                CurrentTopInDots += AbstractPrinter.DotsFromCm(0.6);
             }
 
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
-            AddText(page, LocalizationService.Resolve(() => Printing.NoteableEvents), AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.8);
-            AddText(page, Competition.Report ?? "", AbstractPrinter.CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, UseablePageWidthInCm, TextAlignment.Left);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
+            AddText(page, LocalizationService.Resolve(() => Printing.NoteableEvents), AbstractPrinter.CmFromDots(CurrentTopInDots), LeftPageMargin, 14);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.8);
+            AddText(page, Competition.Report ?? "", AbstractPrinter.CmFromDots(CurrentTopInDots), LeftPageMargin, 12, UseablePageWidthInCm, TextAlignment.Left);
         }
 
     }

@@ -59,7 +59,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                 },
             };
             DoCreateHeader = false;
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
             TableFontSize = 16;
             // The tall fixed row height of 60 pixels leaves space on each line of the printed
             // list.

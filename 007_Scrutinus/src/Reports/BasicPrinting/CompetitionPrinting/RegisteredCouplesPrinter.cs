@@ -105,7 +105,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             };
             DoCreateHeader = false;
             // The extra 30 dots leave space for the count line written at 2.0 cm after the table.
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5) + 30;
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5) + 30;
             // Each competition starts on a new page.
             page = CreatePage();
             // The first page is kept because PrintTable may return a later page, while the count

@@ -118,18 +118,18 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             };
             DoCreateHeader = true;
             page = CreatePage();
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.3);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.3);
             // Groups whose region is null get rank numbers but are not printed.
             foreach (IGrouping<string, CouplesResultPrintModel> group in grouped.Where(g => g.Key != null))
             {
                 // Once the cursor passes 25 cm a new page is begun, so a region title is not
                 // placed at the bottom edge.
-                if (CmFromDots(HeaderHeigthInDots) > 25.0)
+                if (CmFromDots(CurrentTopInDots) > 25.0)
                 {
                     page = CreatePage();
                 }
-                AddText(page, group.Key, CmFromDots(HeaderHeigthInDots), LeftPageMargin, fontSize: 14);
-                HeaderHeigthInDots += DotsFromCm(0.5);
+                AddText(page, group.Key, CmFromDots(CurrentTopInDots), LeftPageMargin, fontSize: 14);
+                CurrentTopInDots += DotsFromCm(0.5);
                 dataList = new List<CouplesResultPrintModel>();
                 foreach (CouplesResultPrintModel p in group)
                 {
@@ -137,7 +137,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                 }
                 page = PrintTable(page, false);
                 // Adds a 0.3 cm gap between region tables.
-                HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.3);
+                CurrentTopInDots += AbstractPrinter.DotsFromCm(0.3);
             }
         }
     }

@@ -70,15 +70,15 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             };
 
             DoCreateHeader = true;
-            HeaderHeigthInDots += DotsFromCm(0.8);
-            AddText(page, LocalizationService.Resolve(() =>Printing.CouplesStatistic), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
-            HeaderHeigthInDots += DotsFromCm(0.8);
+            CurrentTopInDots += DotsFromCm(0.8);
+            AddText(page, LocalizationService.Resolve(() =>Printing.CouplesStatistic), CmFromDots(CurrentTopInDots), LeftPageMargin, 14);
+            CurrentTopInDots += DotsFromCm(0.8);
             // Prints through TablePrintHelper with a page size cut by 1 cm at the bottom. The
             // returned page replaces the current one, and the table height is added so anything
             // printed later goes below it.
             page = TablePrintHelper.PrintTable(page, printModel.CompetitionStatistics, columns, CreatePage, DoCreateHeader, new Size(Doc.DocumentPaginator.PageSize.Width, Doc.DocumentPaginator.PageSize.Height - DotsFromCm(1)), LeftPageMargin,
-                RightPageMargin, HeaderHeigthInDots, pageHeaderHeight, out double heightOfDisplayedTable);
-            HeaderHeigthInDots += heightOfDisplayedTable;
+                RightPageMargin, CurrentTopInDots, pageHeaderHeight, out double heightOfDisplayedTable);
+            CurrentTopInDots += heightOfDisplayedTable;
         }
     }
 }

@@ -85,19 +85,19 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
         {
             // When the current vertical position is past 980 dots, the next competition heading
             // starts a new page so it is not left alone at the bottom.
-            if (HeaderHeigthInDots > 980)
+            if (CurrentTopInDots > 980)
             {
                 page = CreatePage();
             }
 
             // Heading shows title, optional date and time, and the floor when one is set.
-            AddText(page, competition.Title + (competition.StartTime.HasValue ? $" ({competition.StartTime.Value.Date.ToShortDateString()}, {competition.StartTime.Value.ToShortTimeString()})" : "") + (!string.IsNullOrWhiteSpace(competition.Floor) ? " - Fläche " + competition.Floor : ""), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 16, FontWeights.Bold);
-            HeaderHeigthInDots += DotsFromCm(0.8);
+            AddText(page, competition.Title + (competition.StartTime.HasValue ? $" ({competition.StartTime.Value.Date.ToShortDateString()}, {competition.StartTime.Value.ToShortTimeString()})" : "") + (!string.IsNullOrWhiteSpace(competition.Floor) ? " - Fläche " + competition.Floor : ""), CmFromDots(CurrentTopInDots), LeftPageMargin, 16, FontWeights.Bold);
+            CurrentTopInDots += DotsFromCm(0.8);
             dataList = competition.Participants.OrderBy(p => p.Number).ToList();
             // Keeps the page returned by PrintTable, since a long starter list can run onto
             // further pages.
             page = PrintTable(page, false);
-            HeaderHeigthInDots += DotsFromCm(0.8);
+            CurrentTopInDots += DotsFromCm(0.8);
         }
     }
 }

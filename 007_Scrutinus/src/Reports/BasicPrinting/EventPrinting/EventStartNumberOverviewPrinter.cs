@@ -69,7 +69,7 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             page = CreatePage();
             AddTitleBar(page);
             // Leaves 0.5 cm between the title bar and the table.
-            HeaderHeigthInDots += DotsFromCm(0.5);
+            CurrentTopInDots += DotsFromCm(0.5);
 
             page = PrintTable(page, false);
         }

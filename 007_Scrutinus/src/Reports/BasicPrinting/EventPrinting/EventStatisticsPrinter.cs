@@ -119,27 +119,27 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
                           };
 
             DoCreateHeader = true;
-            // HeaderHeigthInDots serves as the running vertical cursor for this page. Each block
+            // CurrentTopInDots serves as the running vertical cursor for this page. Each block
             // moves it down past the space it uses.
-            HeaderHeigthInDots += DotsFromCm(0.8); // add some more space before Competition Statistics Subtitle
-            AddText(page, LocalizationService.Resolve<string>(() => Printing.CouplesStatistic), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
-            HeaderHeigthInDots += DotsFromCm(0.8); // add some more space 
+            CurrentTopInDots += DotsFromCm(0.8); // add some more space before Competition Statistics Subtitle
+            AddText(page, LocalizationService.Resolve<string>(() => Printing.CouplesStatistic), CmFromDots(CurrentTopInDots), LeftPageMargin, 14);
+            CurrentTopInDots += DotsFromCm(0.8); // add some more space 
             double tableHeight;
             // The page is made 1 cm shorter than the paginator page, so the table breaks to a new
             // page before the bottom edge.
             var pageSize = new Size(Doc.DocumentPaginator.PageSize.Width, Doc.DocumentPaginator.PageSize.Height - DotsFromCm(1));
-            page = TablePrintHelper.PrintTable(page, printModel.CompetitionStatistics, columns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, HeaderHeigthInDots, pageHeaderHeight, out tableHeight);
+            page = TablePrintHelper.PrintTable(page, printModel.CompetitionStatistics, columns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, CurrentTopInDots, pageHeaderHeight, out tableHeight);
             // Moves the cursor past the printed table, so the region section starts below it.
-            HeaderHeigthInDots += tableHeight;
+            CurrentTopInDots += tableHeight;
         }
 
         private void PrintRegionStatistics()
         {
             // Relies on the page and cursor left by CompetitionStatistics, so it must run after
             // it.
-            HeaderHeigthInDots += DotsFromCm(1.2); // add some more space before Regions Statistics Subtitle
-            AddText(page, LocalizationService.Resolve<string>(() => Printing.RegionsStatistics), CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14);
-            HeaderHeigthInDots += DotsFromCm(0.8); // add some more space 
+            CurrentTopInDots += DotsFromCm(1.2); // add some more space before Regions Statistics Subtitle
+            AddText(page, LocalizationService.Resolve<string>(() => Printing.RegionsStatistics), CmFromDots(CurrentTopInDots), LeftPageMargin, 14);
+            CurrentTopInDots += DotsFromCm(0.8); // add some more space 
 
             var regionColumns = new List<ColumnDescriptor<IGrouping<string, Participant>>>()
                           {
@@ -161,7 +161,7 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             // As for the competition table, the page is made 1 cm shorter, so the table breaks to
             // a new page before the bottom edge.
             var pageSize = new Size(Doc.DocumentPaginator.PageSize.Width, Doc.DocumentPaginator.PageSize.Height - DotsFromCm(1));
-            page = TablePrintHelper.PrintTable(page, printModel.CouplesByRegions, regionColumns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, HeaderHeigthInDots, pageHeaderHeight, out dummy);
+            page = TablePrintHelper.PrintTable(page, printModel.CouplesByRegions, regionColumns, CreatePage, DoCreateHeader, pageSize, LeftPageMargin, RightPageMargin, CurrentTopInDots, pageHeaderHeight, out dummy);
         }
     }
 }

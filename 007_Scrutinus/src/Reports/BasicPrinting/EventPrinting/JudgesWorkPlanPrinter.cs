@@ -38,7 +38,7 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             var planGrid = new JudgePlanGrid();
             // Fills the page below the title bar, leaving 80 dots of extra clearance at the
             // bottom.
-            planGrid.Height = DotsFromCm(PageHeight) - HeaderHeigthInDots - 80;
+            planGrid.Height = DotsFromCm(PageHeight) - CurrentTopInDots - 80;
             planGrid.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
 
             AddControlToPage(page, planGrid);

@@ -80,18 +80,18 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 }
             };
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // Heat numbers are printed one-based, so the heat at index 0 appears as "Heat 1".
             for (int h = 0; h < heatsForDance.Count; h++)
             {
                 // Each heat adds 15 dots above its title and 20 below it, on top of whatever the
                 // table itself takes.
-                HeaderHeigthInDots += 15;
+                CurrentTopInDots += 15;
                 string info = $"{danceInRound.Dance.DanceName} {Localization.Printing.Heat} {h + 1}";
-                AddText(page, info, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 12, FontWeights.Bold);
+                AddText(page, info, CmFromDots(CurrentTopInDots), LeftPageMargin, 12, FontWeights.Bold);
 
-                HeaderHeigthInDots += 20;
+                CurrentTopInDots += 20;
                 // Within a heat, couples are listed by start number regardless of how the heat
                 // list is ordered.
                 dataList = heatsForDance[h].OrderBy(p => p.Number).ToList();

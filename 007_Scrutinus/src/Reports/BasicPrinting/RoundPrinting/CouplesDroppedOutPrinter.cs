@@ -139,7 +139,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // The font size is set again here, so the 13 set in the constructor does not apply to
             // this table.
             TableFontSize = 16;
-            HeaderHeigthInDots += DotsFromCm(0.5);
+            CurrentTopInDots += DotsFromCm(0.5);
 
             page = PrintTable(page, false);
         }

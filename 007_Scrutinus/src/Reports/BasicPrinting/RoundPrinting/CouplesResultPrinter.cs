@@ -127,7 +127,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             DoCreateHeader = false;
             // Only the last value applies, so the header row is printed.
             DoCreateHeader = true;
-            HeaderHeigthInDots += DotsFromCm(0.5);
+            CurrentTopInDots += DotsFromCm(0.5);
 
             // The page field is never set before this call in this class, so PrintTable gets
             // whatever value it holds.

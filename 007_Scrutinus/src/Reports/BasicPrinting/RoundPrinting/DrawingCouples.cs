@@ -125,7 +125,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             }
 
             DoCreateHeader = true;
-            HeaderHeigthInDots += DotsFromCm(0.5);
+            CurrentTopInDots += DotsFromCm(0.5);
             page = PrintTable(page, false);
         }
     }

@@ -42,54 +42,54 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // Rule 9 table
 
             SkatingRule9Table ruleTable9 = new SkatingRule9Table(this.model.Rule9ViewModels, this.model.DanceSkating.Select(d => d.DanceInRound)) {Width = this.UseablePageWidthInDots};
-            // HeaderHeigthInDots is the running top offset; each table is placed at it and then
+            // CurrentTopInDots is the running top offset; each table is placed at it and then
             // pushes it down by its measured height.
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             FixedPage.SetLeft(ruleTable9, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(ruleTable9, HeaderHeigthInDots);
+            FixedPage.SetTop(ruleTable9, CurrentTopInDots);
 
             // The control must be measured before ActualHeight is read, otherwise the next table
             // would overlap it.
             MeasureControl(ruleTable9);
             page.Children.Add(ruleTable9);
-            HeaderHeigthInDots += ruleTable9.ActualHeight;
+            CurrentTopInDots += ruleTable9.ActualHeight;
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // Rule 10 table
 
             SkatingRuleTable ruleTable10 = new SkatingRuleTable(this.model.Participants.Count, this.model.DanceSkating.Count, this.model.Rule10ViewModel, SkatingPrintTableType.Rule10) {Width = this.UseablePageWidthInDots};
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             FixedPage.SetLeft(ruleTable10, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(ruleTable10, HeaderHeigthInDots);
+            FixedPage.SetTop(ruleTable10, CurrentTopInDots);
 
             MeasureControl(ruleTable10);
             page.Children.Add(ruleTable10);
-            HeaderHeigthInDots += ruleTable10.ActualHeight;
+            CurrentTopInDots += ruleTable10.ActualHeight;
 
             // Rule 11 table
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // Rule 10 and rule 11 tables share one control type and differ only in the view model
             // and table type passed.
             SkatingRuleTable ruleTable11 = new SkatingRuleTable(this.model.Participants.Count, this.model.DanceSkating.Count, this.model.Rule11ViewModel, SkatingPrintTableType.Rule11){Width = this.UseablePageWidthInDots};
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             FixedPage.SetLeft(ruleTable11, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(ruleTable11, HeaderHeigthInDots);
+            FixedPage.SetTop(ruleTable11, CurrentTopInDots);
 
             MeasureControl(ruleTable11);
             page.Children.Add(ruleTable11);
-            HeaderHeigthInDots += ruleTable11.ActualHeight;
+            CurrentTopInDots += ruleTable11.ActualHeight;
 
             // Signature
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // The signature is not measured, so nothing placed after it would know its height.
             SignatureAssociateSupervisor signature = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
             FixedPage.SetLeft(signature, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(signature, HeaderHeigthInDots);
+            FixedPage.SetTop(signature, CurrentTopInDots);
             page.Children.Add(signature);
         }
     }

@@ -86,15 +86,15 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
  
                 // AddText takes centimetres, so the dot offset is converted at 96 dots per inch:
                 // 96 dots become 2.54 cm.
-                AddText(page, danceRound.Dance.DanceName, ((HeaderHeigthInDots + 10) / 96.0 * 2.54), LeftPageMargin, 16, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Left);
+                AddText(page, danceRound.Dance.DanceName, ((CurrentTopInDots + 10) / 96.0 * 2.54), LeftPageMargin, 16, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Left);
  
-                HeaderHeigthInDots += 35;
+                CurrentTopInDots += 35;
                 FixedPage.SetLeft(control, DotsFromCm(LeftPageMargin));
-                FixedPage.SetTop(control, HeaderHeigthInDots);
+                FixedPage.SetTop(control, CurrentTopInDots);
                 MeasureControl(control);
  
                 page.Children.Add(control);
-                HeaderHeigthInDots += control.ActualHeight;
+                CurrentTopInDots += control.ActualHeight;
             }
 
             context.Dispose();
@@ -103,7 +103,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             {
                 SignatureAssociateSupervisor signature = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
                 FixedPage.SetLeft(signature, DotsFromCm(LeftPageMargin));
-                FixedPage.SetTop(signature, HeaderHeigthInDots);
+                FixedPage.SetTop(signature, CurrentTopInDots);
                 page.Children.Add(signature);
             }
         }

@@ -36,11 +36,11 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // One table per dance, each below its dance name.
             foreach (var dance in model.Markings)
             {
-                AddText(page, dance.Key, CmFromDots(HeaderHeigthInDots), LeftPageMargin, 14, FontWeights.Bold);
-                HeaderHeigthInDots += DotsFromCm(0.8);
+                AddText(page, dance.Key, CmFromDots(CurrentTopInDots), LeftPageMargin, 14, FontWeights.Bold);
+                CurrentTopInDots += DotsFromCm(0.8);
                 list = dance.Value;
                 page = PrintTable(page);
-                HeaderHeigthInDots += DotsFromCm(0.5);
+                CurrentTopInDots += DotsFromCm(0.5);
             }
         }
     }

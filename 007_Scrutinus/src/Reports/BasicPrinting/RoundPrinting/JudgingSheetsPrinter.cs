@@ -65,7 +65,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                     }
                     else
                     {
-                        HeaderHeigthInDots += 5;
+                        CurrentTopInDots += 5;
                     }
 
                     var dances = round.DancesInRound.Select(d => d.Dance);
@@ -110,7 +110,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 first = false;
                 block.Width = DotsFromCm (PageWidth - LeftPageMargin - RightPageMargin);
                 page = AddControlToPage (page, block);
-                HeaderHeigthInDots += 10;
+                CurrentTopInDots += 10;
             }
         }
 
@@ -149,7 +149,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 first = false;
                 block.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
                 page = AddControlToPage(page, block);
-                HeaderHeigthInDots += 10;
+                CurrentTopInDots += 10;
             }
 
             // The judge's electronic signature is optional; with no data for this judge null
@@ -157,10 +157,10 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             EjudgeData ejudgeData = round.EjudgeData.FirstOrDefault(e => e.Judge.Id == this.currentPrintedJudge.Id);
 
             // add page and judge
-            AddText(page, $"{Printing.Position}: {position}", CmFromDots(HeaderHeigthInDots), LeftPageMargin, 15, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Right);
+            AddText(page, $"{Printing.Position}: {position}", CmFromDots(CurrentTopInDots), LeftPageMargin, 15, PageWidth - LeftPageMargin - RightPageMargin, TextAlignment.Right);
             var signature = new SignatureJudge(this.currentPrintedJudge.Sign + ") " + this.currentPrintedJudge.NiceName, ejudgeData?.SignatureCoordinates);
             page = AddControlToPage(page, signature);
-            HeaderHeigthInDots += 9;
+            CurrentTopInDots += 9;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             AddHorizontalLine(page, TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2), LeftPageMargin, PageWidth - LeftPageMargin - RightPageMargin);
             // The receipt starts 20 dots below the middle line, whatever height the upper slip
             // took.
-            HeaderHeigthInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2)) + 20;
+            CurrentTopInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2)) + 20;
 
 
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO")

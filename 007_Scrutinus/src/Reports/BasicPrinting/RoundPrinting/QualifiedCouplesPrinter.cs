@@ -83,7 +83,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // No column header row is printed, so the header space grows by 0.5 cm instead to keep
             // the table clear of the page header.
             DoCreateHeader = false;
-            HeaderHeigthInDots += DotsFromCm (0.5);
+            CurrentTopInDots += DotsFromCm (0.5);
             page = PrintTable (page, false);
         }
     }

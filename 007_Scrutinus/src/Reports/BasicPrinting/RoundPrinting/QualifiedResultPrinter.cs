@@ -103,7 +103,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             DoCreateHeader = true;
 
             // Adds half a centimetre of space between the header and the table.
-            HeaderHeigthInDots += DotsFromCm(0.5);
+            CurrentTopInDots += DotsFromCm(0.5);
             
             page = PrintTable(page, false);
         }

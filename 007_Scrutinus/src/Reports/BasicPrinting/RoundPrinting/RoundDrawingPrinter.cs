@@ -61,20 +61,20 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // get max couples in heat
             var couplesInHeat = heats.Values.Any() ? heats.Values.Max (h => h.Max (l => l.Count)) : 0;
 
-            // HeaderHeigthInDots acts as a running vertical cursor: it moves 20 dots before each
+            // CurrentTopInDots acts as a running vertical cursor: it moves 20 dots before each
             // title, after it, and after each grid.
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             foreach (var danceInRound in heats.Keys.Where(k => k.Dance.Id >= minId && k.Dance.Id <= maxId))
             {
-                AddText (page, danceInRound.Dance.DanceName, CmFromDots (HeaderHeigthInDots), LeftPageMargin, 16,
+                AddText (page, danceInRound.Dance.DanceName, CmFromDots (CurrentTopInDots), LeftPageMargin, 16,
                     FontWeights.Bold);
-                HeaderHeigthInDots += 20;
+                CurrentTopInDots += 20;
                 var grid = CreateDrawingGrid (couplesInHeat + 1);
                 FillGrid (grid, heats[danceInRound]);
                 // AddControlToPage may return a different page, so the result is kept for the next
                 // dance.
                 page = AddControlToPage (page, grid);
-                HeaderHeigthInDots += 20;
+                CurrentTopInDots += 20;
             }
         }
 

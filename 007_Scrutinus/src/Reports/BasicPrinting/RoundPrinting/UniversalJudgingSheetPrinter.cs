@@ -90,11 +90,11 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                     Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin)
                 };
 
-                AddControlToPage(page, heading, LeftPageMargin, CmFromDots(HeaderHeigthInDots+20));
+                AddControlToPage(page, heading, LeftPageMargin, CmFromDots(CurrentTopInDots+20));
 
                 // CreatePage put the cursor back below the page top, so every judge's heading and
                 // table start at the same height.
-                HeaderHeigthInDots += 40;
+                CurrentTopInDots += 40;
 
                 DoCreateHeader = true;
                 TableRowHeight = new GridLength(50);
@@ -110,7 +110,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
                 // built with no coordinates.
                 var ejudgeData = round.EjudgeData.FirstOrDefault(e => e.Judge.Id == judge.Id);
 
-                HeaderHeigthInDots += 50;
+                CurrentTopInDots += 50;
 
                 AddControlToPage(page, new SignatureJudge(judge.NiceName, ejudgeData?.SignatureCoordinates));
 

@@ -76,7 +76,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             
             // Moves the cursor 80 dots below the table before the chairperson signature block is
             // placed.
-            HeaderHeigthInDots += 80;
+            CurrentTopInDots += 80;
             var scrutineerSignature = new SignatureScrutineerChairperson();
             scrutineerSignature.Width = DotsFromCm(this.PageWidth - this.LeftPageMargin - this.RightPageMargin);
             AddControlToPage(page, scrutineerSignature);
