@@ -53,7 +53,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
         {
             // Only competitions where the official has a role other than 1 or 3 are listed; both
             // role ids are excluded here without further check.
-            var competitions = context.Competitions.Where(c => c.Officials.Any(o => o.Official.Id == official.Id && o.Role.Id != 1 && o.Role.Id != 3)).ToList();
+            var competitions = context.Competitions.Where(c => c.Officials.Any(o => o.Official.Id == official.Id && o.Role.Id != (int)BuiltInRoleType.Judge && o.Role.Id != 3)).ToList();
             List<CheckSumPrintModel> checkSumPrintModels = new List<CheckSumPrintModel>();
             CyrofenApiImporter cyrofenApiImporter = new CyrofenApiImporter("","","",context);
             // Only competitions in state ResultCalculated get a row; any other state is skipped
@@ -117,10 +117,10 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
                     Width = new GridLength(3.0, GridUnitType.Star)
                 },
             };
-            // HeaderHeigthInDots grows by 0.5 cm on each run, so a repeated call on the same
+            // CurrentTopInDots grows by 0.5 cm on each run, so a repeated call on the same
             // instance moves the table further down.
             DoCreateHeader = true;
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5);
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5);
             TableFontSize = 14;
             page = PrintTable(page, false);
         }

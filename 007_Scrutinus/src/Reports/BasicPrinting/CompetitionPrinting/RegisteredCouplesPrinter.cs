@@ -105,18 +105,18 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             };
             DoCreateHeader = false;
             // The extra 30 dots leave space for the count line written at 2.0 cm after the table.
-            HeaderHeigthInDots += AbstractPrinter.DotsFromCm(0.5) + 30;
+            CurrentTopInDots += AbstractPrinter.DotsFromCm(0.5) + 30;
             // Each competition starts on a new page.
             page = CreatePage();
             // The first page is kept because PrintTable may return a later page, while the count
             // must go on the first one.
-            var twopage = page;
+            var firstPage = page;
             page = PrintTable(page, false);
             if (Doc.Pages.Any())
             {
                 // The first number is all couples printed; the second counts only those in
                 // CoupleState.Normal.
-                AddText(twopage, 
+                AddText(firstPage, 
                     string.Format(LocalizationService.Resolve(() => Text.NumberCouples),
                         dataList.Count,
                         dataList.Count(p => p.State == CoupleState.Normal)), 2.0,LeftPageMargin, 12);

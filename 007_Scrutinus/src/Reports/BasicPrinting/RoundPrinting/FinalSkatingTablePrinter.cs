@@ -37,60 +37,60 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
 
         protected override void CreateCustomContent()
         {
-            FixedPage p = CreatePage();
+            FixedPage page = CreatePage();
 
             // Rule 9 table
 
             SkatingRule9Table ruleTable9 = new SkatingRule9Table(this.model.Rule9ViewModels, this.model.DanceSkating.Select(d => d.DanceInRound)) {Width = this.UseablePageWidthInDots};
-            // HeaderHeigthInDots is the running top offset; each table is placed at it and then
+            // CurrentTopInDots is the running top offset; each table is placed at it and then
             // pushes it down by its measured height.
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             FixedPage.SetLeft(ruleTable9, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(ruleTable9, HeaderHeigthInDots);
+            FixedPage.SetTop(ruleTable9, CurrentTopInDots);
 
             // The control must be measured before ActualHeight is read, otherwise the next table
             // would overlap it.
             MeasureControl(ruleTable9);
-            p.Children.Add(ruleTable9);
-            HeaderHeigthInDots += ruleTable9.ActualHeight;
+            page.Children.Add(ruleTable9);
+            CurrentTopInDots += ruleTable9.ActualHeight;
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // Rule 10 table
 
             SkatingRuleTable ruleTable10 = new SkatingRuleTable(this.model.Participants.Count, this.model.DanceSkating.Count, this.model.Rule10ViewModel, SkatingPrintTableType.Rule10) {Width = this.UseablePageWidthInDots};
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             FixedPage.SetLeft(ruleTable10, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(ruleTable10, HeaderHeigthInDots);
+            FixedPage.SetTop(ruleTable10, CurrentTopInDots);
 
             MeasureControl(ruleTable10);
-            p.Children.Add(ruleTable10);
-            HeaderHeigthInDots += ruleTable10.ActualHeight;
+            page.Children.Add(ruleTable10);
+            CurrentTopInDots += ruleTable10.ActualHeight;
 
             // Rule 11 table
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // Rule 10 and rule 11 tables share one control type and differ only in the view model
             // and table type passed.
             SkatingRuleTable ruleTable11 = new SkatingRuleTable(this.model.Participants.Count, this.model.DanceSkating.Count, this.model.Rule11ViewModel, SkatingPrintTableType.Rule11){Width = this.UseablePageWidthInDots};
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
             FixedPage.SetLeft(ruleTable11, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(ruleTable11, HeaderHeigthInDots);
+            FixedPage.SetTop(ruleTable11, CurrentTopInDots);
 
             MeasureControl(ruleTable11);
-            p.Children.Add(ruleTable11);
-            HeaderHeigthInDots += ruleTable11.ActualHeight;
+            page.Children.Add(ruleTable11);
+            CurrentTopInDots += ruleTable11.ActualHeight;
 
             // Signature
 
-            HeaderHeigthInDots += 20;
+            CurrentTopInDots += 20;
 
             // The signature is not measured, so nothing placed after it would know its height.
-            SignatureAssociateSupervisor sup = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
-            FixedPage.SetLeft(sup, DotsFromCm(LeftPageMargin));
-            FixedPage.SetTop(sup, HeaderHeigthInDots);
-            p.Children.Add(sup);
+            SignatureAssociateSupervisor signature = new SignatureAssociateSupervisor() {Width = this.UseablePageWidthInDots};
+            FixedPage.SetLeft(signature, DotsFromCm(LeftPageMargin));
+            FixedPage.SetTop(signature, CurrentTopInDots);
+            page.Children.Add(signature);
         }
     }
 }

@@ -32,41 +32,41 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             // Climb-up couples of class TALDENO get their own slip and receipt layouts; all others get
             // the standard ones.
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO") {
-                var control1 = new LaufzettelControlTALDENO(this.participant);
-                control1.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
-                page = AddControlToPage(page, control1);
+                var laufzettelControl = new LaufzettelControlTALDENO(this.participant);
+                laufzettelControl.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
+                page = AddControlToPage(page, laufzettelControl);
             }
             else
             {
-                var control2 = new LaufzettelControl(this.participant);
-                control2.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
-                page = AddControlToPage(page, control2);
+                var laufzettelControl = new LaufzettelControl(this.participant);
+                laufzettelControl.Width = DotsFromCm(PageWidth - LeftPageMargin - RightPageMargin);
+                page = AddControlToPage(page, laufzettelControl);
             }
 
             // add delimiter line
             AddHorizontalLine(page, TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2), LeftPageMargin, PageWidth - LeftPageMargin - RightPageMargin);
             // The receipt starts 20 dots below the middle line, whatever height the upper slip
             // took.
-            HeaderHeigthInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2)) + 20;
+            CurrentTopInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2)) + 20;
 
 
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO")
             {
-                var control4 = new AusrichterBelegControlTALDENO(this.participant) {
+                var ausrichterBelegControl = new AusrichterBelegControlTALDENO(this.participant) {
                             Width = DotsFromCm(
                                 this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
                            };
 
-                AddControlToPage(page, control4);
+                AddControlToPage(page, ausrichterBelegControl);
             }
             else
             {
-                var control3 = new AusrichterBelegControl(this.participant) {
+                var ausrichterBelegControl = new AusrichterBelegControl(this.participant) {
                             Width = DotsFromCm(
                                 this.PageWidth - this.LeftPageMargin - this.RightPageMargin)
                            };
 
-                AddControlToPage(page, control3);
+                AddControlToPage(page, ausrichterBelegControl);
             }
         }
     }
