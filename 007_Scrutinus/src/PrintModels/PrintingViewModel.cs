@@ -72,7 +72,7 @@ namespace Scrutinus.PrintModels
 
         public void LoadSettings(string configName)
         {
-            var parameter = tl.Parameters.FirstOrDefault(p => p.Name == configName);
+            var parameter = context.Parameters.FirstOrDefault(p => p.Name == configName);
             if (parameter == null || string.IsNullOrEmpty(parameter.Value))
             {
                 return;
@@ -89,7 +89,7 @@ namespace Scrutinus.PrintModels
 
         public void SaveConfiguration(string configName)
         {
-            tl.SetParameter(configName, JsonConvert.SerializeObject(GetDefinitions()));
+            context.SetParameter(configName, JsonConvert.SerializeObject(GetDefinitions()));
         }
 
         /// <summary>

@@ -4,12 +4,12 @@ using GalaSoft.MvvmLight;
 namespace Scrutinus.ViewModels
 {
     /// <summary>
-    /// Each view model opens its own ScrutinusContext, unless a derived constructor assigns tl as
+    /// Each view model opens its own ScrutinusContext, unless a derived constructor assigns context as
     /// DefineHeatViewModel does.
     /// </summary>
     public abstract class BaseViewModel : ViewModelBase
     {
-        protected ScrutinusContext tl = new ScrutinusContext();
+        protected ScrutinusContext context = new ScrutinusContext();
 
         public BaseViewModel()
         {
@@ -25,7 +25,7 @@ namespace Scrutinus.ViewModels
 
         public virtual void SaveData()
         {
-            tl.SaveChanges();
+            context.SaveChanges();
         }
 
         public abstract bool Validate();

@@ -200,8 +200,8 @@ namespace Scrutinus.ViewModels
         public DefineHeatViewModel(ScrutinusContext context, int currentRoundId)
         {
             //Setup DbContext
-            tl = context;
-            Round = tl.Rounds.Single(r => r.Id == currentRoundId);
+            this.context = context;
+            Round = context.Rounds.Single(r => r.Id == currentRoundId);
 
             if (Round.DrawingType == null)
             {
@@ -211,7 +211,7 @@ namespace Scrutinus.ViewModels
             Js2SettingsVisible = Visibility.Collapsed;
             MarksVisible = Visibility.Visible;
             MarkingTypes = new ObservableCollection<MarkingTypeItemValue>();
-            RoundTypes = tl.RoundTypes.ToList();
+            RoundTypes = context.RoundTypes.ToList();
             if (Round.Number == 1)
             {
                 // A first round may not use the round types with ids 2, 5 or 6.
@@ -232,7 +232,7 @@ namespace Scrutinus.ViewModels
                 Round.MarksInputType = Round.RoundType.IsFinal ? Round.Competition.FinalType : Round.Competition.MarkingType;
             }
 
-            DrawingTypes = tl.DrawingTypes.ToList();
+            DrawingTypes = context.DrawingTypes.ToList();
 
             DeleteHeatsCommand = new RelayCommand(DeleteRoundDrawing);
 
@@ -304,7 +304,7 @@ namespace Scrutinus.ViewModels
             // percentage-based modes stay up to date.
             SetMarks();
             Round.CouplesPerHeat = NumberOfHeats;
-            tl.SaveChanges();
+            context.SaveChanges();
 
             // Without a valid drawing the heats are drawn now: drawing type 1 is random, 3 the
             // grand slam drawing, any other (or none) the couples in ascending number order.
@@ -321,7 +321,7 @@ namespace Scrutinus.ViewModels
                     {
                         foreach (var participant in heats[heat])
                         {
-                            tl.Drawings.Add(new Drawing { Round = Round, DanceRound = dance, Participant = participant, Heat = heat });
+                            context.Drawings.Add(new Drawing { Round = Round, DanceRound = dance, Participant = participant, Heat = heat });
                         }
                     }
                 }
@@ -331,10 +331,10 @@ namespace Scrutinus.ViewModels
             if (MainWindow.License.Ejudge && Settings.Default.UseInternalMobileControl)
             {
                 Round.EjudgeEnabled = false;
-                DeviceHelper.CreateEjudgeData(tl, Round, new List<Device>());
+                DeviceHelper.CreateEjudgeData(context, Round, new List<Device>());
             }
 
-            tl.SaveChanges();
+            context.SaveChanges();
         }
 
         public override bool Validate()
@@ -353,7 +353,7 @@ namespace Scrutinus.ViewModels
 
         private void ChangeDanceOrder()
         {
-            var dialog = new ChangeDanceOrder(Round, tl);
+            var dialog = new ChangeDanceOrder(Round, context);
             // SetDanceString runs as the dialog callback, which refreshes the order text.
             MainWindow.MainWindowHandle.ShowDialog(dialog, SetDanceString, 310, 430);
         }
@@ -369,20 +369,20 @@ namespace Scrutinus.ViewModels
             bool exists = false;
 
             //Check if a Drawing exists
-            if (tl.Drawings.Any(r => r.Round.Id == Round.Id))
+            if (context.Drawings.Any(r => r.Round.Id == Round.Id))
             {
                 // First throws if the round has no dances.
                 var firstDance = Round.DancesInRound.First();
 
                 //Check count
-                if (tl.Drawings.Count(r => r.Round.Id == Round.Id && r.DanceRound.Id == firstDance.Id) == Round.Qualifieds.Count)
+                if (context.Drawings.Count(r => r.Round.Id == Round.Id && r.DanceRound.Id == firstDance.Id) == Round.Qualifieds.Count)
                 {
                     //Base Data exists, but we need to check if the Drawings are wrong
                     exists = true;
                     foreach (var qualified in Round.Qualifieds)
                     {
                         //Check if Qualified exists in Drawing
-                        if (!tl.Drawings.Any(r => r.Round.Id == Round.Id && r.Participant.Id == qualified.Participant.Id))
+                        if (!context.Drawings.Any(r => r.Round.Id == Round.Id && r.Participant.Id == qualified.Participant.Id))
                         {
                             exists = false;
                             break; //Stop, but exists is set to false in this case
@@ -393,13 +393,13 @@ namespace Scrutinus.ViewModels
                     // removed so a new one can be made.
                     if (exists == false)
                     {
-                        foreach (var singleDrawing in tl.Drawings.Where(r => r.Round.Id == Round.Id).ToList())
+                        foreach (var singleDrawing in context.Drawings.Where(r => r.Round.Id == Round.Id).ToList())
                         {
-                            tl.Drawings.Remove(singleDrawing);
+                            context.Drawings.Remove(singleDrawing);
                         }
                     }
 
-                    tl.SaveChanges();
+                    context.SaveChanges();
                 }
             }
 
@@ -408,12 +408,12 @@ namespace Scrutinus.ViewModels
 
         private void DeleteRoundDrawing()
         {
-            foreach (var singleDrawing in tl.Drawings.Where(r => r.Round.Id == Round.Id).ToList())
+            foreach (var singleDrawing in context.Drawings.Where(r => r.Round.Id == Round.Id).ToList())
             {
-                tl.Drawings.Remove(singleDrawing);
+                context.Drawings.Remove(singleDrawing);
             }
 
-            tl.SaveChanges();
+            context.SaveChanges();
 
             DrawingExists = false;
 

@@ -39,10 +39,10 @@ namespace Scrutinus.ViewModels
 
         public EnterMarkingSumsViewModel(ScrutinusContext context, int roundId, CalculationMode calculationMode, PlaceCalculationMode placeCalculationMode)
         {
-            tl = context;
+            this.context = context;
             this.calculationMode = calculationMode;
             this.placeCalculationMode = placeCalculationMode;
-            round = tl.Rounds.Single(r => r.Id == roundId);
+            round = context.Rounds.Single(r => r.Id == roundId);
 
             var markings = new List<MarkingViewModel>();
             foreach (var judge in round.Competition.GetJudges())
@@ -53,11 +53,11 @@ namespace Scrutinus.ViewModels
                 markings.Add(new MarkingViewModel(calculationMode) { Judge = judge, CouplesMarks = couplesMarks });
                 foreach (var qualified in round.Qualifieds)
                 {
-                    var marking = tl.Markings.FirstOrDefault(m => m.Round.Id == round.Id && m.Judge.Id == judge.Id && m.Participant.Id == qualified.Participant.Id && m.Dance == null);
+                    var marking = context.Markings.FirstOrDefault(m => m.Round.Id == round.Id && m.Judge.Id == judge.Id && m.Participant.Id == qualified.Participant.Id && m.Dance == null);
                     if (marking == null)
                     {
                         marking = new Marking(qualified.Participant, round, null, judge);
-                        tl.Markings.Add(marking);
+                        context.Markings.Add(marking);
                     }
 
                     couplesMarks.Add(marking);

@@ -11,8 +11,8 @@ namespace Scrutinus.ViewModels
     {
         public QualifiedListViewModel(ScrutinusContext context, int roundId)
         {
-            tl = context;
-            Round = tl.Rounds.Single(r => r.Id == roundId);
+            this.context = context;
+            Round = context.Rounds.Single(r => r.Id == roundId);
             Qualifieds = Round.Qualifieds.OrderBy(q => q.Participant.Number).ToList();
         }
 

@@ -58,7 +58,7 @@ namespace Scrutinus.ViewModels
         {
             // Single throws if no competition has this id, so the dialog cannot open for an
             // unknown competition.
-            this.competition = tl.Competitions.Single(c => c.Id == competitionId);
+            this.competition = context.Competitions.Single(c => c.Id == competitionId);
 
             // Proposes the next free number after the highest in use, e.g. numbers 3, 7 and 12
             // give 13; gaps below the maximum are never offered.
@@ -74,14 +74,14 @@ namespace Scrutinus.ViewModels
             AddCoupleToCompetitionCommand = new RelayCommand(AddCoupleToCompetition);
             CancelCommand = new RelayCommand(Cancel);
 
-            Couples = new ObservableCollection<Couple>(tl.Couples);
+            Couples = new ObservableCollection<Couple>(context.Couples);
 
             // Heat choices are offered only when the current round already has a drawing;
             // otherwise HeatNumbers stays null and HeatNumber stays null, so no drawing is created
             // on add.
             if (this.competition.CurrentRound != null)
             {
-                Round round = tl.Rounds.SingleOrDefault(r => r.Id == this.competition.CurrentRound.Id);
+                Round round = context.Rounds.SingleOrDefault(r => r.Id == this.competition.CurrentRound.Id);
 
                 if (round != null && this.competition.CurrentRound != null && round.Drawings.Any())
                 {
@@ -180,7 +180,7 @@ namespace Scrutinus.ViewModels
             Couples.Clear();
 
             Couples.Clear();
-            Couples.AddRange(tl.Couples.ToList());
+            Couples.AddRange(context.Couples.ToList());
             isFiltered = false;
         }
 
@@ -191,7 +191,7 @@ namespace Scrutinus.ViewModels
 
             // Contains on an IQueryable runs in the query, so the match follows the database's
             // comparison rules.
-            IQueryable<Couple> newCouples = tl.Couples
+            IQueryable<Couple> newCouples = context.Couples
                 .Where(c => c.FirstMan.Contains(filter) ||
                             c.LastMan.Contains(filter) ||
                             c.FirstWoman.Contains(filter) ||
@@ -247,10 +247,10 @@ namespace Scrutinus.ViewModels
                 newParticipant.PlacingsUpto = startbuch.PlacingsUpto;
             }
 
-            tl.Participants.Add(newParticipant);
+            context.Participants.Add(newParticipant);
             // Saved before the Qualified and Drawing rows are created so those rows refer to a
             // stored participant.
-            tl.SaveChanges();
+            context.SaveChanges();
 
             // Only a competition with a current round gets a Qualified row; the couple starts as
             // not yet qualified for the next round.
@@ -263,8 +263,8 @@ namespace Scrutinus.ViewModels
                     Round = newParticipant.QualifiedRound
                 };
 
-                tl.Qualifieds.Add(qualified);
-                tl.SaveChanges();
+                context.Qualifieds.Add(qualified);
+                context.SaveChanges();
             }
 
             // Advances the proposal for the next couple; the new value is not checked here and may
@@ -274,7 +274,7 @@ namespace Scrutinus.ViewModels
             if (HeatNumber != null && competition.CurrentRound != null)
             {
                 // Added next coupe immediately to a heat and adding to current round
-                Round round = tl.Rounds.Single(r => r.Id == competition.CurrentRound.Id);
+                Round round = context.Rounds.Single(r => r.Id == competition.CurrentRound.Id);
 
                 // One drawing per dance, all in the chosen heat, so the couple dances every dance
                 // of the round in that heat.
@@ -287,10 +287,10 @@ namespace Scrutinus.ViewModels
                         Participant = newParticipant,
                         Round = competition.CurrentRound
                     };
-                    tl.Drawings.Add(drawing);
+                    context.Drawings.Add(drawing);
                 }
 
-                tl.SaveChanges();
+                context.SaveChanges();
 
                 if (competition.CurrentRound.EjudgeEnabled)
                 {
@@ -312,8 +312,8 @@ namespace Scrutinus.ViewModels
             Couples.Add(newCouple);
             this.SelectedCouple = newCouple;
 
-            tl.Couples.Add(newCouple);
-            tl.SaveChanges();
+            context.Couples.Add(newCouple);
+            context.SaveChanges();
 
             this.RaisePropertyChanged(() => this.SelectedCouple);
         }
@@ -339,7 +339,7 @@ namespace Scrutinus.ViewModels
         {
             // Writes pending edits, such as details typed into a new couple, before the dialog
             // closes.
-            tl.SaveChanges();
+            context.SaveChanges();
             MainWindow.MainWindowHandle.CloseDialog();
 
             StartlistChangesMessage msg = new StartlistChangesMessage { CompetitionId = competition.Id };

@@ -28,10 +28,10 @@ namespace Scrutinus.ViewModels
         public SelectQualifiedViewModel(int CurrentRoundId)
         {
             this.currentRoundId = CurrentRoundId;
-            this.Round = tl.Rounds.SingleOrDefault(r => r.Id == CurrentRoundId);
+            this.Round = context.Rounds.SingleOrDefault(r => r.Id == CurrentRoundId);
             this.NextRoundTypeSelectionEnabled = true;
 
-            var query = from q in tl.Qualifieds
+            var query = from q in context.Qualifieds
                         where q.Round.Id == this.currentRoundId
                         orderby q.PlaceFrom, q.Participant.Number
                         select q;
@@ -82,7 +82,7 @@ namespace Scrutinus.ViewModels
             this.SplitCompetitionCommand = new RelayCommand(SplitCompetition);
             this.SelectCouplesForNextRoundCommand = new RelayCommand(SelectCouplesForNextRound);
             this.SelectSingleCouple = new RelayCommand(AddSelectedCouple);
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
 
         }
@@ -109,7 +109,7 @@ namespace Scrutinus.ViewModels
             }
         }
 
-        public ScrutinusContext Context => this.tl;
+        public ScrutinusContext Context => this.context;
 
         public ICommand DisqualifyCommand { get; set; }
 
@@ -140,12 +140,12 @@ namespace Scrutinus.ViewModels
                 return;
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
             // This is a fresh context after saving, so the current round and its competition are
             // reloaded. Entities from the old context, such as those in Couples, are only read
             // from here on, by participant id.
-            this.tl = new ScrutinusContext();
-            var currentRound = tl.Rounds.Single(r => r.Id == currentRoundId);
+            this.context = new ScrutinusContext();
+            var currentRound = context.Rounds.Single(r => r.Id == currentRoundId);
 
             if (currentRound.EjudgeEnabled)
             {
@@ -216,7 +216,7 @@ namespace Scrutinus.ViewModels
                     // the redance. This branch only adds the couples who qualified from the
                     // redance.
                     var secondRound =
-                        this.tl.Rounds.SingleOrDefault(r => r.Competition.Id == currentRound.Competition.Id && r.Number == currentRound.Number + 1);
+                        this.context.Rounds.SingleOrDefault(r => r.Competition.Id == currentRound.Competition.Id && r.Number == currentRound.Number + 1);
 
                     if (secondRound == null)
                     {
@@ -246,16 +246,16 @@ namespace Scrutinus.ViewModels
                 competiton.CurrentRound = bfinalRound;
                 // This must be saved before the A-final is created, because CreateNextRound looks
                 // up existing rounds by competition and number in the database.
-                this.tl.SaveChanges();
+                this.context.SaveChanges();
                 var afinalRound = CreateNextRound(currentRound.Number + 2, competiton, (int)RoundTypeId.Final, false);
                 afinalRound.PlaceOffset = 0;
                 afinalRound.Name = "A-Final";
 
                 AddCouplesToRound(afinalRound, this.Couples.Where(c => c.QualifiedNextRound));
-                this.tl.SaveChanges();
+                this.context.SaveChanges();
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
         }
 
         public void SelectCouplesNextRound()
@@ -266,20 +266,20 @@ namespace Scrutinus.ViewModels
             }
             // All flags are cleared first, so that moving the cut-off upward also deselects
             // couples below it.
-            foreach (var qualified in this.tl.Qualifieds.Where(q => q.Round.Id == this.currentRoundId))
+            foreach (var qualified in this.context.Qualifieds.Where(q => q.Round.Id == this.currentRoundId))
             {
                 qualified.QualifiedNextRound = false;
             }
 
             foreach (var qualified in
-                this.tl.Qualifieds.Where(q => q.Round.Id == this.currentRoundId && q.PlaceTo <= this.SelectedCouple.PlaceTo))
+                this.context.Qualifieds.Where(q => q.Round.Id == this.currentRoundId && q.PlaceTo <= this.SelectedCouple.PlaceTo))
             {
                 qualified.QualifiedNextRound = true;
             }
 
-            tl.SaveChanges();
+            context.SaveChanges();
 
-            var query = from q in this.tl.Qualifieds
+            var query = from q in this.context.Qualifieds
                         where q.Round.Id == this.currentRoundId
                         orderby q.PlaceFrom
                         select q;
@@ -297,7 +297,7 @@ namespace Scrutinus.ViewModels
         {
             // Leaving the screen needs at least one qualified couple, unless a competition split
             // is being completed.
-            if (this.tl.Qualifieds.Any(q => q.Round.Id == this.currentRoundId && q.QualifiedNextRound))
+            if (this.context.Qualifieds.Any(q => q.Round.Id == this.currentRoundId && q.QualifiedNextRound))
             {
                 return true;
             }
@@ -317,7 +317,7 @@ namespace Scrutinus.ViewModels
             }
             // This toggles the couple, so pressing it twice restores the previous state.
             this.SelectedCouple.QualifiedNextRound = !this.SelectedCouple.QualifiedNextRound;
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
         }
 
 
@@ -329,7 +329,7 @@ namespace Scrutinus.ViewModels
                 // added again. This keeps repeated saves from duplicating couples.
                 if (secondRound.Qualifieds.All(q => q.Participant.Number != qualified.Participant.Number))
                 {
-                    var participant = this.tl.Participants.Single(p => p.Id == qualified.Participant.Id);
+                    var participant = this.context.Participants.Single(p => p.Id == qualified.Participant.Id);
                     participant.QualifiedRound = secondRound;
                     secondRound.Qualifieds.Add(new Qualified
                     {
@@ -347,7 +347,7 @@ namespace Scrutinus.ViewModels
             // the redance result was known.
             this.AddStarCouples(secondRound, 1);
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
         }
 
 
@@ -361,15 +361,15 @@ namespace Scrutinus.ViewModels
             // Old rows are removed from the context and saved before the new ones are added.
             foreach (var qualified in round.Qualifieds.ToList())
             {
-                this.tl.Qualifieds.Remove(qualified);
+                this.context.Qualifieds.Remove(qualified);
             }
 
             round.Qualifieds.Clear();
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             foreach (var qualified in qualifiedRedance)
             {
-                var participant = this.tl.Participants.Single(p => p.Id == qualified.Participant.Id);
+                var participant = this.context.Participants.Single(p => p.Id == qualified.Participant.Id);
                 round.Qualifieds.Add(new Qualified
                 {
                     Participant = participant,
@@ -381,17 +381,17 @@ namespace Scrutinus.ViewModels
                 });
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             foreach (var qualified in round.Qualifieds)
             {
                 // The participant is normally already loaded. The lookup is only a fallback.
                 var participant = qualified.Participant ??
-                                  this.tl.Participants.Single(p => p.Id == qualified.Participant.Id);
+                                  this.context.Participants.Single(p => p.Id == qualified.Participant.Id);
                 participant.QualifiedRound = round;
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
         }
 
 
@@ -409,7 +409,7 @@ namespace Scrutinus.ViewModels
             foreach (var qualified in round.Qualifieds.Where(q => q.Participant.Star == numberStars).ToList())
             {
                 round.Qualifieds.Remove(qualified);
-                this.tl.Qualifieds.Remove(qualified);
+                this.context.Qualifieds.Remove(qualified);
             }
 
             foreach (var cq in newStarCouples)
@@ -425,7 +425,7 @@ namespace Scrutinus.ViewModels
                 });
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
         }
 
 
@@ -437,10 +437,10 @@ namespace Scrutinus.ViewModels
         /// </summary>
         Round CreateNextRound(int number, Competition competition, int roundTypeId, bool dropOutNotQualified)
         {
-            var round = this.tl.Rounds.SingleOrDefault(r => r.Competition.Id == competition.Id && r.Number == number);
+            var round = this.context.Rounds.SingleOrDefault(r => r.Competition.Id == competition.Id && r.Number == number);
             if (round == null)
             {
-                round = NavigationHelper.CreateRound(this.tl, roundTypeId, number, 0, competition.Id);
+                round = NavigationHelper.CreateRound(this.context, roundTypeId, number, 0, competition.Id);
             }
             else
             {
@@ -454,25 +454,25 @@ namespace Scrutinus.ViewModels
                         : 0;
                 foreach (var qualified in round.Qualifieds.ToList())
                 {
-                    this.tl.Qualifieds.Remove(qualified);
+                    this.context.Qualifieds.Remove(qualified);
                     round.Qualifieds.Remove(qualified);
                 }
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
             
             foreach (var qualified in round.Qualifieds.ToList())
             {
-                this.tl.Qualifieds.Remove(qualified);
+                this.context.Qualifieds.Remove(qualified);
             }
             round.Qualifieds.Clear();
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             // These participants are tracked by the new context. Their previous place and state
             // are cleared so they count as still competing.
             foreach (var qualified in this.Couples.Where(c => c.QualifiedNextRound))
             {
-                var participant = this.tl.Participants.Single(p => p.Id == qualified.Participant.Id);
+                var participant = this.context.Participants.Single(p => p.Id == qualified.Participant.Id);
                 participant.PlaceFrom = null;
                 participant.PlaceTo = null;
                 participant.State = CoupleState.Present;
@@ -487,7 +487,7 @@ namespace Scrutinus.ViewModels
                 });
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             foreach (var qualified in round.Qualifieds)
             {
@@ -502,7 +502,7 @@ namespace Scrutinus.ViewModels
             if (dropOutNotQualified)
             {
                 foreach (var qualified in
-                    this.tl.Qualifieds.Where(q => q.Round.Id == this.currentRoundId && q.QualifiedNextRound == false))
+                    this.context.Qualifieds.Where(q => q.Round.Id == this.currentRoundId && q.QualifiedNextRound == false))
                 {
 
                     qualified.Participant.PlaceFrom = qualified.PlaceFrom;
@@ -512,15 +512,15 @@ namespace Scrutinus.ViewModels
 
                 }
             }
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             var participantsOfThisRound =
-               this.tl.Participants.Where(
+               this.context.Participants.Where(
                    p => p.Competition.Id == round.Competition.Id);
 
             // Ranking points are recalculated for every participant of the competition, not only
             // for the couples in this round.
-            PointCalculatorFactory.GetCalculator(round.Competition).CalculateRankingPoints(participantsOfThisRound, this.tl);
+            PointCalculatorFactory.GetCalculator(round.Competition).CalculateRankingPoints(participantsOfThisRound, this.context);
 
             if (participantsOfThisRound.Any(p => p.ClimbUp))
             {
@@ -548,7 +548,7 @@ namespace Scrutinus.ViewModels
                 }
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             
             return round;
@@ -556,16 +556,16 @@ namespace Scrutinus.ViewModels
 
         Round CreateRedanceRound(int number, Competition competition)
         {
-            var round = this.tl.Rounds.SingleOrDefault(r => r.Competition.Id == competition.Id && r.Number == number);
+            var round = this.context.Rounds.SingleOrDefault(r => r.Competition.Id == competition.Id && r.Number == number);
             // The redance's place offset is the number of couples already through plus the present
             // seeded couples. For example, 10 qualified plus 4 with a star gives an offset of 10.
             var numberOfCouples = this.Couples.Count(c => c.QualifiedNextRound);
             numberOfCouples += competition.Participants.Count(p => p.Star > 0 && p.State == CoupleState.Present);
             if (round == null)
             {
-                round = NavigationHelper.CreateRound(this.tl, (int) RoundTypeId.Redance, number, numberOfCouples, competition.Id);
+                round = NavigationHelper.CreateRound(this.context, (int) RoundTypeId.Redance, number, numberOfCouples, competition.Id);
                 round.IsRedanceRound = true;
-                this.tl.SaveChanges();
+                this.context.SaveChanges();
             }
 
             round.PlaceOffset = numberOfCouples;
@@ -574,7 +574,7 @@ namespace Scrutinus.ViewModels
             // This is read while CurrentRound is still the round being closed, because the caller
             // switches CurrentRound only afterwards.
             var dropouts =
-                this.tl.Qualifieds.Where(q => q.QualifiedNextRound == false && q.Round.Id == competition.CurrentRound.Id).ToList();
+                this.context.Qualifieds.Where(q => q.QualifiedNextRound == false && q.Round.Id == competition.CurrentRound.Id).ToList();
 
             // alle die schon rausgeflogen sind musst du jetzt wieder Platzierungsfest anmelden
             foreach (var drop in dropouts)
@@ -586,7 +586,7 @@ namespace Scrutinus.ViewModels
                 drop.Participant.State = CoupleState.Present;
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
             // Alle als qualifiziert setzen und aktuelle Runde löschen
             this.AddCouplesToRound(round, dropouts);
@@ -604,7 +604,7 @@ namespace Scrutinus.ViewModels
 
             // The dialog shares this context. UpdateAfterDisqualification saves it and reloads the
             // list.
-            var disqualifyDialog = new DisqualifiyCouple(new DisqualifyCoupleViewModel(tl, currentRoundId, this.SelectedCouple.Participant.Id));
+            var disqualifyDialog = new DisqualifiyCouple(new DisqualifyCoupleViewModel(context, currentRoundId, this.SelectedCouple.Participant.Id));
             MainWindow.MainWindowHandle.ShowDialog(disqualifyDialog, UpdateAfterDisqualification, 400, 200);
         }
 
@@ -622,13 +622,13 @@ namespace Scrutinus.ViewModels
         {
             foreach (var qualified in this.Couples.Where(c => !c.QualifiedNextRound))
             {
-                var participant = this.tl.Participants.SingleOrDefault(p => p.Id == qualified.Participant.Id);
+                var participant = this.context.Participants.SingleOrDefault(p => p.Id == qualified.Participant.Id);
                 participant.State = CoupleState.Eliminated;
                 participant.PlaceFrom = qualified.PlaceFrom;
                 participant.PlaceTo = qualified.PlaceTo;
             }
 
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
         }
 
         /// <summary>
@@ -636,9 +636,9 @@ namespace Scrutinus.ViewModels
         /// </summary>
         void SylabusWarning()
         {
-            var round = this.tl.Rounds.Single(r => r.Id == this.currentRoundId);
+            var round = this.context.Rounds.Single(r => r.Id == this.currentRoundId);
             var warningDialog =
-                new SylabusWarningDialog(this.tl, this.Couples.Select(c => c.Participant).OrderBy(o => o.Number).ToList(),
+                new SylabusWarningDialog(this.context, this.Couples.Select(c => c.Participant).OrderBy(o => o.Number).ToList(),
                     this.SelectedCouple?.Participant, round);
             MainWindow.MainWindowHandle.ShowDialog(warningDialog, this.UpdateAfterDisqualification, 400, 200);
         }
@@ -648,7 +648,7 @@ namespace Scrutinus.ViewModels
         /// </summary>
         void SplitCompetition()
         {
-            var scd = new SplitCompetitionDialog(tl, tl.Rounds.Single(r => r.Id == this.currentRoundId).Competition);
+            var scd = new SplitCompetitionDialog(context, context.Rounds.Single(r => r.Id == this.currentRoundId).Competition);
             MainWindow.MainWindowHandle.ShowDialog(scd, this.OnDialogClosing, 300, 300);
         }
 
@@ -670,9 +670,9 @@ namespace Scrutinus.ViewModels
         void UpdateAfterDisqualification(object sender)
         {
             // Something happened in the window call so let's save the data
-            this.tl.SaveChanges();
+            this.context.SaveChanges();
 
-            var query = from q in this.tl.Qualifieds
+            var query = from q in this.context.Qualifieds
                         where q.Round.Id == this.currentRoundId
                         orderby q.PlaceFrom
                         select q;

@@ -55,7 +55,7 @@ namespace Scrutinus.ViewModels
             dispatcher = Dispatcher.CurrentDispatcher;
             this.competitionId = competitionId;
             _roundId = roundId;
-            competition = tl.Competitions.Include(p => p.Officials)
+            competition = context.Competitions.Include(p => p.Officials)
                 .Include(p => p.Officials.Select(s => s.Official.Nationality))
                 .Single(c => c.Id == this.competitionId);
             // Any state other than Checkin or Closed is forced back to Open when the page opens.
@@ -80,18 +80,18 @@ namespace Scrutinus.ViewModels
                         if(AvailableClasses.Any(c => c.Id < 6))
                         {
                             int max = AvailableClasses.Where(c => c.Id < 6).Max(c => c.Id);
-                            AvailableClasses.Add(tl.Classes.SingleOrDefault(c => c.Id == max + 1));
+                            AvailableClasses.Add(context.Classes.SingleOrDefault(c => c.Id == max + 1));
                         }
                     }
 
                     // Class 7 is always offered when a mapping exists. In CheckAllCouplesAreValid,
                     // class 7 is accepted in an S-class competition (class Id 1).
-                    AvailableClasses.Add(tl.Classes.Single(c => c.Id == 7));
+                    AvailableClasses.Add(context.Classes.Single(c => c.Id == 7));
                 }
                 else
                 {
                     // With a section and age group but no mapping, every class is offered.
-                    AvailableClasses = new ObservableCollection<Class>(tl.Classes);
+                    AvailableClasses = new ObservableCollection<Class>(context.Classes);
                 }
             }
             else
@@ -133,7 +133,7 @@ namespace Scrutinus.ViewModels
             //set the round to none
 
             competition.CurrentRound = null;
-            tl.SaveChanges();
+            context.SaveChanges();
 
             // Start-list changes announced by other view models, and by SaveData and SaveEdit
             // here, reload the list through SyncParticipants.
@@ -152,7 +152,7 @@ namespace Scrutinus.ViewModels
                 isVisible = value;
 
                 //update item after finishing a round
-                tl.Refresh<Competition>(Competition);
+                context.Refresh<Competition>(Competition);
                 RaisePropertyChanged(() => IsVisible);
             }
         }
@@ -295,11 +295,11 @@ namespace Scrutinus.ViewModels
                 }
 
                 // The class is looked up again by Id in the current context so that the entity
-                // attached to the participant belongs to tl.
-                selectedParticipant.Class = tl.Classes.Single(c => c.Id == value.Id);
+                // attached to the participant belongs to context.
+                selectedParticipant.Class = context.Classes.Single(c => c.Id == value.Id);
 
                 // calculate the target class
-                var list = tl.ClimbUpTables.FirstOrDefault(c =>
+                var list = context.ClimbUpTables.FirstOrDefault(c =>
                     c.AgeGroup.Id == SelectedParticipant.AgeGroup.Id && c.Class.Id == OriginalClass.Id &&
                     c.LTV == selectedParticipant.Couple.Region && c.Section.Id == Competition.Section.Id);
                 if(list == null)
@@ -308,7 +308,7 @@ namespace Scrutinus.ViewModels
                     // one. If that also gives nothing, TargetClass is cleared below instead of
                     // keeping a target for the old class.
                     selectedParticipant.Class = OriginalClass;
-                    list = CyrofenApiImporter.GetAufstiegstabelleifNotFound(tl, selectedParticipant);
+                    list = CyrofenApiImporter.GetAufstiegstabelleifNotFound(context, selectedParticipant);
                 }
                 if(list != null)
                 {
@@ -325,7 +325,7 @@ namespace Scrutinus.ViewModels
                 if(UpdateStartbookOnChanges)
                 {
                     // Missing original points or placings are passed as 0.
-                    General.Rules.PointCalculation.CYROFENPointCalculator.UpdateAllParticipants(tl, selectedParticipant.Id,
+                    General.Rules.PointCalculation.CYROFENPointCalculator.UpdateAllParticipants(context, selectedParticipant.Id,
                         selectedParticipant.OriginalPoints.HasValue ? selectedParticipant.OriginalPoints.Value : 0,
                         selectedParticipant.OriginalPlacings.HasValue ? selectedParticipant.OriginalPlacings.Value : 0,
                         SelectedParticipant.Class, false, true);
@@ -356,7 +356,7 @@ namespace Scrutinus.ViewModels
                 selectedParticipant.OriginalPlacings = value;
                 if(UpdateStartbookOnChanges)
                 {
-                    General.Rules.PointCalculation.CYROFENPointCalculator.UpdateAllParticipants(tl, selectedParticipant.Id,
+                    General.Rules.PointCalculation.CYROFENPointCalculator.UpdateAllParticipants(context, selectedParticipant.Id,
                         selectedParticipant.OriginalPoints.HasValue ? selectedParticipant.OriginalPoints.Value : 0,
                         selectedParticipant.OriginalPlacings.Value, SelectedParticipant.Class, true, true);
                 }
@@ -383,7 +383,7 @@ namespace Scrutinus.ViewModels
                 selectedParticipant.OriginalPoints = value;
                 if(UpdateStartbookOnChanges)
                 {
-                    General.Rules.PointCalculation.CYROFENPointCalculator.UpdateAllParticipants(tl, selectedParticipant.Id,
+                    General.Rules.PointCalculation.CYROFENPointCalculator.UpdateAllParticipants(context, selectedParticipant.Id,
                         selectedParticipant.OriginalPoints.Value, selectedParticipant.OriginalPlacings.HasValue ? selectedParticipant.OriginalPlacings.Value : 0,
                         SelectedParticipant.Class, true, true);
                 }
@@ -518,7 +518,7 @@ namespace Scrutinus.ViewModels
 
         public override void SaveData()
         {
-            tl.SaveChanges();
+            context.SaveChanges();
             Messenger.Default.Send(new StartlistChangesMessage());
         }
 
@@ -574,7 +574,7 @@ namespace Scrutinus.ViewModels
 
                     // update current instance
                     competition.Canceled = true;
-                    tl.SaveChanges();
+                    this.context.SaveChanges();
                     // Clearing the content frame leaves the page after the competition is marked
                     // as canceled.
                     MainWindow.MainWindowHandle.ContentFrame.Content = null;
@@ -609,7 +609,7 @@ namespace Scrutinus.ViewModels
             // update the license of the officials 
             foreach(var officialInCompetition in Competition.Officials)
             {
-                var tmp = tl.CyrofenLicenseHolders.FirstOrDefault(d => d.CyrofenId == officialInCompetition.Official.ExternalId);
+                var tmp = this.context.CyrofenLicenseHolders.FirstOrDefault(d => d.CyrofenId == officialInCompetition.Official.ExternalId);
                 if(tmp != null)
                 {
                     officialInCompetition.Official.Licenses = tmp.LicensesAsString;
@@ -722,7 +722,7 @@ namespace Scrutinus.ViewModels
                     return false;
                 //Status setzen
                 competition.State = CompetitionState.Open;
-                tl.SaveChanges();
+                this.context.SaveChanges();
             }
 
             if(!CheckAllCouplesAreValid())
@@ -745,13 +745,13 @@ namespace Scrutinus.ViewModels
 
             // At least three officials of any role must be assigned. This counts all
             // OfficialCompetition rows, not only judges.
-            if(tl.OfficialCompetition.Count(o => o.Competition.Id == competitionId) < 3)
+            if(this.context.OfficialCompetition.Count(o => o.Competition.Id == competitionId) < 3)
             {
                 MainWindow.MainWindowHandle.ShowMessage(LocalizationService.Resolve(() => Text.NotEnoughJudges));
                 return false;
             }
 
-            if(tl.DancesCompetition.Count(d => d.Competition.Id == competitionId) == 0)
+            if(this.context.DancesCompetition.Count(d => d.Competition.Id == competitionId) == 0)
             {
                 MainWindow.MainWindowHandle.ShowMessage(LocalizationService.Resolve(() => Text.NoDancesDefined));
                 return false;
@@ -802,8 +802,8 @@ namespace Scrutinus.ViewModels
             }
 
             // all checks are completed
-            int count = tl.Participants.Count(c => c.Competition.Id == competitionId && c.State == CoupleState.Dancing && c.Star == 0);
-            int withStars = tl.Participants.Count(c => c.Competition.Id == competitionId && c.State == CoupleState.Dancing && c.Star > 0);
+            int count = this.context.Participants.Count(c => c.Competition.Id == competitionId && c.State == CoupleState.Dancing && c.Star == 0);
+            int withStars = this.context.Participants.Count(c => c.Competition.Id == competitionId && c.State == CoupleState.Dancing && c.Star > 0);
             string message = withStars == 0
                 ? string.Format(LocalizationService.Resolve(() => Text.MsgStartListNumberCouples),count)
                 : string.Format(LocalizationService.Resolve(() => Text.MsgStartListNumberWithStars), count,withStars);
@@ -851,7 +851,7 @@ namespace Scrutinus.ViewModels
 
         private void AddLateEntry()
         {
-            var viewModel = new AddCyrofenCoupleToCompetition(tl, Competition);
+            var viewModel = new AddCyrofenCoupleToCompetition(context, Competition);
             MainWindow.MainWindowHandle.ShowDialog(viewModel, (d) => { SyncParticipants(); }, 300, 300);
         }
 
@@ -865,9 +865,9 @@ namespace Scrutinus.ViewModels
             // Closing the dialog without OK leaves the list unchanged.
             if(viewModel.Result == System.Windows.Forms.DialogResult.OK)
             {
-                var cpl = tl.Couples.Single(c => c.Id == viewModel.SelectedParticipant.CoupleId);
+                var cpl = context.Couples.Single(c => c.Id == viewModel.SelectedParticipant.CoupleId);
 
-                var comp = tl.Competitions.Single(c => c.Id == Competition.Id);
+                var comp = context.Competitions.Single(c => c.Id == Competition.Id);
 
                 // try to find a startbook with the same section - if there exist one use the
                 // ageGroup of the startbook
@@ -881,7 +881,7 @@ namespace Scrutinus.ViewModels
                     return;
                 }
 
-                var participant = tl.Participants.Single(p => p.Id == viewModel.SelectedParticipant.Participant.Id);
+                var participant = context.Participants.Single(p => p.Id == viewModel.SelectedParticipant.Participant.Id);
 
                 // check if the couple is already on the list
                 var participantInComp =
@@ -896,7 +896,7 @@ namespace Scrutinus.ViewModels
                         participantInComp.IsWinnerCouple = true;
                         participantInComp.RegistrationFlag = RegistrationFlag.CyrofenNewWinner;
                         participantInComp.State = CoupleState.Dancing; // ensure its dancing!
-                        tl.SaveChanges();
+                        context.SaveChanges();
                         SyncCommand.Execute(null);
                         return;
                     }
@@ -934,7 +934,7 @@ namespace Scrutinus.ViewModels
                     newParticipant.OriginalPoints = 0;
                     newParticipant.OriginalPlacings = 0;
                     newParticipant.Class = newParticipant.TargetClass;
-                    var nextClimbUp = tl.ClimbUpTables
+                    var nextClimbUp = context.ClimbUpTables
                         .FirstOrDefault(c => c.AgeGroup.Id == newParticipant.AgeGroup.Id &&
                                              c.Section.Id == newParticipant.Competition.Section.Id &&
                                              c.LTV == newParticipant.Couple.Region && c.Class.Id == newParticipant.Class.Id);
@@ -948,8 +948,8 @@ namespace Scrutinus.ViewModels
                     }
                 }
 
-                tl.Participants.Add(newParticipant);
-                tl.SaveChanges();
+                context.Participants.Add(newParticipant);
+                context.SaveChanges();
                 SyncCommand.Execute(null);
 
                 // update statistic
@@ -990,7 +990,7 @@ namespace Scrutinus.ViewModels
                     break;
             }
 
-            tl.SaveChanges();
+            context.SaveChanges();
             RaisePropertyChanged(() => CoupleStateString);
 
             // update statistic
@@ -1059,7 +1059,7 @@ namespace Scrutinus.ViewModels
 
         private bool CheckOfficialAvailable(int requiredRoleId, Expression<Func<string>> messageKeyNotAvailable, bool onlyOne, Expression<Func<string>> messageKeyMoreThenOne)
         {
-            var c = tl.OfficialCompetition.Where(o => o.Competition.Id == competitionId && o.Role.Id == requiredRoleId);
+            var c = context.OfficialCompetition.Where(o => o.Competition.Id == competitionId && o.Role.Id == requiredRoleId);
             // Only the conflicts found here are reported, one message per call. More than one
             // official in the role only fails when onlyOne is set.
             if(c.Count() > 1 & onlyOne)
@@ -1079,16 +1079,16 @@ namespace Scrutinus.ViewModels
 
         private void CheckWithWdsfApi()
         {
-            var client = new WdsfApiClient(tl, competition);
+            var client = new WdsfApiClient(context, competition);
 
-            // The WDSF check runs off the UI thread and uses the shared tl context. Errors are
+            // The WDSF check runs off the UI thread and uses the shared context. Errors are
             // shown only as a message.
             var task = new Task(() =>
                                 {
                                     try
                                     {
                                         client.CheckParticipants(competition.Participants, false);
-                                        tl.SaveChanges();
+                                        context.SaveChanges();
                                     }
                                     catch(Exception ex)
                                     {
@@ -1114,8 +1114,8 @@ namespace Scrutinus.ViewModels
             // The entry is removed from the bound list and from the store together, so the list
             // and the database stay in step without a reload.
             Participants.Remove(p);
-            tl.Participants.Remove(p);
-            tl.SaveChanges();
+            context.Participants.Remove(p);
+            context.SaveChanges();
         }
 
         private void EditCompetitionData()
@@ -1128,7 +1128,7 @@ namespace Scrutinus.ViewModels
         {
             // Entries are listed in start number order. Only this list's order is used by
             // SetFirstNumber.
-            foreach(var c in tl.Participants.Where(p => p.Competition.Id == competitionId).OrderBy(p => p.Number))
+            foreach(var c in context.Participants.Where(p => p.Competition.Id == competitionId).OrderBy(p => p.Number))
             {
                 Participants.Add(c);
             }
@@ -1155,7 +1155,7 @@ namespace Scrutinus.ViewModels
         /// </summary>
         private void RegisterCouplesAndOfficials()
         {
-            var client = new WdsfApiClient(tl, competition);
+            var client = new WdsfApiClient(context, competition);
 
             // Runs off the UI thread. The remote registrations are cleared first and the local
             // WDSF ids reset before everyone is registered again. A failure part-way leaves the
@@ -1181,7 +1181,7 @@ namespace Scrutinus.ViewModels
 
                     client.RegisterOfficials();
 
-                    tl.SaveChanges();
+                    context.SaveChanges();
                 }
 
                 catch (Exception ex)
@@ -1195,8 +1195,8 @@ namespace Scrutinus.ViewModels
 
         private void SaveEdit()
         {
-            //for results: save edited value in tl
-            tl.SaveChanges();
+            //for results: save edited value in context
+            context.SaveChanges();
 
             SyncParticipants();
 
@@ -1220,7 +1220,7 @@ namespace Scrutinus.ViewModels
                 id++;
             }
 
-            tl.SaveChanges();
+            context.SaveChanges();
             EnterNumberVisible = Visibility.Collapsed;
         }
 
@@ -1276,7 +1276,7 @@ namespace Scrutinus.ViewModels
                 startNumber++;
             }
 
-            tl.SaveChanges();
+            context.SaveChanges();
         }
 
         private void ShowEnterNumber()
@@ -1292,13 +1292,13 @@ namespace Scrutinus.ViewModels
         {
             // A new context throws away all unsaved edits. CancelEdit relies on this to undo
             // changes.
-            tl = new ScrutinusContext();
+            context = new ScrutinusContext();
 
             // Collections bound to the view may only be changed on the dispatcher thread that
             // created this view model.
             dispatcher.Invoke(() =>
                               {
-                                  competition = tl.Competitions.Single(c => c.Id == Competition.Id);
+                                  competition = context.Competitions.Single(c => c.Id == Competition.Id);
 
                                   // required to get the infos about new available classes
                                   AvailableClasses.Clear();
@@ -1308,7 +1308,7 @@ namespace Scrutinus.ViewModels
                                   if(Competition.AgeGroup != null && Competition.Section != null)
                                   {
                                       var mapping = Competition.Section.AgeGroupClassesMappings.SingleOrDefault(m => m.AgeGroup.Id == Competition.AgeGroup.Id);
-                                      foreach(var c in mapping != null ? mapping.Classes : tl.Classes.ToList())
+                                      foreach(var c in mapping != null ? mapping.Classes : context.Classes.ToList())
                                       {
                                           AvailableClasses.Add(c);
                                       }
@@ -1328,13 +1328,13 @@ namespace Scrutinus.ViewModels
         private void UploadCyrofen()
         {
             var importer = new CyrofenApiImporter(Settings.Default.CyrofenApiUrl, Settings.Default.WDSFApiUser,
-                                              Settings.Default.WDSFApiPassword, tl);
+                                              Settings.Default.WDSFApiPassword, context);
             if(competition.Canceled)
             {
                 // A canceled competition whose external id is not used by any other competition
                 // shows a message about combined competitions. The upload is still attempted
                 // afterwards.
-                if(!tl.Competitions.Any(c =>
+                if(!context.Competitions.Any(c =>
                                             c.Id != competition.Id && (c.ExternalId == competition.ExternalId || c.CombinedExternalId == competition.ExternalId)))
                 {
                     // no CYROFEN competition instance present!
@@ -1344,7 +1344,7 @@ namespace Scrutinus.ViewModels
             }
 
             var messages = importer.SaveResult(competition);
-            tl.SaveChanges();
+            context.SaveChanges();
 
             string msg = string.Join("\r\n", messages);
             MainWindow.MainWindowHandle.ShowMessage(msg);
@@ -1352,7 +1352,7 @@ namespace Scrutinus.ViewModels
             // importer returned.
             Competition.LastCyrofenUpload = DateTime.Now;
             Competition.CyrofenResultUploaded = true;
-            tl.SaveChanges();
+            context.SaveChanges();
         }
 
         private void EditCouple()
@@ -1364,19 +1364,19 @@ namespace Scrutinus.ViewModels
             if(SelectedParticipant.Couple.IsReadOnly)
                 return;
 
-            var editCouple = new EditCoupleDialog(SelectedParticipant.Couple, tl);
+            var editCouple = new EditCoupleDialog(SelectedParticipant.Couple, context);
             MainWindow.MainWindowHandle.ShowChildWindow(editCouple, "");
         }
 
         private void ShowStarCouplesDialog()
         {
             var starDialog = new FindWdsfStarCouples(Competition);
-            MainWindow.MainWindowHandle.ShowDialog(starDialog, (p) => { tl.SaveChanges(); }, 300, 200);
+            MainWindow.MainWindowHandle.ShowDialog(starDialog, (p) => { context.SaveChanges(); }, 300, 200);
         }
 
         private void EditTeamMembers()
         {
-            var editMembers = new SelectTeamMembers(new SelectTeamMembersViewModel(tl,
+            var editMembers = new SelectTeamMembers(new SelectTeamMembersViewModel(context,
                                                         Competition.Participants.ToList().Where(p => p.Couple is Team).Select(p => p.Couple).Cast<Team>()));
             MainWindow.MainWindowHandle.ShowDialog(editMembers, null, 300, 300);
         }

@@ -97,7 +97,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
             // The import runs in the background; the dialog closes at once without waiting for it.
             Task.Factory.StartNew(() =>
                         {
-                            CyrofenApiImporter importer = new CyrofenApiImporter(Settings.Default.CyrofenApiUrl, Settings.Default.WDSFApiUser, Settings.Default.WDSFApiPassword, this.tl);
+                            CyrofenApiImporter importer = new CyrofenApiImporter(Settings.Default.CyrofenApiUrl, Settings.Default.WDSFApiUser, Settings.Default.WDSFApiPassword, this.context);
                             // Ordinal marking is used only when a license exists with Ejudge
                             // enabled, otherwise binary marking.
                             importer.ImportAsync(MainWindow.MainWindowHandle, ev,
@@ -119,7 +119,7 @@ namespace Scrutinus.Dialogs.DialogViewModels
                                             MainWindow.MainWindowHandle.ViewModel.Competitions.Clear();
                                             MainWindow.MainWindowHandle.ViewModel.ClearCompetitions();
 
-                                            foreach (var c in this.tl.Competitions)
+                                            foreach (var c in this.context.Competitions)
                                             {
                                                 MainWindow.MainWindowHandle.AddCompetitionToNavigationList(c);
                                             }
