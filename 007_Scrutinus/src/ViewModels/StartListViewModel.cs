@@ -69,10 +69,10 @@ namespace Scrutinus.ViewModels
             //update the classes as available
             if(Competition.AgeGroup != null && Competition.Section != null)
             {
-                var m = Competition.Section.AgeGroupClassesMappings.SingleOrDefault(a => a.AgeGroup.Id == Competition.AgeGroup.Id);
-                if(m != null)
+                var mapping = Competition.Section.AgeGroupClassesMappings.SingleOrDefault(a => a.AgeGroup.Id == Competition.AgeGroup.Id);
+                if(mapping != null)
                 {
-                    AvailableClasses = new ObservableCollection<Class>(m.Classes);
+                    AvailableClasses = new ObservableCollection<Class>(mapping.Classes);
 
                     // for under 12 turnaments we need C-Class for application turnaments and for standard / latin
                     if(Competition.AgeGroup.Id < 7)
@@ -299,20 +299,20 @@ namespace Scrutinus.ViewModels
                 selectedParticipant.Class = context.Classes.Single(c => c.Id == value.Id);
 
                 // calculate the target class
-                var list = context.ClimbUpTables.FirstOrDefault(c =>
+                var climbUp = context.ClimbUpTables.FirstOrDefault(c =>
                     c.AgeGroup.Id == SelectedParticipant.AgeGroup.Id && c.Class.Id == OriginalClass.Id &&
                     c.LTV == selectedParticipant.Couple.Region && c.Section.Id == Competition.Section.Id);
-                if(list == null)
+                if(climbUp == null)
                 {
                     // When no climb-up row is found in the local table, the importer is asked for
                     // one. If that also gives nothing, TargetClass is cleared below instead of
                     // keeping a target for the old class.
                     selectedParticipant.Class = OriginalClass;
-                    list = CyrofenApiImporter.GetAufstiegstabelleifNotFound(context, selectedParticipant);
+                    climbUp = CyrofenApiImporter.GetAufstiegstabelleifNotFound(context, selectedParticipant);
                 }
-                if(list != null)
+                if(climbUp != null)
                 {
-                    selectedParticipant.TargetClass = list.TargetClass;
+                    selectedParticipant.TargetClass = climbUp.TargetClass;
                 }
                 else
                 {
@@ -609,10 +609,10 @@ namespace Scrutinus.ViewModels
             // update the license of the officials 
             foreach(var officialInCompetition in Competition.Officials)
             {
-                var tmp = this.context.CyrofenLicenseHolders.FirstOrDefault(d => d.CyrofenId == officialInCompetition.Official.ExternalId);
-                if(tmp != null)
+                var licenseHolder = this.context.CyrofenLicenseHolders.FirstOrDefault(d => d.CyrofenId == officialInCompetition.Official.ExternalId);
+                if(licenseHolder != null)
                 {
-                    officialInCompetition.Official.Licenses = tmp.LicensesAsString;
+                    officialInCompetition.Official.Licenses = licenseHolder.LicensesAsString;
                 }
             }
 
@@ -671,7 +671,7 @@ namespace Scrutinus.ViewModels
                 }
             }
 
-            var nolicence = Competition.Officials.Where(o => o.Role.Id == 1 && o.Official.Licenses == null);
+            var nolicence = Competition.Officials.Where(o => o.Role.Id == (int)BuiltInRoleType.Judge && o.Official.Licenses == null);
             if(nolicence.Any())
             {
                 string officialsList = string.Join(", ", nolicence.Select(o => o.Official.NiceName));
@@ -782,7 +782,7 @@ namespace Scrutinus.ViewModels
                 // supervisor (role 5) one or more are allowed.
                 if(cptRule.ChairmanRequired)
                 {
-                    if(!CheckOfficialAvailable(2, () => Text.NoChairman, true, () => Text.MoreThenOneChairman))
+                    if(!CheckOfficialAvailable((int)BuiltInRoleType.Chairman, () => Text.NoChairman, true, () => Text.MoreThenOneChairman))
                         return false;
                 }
 
@@ -1059,16 +1059,16 @@ namespace Scrutinus.ViewModels
 
         private bool CheckOfficialAvailable(int requiredRoleId, Expression<Func<string>> messageKeyNotAvailable, bool onlyOne, Expression<Func<string>> messageKeyMoreThenOne)
         {
-            var c = context.OfficialCompetition.Where(o => o.Competition.Id == competitionId && o.Role.Id == requiredRoleId);
+            var officials = context.OfficialCompetition.Where(o => o.Competition.Id == competitionId && o.Role.Id == requiredRoleId);
             // Only the conflicts found here are reported, one message per call. More than one
             // official in the role only fails when onlyOne is set.
-            if(c.Count() > 1 & onlyOne)
+            if(officials.Count() > 1 & onlyOne)
             {
                 MainWindow.MainWindowHandle.ShowMessage(LocalizationService.Resolve(messageKeyMoreThenOne));
                 return false;
             }
 
-            if(!c.Any())
+            if(!officials.Any())
             {
                 MainWindow.MainWindowHandle.ShowMessage(LocalizationService.Resolve(messageKeyNotAvailable));
                 return false;
@@ -1281,8 +1281,8 @@ namespace Scrutinus.ViewModels
 
         private void ShowEnterNumber()
         {
-            var turnierBearbeitung = new SetStartNumberDialog();
-            MainWindow.MainWindowHandle.ShowDialog(turnierBearbeitung, SetStartNumber, 300, 300);
+            var setStartNumberDialog = new SetStartNumberDialog();
+            MainWindow.MainWindowHandle.ShowDialog(setStartNumberDialog, SetStartNumber, 300, 300);
         }
 
         /// <summary>
