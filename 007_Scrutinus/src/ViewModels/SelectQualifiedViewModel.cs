@@ -25,10 +25,10 @@ namespace Scrutinus.ViewModels
 
         }
 
-        public SelectQualifiedViewModel(int CurrentRoundId)
+        public SelectQualifiedViewModel(int currentRoundId)
         {
-            this.currentRoundId = CurrentRoundId;
-            this.Round = context.Rounds.SingleOrDefault(r => r.Id == CurrentRoundId);
+            this.currentRoundId = currentRoundId;
+            this.Round = context.Rounds.SingleOrDefault(r => r.Id == currentRoundId);
             this.NextRoundTypeSelectionEnabled = true;
 
             var query = from q in context.Qualifieds
@@ -155,12 +155,12 @@ namespace Scrutinus.ViewModels
 
 
 
-            var competiton = currentRound.Competition;
-            if ((int)this.NextRoundType.Value == (int)RoundTypeId.Redance || 
-                (int)this.NextRoundType.Value == (int)RoundTypeId.SKT)
+            var competition = currentRound.Competition;
+            if (this.NextRoundType.Value == (int)RoundTypeId.Redance || 
+                this.NextRoundType.Value == (int)RoundTypeId.SKT)
             {
                 var redanceround = CreateRedanceRound(currentRound.Number + 1, currentRound.Competition);
-                if ((int) this.NextRoundType.Value == (int) RoundTypeId.SKT)
+                if (this.NextRoundType.Value == (int) RoundTypeId.SKT)
                 {
                     // With SKT, the redance takes only the best-placed couples that did not
                     // qualify, all of them sharing the same PlaceFrom. First() throws if every
@@ -174,12 +174,12 @@ namespace Scrutinus.ViewModels
                 // The redance round becomes current. The following regular round is built as well,
                 // its couples are copied from the selection, and it gets the one-star seeded
                 // couples.
-                competiton.CurrentRound = redanceround;
+                competition.CurrentRound = redanceround;
                 var nextRound = CreateNextRound(redanceround.Number + 1, redanceround.Competition, (int)RoundTypeId.Couple1, false);
                 AddStarCouples(nextRound, 1);
             }
 
-            if ((int)this.NextRoundType.Value == (int)RoundTypeId.Couple1)
+            if (this.NextRoundType.Value == (int)RoundTypeId.Couple1)
             {
                 var numberCouplesNextRound = this.Couples.Count(c => c.QualifiedNextRound);
 
@@ -192,7 +192,7 @@ namespace Scrutinus.ViewModels
                     nextRound.IsRedanceRound = false;
                     // No fixed name: the round is named after its number and type.
                     nextRound.Name = null;
-                    var earlierStarCouples = competiton.Rounds.Any(r => r.RoundType.Id == (int) RoundTypeId.Redance);
+                    var earlierStarCouples = competition.Rounds.Any(r => r.RoundType.Id == (int) RoundTypeId.Redance);
                     if (nextRound.Number == (int)RoundTypeId.Final && earlierStarCouples)
                     {
                         AddStarCouples(nextRound, 2);
@@ -208,7 +208,7 @@ namespace Scrutinus.ViewModels
                         AddStarCouples(nextRound, 2);
                     }
 
-                    competiton.CurrentRound = nextRound;
+                    competition.CurrentRound = nextRound;
                 }
                 else
                 {
@@ -225,17 +225,17 @@ namespace Scrutinus.ViewModels
 
                     AddCouplesAfterRedance(secondRound);
 
-                    competiton.CurrentRound = secondRound;
+                    competition.CurrentRound = secondRound;
                     // Only couples who dropped out of the redance get their final places here.
                     SetPlacesofDroppedOutCouples(secondRound.Competition.Id);
                 }
             }
 
-            if ((int)this.NextRoundType.Value == (int)RoundTypeId.BFinal)
+            if (this.NextRoundType.Value == (int)RoundTypeId.BFinal)
             {
                 // CreateNextRound first fills the B-final with the qualified couples.
                 // AddCouplesToRound then replaces them with the non-qualified ones.
-                var bfinalRound = CreateNextRound(currentRound.Number + 1, competiton, (int)RoundTypeId.BFinal, false);
+                var bfinalRound = CreateNextRound(currentRound.Number + 1, competition, (int)RoundTypeId.BFinal, false);
                 bfinalRound.Name = "B-Final";
                 // B-final places continue after the A-final. For example, 6 qualified couples
                 // means the B-final ranking starts after place 6.
@@ -243,11 +243,11 @@ namespace Scrutinus.ViewModels
                 AddCouplesToRound(bfinalRound, this.Couples.Where(c => !c.QualifiedNextRound));
 
 
-                competiton.CurrentRound = bfinalRound;
+                competition.CurrentRound = bfinalRound;
                 // This must be saved before the A-final is created, because CreateNextRound looks
                 // up existing rounds by competition and number in the database.
                 this.context.SaveChanges();
-                var afinalRound = CreateNextRound(currentRound.Number + 2, competiton, (int)RoundTypeId.Final, false);
+                var afinalRound = CreateNextRound(currentRound.Number + 2, competition, (int)RoundTypeId.Final, false);
                 afinalRound.PlaceOffset = 0;
                 afinalRound.Name = "A-Final";
 
@@ -412,11 +412,11 @@ namespace Scrutinus.ViewModels
                 this.context.Qualifieds.Remove(qualified);
             }
 
-            foreach (var cq in newStarCouples)
+            foreach (var starCouple in newStarCouples)
             {
                 round.Qualifieds.Add(new Qualified
                 {
-                    Participant = cq,
+                    Participant = starCouple,
                     PlaceFrom = 0,
                     PlaceTo = 0,
                     Points = 0,
@@ -529,13 +529,13 @@ namespace Scrutinus.ViewModels
                     int participantId = participantUpClimber.Id;
                     // A couple who climbs up may also be entered in another competition of the
                     // same section. Their present entries there are set to Excused.
-                    var partner =
+                    var otherEntries =
                         participantUpClimber.Couple.Participants.Where(
                             p => p.Competition.Section.Id == round.Competition.Section.Id && p.Id != participantId && p.State == CoupleState.Present);
 
-                    if (partner.Any())
+                    if (otherEntries.Any())
                     {
-                        foreach (var participant in partner)
+                        foreach (var participant in otherEntries)
                         {
                             participant.State = CoupleState.Excused;
                         }
@@ -648,8 +648,8 @@ namespace Scrutinus.ViewModels
         /// </summary>
         void SplitCompetition()
         {
-            var scd = new SplitCompetitionDialog(context, context.Rounds.Single(r => r.Id == this.currentRoundId).Competition);
-            MainWindow.MainWindowHandle.ShowDialog(scd, this.OnDialogClosing, 300, 300);
+            var splitDialog = new SplitCompetitionDialog(context, context.Rounds.Single(r => r.Id == this.currentRoundId).Competition);
+            MainWindow.MainWindowHandle.ShowDialog(splitDialog, this.OnDialogClosing, 300, 300);
         }
 
         void OnDialogClosing(object dialog)
