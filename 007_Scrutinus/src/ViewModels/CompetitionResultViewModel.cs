@@ -105,10 +105,10 @@ namespace Scrutinus.ViewModels
         {
             return new List<ItemValue>
             {
-                new ItemValue(1, LocalizationService.Resolve(() => Text.QualificationOrFinalRound)),
-                new ItemValue(2, LocalizationService.Resolve(() => Text.Redance)),
-                new ItemValue(5, LocalizationService.Resolve(() => Text.ABFinal)),
-                new ItemValue(7, LocalizationService.Resolve(() => Text.Stichrunde))
+                new ItemValue((int)RoundTypeId.Couple1, LocalizationService.Resolve(() => Text.QualificationOrFinalRound)),
+                new ItemValue((int)RoundTypeId.Redance, LocalizationService.Resolve(() => Text.Redance)),
+                new ItemValue((int)RoundTypeId.BFinal, LocalizationService.Resolve(() => Text.ABFinal)),
+                new ItemValue((int)RoundTypeId.SKT, LocalizationService.Resolve(() => Text.Stichrunde))
             };
         }
 
@@ -119,12 +119,12 @@ namespace Scrutinus.ViewModels
         /// </summary>
         public static IEnumerable<ItemValue> GetStarList(int maxStars)
         {
-            var c = new List<ItemValue> { new ItemValue(0, "-") };
+            var stars = new List<ItemValue> { new ItemValue(0, "-") };
             if (maxStars > 0)
-                c.Add(new ItemValue(1, "*"));
+                stars.Add(new ItemValue(1, "*"));
             if (maxStars > 1)
-                c.Add(new ItemValue(2, "**"));
-            return c;
+                stars.Add(new ItemValue(2, "**"));
+            return stars;
         }
 
         public static IEnumerable<ItemValue> GetStarTypeList()
@@ -182,9 +182,9 @@ namespace Scrutinus.ViewModels
 
             // Progress slips are offered for every participant whose Startbuch asks for one; all
             // start unticked for printing.
-            var tuple = Competition.Participants.Where(p => p.Startbuch != null && p.Startbuch.PrintLaufzettel)
+            var slips = Competition.Participants.Where(p => p.Startbuch != null && p.Startbuch.PrintLaufzettel)
                 .Select(s => new WriteableTuple<bool, string, Participant>(false, s.NiceNameWithNumber, s));
-            LaufzettelToPrint = new ObservableCollection<WriteableTuple<bool, string, Participant>>(tuple);
+            LaufzettelToPrint = new ObservableCollection<WriteableTuple<bool, string, Participant>>(slips);
 
             PrintViewModel = new PrintingViewModel();
             SelectedPrinter = PrintViewModel.Printer.FirstOrDefault();
@@ -228,7 +228,7 @@ namespace Scrutinus.ViewModels
                 return;
             }
 
-            var cu = new ClimbUp
+            var climbUp = new ClimbUp
             {
                 ClimbupType = ClimbupType.Manual,
                 Competition = Competition,
@@ -241,12 +241,12 @@ namespace Scrutinus.ViewModels
             // before the promotion is saved.
             CYROFENPointCalculator.UpdateAllParticipants(context, SelectedParticipant.Id, 0, 0, SelectedParticipant.TargetClass, false, true);
 
-            ClimbUps.Add(cu);
-            Competition.ClimbUps.Add(cu);
+            ClimbUps.Add(climbUp);
+            Competition.ClimbUps.Add(climbUp);
             // The new slip is pre-ticked so the promoted couple's progress slip is printed with
             // the next print run.
             LaufzettelToPrint.Add(new WriteableTuple<bool, string, Participant>(true, SelectedParticipant.NiceNameWithNumber, SelectedParticipant));
-            context.ClimbUps.Add(cu);
+            context.ClimbUps.Add(climbUp);
 
             // Only under the CYROFEN National rules is the Startbuch (if the couple has one) flagged
             // for a slip and the CYROFEN checksum refreshed, since the checksum covers promotions.
@@ -296,10 +296,10 @@ namespace Scrutinus.ViewModels
 
         private void DisqualifySylabus()
         {
-            // Uses the round whose round type id is 4; First throws when the competition has no
+            // Uses the final round (round type id 4); First throws when the competition has no
             // such round.
-            var firstRound = Competition.Rounds.First(r => r.RoundType.Id == 4);
-            var dlg = new SylabusWarningDialog(context, DancingParticipants, null, firstRound);
+            var finalRound = Competition.Rounds.First(r => r.RoundType.Id == (int)RoundTypes.Final);
+            var dlg = new SylabusWarningDialog(context, DancingParticipants, null, finalRound);
             MainWindow.MainWindowHandle.ShowDialog(dlg, null, 300, 300);
         }
 
@@ -356,50 +356,50 @@ namespace Scrutinus.ViewModels
         /// </summary>
         private void SendResultToCyrofen()
         {
-            using (var c = new ScrutinusContext())
+            using (var uploadContext = new ScrutinusContext())
             {
-                var competition = c.Competitions.Single(c2 => c2.Id == Competition.Id);
-                var dtvapi = new CyrofenApiImporter(Settings.Default.CyrofenApiUrl, Settings.Default.WDSFApiUser, Settings.Default.WDSFApiPassword, c);
-                var messages = dtvapi.SaveResult(competition);
-                c.SaveChanges();
+                var competition = uploadContext.Competitions.Single(c => c.Id == Competition.Id);
+                var importer = new CyrofenApiImporter(Settings.Default.CyrofenApiUrl, Settings.Default.WDSFApiUser, Settings.Default.WDSFApiPassword, uploadContext);
+                var messages = importer.SaveResult(competition);
+                uploadContext.SaveChanges();
                 string msg = string.Join("\r\n", messages);
                 MainWindow.MainWindowHandle.ShowMessage(msg);
                 // Upload time and flag are set only after the result upload returned and its
                 // messages were shown.
                 competition.LastCyrofenUpload = DateTime.Now;
                 competition.CyrofenResultUploaded = true;
-                c.SaveChanges();
+                uploadContext.SaveChanges();
                 try
                 {
-                    bool any = false;
-                    bool any2 = false;
+                    bool paperSheetsSent = false;
+                    bool digitalSheetsSent = false;
                     if (competition.JudgingSheets.Any())
                     {
-                        dtvapi.SendJudgingSheets(competition);
-                        any = true;
+                        importer.SendJudgingSheets(competition);
+                        paperSheetsSent = true;
                     }
                     // Defaults to a single empty line, so the confirmation shows no sheet messages
                     // when only paper sheets were sent.
-                    string[] m = { "" };
+                    string[] sheetMessages = { "" };
                     // Digital judging data stored with the first round takes precedence over files
                     // in the mobile control exchange folder.
                     if (competition.Rounds.First().EjudgeData.Any())
                     {
-                        m = dtvapi.SendDigitalJudgingSheets(competition);
-                        any2 = true;
+                        sheetMessages = importer.SendDigitalJudgingSheets(competition);
+                        digitalSheetsSent = true;
                     }
                     else if (Directory.Exists(Settings.Default.MobileControlExchange))
                     {
-                        m = dtvapi.SendDigitalJudgingSheetsFromMobileControl(Settings.Default.MobileControlExchange, competition);
+                        sheetMessages = importer.SendDigitalJudgingSheetsFromMobileControl(Settings.Default.MobileControlExchange, competition);
                         // Sheets from the exchange folder count as uploaded only when the upload
                         // returned at least one message.
-                        any2 = m != null && m.Length > 0;
+                        digitalSheetsSent = sheetMessages != null && sheetMessages.Length > 0;
 
                     }
 
-                    if (any || any2)
+                    if (paperSheetsSent || digitalSheetsSent)
                     {
-                        MainWindow.MainWindowHandle.ShowMessage(string.Join("\r\n", m),
+                        MainWindow.MainWindowHandle.ShowMessage(string.Join("\r\n", sheetMessages),
                             "Wertungsrichterzettel hochgeladen.", MessageDialogStyle.Affirmative);
                     }
                     else
@@ -411,9 +411,9 @@ namespace Scrutinus.ViewModels
                         }
                     }
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    MainWindow.MainWindowHandle.ShowMessage("Fehler beim Hochladen der Wertungsrichterzettel!\r\n" + e2.Message);
+                    MainWindow.MainWindowHandle.ShowMessage("Fehler beim Hochladen der Wertungsrichterzettel!\r\n" + ex.Message);
                 }
             }
         }
