@@ -29,7 +29,7 @@ namespace Scrutinus.Tests
             // A row where the newly selected couple is not entered changes no entry of the previous one.
             model.SelectedCouple = max;
             model.SelectedCouple = model.Couples.Single(c => c.FirstMan == "Tom");
-            model.SetSingleCompetitioneExcusedCommand.Execute(model.AvailableCompetitions.Single().ParticipantId);
+            model.SetSingleCompetitionExcusedCommand.Execute(model.AvailableCompetitions.Single().ParticipantId);
             Assert.Equal(CoupleState.Dancing, new ScrutinusContext().Participants.Single().State);
 
             model.SelectedCouple = max;

@@ -48,7 +48,7 @@ namespace Scrutinus.ViewModels
             SetNumberInEventCommand = new RelayCommand(SetNumbersInEvent);
             SwitchPartnersCommand = new RelayCommand(SwitchPartners);   
             SetExcusedCommand = new RelayCommand(SetToExcused);
-            SetSingleCompetitioneExcusedCommand = new RelayCommand<int>(SetSingleCompetitioneExcused);
+            SetSingleCompetitionExcusedCommand = new RelayCommand<int>(SetSingleCompetitionExcused);
             SetSingleCompetitionMissingCommand = new RelayCommand<int>(SetSingleCompetitionMissing);
             SetSingleCompetitionDancingCommand = new RelayCommand<int>(SetSingleCompetitionDancing);
             UploadCouplesCommand = new RelayCommand(UploadCouples);
@@ -67,7 +67,7 @@ namespace Scrutinus.ViewModels
 
         public ICommand SetSingleCompetitionMissingCommand { get ; set ; }
         public ICommand SetSingleCompetitionDancingCommand { get; set; }
-        public ICommand SetSingleCompetitioneExcusedCommand { get; set; }
+        public ICommand SetSingleCompetitionExcusedCommand { get; set; }
         public ObservableCollection<SelectCompetitionViewModel> AvailableCompetitions { get; set; }
         public ICommand CheckWdsfApiCommand { get; set; }
         public ICommand ClearSearchCommand { get; set; }
@@ -334,9 +334,9 @@ namespace Scrutinus.ViewModels
             string text = "";
             // Only Dancing or Missing entries in competitions with no current round change.
             // Entries in running competitions keep their state.
-            foreach (Participant m in SelectedCouple.Participants.Where(p => (p.State == CoupleState.Dancing || p.State == CoupleState.Missing ) && p.Competition.CurrentRound == null))
+            foreach (Participant participant in SelectedCouple.Participants.Where(p => (p.State == CoupleState.Dancing || p.State == CoupleState.Missing ) && p.Competition.CurrentRound == null))
             {
-                m.State = CoupleState.Excused;
+                participant.State = CoupleState.Excused;
             }
             // Lists every excused entry, including ones excused earlier. A start on 5 March shows
             // as "05.03", and a null StartTime leaves empty brackets.
@@ -462,7 +462,7 @@ namespace Scrutinus.ViewModels
             }
             competition.CoupleState = state;
         }
-        private void SetSingleCompetitioneExcused(int participantId)
+        private void SetSingleCompetitionExcused(int participantId)
         {
             SetParticipantState(participantId, CoupleState.Excused);
         }

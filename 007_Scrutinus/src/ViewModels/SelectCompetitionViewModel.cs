@@ -27,7 +27,7 @@ namespace Scrutinus.ViewModels
         public SelectCompetitionViewModel(EditParticipantsViewModel editParticipantsViewModel)
         {
             SetStateDancingCommand = editParticipantsViewModel.SetSingleCompetitionDancingCommand;
-            SetStateExcusedCommand = editParticipantsViewModel.SetSingleCompetitioneExcusedCommand;
+            SetStateExcusedCommand = editParticipantsViewModel.SetSingleCompetitionExcusedCommand;
             SetStateMissingCommand = editParticipantsViewModel.SetSingleCompetitionMissingCommand;
         }
 
