@@ -103,7 +103,7 @@ namespace Scrutinus.ViewModels
                 }
 
                 // The number of marks only counts when the marks input is shown, which
-                // SetVisibilitiesFromMarksInputTpye decides.
+                // SetVisibilitiesFromMarksInputType decides.
                 if (Round.MarksNumberType == MarkNumberType.Unknown && MarksVisible == Visibility.Visible)
                 {
                     return LocalizationService.Resolve<string>(() => Text.NumberOfMarksNotSet);
@@ -284,7 +284,7 @@ namespace Scrutinus.ViewModels
             ChangeDanceOrderCommand = new RelayCommand(ChangeDanceOrder);
 
             SetDanceString();
-            SetVisibilitiesFromMarksInputTpye();
+            SetVisibilitiesFromMarksInputType();
             SetMarkingTypesFromRoundType();
 
             // Subscribed last, so the defaults set above do not trigger the change handler.
@@ -453,7 +453,7 @@ namespace Scrutinus.ViewModels
 
             if (e.PropertyName == "MarksInputType")
             {
-                SetVisibilitiesFromMarksInputTpye();
+                SetVisibilitiesFromMarksInputType();
             }
 
             // Any change to the round can alter the validation result, so Error is always
@@ -558,7 +558,7 @@ namespace Scrutinus.ViewModels
             RaisePropertyChanged(() => MarksString);
         }
 
-        private void SetVisibilitiesFromMarksInputTpye()
+        private void SetVisibilitiesFromMarksInputType()
         {
             if (Round.MarksInputType == DataModel.MarkingTypes.Marking || Round.MarksInputType == DataModel.MarkingTypes.MarkSumOnly)
             {

@@ -93,13 +93,13 @@ namespace Scrutinus.ViewModels
                 return true;
             }
 
-            var dances = round.DancesInRound.Count;
+            var danceCount = round.DancesInRound.Count;
             foreach (var marking in Markings)
             {
-                if (marking.TotalPoints < round.MarksFrom * dances || marking.TotalPoints > round.MarksTo * dances)
+                if (marking.TotalPoints < round.MarksFrom * danceCount || marking.TotalPoints > round.MarksTo * danceCount)
                 {
                     var message = string.Format(LocalizationService.Resolve(() => Text.MarkingsShouldButIs),
-                        round.MarksFrom == round.MarksTo ? $"{round.MarksFrom * dances}" : $"{round.MarksFrom * dances} - {round.MarksTo * dances}",
+                        round.MarksFrom == round.MarksTo ? $"{round.MarksFrom * danceCount}" : $"{round.MarksFrom * danceCount} - {round.MarksTo * danceCount}",
                         marking.TotalPoints);
                     return MainWindow.MainWindowHandle.ShowMessage(marking.Judge.Sign + ": " + message, marking.Judge.NiceName,
                         MahApps.Metro.Controls.Dialogs.MessageDialogStyle.AffirmativeAndNegative) == MahApps.Metro.Controls.Dialogs.MessageDialogResult.Affirmative;

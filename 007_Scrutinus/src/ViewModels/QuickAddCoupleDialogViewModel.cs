@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -175,8 +174,6 @@ namespace Scrutinus.ViewModels
             if (!isFiltered)
                 return;
 
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
             Couples.Clear();
 
             Couples.Clear();
@@ -186,9 +183,6 @@ namespace Scrutinus.ViewModels
 
         public void UpdateSearchFilter(string filter)
         {
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
-
             // Contains on an IQueryable runs in the query, so the match follows the database's
             // comparison rules.
             IQueryable<Couple> newCouples = context.Couples
