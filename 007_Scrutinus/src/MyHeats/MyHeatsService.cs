@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -41,8 +40,8 @@ namespace Scrutinus.MyHeats
         {
             // Only competitions that already have a current round are sent. The query is deferred
             // and runs when UploadCompetitions enumerates it.
-            var competitionsIds = context.Competitions.Where(c => c.CurrentRound != null).Select(c => c.Id);
-            UploadCompetitions(competitionsIds);
+            var competitionIds = context.Competitions.Where(c => c.CurrentRound != null).Select(c => c.Id);
+            UploadCompetitions(competitionIds);
 
             // Placings go after the competitions, and only when this setting is on.
             if (Properties.Settings.Default.MyHeatsUploadPlaces)
@@ -53,8 +52,6 @@ namespace Scrutinus.MyHeats
 
         public void UploadCouples() 
         {
-            var sw = new Stopwatch();
-            sw.Start();
             statusReporter.ReportStatus("Creating Couple Data", 0, 2);
 
             // ToList loads the couples first so the model constructor runs in memory instead of
@@ -65,7 +62,7 @@ namespace Scrutinus.MyHeats
             try
             {
                 // Every endpoint is the configured base URL plus a fixed path such as "/couples".
-                var uploadData = ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/couples", couples, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
+                ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/couples", couples, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
 
             }
             catch (WebException ex)
@@ -81,8 +78,6 @@ namespace Scrutinus.MyHeats
 
         public bool UploadCompetitions(IEnumerable<int> competitionIds)
         {
-            var sw = new Stopwatch();
-            sw.Start();
             statusReporter.ReportStatus("Creating Competition Data", 0, 2);
             var competitions = new List<TPS.Heats.Model.Competition>();
             foreach (int id in competitionIds)
@@ -97,7 +92,7 @@ namespace Scrutinus.MyHeats
             try
             {
                 statusReporter.ReportStatus("Sending Competition Data", 1, 2);
-                var uploadData =  ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/competitions", competitions, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
+                ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/competitions", competitions, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
             }
             
             catch (WebException ex)
@@ -112,8 +107,6 @@ namespace Scrutinus.MyHeats
 
         public bool UploadPlacings()
         {
-            var sw = new Stopwatch();
-            sw.Start();
             statusReporter.ReportStatus("Creating Placing Data", 0, 2);
             // Only participants with a PlaceFrom are sent. ToList is needed here for the same
             // reason as for couples.
@@ -122,7 +115,7 @@ namespace Scrutinus.MyHeats
             try
             {
                 statusReporter.ReportStatus("Sending Placing Data", 1, 2);
-                var uploadData = ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/placings", placings, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
+                ApiClientBase.PostDataAsync<object>(Properties.Settings.Default.MyHeatsBaseUrl + "/placings", placings, WebRequest.DefaultWebProxy, null, null, true).GetAwaiter().GetResult();
             }
             catch (WebException ex)
             {
