@@ -27,7 +27,7 @@ namespace Scrutinus.Navigation
             {
                 // Round type 1 with no place offset and no participants; couples are attached
                 // below.
-                secondRound = CreateRound(context, 1, 2, 0, competition.Competition.Id, new List<Participant>());
+                secondRound = CreateRound(context, (int)RoundTypes.First, 2, 0, competition.Competition.Id, new List<Participant>());
                 context.SaveChanges();
             }
 
@@ -81,17 +81,17 @@ namespace Scrutinus.Navigation
         /// </summary>
         public static Round CreateRound(ScrutinusContext context, int roundTypeId, int number, int placeOffset, int competitionId, IEnumerable<Participant> participants = null)
         {
-            var rt = context.RoundTypes.Single(r => r.Id == roundTypeId);
-            var f = context.Competitions.Single(c => c.Id == competitionId);
+            var roundType = context.RoundTypes.Single(r => r.Id == roundTypeId);
+            var competition = context.Competitions.Single(c => c.Id == competitionId);
 
             var round = new Round
             {
-                Competition = f,
+                Competition = competition,
                 Number = number,
-                RoundType = rt,
+                RoundType = roundType,
                 PlaceOffset = placeOffset,
                 IsPublished = Properties.Settings.Default.MyHeatsUploadAutomatically,
-                MarksInputType = rt.IsFinal ? f.FinalType : f.MarkingType,
+                MarksInputType = roundType.IsFinal ? competition.FinalType : competition.MarkingType,
             };
             context.Rounds.Add(round);
             context.SaveChanges();
@@ -110,11 +110,11 @@ namespace Scrutinus.Navigation
 
             var actualOrder = 0;
             // Dances are numbered 1, 2, 3 in the competition's dance order.
-            foreach (var dc in f.Dances.OrderBy(o => o.DanceOrder))
+            foreach (var danceInCompetition in competition.Dances.OrderBy(o => o.DanceOrder))
             {
                 actualOrder++;
-                var dcr = new DanceInRound {Dance = dc.Dance, IsSolo = false, Round = round, SortOrder = actualOrder};
-                round.DancesInRound.Add(dcr);
+                var danceInRound = new DanceInRound {Dance = danceInCompetition.Dance, IsSolo = false, Round = round, SortOrder = actualOrder};
+                round.DancesInRound.Add(danceInRound);
             }
 
             return round;
@@ -147,11 +147,11 @@ namespace Scrutinus.Navigation
         public static void GetNextAfterEnterMarking(ScrutinusContext context, CompetitionElement competition)
         {
             if (competition.CurrentRound.Number == 1 &&
-                competition.Competition.FirstRoundType == 3)
+                competition.Competition.FirstRoundType == (int)RoundTypes.SecondFirst)
             {
                 HandleSecondFirstRound(context, competition);
             }
-            else if (competition.CurrentRound.RoundType.Id == 5)
+            else if (competition.CurrentRound.RoundType.Id == (int)RoundTypes.BFinal)
             {
                 SetPlacesOfFinal(context, competition.CurrentRound);
                 // Type 5 expects round Number+1 to exist already; Single throws otherwise.
@@ -159,16 +159,16 @@ namespace Scrutinus.Navigation
                     r.Competition.Id == competition.Competition.Id && r.Number == competition.CurrentRound.Number + 1);
 
                 competition.CurrentRound = nextRound;
-                var c = context.Competitions.Single(c2 => c2.Id == competition.Competition.Id);
+                var dbCompetition = context.Competitions.Single(c => c.Id == competition.Competition.Id);
 
-                c.CurrentRound = nextRound;
+                dbCompetition.CurrentRound = nextRound;
                 context.SaveChanges();
                 // Set after SaveChanges, so this state is stored only by a later save.
                 competition.CurrentRound.State = CompetitionState.Marking;
 
                 competition.CurrentPage = new DefineHeat(competition.Competition.Id, competition.CurrentRound.Id);
             }
-            else if (competition.CurrentRound.RoundType.Id == 4)
+            else if (competition.CurrentRound.RoundType.Id == (int)RoundTypes.Final)
             {
                 SetPlacesOfFinal(context, competition.CurrentRound);
                 competition.CurrentRound.Competition.State =
