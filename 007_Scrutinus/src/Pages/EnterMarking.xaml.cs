@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
+using DataModel;
 using DataModel.Models;
 using GalaSoft.MvvmLight.Messaging;
 using General;
@@ -473,7 +474,7 @@ namespace Scrutinus.Pages
 
 			// For this first-round type, each couple's second-round sum also includes its crosses
 			// from round 1, and this happens before places are worked out.
-			if (Competition.FirstRoundType == 3 &&
+			if (Competition.FirstRoundType == (int)RoundTypes.SecondFirst &&
 			    CurrentRound.Number == 2)
 			{
 				AddMarksFormFirstRound(qualifieds);
@@ -621,7 +622,7 @@ namespace Scrutinus.Pages
 				// officials and participants are first cleared at the service and the couples'
 				// external ids are reset.
 				if (roundToSend.Number == 1 ||
-				    (roundToSend.Number == 2 && roundToSend.Competition.Rounds.Any(r => r.RoundType.Id == 2)))
+				    (roundToSend.Number == 2 && roundToSend.Competition.Rounds.Any(r => r.RoundType.Id == (int)RoundTypes.Redance)))
 				{
 					client.ClearOfficials();
 					client.ClearAllParticipants();

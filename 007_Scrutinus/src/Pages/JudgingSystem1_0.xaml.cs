@@ -85,7 +85,7 @@ namespace Scrutinus.Pages
                     qualified.Participant.PlaceTo = participant.PlaceTo;
                     // Only round type 4 marks the couple as finaled; other round types store
                     // places but leave the couple state unchanged.
-                    if (round.RoundType.Id == 4)
+                    if (round.RoundType.Id == (int)RoundTypes.Final)
                     {
                         qualified.Participant.State = CoupleState.Finaled;
                     }

@@ -120,13 +120,13 @@ namespace Scrutinus.Pages
                 qual.Participant.Points = qual.Points;
                 qual.Participant.PlaceFrom = qual.PlaceFrom;
                 qual.Participant.PlaceTo = qual.PlaceTo;
-                if (round.RoundType.Id == 4)
+                if (round.RoundType.Id == (int)RoundTypes.Final)
                 {
                     qual.Participant.State = CoupleState.Final;
                 }
             }
 
-            if (round.RoundType.Id == 4)
+            if (round.RoundType.Id == (int)RoundTypes.Final)
             {
                 round.Competition.State = CompetitionState.Finished;
                 round.State = CompetitionState.Finished;
@@ -344,7 +344,7 @@ namespace Scrutinus.Pages
         /// </summary>
         private string GetRoundNumber()
         {
-            if (CurrentRound.RoundType.Id == 2)
+            if (CurrentRound.RoundType.Id == (int)RoundTypes.Redance)
             {
                 return "R";
             }
@@ -354,7 +354,7 @@ namespace Scrutinus.Pages
             }
             else
             {
-                if (Competition.Rounds.Where(r => r.Number < CurrentRound.Number).Any(r => r.RoundType.Id == 2))
+                if (Competition.Rounds.Where(r => r.Number < CurrentRound.Number).Any(r => r.RoundType.Id == (int)RoundTypes.Redance))
                 {
                     return (CurrentRound.Number - 1).ToString();
                 }

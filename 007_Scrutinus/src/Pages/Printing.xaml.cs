@@ -63,7 +63,7 @@ namespace Scrutinus.Pages
 		protected override void SetViewModel()
 		{
 			model = new PrintingViewModel();
-			if (CurrentRound.RoundType.Id == 1)
+			if (CurrentRound.RoundType.Id == (int)RoundTypes.First)
 			{
 				printConfiguration = "PrintingQualificationRound";
 			}
@@ -92,7 +92,7 @@ namespace Scrutinus.Pages
 			{
 				// Once results are awaited, run sheets come from the round with type id 4 instead
 				// of the previous round.
-				round = context.Rounds.SingleOrDefault(r => r.Competition.Id == CurrentRound.Competition.Id && r.RoundType.Id == 4);
+				round = context.Rounds.SingleOrDefault(r => r.Competition.Id == CurrentRound.Competition.Id && r.RoundType.Id == (int)RoundTypes.Final);
 			}
 
 			model.Qualified.Enabled = true;
@@ -112,7 +112,7 @@ namespace Scrutinus.Pages
 
 			// Round type ids 1 to 3 have no final result yet, so final reports are switched off
 			// and drawing reports on.
-			if ((GetCurrentRound().RoundType.Id == 1) || (GetCurrentRound().RoundType.Id == 2) || (GetCurrentRound().RoundType.Id == 3))
+			if ((GetCurrentRound().RoundType.Id == (int)RoundTypes.First) || (GetCurrentRound().RoundType.Id == (int)RoundTypes.Redance) || (GetCurrentRound().RoundType.Id == (int)RoundTypes.SecondFirst))
 			{
 				model.FinalResult.Enabled = false;
 				model.FinalSkatingTable.Enabled = false;
@@ -121,7 +121,7 @@ namespace Scrutinus.Pages
 				model.RoundWithNames.Enabled = true;
 			}
 
-			if (CurrentRound.RoundType.Id == 4)
+			if (CurrentRound.RoundType.Id == (int)RoundTypes.Final)
 			{
 				var qualifieds = CurrentRound.Qualifieds;
 				// The final result is only printable once every couple in the final has a place;
