@@ -21,17 +21,17 @@ namespace Scrutinus.Export
         {
             try
             {
-                StreamWriter w = new StreamWriter(new FileStream(outputPath + "\\ExportRegisteredCouples.csv", FileMode.Create), System.Text.Encoding.UTF8);
+                StreamWriter writer = new StreamWriter(new FileStream(outputPath + "\\ExportRegisteredCouples.csv", FileMode.Create), System.Text.Encoding.UTF8);
 
                 foreach (Competition competition in competitions)
                 {
                     // Each competition starts with a header line of start time and title,
                     // followed by one line per participant sorted by number.
-                    w.WriteLine("{0};{1}", competition.StartTime, competition.Title);
+                    writer.WriteLine("{0};{1}", competition.StartTime, competition.Title);
 
                     foreach (var participant in competition.Participants.OrderBy(p => p.Number))
                     {
-                        w.WriteLine("{0};{1};{2};{3};{4};{5};{6}",
+                        writer.WriteLine("{0};{1};{2};{3};{4};{5};{6}",
                         participant.Number,
                         participant.Couple.FirstMan, participant.Couple.LastMan,
                         participant.Couple.FirstWoman, participant.Couple.LastWoman,
@@ -40,7 +40,7 @@ namespace Scrutinus.Export
                     }
                 }
 
-                w.Close();
+                writer.Close();
             }
             catch (Exception ex)
             {

@@ -40,22 +40,22 @@ namespace Scrutinus.Export
 
         public void ExportRound(Competition competition, Round round, string outputPath)
         {
-            StreamWriter w;
+            StreamWriter writer;
             // One file per competition named after its title (characters a file name cannot hold
             // become '_'), overwritten on each run.
-            w = new StreamWriter(new FileStream(outputPath + "\\" + string.Join("_", competition.Title.Split(Path.GetInvalidFileNameChars())) + ".csv"
+            writer = new StreamWriter(new FileStream(outputPath + "\\" + string.Join("_", competition.Title.Split(Path.GetInvalidFileNameChars())) + ".csv"
                 , FileMode.Create), System.Text.Encoding.UTF8);
 
             // Sorted by PlaceFrom, so couples sharing a place stay together in placing
             // order.
-            foreach (var qua in round.Qualifieds.OrderBy(q => q.Participant.PlaceFrom))
+            foreach (var qualified in round.Qualifieds.OrderBy(q => q.Participant.PlaceFrom))
             {
-                var c = qua.Participant.Couple;
+                var couple = qualified.Participant.Couple;
                 // MIN-Man;Firstname-Man,Lastname-Man,MIN-Woman,Firstname-Woman,Lastname-Woman,Place,Competition,;;Noc - 3-Letter code,Num.Final
-                w.WriteLine(string.Format("{0};{1} {2};{3};{4} {5};{6};{7};;;{8}", c.MINMan, c.FirstMan, c.LastMan, c.MINWoman, c.FirstWoman, c.LastWoman
-                    , qua.Participant.PlaceFrom, competition.Title, c.Country));
+                writer.WriteLine(string.Format("{0};{1} {2};{3};{4} {5};{6};{7};;;{8}", couple.MINMan, couple.FirstMan, couple.LastMan, couple.MINWoman, couple.FirstWoman, couple.LastWoman
+                    , qualified.Participant.PlaceFrom, competition.Title, couple.Country));
             }
-            w.Close();
+            writer.Close();
         }
     }
 }

@@ -277,45 +277,45 @@ namespace Scrutinus.Helper
         public static object[] GetConstructorArguments(System.Reflection.ConstructorInfo ctor, ScrutinusContext context,
             Competition competition, Round round, Participant participant)
         {
-            var p = ctor.GetParameters();
-            var ps = new List<object>();
-            foreach (var param in p)
+            var parameters = ctor.GetParameters();
+            var arguments = new List<object>();
+            foreach (var param in parameters)
             {
                 if (param.HasDefaultValue)
                 {
-                    ps.Add(param.DefaultValue);
+                    arguments.Add(param.DefaultValue);
                 }
                 else if (param.ParameterType == typeof(ScrutinusContext))
                 {
-                    ps.Add(context);
+                    arguments.Add(context);
                 }
                 else if (param.ParameterType == typeof(Competition))
                 {
-                    ps.Add(competition);
+                    arguments.Add(competition);
                 }
                 else if (param.ParameterType == typeof(Round))
                 {
-                    ps.Add(round);
+                    arguments.Add(round);
                 }
                 else if (param.ParameterType == typeof(IEnumerable<Competition>))
                 {
-                    ps.Add(new List<Competition>() { competition });
+                    arguments.Add(new List<Competition>() { competition });
                 }
                 else if (param.ParameterType == typeof(IEnumerable<Official>))
                 {
-                    ps.Add(competition.GetJudges());
+                    arguments.Add(competition.GetJudges());
                 }
                 else if (param.ParameterType == typeof(Participant))
                 {
-                    ps.Add(participant);
+                    arguments.Add(participant);
                 }
                 else if (param.ParameterType == typeof(DataModel.ReportModels.MarkingV2Model))
                 {
-                    ps.Add(new DataModel.ReportModels.MarkingV2Model(context, round));
+                    arguments.Add(new DataModel.ReportModels.MarkingV2Model(context, round));
                 }
                 else if (param.ParameterType == typeof(bool))
                 {
-                    ps.Add(true);
+                    arguments.Add(true);
                 }
                 else
                 {
@@ -323,7 +323,7 @@ namespace Scrutinus.Helper
                 }
             }
 
-            return ps.ToArray();
+            return arguments.ToArray();
         }
     }
 }

@@ -21,9 +21,9 @@ namespace Scrutinus.Pages
         /// </summary>
         public object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
-            var list = value as Dictionary<Dance, Dictionary<Official, Marking>>;
-            var p = parameter as BindingParameter;
-            return list[p.Dance][p.Judge].Mark20.ToString();
+            var markings = value as Dictionary<Dance, Dictionary<Official, Marking>>;
+            var bindingParameter = parameter as BindingParameter;
+            return markings[bindingParameter.Dance][bindingParameter.Judge].Mark20.ToString();
         }
 
         /// <summary>
@@ -34,12 +34,12 @@ namespace Scrutinus.Pages
         {
             if (!(value is string))
                 return value;
-            var m = 0.0;
+            var number = 0.0;
             // Parsing uses the current thread culture, not the culture argument, so the decimal
             // separator follows the system setting.
-            if (Double.TryParse(value as string, out m))
+            if (Double.TryParse(value as string, out number))
             {
-                return m;
+                return number;
             }
             else
             {
