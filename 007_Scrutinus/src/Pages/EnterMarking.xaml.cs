@@ -477,7 +477,7 @@ namespace Scrutinus.Pages
 			if (Competition.FirstRoundType == (int)RoundTypes.SecondFirst &&
 			    CurrentRound.Number == 2)
 			{
-				AddMarksFormFirstRound(qualifieds);
+				AddMarksFromFirstRound(qualifieds);
 			}
 
 			CalculatePlaces(qualifieds, placeOffset);
@@ -528,7 +528,7 @@ namespace Scrutinus.Pages
 			markingGrids.Clear();
 		}
 
-		private void AddMarksFormFirstRound(IEnumerable<Qualified> qualifieds)
+		private void AddMarksFromFirstRound(IEnumerable<Qualified> qualifieds)
 		{
 			var round1 = context.Rounds.SingleOrDefault(r => r.Competition.Id == competitionId && r.Number == 1);
 			if (round1 == null)

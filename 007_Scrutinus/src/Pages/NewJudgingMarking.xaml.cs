@@ -25,7 +25,7 @@ namespace Scrutinus.Pages
     /// </summary>
     public partial class NewJudgingMarking : ScrutinusPage
     {
-        private List<NewJudgingMarkingViewModel> _viewModel;
+        private List<NewJudgingMarkingViewModel> viewModels;
 
         public NewJudgingMarking(int competitionId, int roundId) : base(competitionId, roundId, false)
         {
@@ -61,7 +61,7 @@ namespace Scrutinus.Pages
                     foreach (var round in _round.DancesInRound.OrderBy(d => d.SortOrder))
                     {
                         GenerateDataGrid(grids[i], round);
-                        grids[i].ItemsSource = _viewModel;
+                        grids[i].ItemsSource = viewModels;
                         i++;
                     }
 
@@ -239,10 +239,10 @@ namespace Scrutinus.Pages
             evt.SetAttribute("Id",Competition.Id + folderPostfix);
             evt.SetAttribute("WdsfId", Competition.ExternalId);
             evt.SetAttribute("Section", Competition.Section.SectionName);
-            evt.AppendChild(createXmlElement(doc, "RoundNumber", GetRoundNumber()));
-            evt.AppendChild(createXmlElement(doc, "IsFinal", Competition.CurrentRound.RoundType.IsFinal ? "true" : "false"));
-            evt.AppendChild(createXmlElement(doc, "Title", Competition.Title));
-            evt.AppendChild(createXmlElement(doc, "PlaceOffset", CurrentRound.PlaceOffset.ToString()));
+            evt.AppendChild(CreateXmlElement(doc, "RoundNumber", GetRoundNumber()));
+            evt.AppendChild(CreateXmlElement(doc, "IsFinal", Competition.CurrentRound.RoundType.IsFinal ? "true" : "false"));
+            evt.AppendChild(CreateXmlElement(doc, "Title", Competition.Title));
+            evt.AppendChild(CreateXmlElement(doc, "PlaceOffset", CurrentRound.PlaceOffset.ToString()));
 
             XmlElement dances = doc.CreateElement("Dances");
             root.AppendChild(dances);
@@ -365,7 +365,7 @@ namespace Scrutinus.Pages
             }
         }
 
-        private XmlElement createXmlElement(XmlDocument doc, string name, string value)
+        private XmlElement CreateXmlElement(XmlDocument doc, string name, string value)
         {
             XmlElement result = doc.CreateElement(name);
             result.InnerText = value;
@@ -452,14 +452,14 @@ namespace Scrutinus.Pages
             TotalGrid.ItemsSource = calculator.CalculatePointsAndPlaces(context, round,components);
         }
 
-        private void GenerateDataGrid(DataGrid DanceGrid, DanceInRound dance_Round)
+        private void GenerateDataGrid(DataGrid danceGrid, DanceInRound danceInRound)
         {
             var officials = context.Competitions.Single(c => c.Id == competitionId).GetJudges();      
 
-            DataGridTextColumn nombreCol = new DataGridTextColumn();
-            nombreCol.Header = "No.";
-            nombreCol.Binding = new System.Windows.Data.Binding("Participant.Number");
-            DanceGrid.Columns.Add(nombreCol);
+            DataGridTextColumn numberCol = new DataGridTextColumn();
+            numberCol.Header = "No.";
+            numberCol.Binding = new System.Windows.Data.Binding("Participant.Number");
+            danceGrid.Columns.Add(numberCol);
             
 
             ViewModelConverter converter = new ViewModelConverter();
@@ -472,10 +472,10 @@ namespace Scrutinus.Pages
 
                 System.Windows.Data.Binding binding = new System.Windows.Data.Binding("Marking");
                 binding.Converter = converter;
-                binding.ConverterParameter = (new BindingParameter() { Dance = dance_Round.Dance, Judge = judge });
+                binding.ConverterParameter = (new BindingParameter() { Dance = danceInRound.Dance, Judge = judge });
                 judgeCol.Binding = binding;
 
-                DanceGrid.Columns.Add(judgeCol);
+                danceGrid.Columns.Add(judgeCol);
             }
         }
 
@@ -483,7 +483,7 @@ namespace Scrutinus.Pages
         private void GenerateViewData(Round round)
         {
 
-            _viewModel = new List<NewJudgingMarkingViewModel>();
+            viewModels = new List<NewJudgingMarkingViewModel>();
             var qualifieds = round.Qualifieds;
             int i = 0;
             // Automatic change detection is switched off while markings are added one by one, then
@@ -498,7 +498,7 @@ namespace Scrutinus.Pages
               { Participant = qual.Participant, Marking =  new Dictionary<Dance, Dictionary<Official, Marking>>() };
 
 
-                _viewModel.Add(vm);
+                viewModels.Add(vm);
                 foreach(var dance in round.DancesInRound)
                 {
                     var judgeList = new Dictionary<Official, Marking>();
@@ -575,7 +575,7 @@ namespace Scrutinus.Pages
                     {
                         // Every row raises its marking notification so the dance grids run their
                         // converters again after the import.
-                        foreach (var model in _viewModel)
+                        foreach (var model in viewModels)
                         {
                             model.RaiseMarkingEvent();
                         }
@@ -617,7 +617,7 @@ namespace Scrutinus.Pages
                 var valueStr = split[4];
                 double result = valueStr.SaveParse();
 
-                var resultVm = _viewModel.SingleOrDefault(v => v.Participant.Number == participant);
+                var resultVm = viewModels.SingleOrDefault(v => v.Participant.Number == participant);
                 if (resultVm != null)
                 {
                     if (!resultVm.Marking.ContainsKey(dance))
