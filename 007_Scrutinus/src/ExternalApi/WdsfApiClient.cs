@@ -90,38 +90,38 @@ namespace Scrutinus.ExternalApi
 		public void CheckOfficials(IEnumerable<Official> officials)
 		{
 			int i = 0;
-			foreach (var off in officials)
+			foreach (var official in officials)
 			{
 				i++;
 				MainWindow.MainWindowHandle.ReportStatus("Check Official", i, officials.Count());
-				if (off.MIN != null)
+				if (official.MIN != null)
 				{
-					off.WdsfApiStatus = ApiStatus.SearchCompetition;
-					SetLicenses(off.MIN.Value, off);
+					official.WdsfApiStatus = ApiStatus.SearchCompetition;
+					SetLicenses(official.MIN.Value, official);
 				}
 				else
 				{
 
 					var param = new Dictionary<string, string>();
-					param.Add("name", off.Firstname);
-					param.Add("surname", off.Lastname);
-					off.WdsfApiStatus = ApiStatus.SearchAll;
+					param.Add("name", official.Firstname);
+					param.Add("surname", official.Lastname);
+					official.WdsfApiStatus = ApiStatus.SearchAll;
 					var persons = apiClient.GetPersons(param);
 					if (persons.Count == 1)
 					{
-						SetLicenses(persons[0].Min, off);
-						off.MIN = persons[0].Min;
-						off.WdsfApiStatus = ApiStatus.SearchCompetition;
+						SetLicenses(persons[0].Min, official);
+						official.MIN = persons[0].Min;
+						official.WdsfApiStatus = ApiStatus.SearchCompetition;
 					}
 					else
 					{
-						foreach (var pp in persons)
+						foreach (var person in persons)
 						{
-							if ((pp.Name == $"{off.Firstname} {off.Lastname}"))
+							if ((person.Name == $"{official.Firstname} {official.Lastname}"))
 							{
-								SetLicenses(pp.Min, off);
-								off.MIN = pp.Min;
-								off.WdsfApiStatus = ApiStatus.SearchCompetition;
+								SetLicenses(person.Min, official);
+								official.MIN = person.Min;
+								official.WdsfApiStatus = ApiStatus.SearchCompetition;
 								break;
 							}
 						}
@@ -281,7 +281,7 @@ namespace Scrutinus.ExternalApi
 					judge.WdsfId = wdsfJudge.Id.ToString();
 					continue;
 				}
-				OfficialDetail off = new OfficialDetail()
+				OfficialDetail officialDetail = new OfficialDetail()
 				{
 					CompetitionId = wdsfCompetitionId,
 					AdjudicatorChar = judge.Sign,
@@ -293,9 +293,9 @@ namespace Scrutinus.ExternalApi
 				try
 				{
 					i++;
-					var uri = apiClient.SaveOfficial(off);
-					var offNew = apiClient.Get<OfficialDetail>(uri);
-					judge.WdsfId = offNew.Id.ToString();
+					var uri = apiClient.SaveOfficial(officialDetail);
+					var savedOfficial = apiClient.Get<OfficialDetail>(uri);
+					judge.WdsfId = savedOfficial.Id.ToString();
 					logger.Info($"Official {judge.NiceName} registered for the competition");
 					MainWindow.MainWindowHandle.ReportStatus("Register Official", i, judges.Count);
 				}
@@ -312,7 +312,7 @@ namespace Scrutinus.ExternalApi
 
 			if (chairman != null && officials.All(o => (o.AdjudicatorChar != chairman.Official.Sign)))
 			{
-				OfficialDetail off = new OfficialDetail()
+				OfficialDetail officialDetail = new OfficialDetail()
 				{
 					CompetitionId = wdsfCompetitionId,
 					AdjudicatorChar = chairman.Official.Sign,
@@ -323,9 +323,9 @@ namespace Scrutinus.ExternalApi
 				};
 				try
 				{
-					var uri = apiClient.SaveOfficial(off);
-					var offNew = apiClient.Get<OfficialDetail>(uri);
-					chairman.WdsfId = offNew.Id.ToString();
+					var uri = apiClient.SaveOfficial(officialDetail);
+					var savedOfficial = apiClient.Get<OfficialDetail>(uri);
+					chairman.WdsfId = savedOfficial.Id.ToString();
 				}
 				catch (Exception e)
 				{
@@ -636,12 +636,11 @@ namespace Scrutinus.ExternalApi
 				int teamid = 0;
 				if (int.TryParse(participant.Couple.MINMan, out teamid))
 				{
-					var ptm = new ParticipantTeamDetail();
-					ptm.CompetitionId = wdsfCompetitionId;
-					ptm.TeamId = teamid;
-					ptm.StartNumber = participant.Number;
-					var sucess = apiClient.SaveTeamParticipant(ptm);
-					return sucess;
+					var teamParticipant = new ParticipantTeamDetail();
+					teamParticipant.CompetitionId = wdsfCompetitionId;
+					teamParticipant.TeamId = teamid;
+					teamParticipant.StartNumber = participant.Number;
+					return apiClient.SaveTeamParticipant(teamParticipant);
 				}
 			}
 			if (participant.Couple.WdsfCoupleId == null || string.IsNullOrWhiteSpace(participant.Couple.WdsfCoupleId )) {
