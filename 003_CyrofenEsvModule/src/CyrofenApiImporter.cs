@@ -278,7 +278,7 @@ namespace CyrofenEsvModule
         /// regional association, added to the context; null when the portal has none or no
         /// importer with a portal URL was built yet.
         /// </summary>
-        public static ClimbUpTable GetAufstiegstabelleifNotFound(ScrutinusContext context, Participant participant)
+        public static ClimbUpTable GetAufstiegstabelleIfNotFound(ScrutinusContext context, Participant participant)
         {
             if (lastUrl == null)
             {

@@ -197,7 +197,7 @@ namespace CyrofenEsvModule.Tests
         {
             var participant = this.Competition("5001").Participants.Single(p => p.Couple.ExternalId == "224401");
 
-            var row = CyrofenApiImporter.GetAufstiegstabelleifNotFound(this.portal.Context, participant);
+            var row = CyrofenApiImporter.GetAufstiegstabelleIfNotFound(this.portal.Context, participant);
 
             Assert.Equal("C>B HTV 200/7 bis 3, min 2", $"{row.Class.ClassShortName}>{row.TargetClass.ClassShortName} {row.LTV} {row.Points}/{row.Placings} bis {row.MinimumPlace}, min {row.MinPoints}");
         }

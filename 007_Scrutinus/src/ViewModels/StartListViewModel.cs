@@ -308,7 +308,7 @@ namespace Scrutinus.ViewModels
                     // one. If that also gives nothing, TargetClass is cleared below instead of
                     // keeping a target for the old class.
                     selectedParticipant.Class = OriginalClass;
-                    climbUp = CyrofenApiImporter.GetAufstiegstabelleifNotFound(context, selectedParticipant);
+                    climbUp = CyrofenApiImporter.GetAufstiegstabelleIfNotFound(context, selectedParticipant);
                 }
                 if(climbUp != null)
                 {

@@ -96,7 +96,7 @@ namespace Scrutinus.Reports.BasicPrinting.Controls
             {
                 // Age group and class alternatives are only offered when the table had to be
                 // fetched through the importer, and only for age group ids below 7.
-                climbupTable = CyrofenEsvModule.CyrofenApiImporter.GetAufstiegstabelleifNotFound(context, participant);
+                climbupTable = CyrofenEsvModule.CyrofenApiImporter.GetAufstiegstabelleIfNotFound(context, participant);
                 if (participant.Startbuch.AgeGroup.Id < 7)
                 {
                     nextAgeGroup = context.AgeGroups.SingleOrDefault(a => a.Id == participant.AgeGroup.Id + 1);
