@@ -11,7 +11,7 @@ namespace com.obvevo.XD_Server
         private readonly int _localPort;
         private readonly Thread _thread;
 
-        protected abstract void HandleIncommingConnection(Socket socket);
+        protected abstract void HandleIncomingConnection(Socket socket);
 
         protected GenericListenerThread(int localPort)
         {
@@ -28,7 +28,7 @@ namespace com.obvevo.XD_Server
 
         private void ConnectionThread(Object socket)
         {
-            HandleIncommingConnection((Socket)socket);
+            HandleIncomingConnection((Socket)socket);
         }
 
         private void Run()
