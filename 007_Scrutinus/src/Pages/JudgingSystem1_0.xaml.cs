@@ -366,11 +366,11 @@ namespace Scrutinus.Pages
                 var marking = new Marking(participant, CurrentRound, dance, judge)
                 {
                     Created = DateTime.Now,
-                    MarkA = parts[3].SaveParse(),
-                    MarkB = parts[4].SaveParse(),
-                    MarkC = parts[5].SaveParse(),
-                    MarkD = parts[6].SaveParse(),
-                    MarkE = parts[7].SaveParse()
+                    MarkA = parts[3].SafeParse(),
+                    MarkB = parts[4].SafeParse(),
+                    MarkC = parts[5].SafeParse(),
+                    MarkD = parts[6].SafeParse(),
+                    MarkE = parts[7].SafeParse()
                 };
                 context.Markings.Add(marking);
                 model.AddMarking(marking);

@@ -615,7 +615,7 @@ namespace Scrutinus.Pages
                 int participant = Int32.Parse(split[2]);
                 int type = Int32.Parse(split[3]);
                 var valueStr = split[4];
-                double result = valueStr.SaveParse();
+                double result = valueStr.SafeParse();
 
                 var resultVm = viewModels.SingleOrDefault(v => v.Participant.Number == participant);
                 if (resultVm != null)

@@ -41,7 +41,7 @@ namespace General.Extensions
 		/// <summary>
 		/// Parses a number written with ',' or '.' as decimal separator; text that is no number gives 0.
 		/// </summary>
-		public static double SaveParse(this string value)
+		public static double SafeParse(this string value)
 		{
 			double result;
 			return double.TryParse(value?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
