@@ -59,7 +59,7 @@ namespace DataModel.Models
 		private int firstStartNumber;
 		private int? minStarters;
 		private int? maxStarters;
-		private int? maxForeingnStarters;
+		private int? maxForeignStarters;
 		private string wgFolderCode;
 		private int? numberCouplesRegistered;
 
@@ -603,13 +603,13 @@ namespace DataModel.Models
 		}
 
 		[NotMapped]
-		public int? MaxForeingnStarters{
-			get => maxForeingnStarters;
+		public int? MaxForeignStarters{
+			get => maxForeignStarters;
 			set{
-				if (Nullable.Equals(maxForeingnStarters, value))
+				if (Nullable.Equals(maxForeignStarters, value))
 					return;
-				maxForeingnStarters = value;
-				OnPropertyChanged(nameof(MaxForeingnStarters));
+				maxForeignStarters = value;
+				OnPropertyChanged(nameof(MaxForeignStarters));
 			}
 		}
 

@@ -66,12 +66,12 @@ namespace Scrutinus.Helper
                         }
                     }
 
-                    if (competition.MaxForeingnStarters.HasValue)
+                    if (competition.MaxForeignStarters.HasValue)
                     {
                         var noOfForeignStarters = team
                             .TeamMembers.Count(t => t.Nationality != "GER");
 
-                        if (noOfForeignStarters > competition.MaxForeingnStarters.Value)
+                        if (noOfForeignStarters > competition.MaxForeignStarters.Value)
                         {
                             MainWindow.MainWindowHandle.ShowMessageAsync(
                                 team.NiceName + " hat zuviele ausländiche Starter!");
