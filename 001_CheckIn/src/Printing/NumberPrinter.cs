@@ -28,7 +28,7 @@ namespace CheckIn.Printing
       get { return Landscape; }
     }
 
-    protected override void AddCommenContent(FixedPage page)
+    protected override void AddCommonContent(FixedPage page)
     {
       // no standard content
     }
@@ -37,9 +37,9 @@ namespace CheckIn.Printing
     {
       var page = CreatePage();
       AddText(page, participant.Number.ToString(), TopPageMargin + 2, LeftPageMargin, 250, UseablePageWidthInCm, TextAlignment.Center, FontWeights.Bold);
-      AddText(page, participant.Couple.NiceName, PageHeight - ButtomPageMargin - 3.5, LeftPageMargin, 24, UseablePageWidthInCm, TextAlignment.Center);
+      AddText(page, participant.Couple.NiceName, PageHeight - BottomPageMargin - 3.5, LeftPageMargin, 24, UseablePageWidthInCm, TextAlignment.Center);
       var date = participant.Competition.StartTime.HasValue ? participant.Competition.StartTime.Value.ToShortDateString() : "";
-      AddText(page, participant.Competition.Title + "  " + date, PageHeight - ButtomPageMargin - 2, LeftPageMargin, 18, UseablePageWidthInCm, TextAlignment.Center);
+      AddText(page, participant.Competition.Title + "  " + date, PageHeight - BottomPageMargin - 2, LeftPageMargin, 18, UseablePageWidthInCm, TextAlignment.Center);
     }
   }
 }

@@ -39,7 +39,7 @@ namespace Scrutinus.Reports.BasicPrinting
             LeftPageMargin = 2.0;
             RightPageMargin = 1.5;
             TopPageMargin = 1.5;
-            ButtomPageMargin = 1.5;
+            BottomPageMargin = 1.5;
             ShowSimpleHeader = true;
             ShowFederationHeader = true;
             ShowPageNumbers = true;
@@ -68,7 +68,7 @@ namespace Scrutinus.Reports.BasicPrinting
         public double LeftPageMargin { get; set; }
         public double RightPageMargin { get; set; }
         public double TopPageMargin { get; set; }
-        public double ButtomPageMargin { get; set; }
+        public double BottomPageMargin { get; set; }
         public double PageWidth { get; set; }
         public double PageHeight { get; set; }
         public double UseablePageWidthInCm => PageWidth - LeftPageMargin - RightPageMargin;
@@ -86,7 +86,7 @@ namespace Scrutinus.Reports.BasicPrinting
             return dots / 96.0 * 2.54;
         }
 
-        protected abstract void AddCommenContent(FixedPage page);
+        protected abstract void AddCommonContent(FixedPage page);
 
         protected abstract void CreateCustomContent();
 
@@ -109,7 +109,7 @@ namespace Scrutinus.Reports.BasicPrinting
         public void FinalizeDocument()
         {
             var count = Document.Pages.Count;
-            var top = PageHeight - ButtomPageMargin + 0.2;
+            var top = PageHeight - BottomPageMargin + 0.2;
             for (var i = 0; i < count; i++)
             {
                 var page = Document.Pages[i].Child;
@@ -153,7 +153,7 @@ namespace Scrutinus.Reports.BasicPrinting
             }
 
             pageHeaderHeight = CurrentTopInDots;
-            AddCommenContent(page);
+            AddCommonContent(page);
             return page;
         }
 
@@ -264,7 +264,7 @@ namespace Scrutinus.Reports.BasicPrinting
                 MeasureControl(control);
             }
 
-            return top + control.ActualHeight <= DotsFromCm(PageHeight - ButtomPageMargin);
+            return top + control.ActualHeight <= DotsFromCm(PageHeight - BottomPageMargin);
         }
 
         public void MeasureControl(FrameworkElement control)

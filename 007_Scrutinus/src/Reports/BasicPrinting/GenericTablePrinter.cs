@@ -41,7 +41,7 @@ namespace Scrutinus.Reports.BasicPrinting
         private int currentRowNumber;
         private Grid grid;
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
         }
 

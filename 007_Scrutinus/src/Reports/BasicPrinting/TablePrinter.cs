@@ -42,7 +42,7 @@ namespace Scrutinus.Reports.BasicPrinting
             DoCreateTableHeaders = true;
         }
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
         }
 

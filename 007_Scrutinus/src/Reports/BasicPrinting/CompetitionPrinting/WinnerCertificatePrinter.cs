@@ -40,7 +40,7 @@ namespace Scrutinus.Reports.BasicPrinting.CompetitionPrinting
             CreateContent();
         }
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
             // No common content
         }

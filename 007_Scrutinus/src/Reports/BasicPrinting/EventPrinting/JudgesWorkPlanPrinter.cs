@@ -44,7 +44,7 @@ namespace Scrutinus.Reports.BasicPrinting.EventPrinting
             AddControlToPage(page, planGrid);
         }
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
             //no common content implemented so far
         }

@@ -30,7 +30,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             CreateContent();
         }
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
             // no page content here
         }

@@ -44,7 +44,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             CreateContent();
         }
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
             // we will add our own judge header
         }

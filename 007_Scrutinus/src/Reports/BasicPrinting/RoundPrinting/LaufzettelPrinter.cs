@@ -20,7 +20,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             CreateContent();
         }
 
-        protected override void AddCommenContent(FixedPage page)
+        protected override void AddCommonContent(FixedPage page)
         {
             // no standard content
         }
@@ -44,10 +44,10 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             }
 
             // add delimiter line
-            AddHorizontalLine(page, TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2), LeftPageMargin, PageWidth - LeftPageMargin - RightPageMargin);
+            AddHorizontalLine(page, TopPageMargin + ((PageHeight - TopPageMargin - BottomPageMargin) / 2), LeftPageMargin, PageWidth - LeftPageMargin - RightPageMargin);
             // The receipt starts 20 dots below the middle line, whatever height the upper slip
             // took.
-            CurrentTopInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - ButtomPageMargin) / 2)) + 20;
+            CurrentTopInDots = DotsFromCm(TopPageMargin + ((PageHeight - TopPageMargin - BottomPageMargin) / 2)) + 20;
 
 
             if (participant.ClimbUp && participant.Class.ClassShortName == "TALDENO")

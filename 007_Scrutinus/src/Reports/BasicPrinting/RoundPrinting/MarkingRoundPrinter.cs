@@ -37,7 +37,7 @@ namespace Scrutinus.Reports.BasicPrinting.RoundPrinting
             CreateContent();
         }
 
-        protected override void AddCommenContent (FixedPage page)
+        protected override void AddCommonContent (FixedPage page)
         {}
 
         protected override void CreateCustomContent ()
