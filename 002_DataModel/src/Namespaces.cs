@@ -6,6 +6,5 @@ namespace DataModel.Model.Documents { internal static class NamespaceMarker { } 
 namespace DataModel.Model.Settings { internal static class NamespaceMarker { } }
 namespace DataModel.Results { internal static class NamespaceMarker { } }
 namespace DataModel.ViewModels { internal static class NamespaceMarker { } }
-namespace DataModel.Wrapper { internal static class NamespaceMarker { } }
 namespace mobileControl.Server { internal static class NamespaceMarker { } }
 namespace MobileControlLib { internal static class NamespaceMarker { } }

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using General.Impl;
 using General.Rules.PointCalculation;
 using Scrutinus.Dialogs;
 using Scrutinus.ExternalApi;

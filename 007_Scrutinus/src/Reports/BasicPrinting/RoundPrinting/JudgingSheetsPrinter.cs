@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Documents;
 using DataModel.Models;
-using General.Print;
 using Scrutinus.Reports.BasicPrinting.Controls;
 using DataModel;
 using Scrutinus.Localization;
