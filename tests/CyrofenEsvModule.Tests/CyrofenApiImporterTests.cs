@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using DataModel.Models;
@@ -90,10 +89,7 @@ namespace CyrofenEsvModule.Tests
         [Fact]
         public void JudgingSheetUploadThatThePortalDoesNotConfirmFails()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            var url = $"http://127.0.0.1:{PortalFixture.FreePort()}/";
             using (var listener = new HttpListener { Prefixes = { url } })
             {
                 listener.Start();

@@ -24,17 +24,25 @@ namespace CyrofenEsvModule.Tests
         {
             this.Folder = Path.Combine(Path.GetTempPath(), "cyrofen-tests-" + Guid.NewGuid());
             Directory.CreateDirectory(this.Folder);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            this.server = new PortalServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(this.Folder, "received"), port, User, Password);
+            this.server = new PortalServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(this.Folder, "received"), FreePort(), User, Password);
             this.server.Start();
 
             ScrutinusContext.CurrentDataSource = "Data Source=" + Path.Combine(this.Folder, "event.db");
             this.Context = new ScrutinusContext();
             this.Importer = new CyrofenApiImporter(this.Url, User, Password, this.Context);
             this.Importer.ImportAsync(null, this.Client.GetVeranstaltung(1001), MarkingTypes.Binary).Wait();
+        }
+
+        /// <summary>
+        /// A loopback port that is free at the time of the call.
+        /// </summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public string Url => this.server.Url;

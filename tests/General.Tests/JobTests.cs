@@ -180,6 +180,18 @@ namespace General.Tests
             Assert.Equal(Checksum("11:7.5,8,7.25,9;12:8.5,8,7.25,9", "11:7.5,8,6.25,9;12:8.5,8,6.25,9"), ChecksumHelper.CalculateChecksum(js2.Round, js2.Judges[0]));
         }
 
+        /// <summary>
+        /// The URL of a loopback port that is free at the time of the call.
+        /// </summary>
+        private static string FreeUrl()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            return url;
+        }
+
         private static string Checksum(params string[] perDance)
         {
             using (var sha1 = SHA1.Create())
@@ -192,10 +204,7 @@ namespace General.Tests
         [Fact]
         public void RoundResultsAreSentToTheWdsfService()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            var url = FreeUrl();
             using (new WdsfService.Service(url))
             {
                 var data = new TestData(2, 3, new[] { "Samba", "Rumba" }, false, MarkingTypes.PointsJudgingSystem2);
@@ -242,10 +251,7 @@ namespace General.Tests
         [Fact]
         public void ARoundBeforeARedanceIsSentUnderItsNumber()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            var url = FreeUrl();
             using (new WdsfService.Service(url))
             {
                 var data = new TestData(1, 1, new[] { "Samba" }, false, MarkingTypes.Marking);
@@ -264,10 +270,7 @@ namespace General.Tests
         [Fact]
         public void JsonIsPostedAndTheReplyRead()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            var url = FreeUrl();
             using (new WdsfService.Service(url))
             {
                 var reply = ApiClientBase.PostDataAsync<Dictionary<string, string>>(url + "couples", new { Name = "Ann" }, null, "user", "secret", true).Result;
